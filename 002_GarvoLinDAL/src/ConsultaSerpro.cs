@@ -1,0 +1,221 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using RestSharp;
+using System.Net;
+using Newtonsoft.Json;
+using Dapper;
+using System.Data;
+
+namespace GarvoLin.DAL
+{
+    /// <summary>
+    /// Its property names match the JSON fields of the registry response, so renaming one stops
+    /// that field from deserializing.
+    /// </summary>
+    [Serializable]
+    public class ConsultaSerpro : EntidadeBase
+    {
+        #region [ PROPRIEDADES ]
+        public string ni { get; set; }
+        public string tipoEstabelecimento { get; set; }
+        public string nomeEmpresarial { get; set; }
+        public string nomeFantasia { get; set; }
+        public SituacaoCadastralCNPJ situacaoCadastral { get; set; }
+        public NaturezaJuridicaCNPJ naturezaJuridica { get; set; }
+        public DateTime dataAbertura { get; set; }
+        public CnaeCNPJ cnaePrincipal { get; set; }
+        public List<CnaeCNPJ> cnaeSecundarias { get; set; }
+        public Endereco endereco { get; set; }
+        public List<Telefone> telefones { get; set; }
+        public string correioEletronico { get; set; }
+        public string capitalSocial { get; set; }
+        public string situacaoEspecial { get; set; }
+        public string dataSituacaoEspecial { get; set; }
+        public int cd_assinatura { get; set; }                                
+        public int cd_user_cadm { get; set; }                                                  
+        public string ts_user_cadm { get; set; }                    
+        #endregion
+
+        /// <summary>
+        /// Resolves ni from the local cache first, then from the registry, saving a new result.
+        /// Returns null for an empty ni, and also for any exception anywhere in the chain, so
+        /// callers cannot tell a failure from a missing company.
+        /// </summary>
+        public ConsultaSerpro ConsultaApi()
+        {
+            try
+            {
+                if (string.IsNullOrEmpty(ni)) return null;
+
+                // A cache hit returns at once, with no token or HTTP call, and the result is not
+                // saved again.
+                ConsultaSerpro cd = new ConsultaSerpro { ni = ni }.SelectKey();
+                if (cd != null) return cd;
+
+                var u = new DadosAcessoSerpro().SelectKey();
+
+                string bearerToken = u.bearerToken;
+                // The stored token is reused across calls. A new one is requested only when none
+                // is stored, and it is saved so later lookups reuse it.
+                if (string.IsNullOrEmpty(bearerToken))
+                {
+                    bearerToken = GetToken(u.consumerKey, u.consumerSecret);
+                    new DadosAcessoSerpro { bearerToken = bearerToken, cd_user_manu = 1, ts_user_manu = DateTime.Now }.SaveBearerToken();
+                }
+
+                var client = new RestClient("https://gateway.apiserpro.serpro.gov.br/consulta-cnpj-df/v2/");
+                var request = new RestRequest("basica/" + ni, Method.Get);
+                request.AddHeader("Authorization", "Bearer " + bearerToken);
+                var response = client.Execute<ConsultaSerpro>(request);
+                // Any status other than 200 or 401 leaves cd null, and the method returns null
+                // without saving.
+                if (response.StatusCode == System.Net.HttpStatusCode.OK && !string.IsNullOrEmpty(response.Content))
+                {
+                    cd = JsonConvert.DeserializeObject<ConsultaSerpro>(response.Content);
+                }
+                else if (response.StatusCode == System.Net.HttpStatusCode.Unauthorized)
+                {
+                    bearerToken = GetToken(u.consumerKey, u.consumerSecret);
+                    new DadosAcessoSerpro { bearerToken = bearerToken, cd_user_manu = 1, ts_user_manu = DateTime.Now }.SaveBearerToken();
+
+                    var request1 = new RestRequest("basica/" + ni, Method.Get);
+                    request1.AddHeader("Authorization", "Bearer " + bearerToken);
+                    var response1 = client.Execute<ConsultaSerpro>(request1);
+                    if (response1.StatusCode == System.Net.HttpStatusCode.OK && !string.IsNullOrEmpty(response1.Content))
+                    {
+                        cd = JsonConvert.DeserializeObject<ConsultaSerpro>(response1.Content);
+                    }
+
+                }
+
+                // Only a result with a company name is cached, which keeps empty or failed
+                // responses out of the table.
+                if (string.IsNullOrEmpty(cd?.nomeEmpresarial)) return cd;
+
+                var Cnpj = new ConsultaCnpj
+                {
+                    funcao = "I",
+                    cd_assinatura = cd_assinatura,
+                    cd_user_cadm = cd_user_cadm,
+                    nr_cnpj = ni
+                };
+
+                if (!string.IsNullOrEmpty(cd.nomeEmpresarial)) Cnpj.nm_razao_social = cd.nomeEmpresarial;
+                if (!string.IsNullOrEmpty(cd.nomeFantasia)) Cnpj.nm_fantasia = cd.nomeFantasia;
+                if (!string.IsNullOrEmpty(cd.endereco?.cep)) Cnpj.ds_cep = cd.endereco.cep;
+                // Substring(0, 5) throws when the code is shorter than five characters, and the
+                // catch below then turns the whole lookup into null even though the API answered.
+                if (!string.IsNullOrEmpty(cd.cnaePrincipal?.codigo)) Cnpj.cd_cnae = cd.cnaePrincipal.codigo.Substring(0, 5);
+                if (!string.IsNullOrEmpty(cd.endereco?.logradouro)) Cnpj.ds_logradouro = cd.endereco.logradouro;
+                if (!string.IsNullOrEmpty(cd.endereco?.numero)) Cnpj.ds_numero = cd.endereco.numero;
+                if (!string.IsNullOrEmpty(cd.endereco?.complemento)) Cnpj.ds_complemento = cd.endereco.complemento;
+                if (!string.IsNullOrEmpty(cd.endereco?.bairro)) Cnpj.ds_bairro = cd.endereco.bairro;
+                if (!string.IsNullOrEmpty(cd.endereco?.uf)) Cnpj.sgl_estado = cd.endereco.uf;
+                if (!string.IsNullOrEmpty(cd.endereco?.municipio?.descricao)) Cnpj.nm_cidade = cd.endereco.municipio.descricao;
+                if (!string.IsNullOrEmpty(cd.correioEletronico)) Cnpj.ds_email = cd.correioEletronico;
+                // Only the first phone returned is stored; the others are dropped.
+                if (!string.IsNullOrEmpty(cd.telefones?.FirstOrDefault()?.ddd)) Cnpj.ddd_telefone = cd.telefones.FirstOrDefault().ddd;
+                if (!string.IsNullOrEmpty(cd.telefones?.FirstOrDefault()?.numero)) Cnpj.ds_telefone = cd.telefones.FirstOrDefault().numero;
+                if (!string.IsNullOrEmpty(cd.capitalSocial)) Cnpj.capital_social = cd.capitalSocial;
+                if (cd.dataAbertura > DateTime.MinValue) Cnpj.dt_abertura = cd.dataAbertura;
+                if (!string.IsNullOrEmpty(cd.tipoEstabelecimento)) Cnpj.ds_tipo_estabelecimento = cd.tipoEstabelecimento;
+                if (!string.IsNullOrEmpty(cd.situacaoCadastral?.codigo)) Cnpj.codigo_situacao_cadastral = cd.situacaoCadastral.codigo;
+                if (!string.IsNullOrEmpty(cd.situacaoCadastral?.data)) Cnpj.data_situacao_cadastral = cd.situacaoCadastral.data;
+                if (!string.IsNullOrEmpty(cd.situacaoCadastral?.motivo)) Cnpj.motivo_situacao_cadastral = cd.situacaoCadastral.motivo;
+                // The return code of Save is not checked, so a rejected insert still returns the
+                // API result.
+                Cnpj.Save();
+
+                return cd;
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+            
+        }
+
+        /// <summary>
+        /// Client-credentials token request; the id and secret are sent as Basic auth, Base64 of
+        /// "id:secret" in ISO-8859-1. Returns null for an empty token.
+        /// </summary>
+        public string GetToken(string client_id, string client_secret)
+        {
+            var client = new RestClient("https://gateway.apiserpro.serpro.gov.br/token?grant_type=client_credentials");
+            var request = new RestRequest
+            {
+                Method = Method.Post
+            };
+            var auth64 = Convert.ToBase64String(Encoding.GetEncoding("ISO-8859-1").GetBytes(client_id + ":" + client_secret));
+            request.AddHeader("Authorization", "Basic " + auth64);
+            request.AddHeader("Cache-Control", "no-cache");
+            request.AddHeader("Accept", "*/*");
+            // This sets the TLS version for the whole process, not only this request. It runs
+            // before Execute, and the lookup call made just after it depends on it too.
+            ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
+            var response = client.Execute(request);
+            var content = response.Content;
+
+            // Throws when the response has no access_token key. An empty body deserializes to
+            // null, and indexing it throws as well.
+            var access_token = JsonConvert.DeserializeObject<Dictionary<string, object>>(content ?? string.Empty)["access_token"].ToString();
+            return access_token.Length > 0 ? access_token : null;
+        }
+
+        /// <summary>
+        /// Reads a cached lookup with funcao "KS" as six result sets: the company, then its status,
+        /// main CNAE, address, city and phones. They are assigned in that order, so the procedure
+        /// must keep it. Returns null when there is no company row, even if the other sets have
+        /// rows.
+        /// </summary>
+        public ConsultaSerpro SelectKey()
+        {
+            DynamicParameters dbArgs = new DynamicParameters();
+
+            dbArgs.Add("funcao", "KS", DbType.String);
+
+            if (!string.IsNullOrEmpty(ni)) dbArgs.Add("nr_cnpj", ni, DbType.String);
+
+            try
+            {
+                var multi = this.GetMultiple<ConsultaSerpro, SituacaoCadastralCNPJ, CnaeCNPJ, Endereco, EnderecoMunicipio, Telefone>("s975w1", CommandType.StoredProcedure, dbArgs, 
+                    (gr => gr.Read<ConsultaSerpro>(true)),
+                    (gr => gr.Read<SituacaoCadastralCNPJ>(true)),
+                    (gr => gr.Read<CnaeCNPJ>(true)),
+                    (gr => gr.Read<Endereco>(true)),
+                    (gr => gr.Read<EnderecoMunicipio>(true)),
+                    (gr => gr.Read<Telefone>(true)) );
+
+                var cd = multi.Item1.FirstOrDefault();
+                var cf1 = multi.Item2.FirstOrDefault();
+                var cf2 = multi.Item3.FirstOrDefault();
+                var cf3 = multi.Item4.FirstOrDefault();
+                var cf4 = multi.Item5.FirstOrDefault();
+                var fl = multi.Item6.AsList();
+                if (cd != null)
+                {
+                    cd.situacaoCadastral = cf1;
+                    cd.cnaePrincipal = cf2;
+                    cd.endereco = cf3;
+                    // The city is attached only when there is an address to hold it; otherwise it
+                    // is discarded.
+                    if (cd.endereco != null) cd.endereco.municipio = cf4;
+                    cd.telefones = fl;
+                }
+                return cd;
+
+            }
+            catch (Exception ex)
+            {
+                string m = ex.Message;
+                Dispose();
+                throw;
+            }
+            finally { Dispose(); }
+        }
+
+
+}
+}
