@@ -1,6 +1,4 @@
 using Dapper;
-using GarvoLin.Common;
-using GarvoLin.Entidades.Util;
 
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using Connection;
 using Dapper;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using Dapper;
-using GarvoLin.Utilitario;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -4,9 +4,7 @@ using System.Data;
 using System.Linq;
 using System.Web;
 using System.Xml.Serialization;
-using AcessoDados;
 using Dapper;
-using Utilitarios;
 
 namespace GarvoLin.DAL
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using GarvoLin.DAL.Helpers;
 using Dapper;
 using System.Linq;
 using System.Dynamic;

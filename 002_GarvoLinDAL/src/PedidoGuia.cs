@@ -499,6 +499,7 @@ public class PedidoGuia : EntidadeBase
         }
     }
     #endregion
+}
 
     #region Classes
     /// <summary>
@@ -550,10 +551,14 @@ public class PedidoGuia : EntidadeBase
 
 
 
+        public int cd_funcionario { get; set; } = Int32.MinValue;
+        public int cd_prestador_unidade { get; set; } = Int32.MinValue;
+        public int cd_ambulatorio { get; set; } = Int32.MinValue;
+        public PrestadorUnidade UnidadePrestador { get; set; }
+        public Ambulatorio Ambulatorio { get; set; }
+        public List<GuiaExame> Exames { get; set; }
         #endregion
     }
     #endregion
-
-}
 
 }

@@ -2,7 +2,6 @@ using Dapper;
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using GarvoLin.Dominio;
 using System.Data;
 using static Dapper.SqlMapper;
 

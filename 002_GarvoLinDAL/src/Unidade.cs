@@ -1,5 +1,4 @@
 using Dapper;
-using GarvoLin.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Data;
