@@ -30,6 +30,11 @@ namespace GarvoLin.Windows
             this.tbxDataRetirada = new Telerik.WinControls.UI.RadDateTimePicker();
             this.radLabel6 = new Telerik.WinControls.UI.RadLabel();
             this.rgsEPIEntrega = new Telerik.WinControls.UI.RadGridView();
+            this.chkSelecionado = new Telerik.WinControls.UI.GridViewCheckBoxColumn();
+            this.colEpi = new Telerik.WinControls.UI.GridViewTextBoxColumn();
+            this.colQtd = new Telerik.WinControls.UI.GridViewTextBoxColumn();
+            this.colCA = new Telerik.WinControls.UI.GridViewTextBoxColumn();
+            this.colRetirada = new Telerik.WinControls.UI.GridViewTextBoxColumn();
             this.radDesktopAlert = new Telerik.WinControls.UI.RadDesktopAlert(this.components);
             this.label1 = new System.Windows.Forms.Label();
             this.btnConfirmarRetiradaEPI = new Telerik.WinControls.UI.RadButton();
@@ -105,7 +110,14 @@ namespace GarvoLin.Windows
             // 
             // rgsEPIEntrega
             // 
+            this.rgsEPIEntrega.AutoGenerateColumns = false;
             this.rgsEPIEntrega.AutoSizeRows = true;
+            this.rgsEPIEntrega.Columns.AddRange(new System.Windows.Forms.DataGridViewColumn[] {
+            this.chkSelecionado,
+            this.colEpi,
+            this.colQtd,
+            this.colCA,
+            this.colRetirada});
             this.rgsEPIEntrega.Location = new System.Drawing.Point(6, 119);
             this.rgsEPIEntrega.Name = "rgsEPIEntrega";
             this.rgsEPIEntrega.ReadOnly = true;
@@ -122,6 +134,39 @@ namespace GarvoLin.Windows
             this.rgsEPIEntrega.Visible = false;
             this.rgsEPIEntrega.ValueChanged += new System.EventHandler(this.resEPIEntregaValueChanged);
             this.rgsEPIEntrega.CellClick += new Telerik.WinControls.UI.GridViewCellEventHandler(this.rgsEPIEntrega_CellClick);
+            // 
+            // chkSelecionado
+            // 
+            this.chkSelecionado.FieldName = "fl_selecionado";
+            this.chkSelecionado.HeaderText = "";
+            this.chkSelecionado.Name = "chkSelecionado";
+            this.chkSelecionado.Width = 30;
+            // 
+            // colEpi
+            // 
+            this.colEpi.FieldName = "ds_epi";
+            this.colEpi.HeaderText = "EPI";
+            this.colEpi.Name = "colEpi";
+            this.colEpi.Width = 270;
+            // 
+            // colQtd
+            // 
+            this.colQtd.FieldName = "qtd_retirada";
+            this.colQtd.HeaderText = "Quantidade";
+            this.colQtd.Name = "colQtd";
+            // 
+            // colCA
+            // 
+            this.colCA.FieldName = "ca_item";
+            this.colCA.HeaderText = "CA";
+            this.colCA.Name = "colCA";
+            // 
+            // colRetirada
+            // 
+            this.colRetirada.FieldName = "dt_retirada";
+            this.colRetirada.HeaderText = "Retirada";
+            this.colRetirada.Name = "colRetirada";
+            this.colRetirada.Width = 130;
             // 
             // radDesktopAlert
             // 
@@ -274,6 +319,11 @@ namespace GarvoLin.Windows
         private Telerik.WinControls.UI.RadDateTimePicker tbxDataRetirada;
         private Telerik.WinControls.UI.RadLabel radLabel6;
         private Telerik.WinControls.UI.RadGridView rgsEPIEntrega;
+        private Telerik.WinControls.UI.GridViewCheckBoxColumn chkSelecionado;
+        private Telerik.WinControls.UI.GridViewTextBoxColumn colEpi;
+        private Telerik.WinControls.UI.GridViewTextBoxColumn colQtd;
+        private Telerik.WinControls.UI.GridViewTextBoxColumn colCA;
+        private Telerik.WinControls.UI.GridViewTextBoxColumn colRetirada;
         private Telerik.WinControls.UI.RadDesktopAlert radDesktopAlert;
         private System.Windows.Forms.Label label1;
         private Telerik.WinControls.UI.RadButton btnConfirmarRetiradaEPI;

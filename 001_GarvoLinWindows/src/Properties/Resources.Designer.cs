@@ -91,6 +91,13 @@ namespace GarvoLin.Windows.Properties {
             }
         }
 		
+		public static System.Drawing.Bitmap impression {
+            get {
+                object obj = ResourceManager.GetObject("impression", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+		
 		public static System.Drawing.Bitmap lixeira {
             get {
                 object obj = ResourceManager.GetObject("lixeira", resourceCulture);

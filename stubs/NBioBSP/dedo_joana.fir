@@ -1,0 +1,1 @@
+dedo-indicador-direito-joana
