@@ -2,7 +2,7 @@
 # Builds everything, starts the database stand-in and runs the tests under Xvfb and Mono.
 set -euo pipefail
 cd "$(dirname "$0")/.."
-dotnet build GarvoLin.slnx -nologo -v quiet
+dotnet build GarvoLin.slnx -nologo -v quiet -clp:ErrorsOnly
 bash stubs/MariaDB/start.sh
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
 resultado=$(mktemp)
