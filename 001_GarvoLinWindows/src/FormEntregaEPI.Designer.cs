@@ -203,7 +203,6 @@ namespace GarvoLin.Windows
             this.panelBiometria.BackColor = System.Drawing.SystemColors.ButtonHighlight;
             this.panelBiometria.BorderColor = System.Drawing.Color.Red;
             this.panelBiometria.Controls.Add(this.lblretorno);
-            this.panelBiometria.Controls.Add(this.btnConfirmarSembiometria);
             this.panelBiometria.Location = new System.Drawing.Point(6, 299);
             this.panelBiometria.Name = "panelBiometria";
             // 
@@ -230,7 +229,7 @@ namespace GarvoLin.Windows
             this.btnConfirmarSembiometria.BackColor = System.Drawing.SystemColors.HotTrack;
             this.btnConfirmarSembiometria.Cursor = System.Windows.Forms.Cursors.Hand;
             this.btnConfirmarSembiometria.ForeColor = System.Drawing.SystemColors.ControlLight;
-            this.btnConfirmarSembiometria.Location = new System.Drawing.Point(531, 11);
+            this.btnConfirmarSembiometria.Location = new System.Drawing.Point(537, 310);
             this.btnConfirmarSembiometria.Name = "btnConfirmarSembiometria";
             this.btnConfirmarSembiometria.Size = new System.Drawing.Size(126, 30);
             this.btnConfirmarSembiometria.TabIndex = 34;
@@ -282,6 +281,7 @@ namespace GarvoLin.Windows
             this.Controls.Add(this.picDigital);
             this.Controls.Add(this.radLabel3);
             this.Controls.Add(this.lblNomeFuncionario);
+            this.Controls.Add(this.btnConfirmarSembiometria);
             this.Controls.Add(this.panelBiometria);
             this.Controls.Add(this.btnConfirmarRetiradaEPI);
             this.Controls.Add(this.rgsEPIEntrega);

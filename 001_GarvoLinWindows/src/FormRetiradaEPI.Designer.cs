@@ -250,10 +250,9 @@ namespace GarvoLin.Windows
             this.panelBiometria.BackColor = System.Drawing.SystemColors.ButtonHighlight;
             this.panelBiometria.BorderColor = System.Drawing.Color.Red;
             this.panelBiometria.Controls.Add(this.lblretorno);
-            this.panelBiometria.Controls.Add(this.btnConfirmarSembiometria);
             this.panelBiometria.Location = new System.Drawing.Point(6, 385);
             this.panelBiometria.Name = "panelBiometria";
-            this.panelBiometria.Size = new System.Drawing.Size(673, 60);
+            this.panelBiometria.Size = new System.Drawing.Size(520, 60);
             this.panelBiometria.Visible = false;
             // 
             // lblretorno
@@ -261,7 +260,7 @@ namespace GarvoLin.Windows
             this.lblretorno.AutoEllipsis = true;
             this.lblretorno.Location = new System.Drawing.Point(4, 6);
             this.lblretorno.Name = "lblretorno";
-            this.lblretorno.Size = new System.Drawing.Size(520, 48);
+            this.lblretorno.Size = new System.Drawing.Size(510, 48);
             this.lblretorno.Text = "Por favor, coloque o dedo no leitor digital";
             // 
             // btnConfirmarSembiometria
@@ -269,9 +268,9 @@ namespace GarvoLin.Windows
             this.btnConfirmarSembiometria.BackColor = System.Drawing.SystemColors.HotTrack;
             this.btnConfirmarSembiometria.Cursor = System.Windows.Forms.Cursors.Hand;
             this.btnConfirmarSembiometria.ForeColor = System.Drawing.SystemColors.ControlLight;
-            this.btnConfirmarSembiometria.Location = new System.Drawing.Point(531, 14);
+            this.btnConfirmarSembiometria.Location = new System.Drawing.Point(533, 385);
             this.btnConfirmarSembiometria.Name = "btnConfirmarSembiometria";
-            this.btnConfirmarSembiometria.Size = new System.Drawing.Size(126, 30);
+            this.btnConfirmarSembiometria.Size = new System.Drawing.Size(146, 60);
             this.btnConfirmarSembiometria.Text = "Registrar EPI sem Digital";
             this.btnConfirmarSembiometria.ThemeName = "Material";
             this.btnConfirmarSembiometria.Visible = false;
@@ -297,6 +296,7 @@ namespace GarvoLin.Windows
             this.Controls.Add(this.rgsEPIRetirada);
             this.Controls.Add(this.btnConfirmarRetiradaEPI);
             this.Controls.Add(this.panelBiometria);
+            this.Controls.Add(this.btnConfirmarSembiometria);
             this.Name = "FormRetiradaEPI";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
             this.Text = "Retirada de EPI";

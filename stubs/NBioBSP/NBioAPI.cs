@@ -1,5 +1,5 @@
 // Stand-in for the NITGEN fingerprint reader and its NBioBSP SDK (a device). Only the members
-// that GarvoLin calls. The reader counts as connected when the setting "NBioBSP.Dedo" (the
+// that GarvoLin calls. The reader counts as connected when the setting "NBIOBSP_DEDO" (the
 // program's appSettings, or when that is empty the environment variable of the same name) names a file that exists:
 // that file holds the template of the finger on the reader, and Verify compares it, byte for
 // byte, with the stored FIR data.
@@ -12,7 +12,7 @@ namespace NITGEN.SDK.NBioBSP
 {
     public class NBioAPI
     {
-        public const string SettingDedo = "NBioBSP.Dedo";
+        public const string SettingDedo = "NBIOBSP_DEDO";
 
         private bool aberto;
 

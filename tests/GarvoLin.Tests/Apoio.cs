@@ -73,7 +73,7 @@ REPLACE INTO epi_almoxarifado VALUES (201, 2, 'Capacete', '111', 10, 'A'), (202,
                 arquivo = Path.GetTempFileName();
                 File.WriteAllBytes(arquivo, dedo);
             }
-            Environment.SetEnvironmentVariable("NBioBSP.Dedo", arquivo);
+            Environment.SetEnvironmentVariable("NBIOBSP_DEDO", arquivo);
         }
 
         public static T Campo<T>(object obj, string nome)

@@ -63,6 +63,7 @@ namespace GarvoLin.Tests
 
                 var mensagens = Apoio.Mensagens(() => Apoio.Chamar(frm, "btnConfirmarRetiradaEPI_Click"));
                 Assert.StartsWith("O funcionário não tem biometria cadastrada.", mensagens.Single());
+                Assert.True(Apoio.Campo<RadButton>(frm, "btnConfirmarSembiometria").Visible);
                 Apoio.Chamar(frm, "btnConfirmarSembiometria_Click");
 
                 Assert.Equal("A retirada dos EPIs pelo funcionário foi registrada com sucesso!", Apoio.Campo<RadDesktopAlert>(frm, "radDesktopAlert").ContentText);
@@ -168,7 +169,10 @@ namespace GarvoLin.Tests
                 var grade = Apoio.Campo<RadGridView>(frm, "rgsEPIEntrega");
                 Assert.Equal(new[] { true, false }, grade.Rows.Cast<DataGridViewRow>().Select(r => (bool)r.Cells[0].Value));
 
-                var mensagens = Apoio.Mensagens(() => Apoio.Chamar(frm, "btnConfirmarSembiometria_Click"));
+                var mensagens = Apoio.Mensagens(() => Apoio.Chamar(frm, "btnConfirmarEntregaEPI_Click"));
+                Assert.StartsWith("O funcionário não tem biometria cadastrada.", mensagens.Single());
+                Assert.True(Apoio.Campo<RadButton>(frm, "btnConfirmarSembiometria").Visible);
+                mensagens = Apoio.Mensagens(() => Apoio.Chamar(frm, "btnConfirmarSembiometria_Click"));
                 Assert.Equal(new[] { "A Entrega dos EPIs foi registrada com sucesso!" }, mensagens);
                 Assert.Equal(outro, ((BindingList<EpiControle>)grade.DataSource).Single().cd_epi_controle);
                 Assert.True(frm.Visible);
