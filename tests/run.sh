@@ -4,7 +4,8 @@ set -euo pipefail
 cd "$(dirname "$0")/.."
 dotnet build GarvoLin.slnx -nologo -v quiet -clp:ErrorsOnly
 bash stubs/MariaDB/start.sh
-runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
+pacotes=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')
+runner="$pacotes/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe"
 resultado=$(mktemp)
 status=0
 xvfb-run -a mono "$runner" tests/GarvoLin.Tests/bin/Debug/net48/GarvoLin.Tests.dll -noshadow -xml "$resultado" || status=$?

@@ -90,14 +90,14 @@ namespace GarvoLin.Windows
             this.colFuncionario.FieldName = "nm_funcionario";
             this.colFuncionario.HeaderText = "Funcionário";
             this.colFuncionario.Name = "colFuncionario";
-            this.colFuncionario.Width = 200;
+            this.colFuncionario.Width = 190;
             // 
             // colEpi
             // 
             this.colEpi.FieldName = "ds_epi";
             this.colEpi.HeaderText = "EPI";
             this.colEpi.Name = "colEpi";
-            this.colEpi.Width = 200;
+            this.colEpi.Width = 190;
             // 
             // colQtd
             // 
