@@ -7,8 +7,15 @@ bash stubs/MariaDB/start.sh
 pacotes=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')
 runner="$pacotes/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe"
 resultado=$(mktemp)
+# The forms need an X display: a private Xvfb on the first free display number.
+n=99
+while [ -e "/tmp/.X$n-lock" ]; do n=$((n + 1)); done
+Xvfb ":$n" -screen 0 1280x1024x24 -nolisten tcp >/dev/null 2>&1 &
+xvfb=$!
+trap 'kill $xvfb' EXIT
+for _ in $(seq 50); do [ -S "/tmp/.X11-unix/X$n" ] && break; sleep 0.2; done
 status=0
-xvfb-run -a mono "$runner" tests/GarvoLin.Tests/bin/Debug/net48/GarvoLin.Tests.dll -noshadow -xml "$resultado" || status=$?
+DISPLAY=":$n" mono "$runner" tests/GarvoLin.Tests/bin/Debug/net48/GarvoLin.Tests.dll -noshadow -xml "$resultado" || status=$?
 python3 - "$resultado" <<'PY'
 import sys, xml.etree.ElementTree as ET
 a = ET.parse(sys.argv[1]).getroot().find("assembly")
