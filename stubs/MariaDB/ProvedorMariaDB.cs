@@ -20,8 +20,6 @@ namespace GarvoLin.Stubs.MariaDB
         public static readonly ProvedorMariaDBFactory Instance = new ProvedorMariaDBFactory();
 
         public override DbConnection CreateConnection() { return new ConexaoMariaDB(); }
-        public override DbCommand CreateCommand() { return new ComandoMariaDB(new MySqlCommand(), null); }
-        public override DbParameter CreateParameter() { return new MySqlParameter(); }
     }
 
     public sealed class ConexaoMariaDB : DbConnection

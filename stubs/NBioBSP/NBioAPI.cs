@@ -39,7 +39,6 @@ namespace NITGEN.SDK.NBioBSP
             public class WINDOW_STYLE
             {
                 public const uint POPUP = 0;
-                public const uint INVISIBLE = 1;
             }
 
             public class WINDOW_OPTION_2

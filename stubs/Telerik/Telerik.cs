@@ -37,7 +37,7 @@ namespace Telerik.WinControls.UI
 {
     using Telerik.WinControls.UI.Data;
 
-    public enum MaskType { None, DateTime, Numeric, Standard, Regex, EMail, IP }
+    public enum MaskType { None, DateTime }
 
     public enum AlertAnimations { None, Fade, Custom }
 
@@ -77,11 +77,9 @@ namespace Telerik.WinControls.UI
         void ISupportInitialize.EndInit() { }
     }
 
-    public class RadTextBox : TextBox, ISupportInitialize
+    public class RadTextBox : TextBox
     {
         public string ThemeName { get; set; }
-        void ISupportInitialize.BeginInit() { }
-        void ISupportInitialize.EndInit() { }
     }
 
     public class RadDateTimePicker : DateTimePicker, ISupportInitialize
@@ -149,7 +147,7 @@ namespace Telerik.WinControls.UI
     }
 
     /// <summary>A combo over RadListDataItem: items are added as they are, or made from the DataSource rows.</summary>
-    public class RadDropDownList : ComboBox, ISupportInitialize
+    public class RadDropDownList : ComboBox
     {
         private object dataSource;
         private string displayMember, valueMember;
@@ -200,9 +198,6 @@ namespace Telerik.WinControls.UI
             base.OnSelectedIndexChanged(e);
             SelectedIndexChanged?.Invoke(this, new PositionChangedEventArgs(SelectedIndex));
         }
-
-        void ISupportInitialize.BeginInit() { }
-        void ISupportInitialize.EndInit() { }
     }
 
     public class GridViewTextBoxColumn : DataGridViewTextBoxColumn
@@ -213,11 +208,6 @@ namespace Telerik.WinControls.UI
     public class GridViewCheckBoxColumn : DataGridViewCheckBoxColumn
     {
         public string FieldName { get { return DataPropertyName; } set { DataPropertyName = value; } }
-    }
-
-    public class GridViewDateTimeColumn : GridViewTextBoxColumn
-    {
-        public string FormatString { get { return DefaultCellStyle.Format; } set { DefaultCellStyle.Format = value; } }
     }
 
     public class GridViewTemplate : ISupportInitialize
@@ -281,7 +271,6 @@ namespace Telerik.WinControls.UI
     /// <summary>A small window at the screen's corner that closes by itself after AutoCloseDelay milliseconds.</summary>
     public class RadDesktopAlert : Component
     {
-        public RadDesktopAlert() { }
         public RadDesktopAlert(IContainer container) { container?.Add(this); }
 
         public string ThemeName { get; set; }
