@@ -20,8 +20,10 @@ if ! mariadb-admin --no-defaults --socket="$sock" -uroot ping >/dev/null 2>&1; t
     mariadbd --no-defaults --datadir="$dir/data" --socket="$sock" --pid-file="$dir/mariadb.pid" \
         --bind-address=127.0.0.1 --port="$porta" --user="$(id -un)" --skip-log-bin \
         >"$dir/mariadb.log" 2>&1 &
+    servidor=$!
     for _ in $(seq 60); do
         mariadb-admin --no-defaults --socket="$sock" -uroot ping >/dev/null 2>&1 && break
+        kill -0 "$servidor" 2>/dev/null || { tail -3 "$dir/mariadb.log" >&2; exit 1; }
         sleep 1
     done
 fi
