@@ -150,7 +150,7 @@ namespace Telerik.WinControls.UI
     public class RadDropDownList : ComboBox
     {
         private object dataSource;
-        private string displayMember, valueMember;
+        private string displayMember;
 
         public string ThemeName { get; set; }
 
@@ -174,11 +174,7 @@ namespace Telerik.WinControls.UI
             set { displayMember = value; Reexibir(); }
         }
 
-        public new string ValueMember
-        {
-            get { return valueMember; }
-            set { valueMember = value; }
-        }
+        public new string ValueMember { get; set; }
 
         public new RadListDataItem SelectedItem
         {
