@@ -4,8 +4,11 @@
 // It hands every call over to MySqlConnector. The one thing it adds: a SQL Server procedure
 // gives a default to each parameter the caller leaves out, a MariaDB procedure has none, so
 // before a stored procedure runs, each of its parameters that the call did not send is passed
-// as NULL (the procedure body then applies its default).
+// as NULL (the procedure body then applies its default). A table-valued parameter (a DataTable,
+// Dapper's AsTableValuedParameter) goes as JSON text: an array with one object per row keyed by
+// column name, which the procedure reads with JSON_TABLE.
 using MySqlConnector;
+using Newtonsoft.Json;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -76,9 +79,14 @@ namespace GarvoLin.Stubs.MariaDB
 
         private static string Nome(string parametro) { return parametro.TrimStart('@', '?').ToLowerInvariant(); }
 
-        /// <summary>Adds NULL for each parameter of the procedure that the call left out.</summary>
+        /// <summary>Adds NULL for each parameter of the procedure that the call left out; tables go as JSON.</summary>
         private void CompletarParametros()
         {
+            foreach (var tabela in interno.Parameters.Cast<MySqlParameter>().Where(p => p.Value is DataTable))
+            {
+                tabela.Value = JsonConvert.SerializeObject(tabela.Value, new JsonSerializerSettings { DateFormatString = "yyyy-MM-dd HH:mm:ss" });
+                tabela.MySqlDbType = MySqlDbType.LongText;
+            }
             if (CommandType != CommandType.StoredProcedure) return;
 
             var derivados = parametrosDasProcedures.GetOrAdd(interno.Connection.Database + "." + CommandText, _ =>

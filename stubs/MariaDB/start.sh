@@ -1,8 +1,9 @@
 #!/usr/bin/env bash
 # Stand-in for GarvoLin's SQL Server: starts MariaDB (from Debian's mariadb-server) on
 # 127.0.0.1:3307 with its data under .mariadb/ at the repository's root (not a system service),
-# creates the database "garvolin" and its user, and loads garvolin.sql and dados.sql.
-# Running it again reuses the running server and loads both files again.
+# creates the database "garvolin" and its user, and loads garvolin.sql, then each area's file
+# (NN_*.sql, in their order) and dados.sql. Running it again reuses the running server and loads
+# the files again.
 set -euo pipefail
 aqui=$(cd "$(dirname "$0")" && pwd)
 raiz=$(cd "$aqui/../.." && pwd)
@@ -34,6 +35,7 @@ CREATE USER IF NOT EXISTS 'garvolin'@'127.0.0.1' IDENTIFIED BY 'garvolin';
 GRANT ALL ON garvolin.* TO 'garvolin'@'127.0.0.1';
 GRANT SELECT ON mysql.proc TO 'garvolin'@'127.0.0.1';
 SQL
-"${cliente[@]}" garvolin <"$aqui/garvolin.sql"
-"${cliente[@]}" garvolin <"$aqui/dados.sql"
+for arquivo in "$aqui/garvolin.sql" "$aqui"/[0-9][0-9]_*.sql "$aqui/dados.sql"; do
+    [ -e "$arquivo" ] && "${cliente[@]}" garvolin <"$arquivo"
+done
 echo "MariaDB: 127.0.0.1:$porta, database garvolin"
