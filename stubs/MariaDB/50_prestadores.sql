@@ -67,7 +67,7 @@ CREATE TABLE IF NOT EXISTS prestador_unidade_horario (
     horario_intervalo_inicio TIME NULL,
     horario_intervalo_fim TIME NULL,
     cd_user_manu INT NULL,
-    ts_user_manu VARCHAR(19) NULL,
+    ts_user_manu VARCHAR(30) NULL,
     PRIMARY KEY (cd_unidade, cd_dia_atendimento)
 );
 
@@ -99,7 +99,7 @@ CREATE TABLE IF NOT EXISTS prestador_exame_faltante (
     cd_exame INT NULL,
     cd_cidade INT NULL,
     cd_user_manu INT NULL,
-    ts_user_manu VARCHAR(19) NULL
+    ts_user_manu VARCHAR(30) NULL
 );
 
 CREATE TABLE IF NOT EXISTS produto_servico (
@@ -111,9 +111,9 @@ CREATE TABLE IF NOT EXISTS produto_servico (
     fl_marketplace CHAR(1) NOT NULL DEFAULT 'N',
     fl_status CHAR(1) NOT NULL DEFAULT 'A',
     cd_user_cadm INT NULL,
-    ts_user_cadm VARCHAR(19) NULL,
+    ts_user_cadm VARCHAR(30) NULL,
     cd_user_manu INT NULL,
-    ts_user_manu VARCHAR(19) NULL
+    ts_user_manu VARCHAR(30) NULL
 );
 
 -- A product or service a provider unit offers (PrestadorProdutoServico), with the risk grades
@@ -129,14 +129,14 @@ CREATE TABLE IF NOT EXISTS prestador_produto_servico (
     observacoes VARCHAR(500) NULL,
     fl_status CHAR(1) NOT NULL DEFAULT 'A',
     cd_user_manu INT NULL,
-    ts_user_manu VARCHAR(19) NULL
+    ts_user_manu VARCHAR(30) NULL
 );
 
 CREATE TABLE IF NOT EXISTS prestador_produto_servico_grau_risco (
     cd_produto_unidade INT NOT NULL,
     nr_grau_risco INT NOT NULL,
     cd_user_manu INT NULL,
-    ts_user_manu VARCHAR(19) NULL,
+    ts_user_manu VARCHAR(30) NULL,
     PRIMARY KEY (cd_produto_unidade, nr_grau_risco)
 );
 
@@ -144,7 +144,7 @@ CREATE TABLE IF NOT EXISTS prestador_produto_servico_cidade (
     cd_produto_unidade INT NOT NULL,
     cd_cidade INT NOT NULL,
     cd_user_manu INT NULL,
-    ts_user_manu VARCHAR(19) NULL,
+    ts_user_manu VARCHAR(30) NULL,
     PRIMARY KEY (cd_produto_unidade, cd_cidade)
 );
 
@@ -153,7 +153,7 @@ CREATE TABLE IF NOT EXISTS prestador_produto_servico_faltante (
     cd_produto INT NULL,
     cd_cidade INT NULL,
     cd_user_manu INT NULL,
-    ts_user_manu VARCHAR(19) NULL
+    ts_user_manu VARCHAR(30) NULL
 );
 
 CREATE TABLE IF NOT EXISTS prestador_lote_pagamento (
@@ -178,7 +178,7 @@ CREATE TABLE IF NOT EXISTS prestador_lote_pagamento (
     nr_produto_recebivel INT NOT NULL DEFAULT 0,
     ds_observacao VARCHAR(500) NULL,
     cd_user_manu INT NULL,
-    ts_user_manu VARCHAR(19) NULL
+    ts_user_manu VARCHAR(30) NULL
 );
 
 -- The rows of tabela_exame_lote, tabela_servico_lote and tabela_produto_lote.
@@ -237,7 +237,7 @@ CREATE TABLE IF NOT EXISTS ambulatorio_horario (
     horario_intervalo_inicio TIME NULL,
     horario_intervalo_fim TIME NULL,
     cd_user_manu INT NULL,
-    ts_user_manu VARCHAR(19) NULL,
+    ts_user_manu VARCHAR(30) NULL,
     PRIMARY KEY (cd_ambulatorio, cd_dia_atendimento)
 );
 
@@ -250,7 +250,7 @@ CREATE TABLE IF NOT EXISTS ambulatorio_exame (
     ds_preparativos VARCHAR(500) NULL,
     fl_status CHAR(1) NOT NULL DEFAULT 'A',
     cd_user_manu INT NULL,
-    ts_user_manu VARCHAR(19) NULL
+    ts_user_manu VARCHAR(30) NULL
 );
 
 DELIMITER //
