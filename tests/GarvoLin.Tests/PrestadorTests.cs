@@ -224,8 +224,9 @@ namespace GarvoLin.Tests
             NovoExame(b, 1, 55m);
             Assert.Equal(0, new AmbulatorioHorario { funcao = "I", cd_ambulatorio = a, tabela_dias_atendimento = Dias(2, 4), cd_user_manu = 2 }.SaveDiasAtendimento().return_code);
 
-            var exames = DBHelperDeTeste.Tabela(new[] { 1, 2 });
-            var lista = new Ambulatorio { nm_referencia = marca, TabelaExames = exames }.Select();
+            var busca = new Ambulatorio { nm_referencia = marca };
+            busca.TabelaExames = busca.ToDataTable(new[] { new TabelaCdExame { cd_exame = 1 }, new TabelaCdExame { cd_exame = 2 } });
+            var lista = busca.Select();
             var clinica = Assert.Single(lista);
             Assert.Equal(a, clinica.cd_ambulatorio);
             Assert.Equal("1|2", clinica.cd_exames_realiza);
@@ -278,13 +279,6 @@ namespace GarvoLin.Tests
 
             Assert.Null(new AmbulatorioExame().SelectKey());
             Assert.Equal(404, new AmbulatorioExame { funcao = "U", cd_exame_oferecido = int.MaxValue }.Save().return_code);
-        }
-
-        /// <summary>The exam table a caller sends to Ambulatorio.Select, built as DBHelper builds it.</summary>
-        private class DBHelperDeTeste : DBHelper
-        {
-            private DBHelperDeTeste() : base("SQL_GARVOLIN") { }
-            public static System.Data.DataTable Tabela(int[] exames) => new DBHelperDeTeste().ToDataTable(exames.Select(e => new TabelaCdExame { cd_exame = e }));
         }
     }
 }
