@@ -881,9 +881,9 @@ BEGIN
            s.fl_metragem_obrigatoria, s.fl_marketplace, s.fl_status, IF(s.fl_status = 'A', 'Ativo', 'Inativo') AS ds_status,
            s.cd_user_cadm, s.ts_user_cadm, s.cd_user_manu, s.ts_user_manu
       FROM produto_servico s
-     WHERE (cd_categoria_produto_servico IS NULL OR s.cd_categoria_produto_servico = cd_categoria_produto_servico)
-       AND (funcao = 'K' OR ((fl_status IS NULL OR s.fl_status = fl_status)
-       AND (fl_marketplace IS NULL OR s.fl_marketplace = fl_marketplace)))
+     WHERE (funcao = 'K' AND s.cd_categoria_produto_servico = cd_categoria_produto_servico)
+        OR (funcao <> 'K' AND (cd_categoria_produto_servico IS NULL OR s.cd_categoria_produto_servico = cd_categoria_produto_servico)
+            AND (fl_status IS NULL OR s.fl_status = fl_status) AND (fl_marketplace IS NULL OR s.fl_marketplace = fl_marketplace))
      ORDER BY IF(funcao = 'K', s.cd_produto_servico, 0), s.nm_produto_servico;
 END //
 

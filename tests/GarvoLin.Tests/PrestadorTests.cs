@@ -88,6 +88,7 @@ namespace GarvoLin.Tests
 
             Assert.Equal(1, new ProdutoServico { cd_categoria_produto_servico = 1 }.SelectKey().cd_categoria_produto_servico);
             Assert.Null(new ProdutoServico { cd_categoria_produto_servico = 12999 }.SelectKey());
+            Assert.Null(new ProdutoServico().SelectKey());
             Assert.Equal(404, new ProdutoServico { funcao = "U", cd_produto_servico = int.MaxValue }.Save().return_code);
         }
 
