@@ -293,7 +293,8 @@ BEGIN
           LEFT JOIN cidade c ON c.cd_cidade = u.cd_cidade
           LEFT JOIN estado e ON e.cd_estado = c.cd_estado
          WHERE (funcao = 'K' AND u.cd_unidade = cd_unidade)
-            OR (funcao <> 'K' AND ((cd_unidade IS NULL OR u.cd_unidade = cd_unidade) AND (cd_prestador IS NULL OR u.cd_prestador = cd_prestador)
+            OR (funcao <> 'K' AND ((cd_unidade IS NULL OR u.cd_unidade = cd_unidade)
+           AND (cd_prestador IS NULL OR u.cd_prestador = cd_prestador)
            AND (cd_especialidade IS NULL OR u.cd_especialidade = cd_especialidade)
            AND (cd_atividade IS NULL OR u.cd_atividade = cd_atividade)
            AND (cd_cidade IS NULL OR u.cd_cidade = cd_cidade)
@@ -393,7 +394,8 @@ BEGIN
       FROM prestador_produto_servico o
       LEFT JOIN prestador_unidade u ON u.cd_unidade = o.cd_unidade
      WHERE (funcao = 'K' AND o.cd_produto_unidade = cd_produto_unidade)
-        OR (funcao <> 'K' AND ((cd_produto_unidade IS NULL OR o.cd_produto_unidade = cd_produto_unidade) AND (cd_produto IS NULL OR o.cd_produto = cd_produto)
+        OR (funcao <> 'K' AND ((cd_produto_unidade IS NULL OR o.cd_produto_unidade = cd_produto_unidade)
+       AND (cd_produto IS NULL OR o.cd_produto = cd_produto)
        AND (cd_prestador IS NULL OR u.cd_prestador = cd_prestador)
        AND (cd_unidade IS NULL OR o.cd_unidade = cd_unidade)
        AND (nr_vidas IS NULL OR nr_vidas BETWEEN COALESCE(o.qtd_vidas_min, 0) AND COALESCE(o.qtd_vidas_max, nr_vidas))
@@ -749,7 +751,7 @@ CREATE OR REPLACE PROCEDURE s425m1(
     IN funcao VARCHAR(10), IN cd_ambulatorio INT, IN tabela_dias LONGTEXT, IN cd_user_manu INT,
     IN ts_user_manu VARCHAR(30), OUT return_code INT, OUT return_msgm VARCHAR(255), OUT return_id INT)
 BEGIN
-    IF funcao NOT IN ('I', 'U') THEN
+    IF COALESCE(funcao, '') NOT IN ('I', 'U') THEN
         SET return_code = 400, return_msgm = 'Função inválida.', return_id = 0;
     ELSEIF NOT EXISTS (SELECT 1 FROM ambulatorio a WHERE a.cd_ambulatorio = cd_ambulatorio) THEN
         SET return_code = 404, return_msgm = 'Registro não encontrado.', return_id = 0;
