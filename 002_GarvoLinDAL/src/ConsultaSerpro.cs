@@ -7,6 +7,7 @@ using System.Net;
 using Newtonsoft.Json;
 using Dapper;
 using System.Data;
+using System.Configuration;
 
 namespace GarvoLin.DAL
 {
@@ -65,7 +66,7 @@ namespace GarvoLin.DAL
                     new DadosAcessoSerpro { bearerToken = bearerToken, cd_user_manu = 1, ts_user_manu = DateTime.Now }.SaveBearerToken();
                 }
 
-                var client = new RestClient("https://gateway.apiserpro.serpro.gov.br/consulta-cnpj-df/v2/");
+                var client = new RestClient((ConfigurationManager.AppSettings["SerproUrl"] ?? "https://gateway.apiserpro.serpro.gov.br/") + "consulta-cnpj-df/v2/");
                 var request = new RestRequest("basica/" + ni, Method.Get);
                 request.AddHeader("Authorization", "Bearer " + bearerToken);
                 var response = client.Execute<ConsultaSerpro>(request);
@@ -143,7 +144,7 @@ namespace GarvoLin.DAL
         /// </summary>
         public string GetToken(string client_id, string client_secret)
         {
-            var client = new RestClient("https://gateway.apiserpro.serpro.gov.br/token?grant_type=client_credentials");
+            var client = new RestClient((ConfigurationManager.AppSettings["SerproUrl"] ?? "https://gateway.apiserpro.serpro.gov.br/") + "token?grant_type=client_credentials");
             var request = new RestRequest
             {
                 Method = Method.Post

@@ -54,7 +54,7 @@ namespace GarvoLin.DAL
 
             // A per-message key takes precedence over the app-setting key.
             var apiKey = mensageria.apiKey ?? ConfigurationManager.AppSettings["ApiSendGridKeyGarvoLin"];
-            var client = new SendGridClient(apiKey);
+            var client = new SendGridClient(apiKey, ConfigurationManager.AppSettings["SendGridHost"]);
             List<EmailAddress> listaPara = new List<EmailAddress>();
             string HtmlFinal = "";
             string TextoFinal = "";
@@ -178,7 +178,7 @@ namespace GarvoLin.DAL
             ModeloEmail Modelo = ModeloEmail(mensageria);
 
             var apiKeyClient = mensageria.apiKey ?? ConfigurationManager.AppSettings["ApiSendGridKeyGarvoLin"];
-            var client = new SendGridClient(apiKeyClient);
+            var client = new SendGridClient(apiKeyClient, ConfigurationManager.AppSettings["SendGridHost"]);
             List<EmailAddress> listaPara = new List<EmailAddress>();
             string HtmlFinal = "";
             string TextoFinal = "";
