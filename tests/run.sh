@@ -1,9 +1,12 @@
 #!/usr/bin/env bash
-# Builds everything, starts the database stand-in and runs the tests under Xvfb and Mono.
+# Builds everything, starts the database stand-in and the HTTP stand-ins (Serpro, SendGrid) and
+# runs the tests under Xvfb and Mono; stops the HTTP stand-ins it started.
 set -euo pipefail
 cd "$(dirname "$0")/.."
 dotnet build GarvoLin.slnx -nologo -v quiet -clp:ErrorsOnly
 bash stubs/MariaDB/start.sh
+http="$(bash stubs/Serpro/start.sh) $(bash stubs/SendGrid/start.sh)"
+trap 'kill $http 2>/dev/null' EXIT
 pacotes=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')
 runner="$pacotes/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe"
 resultado=$(mktemp)
@@ -12,7 +15,7 @@ n=99
 while [ -e "/tmp/.X$n-lock" ]; do n=$((n + 1)); done
 Xvfb ":$n" -screen 0 1280x1024x24 -nolisten tcp >/dev/null 2>&1 &
 xvfb=$!
-trap 'kill $xvfb' EXIT
+trap 'kill $xvfb $http 2>/dev/null' EXIT
 for _ in $(seq 50); do [ -S "/tmp/.X11-unix/X$n" ] && break; sleep 0.2; done
 status=0
 DISPLAY=":$n" mono "$runner" tests/GarvoLin.Tests/bin/Debug/net48/GarvoLin.Tests.dll -noshadow -xml "$resultado" || status=$?
