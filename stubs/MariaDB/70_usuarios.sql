@@ -718,7 +718,7 @@ DELIMITER ;
 REPLACE INTO tipo_assinatura (cd_tipo_assinatura, ds_tipo_assinatura, fl_status, cd_sistema) VALUES
     (1, 'Gratuita', 'A', 2), (2, 'Mensal', 'A', 2), (3, 'Anual', 'A', 2);
 -- The consumer key and secret that the Serpro stand-in accepts (stubs/Serpro/dados.json); no token yet.
-INSERT IGNORE INTO dados_acesso_serpro (cd_variavel, consumerKey, consumerSecret, bearerToken)
+REPLACE INTO dados_acesso_serpro (cd_variavel, consumerKey, consumerSecret, bearerToken)
 VALUES (3, 'chave-local-garvolin', 'segredo-local-garvolin', NULL);
 REPLACE INTO fluxo_mensageria (cd_fluxo_mensageria, nm_mensageria, ds_mensageria) VALUES
     (1, 'Boas-vindas', 'Mensagem a quem acaba de se cadastrar'),
