@@ -300,7 +300,7 @@ namespace GarvoLin.DAL
         public Funcionario SelectDigitais()
         {
             var parametros = new DynamicParameters();
-            parametros.Add("funcao", String.IsNullOrEmpty(funcaoProc) ? "K" : funcaoProc, DbType.String);
+            parametros.Add("funcao", String.IsNullOrEmpty(funcaoProc) ? "KG" : funcaoProc, DbType.String);
             if (cd_funcionario > 0) parametros.Add("cd_funcionario", cd_funcionario, DbType.Int32);
             try
             {

@@ -53,17 +53,19 @@ REPLACE INTO funcionario (cd_funcionario, cd_unidade, nm_funcionario, nr_matricu
             Assert.Equal(new[] { "Ana (i10)", "Beto (i10)" }, lista.Select(f => f.nm_funcionario));
             Assert.All(lista, f => { Assert.Equal(2, f.Unidade.cd_unidade); Assert.Equal("Ativo", f.Status.ds_status_funcionario); });
 
-            var alterado = new Funcionario { funcaoProc = "U", cd_funcionario = ana, nr_matricula = "i10-9", fl_status = "I", cd_user_manu = 2, ts_user_manu = Agora }.Save();
+            var alterado = new Funcionario { funcaoProc = "U", cd_funcionario = ana, nr_matricula = "i10-9", dt_proximo_exame = DateTime.Today.AddDays(10), cd_user_manu = 2, ts_user_manu = Agora }.Save();
             Assert.Equal(0, alterado.return_code);
 
             var lido = new Funcionario { cd_funcionario = ana }.SelectKey();
             Assert.Equal("Ana (i10)", lido.nm_funcionario);
             Assert.Equal("i10-9", lido.nr_matricula);
-            Assert.Equal("I", lido.fl_status);
             Assert.Equal("Feminino", lido.ds_sexo);
             Assert.Equal(2, lido.Unidade.cd_unidade);
             Assert.Equal(lido.guid_funcionario, new Funcionario { guid_funcionario = lido.guid_funcionario }.SelectKeySimples().guid_funcionario);
-            Assert.Equal(new[] { "Beto (i10)" }, new Funcionario { fl_status = "A", nm_funcionario = Marca, cd_unidade = 2 }.SelectApi().Select(f => f.nm_funcionario));
+            Assert.Equal(new[] { "Ana (i10)", "Beto (i10)" }, new Funcionario { fl_status = "A", nm_funcionario = Marca, cd_unidade = 2 }.SelectApi().Select(f => f.nm_funcionario));
+            var vencendo = new Funcionario { nm_funcionario = Marca }.BuscaFuncionariosVencimentoExame().Single();
+            Assert.Equal(ana, vencendo.cd_funcionario);
+            Assert.Empty(vencendo.Exames);
 
             Assert.Null(new Funcionario { cd_funcionario = int.MaxValue }.SelectKey());
             Assert.Equal(404, new Funcionario { funcaoProc = "U", cd_funcionario = int.MaxValue, nm_funcionario = "x" }.Save().return_code);
@@ -87,7 +89,7 @@ REPLACE INTO funcionario (cd_funcionario, cd_unidade, nm_funcionario, nr_matricu
 
             Assert.Equal(0, new Biometria { funcao = "D", cd_registro_biometrico = polegar }.Save().return_code);
             Assert.Equal(new[] { indicador }, new Biometria { cd_funcionario = 10000 }.Select().Select(b => b.cd_registro_biometrico));
-            Assert.Equal(new[] { indicador }, new Funcionario { funcaoProc = "KG", cd_funcionario = 10000 }.SelectDigitais().Biometrias.Select(b => b.cd_registro_biometrico));
+            Assert.Equal(new[] { indicador }, new Funcionario { cd_funcionario = 10000 }.SelectDigitais().Biometrias.Select(b => b.cd_registro_biometrico));
 
             Assert.Null(new Biometria { cd_registro_biometrico = polegar }.SelectKey());
             Assert.Equal(404, new Biometria { funcao = "D", cd_registro_biometrico = polegar }.Save().return_code);
