@@ -216,10 +216,10 @@ BEGIN
 END //
 
 -- Funcionario: "S" lists employees by filter; "C" a short list for combos; "CS" the statuses;
--- "S45" the active employees whose next exam falls in the next 45 days and "S15T" those with
--- training due in the next 15 days, each then with the related sets its reader takes (exams,
--- provider exams and trainings are not in this stand-in: empty sets), the users of their
--- subscriptions and their units.
+-- "S45" the active employees whose next exam falls in the next 45 days, then their open exams
+-- (orders area) and those exams' names; "S15T" the employees with a training that expires in
+-- the next 15 days, then those trainings (40_pedidos.sql, 60_lotes.sql); each then with the
+-- users of their subscriptions and their units.
 CREATE OR REPLACE PROCEDURE s010w1(
     IN funcao VARCHAR(10), IN tp_filtro SMALLINT, IN cd_funcionario INT, IN cd_grupo INT, IN nm_grupo VARCHAR(100),
     IN cd_empresa INT, IN cd_unidade INT, IN cd_setor INT, IN cd_funcao INT, IN cd_assinatura INT,
@@ -243,7 +243,9 @@ BEGIN
            AND (nr_cpf IS NULL OR f.nr_cpf = nr_cpf)
            AND (fl_status IS NULL OR f.fl_status = fl_status)
            AND (funcao <> 'S45' OR (f.fl_status = 'A' AND f.dt_proximo_exame BETWEEN CURDATE() AND CURDATE() + INTERVAL 45 DAY))
-           AND funcao <> 'S15T';
+           AND (funcao <> 'S15T' OR f.cd_funcionario IN (SELECT ef.cd_funcionario FROM evento_cronograma_funcionario ef
+                 JOIN evento_cronograma ec ON ec.cd_evento_cronograma = ef.cd_evento_cronograma
+                WHERE ec.dt_validade_treinamento BETWEEN CURDATE() AND CURDATE() + INTERVAL 15 DAY));
 
         IF funcao = 'C' THEN
             SELECT t.cd_funcionario, t.nm_funcionario, t.nr_matricula, t.fl_status FROM tmp_funcionario t ORDER BY t.nm_funcionario;
@@ -251,10 +253,18 @@ BEGIN
             SELECT * FROM tmp_funcionario ORDER BY nm_funcionario;
         END IF;
         IF funcao = 'S45' THEN
-            SELECT CAST(NULL AS INT) AS cd_funcionario, CAST(NULL AS INT) AS cd_exame LIMIT 0;
-            SELECT CAST(NULL AS INT) AS cd_exame, CAST(NULL AS CHAR) AS ds_exame LIMIT 0;
+            CREATE OR REPLACE TEMPORARY TABLE tmp_exame AS
+            SELECT e.*, g.cd_pedido, g.guid_guia, g.cd_funcionario FROM pedido_guia_exame e
+              JOIN pedido_guia g ON g.cd_guia = e.cd_guia
+             WHERE e.fl_status_exame = 'A' AND g.cd_funcionario IN (SELECT t.cd_funcionario FROM tmp_funcionario t);
+            SELECT * FROM tmp_exame ORDER BY cd_pedido_guia_exame;
+            SELECT p.* FROM prestador_exame p WHERE p.cd_exame IN (SELECT x.cd_exame FROM tmp_exame x);
+            DROP TEMPORARY TABLE tmp_exame;
         ELSEIF funcao = 'S15T' THEN
-            SELECT CAST(NULL AS INT) AS cd_funcionario LIMIT 0;
+            SELECT ec.*, ef.cd_funcionario FROM evento_cronograma ec
+              JOIN evento_cronograma_funcionario ef ON ef.cd_evento_cronograma = ec.cd_evento_cronograma
+             WHERE ec.dt_validade_treinamento BETWEEN CURDATE() AND CURDATE() + INTERVAL 15 DAY
+               AND ef.cd_funcionario IN (SELECT t.cd_funcionario FROM tmp_funcionario t);
         END IF;
         IF funcao IN ('S45', 'S15T') THEN
             SELECT u.cd_usuario, u.nm_usuario, u.nm_login, u.cd_assinatura FROM usuario u

@@ -23,6 +23,7 @@ namespace GarvoLin.Tests
 DELETE FROM epi_controle WHERE cd_funcionario IN (SELECT cd_funcionario FROM funcionario WHERE nm_funcionario LIKE '%(i10)%');
 DELETE FROM biometria WHERE cd_funcionario IN (SELECT cd_funcionario FROM funcionario WHERE nm_funcionario LIKE '%(i10)%');
 DELETE FROM funcionario WHERE nm_funcionario LIKE '%(i10)%';
+DELETE FROM evento_cronograma_funcionario WHERE cd_evento_cronograma = 10000;
 DELETE FROM profissional_seguranca_unidade_hist WHERE cd_profissional_seguranca IN (SELECT cd_profissional_seguranca FROM profissional_seguranca WHERE nm_profissional LIKE '%(i10)%');
 DELETE FROM profissional_seguranca WHERE nm_profissional LIKE '%(i10)%';
 DELETE FROM profissional_saude WHERE nm_profissional LIKE '%(i10)%';
@@ -47,7 +48,7 @@ REPLACE INTO funcionario (cd_funcionario, cd_unidade, nm_funcionario, nr_matricu
         public void Funcionario_salva_lista_altera_e_le_pela_chave()
         {
             int ana = NovoFuncionario("Ana", "i10-1");
-            NovoFuncionario("Beto", "i10-2");
+            int beto = NovoFuncionario("Beto", "i10-2");
 
             var lista = new Funcionario { cd_unidade = 2, nm_funcionario = Marca, fl_status = "A" }.Select();
             Assert.Equal(new[] { "Ana (i10)", "Beto (i10)" }, lista.Select(f => f.nm_funcionario));
@@ -66,6 +67,11 @@ REPLACE INTO funcionario (cd_funcionario, cd_unidade, nm_funcionario, nr_matricu
             var vencendo = new Funcionario { nm_funcionario = Marca }.BuscaFuncionariosVencimentoExame().Single();
             Assert.Equal(ana, vencendo.cd_funcionario);
             Assert.Empty(vencendo.Exames);
+            Apoio.Executar(@"REPLACE INTO evento_cronograma (cd_evento_cronograma, nm_referencia, dt_validade_treinamento) VALUES (10000, 'NR-35 i10', CURDATE() + INTERVAL 5 DAY);
+                             REPLACE INTO evento_cronograma_funcionario (cd_evento_cronograma, cd_funcionario) VALUES (10000, @beto);", new { beto });
+            var treinamento = new Funcionario { nm_funcionario = Marca }.BuscaFuncionariosTreinamentosVencendo().Single();
+            Assert.Equal(beto, treinamento.cd_funcionario);
+            Assert.Equal("NR-35 i10", treinamento.Eventos.Single().nm_referencia);
 
             Assert.Null(new Funcionario { cd_funcionario = int.MaxValue }.SelectKey());
             Assert.Equal(404, new Funcionario { funcaoProc = "U", cd_funcionario = int.MaxValue, nm_funcionario = "x" }.Save().return_code);
