@@ -44,7 +44,7 @@ ALTER TABLE biometria
     ADD COLUMN IF NOT EXISTS cd_profissional_seguranca INT NULL,
     ADD COLUMN IF NOT EXISTS cd_profissional_ambulatorio INT NULL,
     ADD COLUMN IF NOT EXISTS cd_usuario INT NULL,
-    ADD COLUMN IF NOT EXISTS imagem BLOB NULL,
+    ADD COLUMN IF NOT EXISTS imagem LONGBLOB NULL,
     ADD COLUMN IF NOT EXISTS cd_user_cadm INT NULL,
     ADD COLUMN IF NOT EXISTS ts_user_cadm DATETIME NULL,
     ADD COLUMN IF NOT EXISTS cd_user_manu INT NULL,
@@ -437,48 +437,48 @@ BEGIN
                 COALESCE(Length, 0), COALESCE(Quality, 0), COALESCE(Reserved, 0), COALESCE(Version, 0),
                 cd_user_manu, NOW(), cd_user_manu, NOW());
         SET return_code = 0, return_msgm = 'Biometria registrada.', return_id = LAST_INSERT_ID();
-    ELSEIF funcao IN ('U', 'D') THEN
-        IF funcao = 'U' THEN
-            UPDATE biometria b
-               SET b.cd_tipo_registro_biometrico = COALESCE(cd_tipo_registro_biometrico, b.cd_tipo_registro_biometrico),
-                   b.cd_variacao_registro_biometrico = COALESCE(cd_variacao_registro_biometrico, b.cd_variacao_registro_biometrico),
-                   b.ds_variacao_registro_biometrico = COALESCE(v_dedo, b.ds_variacao_registro_biometrico),
-                   b.cd_funcionario = COALESCE(cd_funcionario, b.cd_funcionario),
-                   b.cd_profissional_saude = COALESCE(cd_profissional_saude, b.cd_profissional_saude),
-                   b.cd_profissional_seguranca = COALESCE(cd_profissional_seguranca, b.cd_profissional_seguranca),
-                   b.cd_profissional_ambulatorio = COALESCE(cd_profissional_ambulatorio, b.cd_profissional_ambulatorio),
-                   b.cd_usuario = COALESCE(cd_usuario, b.cd_usuario),
-                   b.cd_sistema = COALESCE(cd_sistema, b.cd_sistema),
-                   b.fl_status = COALESCE(fl_status, b.fl_status),
-                   b.imagem = COALESCE(imagem, b.imagem),
-                   b.firData = COALESCE(firData, b.firData),
-                   b.Format = COALESCE(Format, b.Format), b.Purpose = COALESCE(Purpose, b.Purpose),
-                   b.DataLength = COALESCE(DataLength, b.DataLength), b.DataType = COALESCE(DataType, b.DataType),
-                   b.Length = COALESCE(Length, b.Length), b.Quality = COALESCE(Quality, b.Quality),
-                   b.Reserved = COALESCE(Reserved, b.Reserved), b.Version = COALESCE(Version, b.Version),
-                   b.cd_user_manu = cd_user_manu, b.ts_user_manu = NOW()
-             WHERE b.cd_registro_biometrico = cd_registro_biometrico;
-        ELSE
-            DELETE b FROM biometria b
-             WHERE b.cd_registro_biometrico = cd_registro_biometrico
-                OR (cd_registro_biometrico IS NULL AND b.cd_funcionario = cd_funcionario);
-        END IF;
-        SET return_code = IF(ROW_COUNT() > 0, 0, 404),
-            return_msgm = IF(return_code = 0, IF(funcao = 'U', 'Biometria alterada.', 'Biometria removida.'), 'Registro não encontrado.'),
-            return_id = COALESCE(cd_registro_biometrico, 0);
+    ELSEIF funcao IN ('U', 'D') AND NOT EXISTS (SELECT 1 FROM biometria b WHERE b.cd_registro_biometrico = cd_registro_biometrico
+            OR (funcao = 'D' AND cd_registro_biometrico IS NULL AND b.cd_funcionario = cd_funcionario)) THEN
+        SET return_code = 404, return_msgm = 'Registro não encontrado.', return_id = 0;
+    ELSEIF funcao = 'U' THEN
+        UPDATE biometria b
+           SET b.cd_tipo_registro_biometrico = COALESCE(cd_tipo_registro_biometrico, b.cd_tipo_registro_biometrico),
+               b.cd_variacao_registro_biometrico = COALESCE(cd_variacao_registro_biometrico, b.cd_variacao_registro_biometrico),
+               b.ds_variacao_registro_biometrico = COALESCE(v_dedo, b.ds_variacao_registro_biometrico),
+               b.cd_funcionario = COALESCE(cd_funcionario, b.cd_funcionario),
+               b.cd_profissional_saude = COALESCE(cd_profissional_saude, b.cd_profissional_saude),
+               b.cd_profissional_seguranca = COALESCE(cd_profissional_seguranca, b.cd_profissional_seguranca),
+               b.cd_profissional_ambulatorio = COALESCE(cd_profissional_ambulatorio, b.cd_profissional_ambulatorio),
+               b.cd_usuario = COALESCE(cd_usuario, b.cd_usuario),
+               b.cd_sistema = COALESCE(cd_sistema, b.cd_sistema),
+               b.fl_status = COALESCE(fl_status, b.fl_status),
+               b.imagem = COALESCE(imagem, b.imagem),
+               b.firData = COALESCE(firData, b.firData),
+               b.Format = COALESCE(Format, b.Format), b.Purpose = COALESCE(Purpose, b.Purpose),
+               b.DataLength = COALESCE(DataLength, b.DataLength), b.DataType = COALESCE(DataType, b.DataType),
+               b.Length = COALESCE(Length, b.Length), b.Quality = COALESCE(Quality, b.Quality),
+               b.Reserved = COALESCE(Reserved, b.Reserved), b.Version = COALESCE(Version, b.Version),
+               b.cd_user_manu = cd_user_manu, b.ts_user_manu = NOW()
+         WHERE b.cd_registro_biometrico = cd_registro_biometrico;
+        SET return_code = 0, return_msgm = 'Biometria alterada.', return_id = cd_registro_biometrico;
+    ELSEIF funcao = 'D' THEN
+        DELETE b FROM biometria b
+         WHERE b.cd_registro_biometrico = cd_registro_biometrico
+            OR (cd_registro_biometrico IS NULL AND b.cd_funcionario = cd_funcionario);
+        SET return_code = 0, return_msgm = 'Biometria removida.', return_id = COALESCE(cd_registro_biometrico, 0);
     ELSE
         SET return_code = 400, return_msgm = 'Função inválida.', return_id = 0;
     END IF;
 END //
 
 -- ProfissionalSeguranca: "S" lists the safety professionals by filter (cd_funcionario: those who
--- answer for the employee's unit), "K" gives one; each row with its latest unit.
+-- answer for the employee's unit), "K" gives one; each row with its latest unit and its group.
 CREATE OR REPLACE PROCEDURE s095w1(
     IN funcao VARCHAR(10), IN cd_profissional_seguranca INT, IN cd_assinatura INT, IN cd_funcionario INT,
     IN nm_profissional VARCHAR(100), IN fl_status VARCHAR(1))
 BEGIN
     SELECT p.*, IF(p.fl_status = 'A', 'Ativo', 'Inativo') AS ds_status, IF(p.fl_padrao = 'S', 'Sim', 'Não') AS ds_padrao,
-           h.cd_profissional_seguranca_unidade_hist, h.cd_unidade, u.nm_unidade,
+           h.cd_profissional_seguranca_unidade_hist, h.cd_unidade, u.nm_unidade, g.nm_grupo,
            h.dt_inicio AS dt_inicio_responsabilidade, h.dt_fim AS dt_fim_responsabilidade,
            (SELECT COUNT(*) FROM profissional_seguranca_unidade_hist x WHERE x.cd_profissional_seguranca = p.cd_profissional_seguranca) AS nr_unidades,
            uc.nm_usuario AS nm_user_cadm, um.nm_usuario AS nm_user_manu
@@ -487,6 +487,8 @@ BEGIN
            (SELECT MAX(x.cd_profissional_seguranca_unidade_hist) FROM profissional_seguranca_unidade_hist x
              WHERE x.cd_profissional_seguranca = p.cd_profissional_seguranca)
       LEFT JOIN unidade u ON u.cd_unidade = h.cd_unidade
+      LEFT JOIN empresa e ON e.cd_empresa = u.cd_empresa
+      LEFT JOIN grupo g ON g.cd_grupo = e.cd_grupo
       LEFT JOIN usuario uc ON uc.cd_usuario = p.cd_user_cadm
       LEFT JOIN usuario um ON um.cd_usuario = p.cd_user_manu
      WHERE (cd_profissional_seguranca IS NULL OR p.cd_profissional_seguranca = cd_profissional_seguranca)
