@@ -1,9 +1,10 @@
 -- Part of the stand-in for GarvoLin's SQL Server database, in MariaDB SQL, written from the
 -- callers in GarvoLin.DAL: employees (Funcionario), fingerprints (Biometria), safety and health
--- professionals, knowledge base (Conhecimento) and PPE stock (EpiAlmoxarifado, its items and
--- the handouts' extra calls). Extends the tables of garvolin.sql that this area owns; the
--- display names come from the companies area (20_empresas.sql). Loaded by start.sh after
--- garvolin.sql; it can be loaded again.
+-- professionals, knowledge base (Conhecimento) and PPE stock (EpiAlmoxarifado and its items).
+-- Extends the tables of garvolin.sql that this area owns and holds the PPE forms' reads of
+-- employees and stock (s010w2, s440w1), moved here from garvolin.sql; the display names come
+-- from the companies area (20_empresas.sql), exams and trainings from 40_pedidos.sql and
+-- 60_lotes.sql. Loaded by start.sh after garvolin.sql; it can be loaded again.
 
 ALTER TABLE funcionario
     MODIFY cd_funcionario INT NOT NULL AUTO_INCREMENT,
@@ -570,8 +571,8 @@ BEGIN
      ORDER BY p.nm_profissional;
 END //
 
--- ProfissionalSaude.Save: "I" adds a professional, "U" changes the fields it is sent (a type 0
--- is not sent).
+-- ProfissionalSaude.Save: "I" adds a professional, "U" changes the fields it is sent (the type,
+-- always sent, keeps the old one when 0).
 CREATE OR REPLACE PROCEDURE s435m1(
     IN funcao VARCHAR(10), IN cd_profissional_saude INT, IN cd_assinatura INT, IN cd_tipo_profissional INT,
     IN fl_status VARCHAR(1), IN nm_profissional VARCHAR(100), IN ddd_nr INT, IN nr_telefone VARCHAR(20),

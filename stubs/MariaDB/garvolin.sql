@@ -129,6 +129,8 @@ BEGIN
       LEFT JOIN usuario u ON u.cd_usuario = v_cd_usuario AND v_code = 0;
 END //
 
+-- Funcionario (s010w2) and EpiAlmoxarifado (s440w1) are read by the procedures in 30_funcionarios.sql.
+
 -- EpiControle: "S" lists handouts by filter, "K" gives one; each row carries the item's and
 -- the employee's names.
 CREATE OR REPLACE PROCEDURE s442w1(
