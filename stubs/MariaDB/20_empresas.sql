@@ -192,3 +192,189 @@ CREATE TABLE IF NOT EXISTS ghe_funcionario (
     cd_user_manu INT NULL,
     ts_user_manu VARCHAR(30) NULL
 );
+
+DELIMITER //
+
+-- Grupo: "S" lists the groups by filter, "K" gives one (cd_usuario is taken and not used: the
+-- stand-in keeps no link of users to groups).
+CREATE OR REPLACE PROCEDURE s001w1(
+    IN funcao VARCHAR(10), IN cd_grupo INT, IN nm_grupo VARCHAR(100), IN fl_status VARCHAR(1),
+    IN cd_assinatura INT, IN cd_usuario INT, IN cd_idio VARCHAR(10))
+BEGIN
+    SELECT g.cd_grupo, g.nm_grupo, g.nm_razao_social, g.nr_cnpj, g.ds_nome_logo, g.logo, g.cd_assinatura,
+           (SELECT COUNT(*) FROM funcionario f WHERE f.cd_grupo = g.cd_grupo AND f.fl_status = 'A') AS nr_funcionarios,
+           g.fl_status, IF(g.fl_status = 'A', 'Ativo', 'Inativo') AS ds_status,
+           g.cd_user_manu, g.ts_user_manu, um.nm_usuario AS nm_user_manu
+      FROM grupo g
+      LEFT JOIN usuario um ON um.cd_usuario = g.cd_user_manu
+     WHERE (cd_grupo IS NULL OR g.cd_grupo = cd_grupo)
+       AND (nm_grupo IS NULL OR g.nm_grupo LIKE CONCAT('%', nm_grupo, '%'))
+       AND (fl_status IS NULL OR g.fl_status = fl_status)
+       AND (cd_assinatura IS NULL OR g.cd_assinatura = cd_assinatura)
+     ORDER BY g.nm_grupo, g.cd_grupo;
+END //
+
+-- Grupo.Save: "I" adds a group, "U" changes the fields it is sent.
+CREATE OR REPLACE PROCEDURE s001m1(
+    IN funcao VARCHAR(10), IN cd_grupo INT, IN primeiro_grupo INT, IN nm_grupo VARCHAR(100),
+    IN fl_status VARCHAR(1), IN nm_razao_social VARCHAR(150), IN nr_cnpj VARCHAR(20),
+    IN ds_nome_logo VARCHAR(150), IN logo LONGBLOB, IN cd_assinatura INT, IN cd_usuario INT,
+    IN cd_user_manu INT, IN ts_manu_appl VARCHAR(30), IN cd_idio VARCHAR(10),
+    OUT return_code INT, OUT return_msgm VARCHAR(255), OUT return_id INT, OUT request_id CHAR(36))
+BEGIN
+    SET request_id = UUID(), return_id = COALESCE(cd_grupo, 0);
+    IF funcao = 'I' THEN
+        INSERT INTO grupo (nm_grupo, nm_razao_social, nr_cnpj, ds_nome_logo, logo, cd_assinatura, fl_status, cd_user_manu, ts_user_manu)
+        VALUES (nm_grupo, nm_razao_social, nr_cnpj, ds_nome_logo, logo, cd_assinatura, COALESCE(fl_status, 'A'), cd_user_manu, ts_manu_appl);
+        SET return_code = 0, return_msgm = 'Grupo incluído.', return_id = LAST_INSERT_ID();
+    ELSEIF funcao = 'U' AND NOT EXISTS (SELECT 1 FROM grupo g WHERE g.cd_grupo = cd_grupo) THEN
+        SET return_code = 404, return_msgm = 'Registro não encontrado.';
+    ELSEIF funcao = 'U' THEN
+        UPDATE grupo g
+           SET g.nm_grupo = COALESCE(nm_grupo, g.nm_grupo),
+               g.nm_razao_social = COALESCE(nm_razao_social, g.nm_razao_social),
+               g.nr_cnpj = COALESCE(nr_cnpj, g.nr_cnpj),
+               g.ds_nome_logo = COALESCE(ds_nome_logo, g.ds_nome_logo),
+               g.logo = COALESCE(logo, g.logo),
+               g.cd_assinatura = COALESCE(cd_assinatura, g.cd_assinatura),
+               g.fl_status = COALESCE(fl_status, g.fl_status),
+               g.cd_user_manu = cd_user_manu, g.ts_user_manu = ts_manu_appl
+         WHERE g.cd_grupo = cd_grupo;
+        SET return_code = 0, return_msgm = 'Grupo alterado.';
+    ELSE
+        SET return_code = 400, return_msgm = 'Função inválida.';
+    END IF;
+END //
+
+-- The coordinating physician that a company or unit is saved with (Empresa.Save, Unidade.Save):
+-- with a CRM, cd_medico_coordenador 0 adds the physician, another id changes the fields sent;
+-- v_id gives the physician's id (NULL without a CRM).
+CREATE OR REPLACE PROCEDURE medico_coordenador_salvar(
+    IN p_cd INT, IN p_nm VARCHAR(100), IN p_crm VARCHAR(20), IN p_estado SMALLINT, IN p_cpf VARCHAR(14),
+    IN p_telefone VARCHAR(30), IN p_assinatura INT, IN p_grupo INT, IN p_empresa INT, IN p_unidade INT,
+    IN p_user INT, IN p_ts VARCHAR(30), OUT v_id INT)
+BEGIN
+    SET v_id = NULL;
+    IF p_crm IS NOT NULL AND COALESCE(p_cd, 0) = 0 THEN
+        INSERT INTO medico_coordenador (nm_medico_coordenador, nr_crm, cd_estado, nr_cpf, ds_telefone, cd_assinatura,
+                                        cd_grupo, cd_empresa, cd_unidade, cd_user_manu, ts_user_manu)
+        VALUES (p_nm, p_crm, p_estado, p_cpf, p_telefone, p_assinatura, p_grupo, p_empresa, p_unidade, p_user, p_ts);
+        SET v_id = LAST_INSERT_ID();
+    ELSEIF p_crm IS NOT NULL THEN
+        UPDATE medico_coordenador m
+           SET m.nm_medico_coordenador = COALESCE(p_nm, m.nm_medico_coordenador), m.nr_crm = p_crm,
+               m.cd_estado = COALESCE(p_estado, m.cd_estado), m.nr_cpf = COALESCE(p_cpf, m.nr_cpf),
+               m.ds_telefone = COALESCE(p_telefone, m.ds_telefone)
+         WHERE m.cd_medico_coordenador = p_cd;
+        SET v_id = p_cd;
+    END IF;
+END //
+
+-- Empresa: "S" lists the companies by filter (paged when PageSize is sent), "K" gives the
+-- company of cd_empresa and/or nr_cnpj, "C" lists them for a combo; each row carries its group
+-- and its coordinating physician.
+CREATE OR REPLACE PROCEDURE s002w1(
+    IN funcao VARCHAR(10), IN tp_filtro INT, IN cd_grupo INT, IN cd_empresa INT, IN cd_cidade INT,
+    IN fl_status VARCHAR(1), IN nr_cnpj VARCHAR(20), IN nm_fantasia VARCHAR(150),
+    IN nm_razao_social VARCHAR(150), IN cd_assinatura INT, IN cd_usuario INT, IN PageSize INT,
+    IN PageNumber INT, IN cd_idio VARCHAR(10))
+BEGIN
+    DECLARE v_lim INT DEFAULT COALESCE(PageSize, 2147483647);
+    DECLARE v_off INT DEFAULT COALESCE(PageSize, 0) * (COALESCE(PageNumber, 1) - 1);
+    SELECT e.cd_empresa, e.cd_grupo, g.nm_grupo, e.nm_razao_social, e.nm_fantasia, e.nr_cnpj,
+           e.dt_fundacao, e.dt_relacionamento_inil, e.cd_cnae, c.ds_cnae, e.nr_grau_risco,
+           e.ds_logradouro, e.ds_numero, e.ds_complemento, e.ds_bairro, e.ds_cep, e.cd_estado, es.sgl_estado,
+           e.cd_cidade, ci.nm_cidade, e.ds_website, e.fl_matriz, e.fl_pendencia_financeira,
+           e.cd_medico_coordenador, m.nm_medico_coordenador, m.nr_crm, em.sgl_estado AS uf_crm,
+           m.cd_estado AS cd_estado_medico, em.sgl_estado AS sgl_estado_medico, m.nr_cpf AS nr_cpf_medico,
+           m.ds_telefone, e.fl_status, IF(e.fl_status = 'A', 'Ativo', 'Inativo') AS ds_status,
+           e.fl_regra_padrao_pcmso, e.cd_assinatura, e.cd_tipo_inscricao, e.cd_grupo_esocial,
+           e.cd_user_manu, e.ts_user_manu, um.nm_usuario AS nm_user_manu
+      FROM empresa e
+      LEFT JOIN grupo g ON g.cd_grupo = e.cd_grupo
+      LEFT JOIN cnae c ON c.cd_cnae = e.cd_cnae
+      LEFT JOIN estado es ON es.cd_estado = e.cd_estado
+      LEFT JOIN cidade ci ON ci.cd_cidade = e.cd_cidade
+      LEFT JOIN medico_coordenador m ON m.cd_medico_coordenador = e.cd_medico_coordenador
+      LEFT JOIN estado em ON em.cd_estado = m.cd_estado
+      LEFT JOIN usuario um ON um.cd_usuario = e.cd_user_manu
+     WHERE (cd_empresa IS NULL OR e.cd_empresa = cd_empresa)
+       AND (nr_cnpj IS NULL OR e.nr_cnpj = nr_cnpj)
+       AND (cd_assinatura IS NULL OR e.cd_assinatura = cd_assinatura)
+       AND (cd_grupo IS NULL OR e.cd_grupo = cd_grupo)
+       AND (cd_cidade IS NULL OR e.cd_cidade = cd_cidade)
+       AND (fl_status IS NULL OR e.fl_status = fl_status)
+       AND (nm_fantasia IS NULL OR e.nm_fantasia LIKE CONCAT('%', nm_fantasia, '%'))
+       AND (nm_razao_social IS NULL OR e.nm_razao_social LIKE CONCAT('%', nm_razao_social, '%'))
+     ORDER BY e.nm_fantasia, e.cd_empresa
+     LIMIT v_lim OFFSET v_off;
+END //
+
+-- Empresa.Save: "I" adds a company, "U" changes the fields it is sent (fl_regra_padrao_pcmso is
+-- always sent); a physician with a CRM is added or changed and becomes the company's.
+CREATE OR REPLACE PROCEDURE s002m1(
+    IN funcao VARCHAR(10), IN cd_grupo INT, IN cd_assinatura INT, IN cd_empresa INT,
+    IN cd_tipo_inscricao INT, IN cd_grupo_esocial INT, IN nm_fantasia VARCHAR(150), IN ds_cep VARCHAR(10),
+    IN fl_matriz VARCHAR(1), IN fl_status VARCHAR(1), IN fl_regra_padrao_pcmso TINYINT(1),
+    IN cd_user_manu INT, IN ts_manu_appl VARCHAR(30), IN nm_razao_social VARCHAR(150), IN nr_cnpj VARCHAR(20),
+    IN cd_cnae VARCHAR(10), IN nr_grau_risco SMALLINT, IN ds_logradouro VARCHAR(150), IN ds_numero VARCHAR(20),
+    IN ds_complemento VARCHAR(100), IN ds_bairro VARCHAR(100), IN cd_estado SMALLINT, IN cd_cidade SMALLINT,
+    IN ds_website VARCHAR(150), IN cd_medico_coordenador INT, IN cd_estado_medico SMALLINT,
+    IN nm_medico_coordenador VARCHAR(100), IN nr_crm VARCHAR(20), IN nr_cpf_medico VARCHAR(14),
+    IN ds_telefone VARCHAR(30), IN dt_fundacao DATETIME, IN dt_relacionamento_inil DATETIME,
+    IN fl_pendencia_financeira VARCHAR(1), IN cd_idio VARCHAR(10),
+    OUT return_code INT, OUT return_msgm VARCHAR(255), OUT return_id INT, OUT request_id CHAR(36))
+BEGIN
+    DECLARE v_medico INT;
+    SET request_id = UUID(), return_id = COALESCE(cd_empresa, 0);
+    IF funcao = 'I' THEN
+        INSERT INTO empresa (cd_grupo, cd_assinatura, cd_tipo_inscricao, cd_grupo_esocial, nm_razao_social, nm_fantasia,
+                             nr_cnpj, cd_cnae, nr_grau_risco, ds_logradouro, ds_numero, ds_complemento, ds_bairro, ds_cep,
+                             cd_estado, cd_cidade, ds_website, fl_matriz, fl_pendencia_financeira, fl_regra_padrao_pcmso,
+                             dt_fundacao, dt_relacionamento_inil, fl_status, cd_user_manu, ts_user_manu)
+        VALUES (NULLIF(cd_grupo, 0), cd_assinatura, cd_tipo_inscricao, cd_grupo_esocial, nm_razao_social, nm_fantasia,
+                nr_cnpj, cd_cnae, nr_grau_risco, ds_logradouro, ds_numero, ds_complemento, ds_bairro, ds_cep,
+                cd_estado, cd_cidade, ds_website, fl_matriz, fl_pendencia_financeira, COALESCE(fl_regra_padrao_pcmso, 0),
+                dt_fundacao, dt_relacionamento_inil, COALESCE(fl_status, 'A'), cd_user_manu, ts_manu_appl);
+        SET return_id = LAST_INSERT_ID(), return_code = 0, return_msgm = 'Empresa incluída.';
+    ELSEIF funcao = 'U' AND NOT EXISTS (SELECT 1 FROM empresa e WHERE e.cd_empresa = cd_empresa) THEN
+        SET return_code = 404, return_msgm = 'Registro não encontrado.';
+    ELSEIF funcao = 'U' THEN
+        UPDATE empresa e
+           SET e.cd_grupo = COALESCE(NULLIF(cd_grupo, 0), e.cd_grupo),
+               e.cd_assinatura = COALESCE(cd_assinatura, e.cd_assinatura),
+               e.cd_tipo_inscricao = COALESCE(cd_tipo_inscricao, e.cd_tipo_inscricao),
+               e.cd_grupo_esocial = COALESCE(cd_grupo_esocial, e.cd_grupo_esocial),
+               e.nm_razao_social = COALESCE(nm_razao_social, e.nm_razao_social),
+               e.nm_fantasia = COALESCE(nm_fantasia, e.nm_fantasia),
+               e.nr_cnpj = COALESCE(nr_cnpj, e.nr_cnpj),
+               e.cd_cnae = COALESCE(cd_cnae, e.cd_cnae),
+               e.nr_grau_risco = COALESCE(nr_grau_risco, e.nr_grau_risco),
+               e.ds_logradouro = COALESCE(ds_logradouro, e.ds_logradouro),
+               e.ds_numero = COALESCE(ds_numero, e.ds_numero),
+               e.ds_complemento = COALESCE(ds_complemento, e.ds_complemento),
+               e.ds_bairro = COALESCE(ds_bairro, e.ds_bairro),
+               e.ds_cep = COALESCE(ds_cep, e.ds_cep),
+               e.cd_estado = COALESCE(cd_estado, e.cd_estado),
+               e.cd_cidade = COALESCE(cd_cidade, e.cd_cidade),
+               e.ds_website = COALESCE(ds_website, e.ds_website),
+               e.fl_matriz = COALESCE(fl_matriz, e.fl_matriz),
+               e.fl_pendencia_financeira = COALESCE(fl_pendencia_financeira, e.fl_pendencia_financeira),
+               e.fl_regra_padrao_pcmso = COALESCE(fl_regra_padrao_pcmso, e.fl_regra_padrao_pcmso),
+               e.dt_fundacao = COALESCE(dt_fundacao, e.dt_fundacao),
+               e.dt_relacionamento_inil = COALESCE(dt_relacionamento_inil, e.dt_relacionamento_inil),
+               e.fl_status = COALESCE(fl_status, e.fl_status),
+               e.cd_user_manu = cd_user_manu, e.ts_user_manu = ts_manu_appl
+         WHERE e.cd_empresa = cd_empresa;
+        SET return_code = 0, return_msgm = 'Empresa alterada.';
+    ELSE
+        SET return_code = 400, return_msgm = 'Função inválida.';
+    END IF;
+    IF return_code = 0 AND nr_crm IS NOT NULL THEN
+        CALL medico_coordenador_salvar(cd_medico_coordenador, nm_medico_coordenador, nr_crm, cd_estado_medico, nr_cpf_medico,
+                                       ds_telefone, cd_assinatura, NULLIF(cd_grupo, 0), return_id, NULL, cd_user_manu, ts_manu_appl, v_medico);
+        UPDATE empresa e SET e.cd_medico_coordenador = v_medico WHERE e.cd_empresa = return_id;
+    END IF;
+END //
+
+DELIMITER ;

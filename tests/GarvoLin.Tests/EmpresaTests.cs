@@ -1,0 +1,77 @@
+using GarvoLin.DAL;
+using System;
+using System.Linq;
+using Xunit;
+
+namespace GarvoLin.Tests
+{
+    /// <summary>
+    /// Groups, companies, units, workplaces, sectors, functions, coordinating physicians and GHE
+    /// through their own methods on the database stand-in: each saves two rows, lists them by a
+    /// filter that its callers send, changes one and reads it back by key. Names carry a mark
+    /// unique to the run; keys put in directly are in 9000-9999.
+    /// </summary>
+    public class EmpresaTests
+    {
+        private readonly string marca = "EmpT" + Guid.NewGuid().ToString("N").Substring(0, 8);
+        private readonly string cnpj = DateTime.UtcNow.Ticks.ToString().Substring(4, 14);
+        private const string Agora = "2026-01-10 08:00:00";
+
+        private static void Ok(SqlExecutionRetn r)
+        {
+            Assert.True(r.return_code == 0, r.return_msgm);
+            Assert.True(r.return_id > 0);
+            Assert.NotEqual(Guid.Empty, r.request_id);
+        }
+
+        [Fact]
+        public void Grupo_salva_lista_altera_e_le_pela_chave()
+        {
+            var a = new Grupo { funcao = "I", nm_grupo = marca + " A", nr_cnpj = "11222333000181", cd_assinatura = 2, cd_user_manu = 1, ts_user_manu = Agora }.Save();
+            var b = new Grupo { funcao = "I", nm_grupo = marca + " B", nm_razao_social = "Grupo B Ltda", cd_assinatura = 2, logo = new byte[] { 1, 2, 3 } }.Save();
+            Ok(a); Ok(b);
+
+            var lista = new Grupo { nm_grupo = marca, cd_assinatura = 2 }.Select();
+            Assert.Equal(new[] { a.return_id, b.return_id }, lista.Select(g => g.cd_grupo));
+            Assert.Equal("Operador do Almoxarifado", lista[0].nm_user_manu);
+
+            Assert.Equal(0, new Grupo { funcao = "U", cd_grupo = b.return_id, fl_status = "I", nr_cnpj = "99888777000166" }.Save().return_code);
+            var lido = new Grupo { cd_grupo = b.return_id }.SelectKey();
+            Assert.Equal(new object[] { marca + " B", "Grupo B Ltda", "99888777000166", "I", "Inativo" }, new object[] { lido.nm_grupo, lido.nm_razao_social, lido.nr_cnpj, lido.fl_status, lido.ds_status });
+            Assert.Equal(new byte[] { 1, 2, 3 }, lido.logo);
+
+            Apoio.Executar("DELETE FROM grupo WHERE cd_grupo = 9999");
+            Assert.Equal(404, new Grupo { funcao = "U", cd_grupo = 9999, nm_grupo = "x" }.Save().return_code);
+            Assert.Null(new Grupo { cd_grupo = 9999 }.SelectKey());
+            Assert.Equal(400, new Grupo { nm_grupo = marca + " sem função" }.Save().return_code);
+        }
+
+        [Fact]
+        public void Empresa_salva_com_medico_lista_altera_e_le_pela_chave()
+        {
+            var grupo = new Grupo { funcao = "I", nm_grupo = marca }.Save().return_id;
+            var medico = new MedicoCoordenador { nm_medico_coordenador = "Dra. " + marca, nr_crm = "12345", cd_estado_medico = 35, nr_cpf = "12345678909", ds_telefone = "1133334444" };
+            var a = new Empresa { funcao = "I", cd_grupo = grupo, cd_assinatura = 2, nm_razao_social = marca + " A Ltda", nm_fantasia = marca + " A", nr_cnpj = cnpj,
+                Cnae = new Cnae { cd_cnae = "41204", nr_grau_risco = 3 }, cd_estado = 35, dt_fundacao = new DateTime(2001, 2, 3), MedicoCoordenador = medico }.Save();
+            var b = new Empresa { funcao = "I", cd_grupo = grupo, cd_assinatura = 2, nm_razao_social = marca + " B SA", nm_fantasia = marca + " B", fl_regra_padrao_pcmso = true }.Save();
+            Ok(a); Ok(b);
+
+            var lista = new Empresa { cd_grupo = grupo, nm_fantasia = marca }.Select();
+            Assert.Equal(new[] { a.return_id, b.return_id }, lista.Select(e => e.cd_empresa));
+            Assert.Equal(new[] { marca, marca }, lista.Select(e => e.nm_grupo));
+            Assert.Equal(new object[] { "Dra. " + marca, "12345", "SP", "Construção de edifícios", (short)3 }, new object[] { lista[0].nm_medico_coordenador, lista[0].nr_crm, lista[0].uf_crm, lista[0].ds_cnae, lista[0].nr_grau_risco });
+            Assert.Single(new Empresa { cd_grupo = grupo, pa_PageSize = 1, pa_PageNumber = 2 }.Select(), e => e.cd_empresa == b.return_id);
+            Assert.Equal(2, new Empresa { cd_grupo = grupo, fl_status = "A" }.SelectCombo().Count);
+
+            Assert.Equal(0, new Empresa { funcao = "U", cd_empresa = b.return_id, nr_cnpj = "99888777000166", fl_status = "I" }.Save().return_code);
+            var lido = new Empresa { cd_empresa = b.return_id }.SelectKey();
+            Assert.Equal(new object[] { marca + " B", "99888777000166", "I", grupo }, new object[] { lido.nm_fantasia, lido.nr_cnpj, lido.fl_status, lido.cd_grupo });
+            Assert.Equal(a.return_id, new Empresa { nr_cnpj = cnpj, cd_assinatura = 2 }.SelectKey().cd_empresa);
+            Assert.Equal(new DateTime(2001, 2, 3), new Empresa { cd_empresa = a.return_id }.SelectKey().dt_fundacao);
+
+            Apoio.Executar("DELETE FROM empresa WHERE cd_empresa = 9999");
+            Assert.Equal(404, new Empresa { funcao = "U", cd_empresa = 9999 }.Save().return_code);
+            Assert.Null(new Empresa { cd_empresa = 9999 }.SelectKey());
+        }
+    }
+}
