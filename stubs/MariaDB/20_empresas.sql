@@ -377,4 +377,292 @@ BEGIN
     END IF;
 END //
 
+-- Unidade: "S" lists the units by filter (paged when PageSize is sent), "K" gives the unit of the
+-- keys sent, "C" lists them for a combo (cd_user_manu and tp_filtro are taken and not used); each
+-- row carries its company, group and coordinating physician (the unit's, else the company's).
+CREATE OR REPLACE PROCEDURE s003w1(
+    IN funcao VARCHAR(10), IN tp_filtro INT, IN cd_unidade INT, IN cd_grupo INT, IN cd_empresa INT,
+    IN fl_status VARCHAR(1), IN cd_cidade INT, IN cd_estado INT, IN cd_assinatura INT, IN nr_cnpj VARCHAR(20),
+    IN nm_fantasia VARCHAR(150), IN cd_interno_unidade VARCHAR(30), IN cd_profissional_seguranca INT,
+    IN cd_medico_coordenador INT, IN PageSize INT, IN PageNumber INT, IN cd_idio VARCHAR(10), IN cd_user_manu INT)
+BEGIN
+    DECLARE v_lim INT DEFAULT COALESCE(PageSize, 2147483647);
+    DECLARE v_off INT DEFAULT COALESCE(PageSize, 0) * (COALESCE(PageNumber, 1) - 1);
+    SELECT u.cd_unidade, u.cd_empresa, e.nm_fantasia AS nm_fantasia_empresa, e.nr_cnpj AS nr_cnpj_empresa,
+           e.cd_grupo, g.nm_grupo, u.nm_razao_social, COALESCE(u.nm_fantasia, u.nm_unidade) AS nm_fantasia, u.nr_cnpj,
+           u.cd_cnae, c.ds_cnae, u.nr_grau_risco, u.ds_logradouro, u.ds_numero, u.ds_complemento, u.ds_bairro, u.ds_cep,
+           u.cd_estado, es.sgl_estado, u.cd_cidade, ci.nm_cidade, u.nr_vidas, u.fl_status,
+           IF(u.fl_status = 'A', 'Ativo', 'Inativo') AS ds_status, u.nm_gestor, u.ds_email_gestor, u.nr_telefone_gestor,
+           u.nr_cpf_responsavel, e.cd_medico_coordenador AS cd_medico_coordenador_empresa, m.cd_medico_coordenador,
+           m.nm_medico_coordenador, m.nr_crm, em.sgl_estado AS uf_crm, m.cd_estado AS cd_estado_medico,
+           m.nr_cpf AS nr_cpf_medico, m.ds_telefone, u.cd_assinatura, u.cd_interno_unidade, u.cd_localAmb,
+           u.cd_tipo_inscricao, u.nr_andares, u.nr_metro_quadrado, u.cd_tipo_edificacao, u.cd_tipo_fechamento,
+           u.cd_tipo_piso, u.cd_tipo_iluminacao, u.cd_tipo_ventilacao,
+           u.cd_user_manu, u.ts_user_manu, um.nm_usuario AS nm_user_manu
+      FROM unidade u
+      LEFT JOIN empresa e ON e.cd_empresa = u.cd_empresa
+      LEFT JOIN grupo g ON g.cd_grupo = e.cd_grupo
+      LEFT JOIN cnae c ON c.cd_cnae = u.cd_cnae
+      LEFT JOIN estado es ON es.cd_estado = u.cd_estado
+      LEFT JOIN cidade ci ON ci.cd_cidade = u.cd_cidade
+      LEFT JOIN medico_coordenador m ON m.cd_medico_coordenador = COALESCE(u.cd_medico_coordenador, e.cd_medico_coordenador)
+      LEFT JOIN estado em ON em.cd_estado = m.cd_estado
+      LEFT JOIN usuario um ON um.cd_usuario = u.cd_user_manu
+     WHERE (cd_unidade IS NULL OR u.cd_unidade = cd_unidade)
+       AND (cd_empresa IS NULL OR u.cd_empresa = cd_empresa)
+       AND (cd_grupo IS NULL OR e.cd_grupo = cd_grupo)
+       AND (nr_cnpj IS NULL OR u.nr_cnpj = nr_cnpj)
+       AND (cd_interno_unidade IS NULL OR u.cd_interno_unidade = cd_interno_unidade)
+       AND (cd_assinatura IS NULL OR u.cd_assinatura = cd_assinatura)
+       AND (fl_status IS NULL OR u.fl_status = fl_status)
+       AND (cd_cidade IS NULL OR u.cd_cidade = cd_cidade)
+       AND (cd_estado IS NULL OR u.cd_estado = cd_estado)
+       AND (nm_fantasia IS NULL OR COALESCE(u.nm_fantasia, u.nm_unidade) LIKE CONCAT('%', nm_fantasia, '%'))
+       AND (cd_medico_coordenador IS NULL OR m.cd_medico_coordenador = cd_medico_coordenador)
+       AND (cd_profissional_seguranca IS NULL OR EXISTS (SELECT 1 FROM profissional_seguranca_unidade_hist h
+             WHERE h.cd_unidade = u.cd_unidade AND h.cd_profissional_seguranca = cd_profissional_seguranca))
+     ORDER BY COALESCE(u.nm_fantasia, u.nm_unidade), u.cd_unidade
+     LIMIT v_lim OFFSET v_off;
+END //
+
+-- Unidade.Save: "I" adds a unit of cd_empresa, "U" changes the fields it is sent; a physician
+-- with a CRM is added or changed and becomes the unit's. SaveDadosEdificacao: "UE" changes the
+-- building details. nm_unidade follows the unit's trade name.
+CREATE OR REPLACE PROCEDURE s003m1(
+    IN funcao VARCHAR(10), IN cd_unidade INT, IN cd_assinatura INT, IN cd_tipo_inscricao INT, IN cd_empresa INT,
+    IN cd_interno_unidade VARCHAR(30), IN nm_razao_social VARCHAR(150), IN nm_fantasia VARCHAR(150),
+    IN nr_cnpj VARCHAR(20), IN cd_cnae VARCHAR(10), IN nr_grau_risco SMALLINT, IN ds_cep VARCHAR(10),
+    IN ds_logradouro VARCHAR(150), IN ds_numero VARCHAR(20), IN ds_complemento VARCHAR(100), IN ds_bairro VARCHAR(100),
+    IN cd_estado SMALLINT, IN cd_cidade SMALLINT, IN cd_localAmb INT, IN nm_gestor VARCHAR(100),
+    IN ds_email_gestor VARCHAR(150), IN nr_telefone_gestor VARCHAR(30), IN nr_cpf_responsavel VARCHAR(14),
+    IN cd_medico_coordenador INT, IN cd_grupo INT, IN cd_estado_medico SMALLINT, IN nm_medico_coordenador VARCHAR(100),
+    IN nr_crm VARCHAR(20), IN nr_cpf_medico VARCHAR(14), IN ds_telefone VARCHAR(30), IN nr_vidas SMALLINT,
+    IN fl_status VARCHAR(1), IN cd_user_manu INT, IN ts_manu_appl VARCHAR(30), IN nr_andares INT,
+    IN nr_metro_quadrado DECIMAL(12,2), IN cd_tipo_edificacao INT, IN cd_tipo_iluminacao INT,
+    IN cd_tipo_fechamento INT, IN cd_tipo_piso INT, IN cd_tipo_ventilacao INT, IN cd_idio VARCHAR(10),
+    OUT return_code INT, OUT return_msgm VARCHAR(255), OUT return_id INT, OUT request_id CHAR(36))
+BEGIN
+    DECLARE v_medico INT;
+    SET request_id = UUID(), return_id = COALESCE(cd_unidade, 0);
+    IF funcao = 'I' THEN
+        INSERT INTO unidade (nm_unidade, cd_empresa, cd_assinatura, cd_tipo_inscricao, cd_interno_unidade, nm_razao_social,
+                             nm_fantasia, nr_cnpj, cd_cnae, nr_grau_risco, ds_cep, ds_logradouro, ds_numero, ds_complemento,
+                             ds_bairro, cd_estado, cd_cidade, cd_localAmb, nm_gestor, ds_email_gestor, nr_telefone_gestor,
+                             nr_cpf_responsavel, nr_vidas, fl_status, cd_user_manu, ts_user_manu)
+        VALUES (COALESCE(nm_fantasia, nm_razao_social, ''), NULLIF(cd_empresa, 0), cd_assinatura, cd_tipo_inscricao,
+                cd_interno_unidade, nm_razao_social, nm_fantasia, nr_cnpj, cd_cnae, nr_grau_risco, ds_cep, ds_logradouro,
+                ds_numero, ds_complemento, ds_bairro, cd_estado, cd_cidade, cd_localAmb, nm_gestor, ds_email_gestor,
+                nr_telefone_gestor, nr_cpf_responsavel, nr_vidas, COALESCE(fl_status, 'A'), cd_user_manu, ts_manu_appl);
+        SET return_id = LAST_INSERT_ID(), return_code = 0, return_msgm = 'Unidade incluída.';
+    ELSEIF funcao IN ('U', 'UE') AND NOT EXISTS (SELECT 1 FROM unidade u WHERE u.cd_unidade = cd_unidade) THEN
+        SET return_code = 404, return_msgm = 'Registro não encontrado.';
+    ELSEIF funcao = 'U' THEN
+        UPDATE unidade u
+           SET u.cd_empresa = COALESCE(NULLIF(cd_empresa, 0), u.cd_empresa),
+               u.cd_assinatura = COALESCE(cd_assinatura, u.cd_assinatura),
+               u.cd_tipo_inscricao = COALESCE(cd_tipo_inscricao, u.cd_tipo_inscricao),
+               u.cd_interno_unidade = COALESCE(cd_interno_unidade, u.cd_interno_unidade),
+               u.nm_razao_social = COALESCE(nm_razao_social, u.nm_razao_social),
+               u.nm_fantasia = COALESCE(nm_fantasia, u.nm_fantasia),
+               u.nm_unidade = COALESCE(nm_fantasia, u.nm_unidade),
+               u.nr_cnpj = COALESCE(nr_cnpj, u.nr_cnpj),
+               u.cd_cnae = COALESCE(cd_cnae, u.cd_cnae),
+               u.nr_grau_risco = COALESCE(nr_grau_risco, u.nr_grau_risco),
+               u.ds_cep = COALESCE(ds_cep, u.ds_cep),
+               u.ds_logradouro = COALESCE(ds_logradouro, u.ds_logradouro),
+               u.ds_numero = COALESCE(ds_numero, u.ds_numero),
+               u.ds_complemento = COALESCE(ds_complemento, u.ds_complemento),
+               u.ds_bairro = COALESCE(ds_bairro, u.ds_bairro),
+               u.cd_estado = COALESCE(cd_estado, u.cd_estado),
+               u.cd_cidade = COALESCE(cd_cidade, u.cd_cidade),
+               u.cd_localAmb = COALESCE(cd_localAmb, u.cd_localAmb),
+               u.nm_gestor = COALESCE(nm_gestor, u.nm_gestor),
+               u.ds_email_gestor = COALESCE(ds_email_gestor, u.ds_email_gestor),
+               u.nr_telefone_gestor = COALESCE(nr_telefone_gestor, u.nr_telefone_gestor),
+               u.nr_cpf_responsavel = COALESCE(nr_cpf_responsavel, u.nr_cpf_responsavel),
+               u.nr_vidas = COALESCE(nr_vidas, u.nr_vidas),
+               u.fl_status = COALESCE(fl_status, u.fl_status),
+               u.cd_user_manu = cd_user_manu, u.ts_user_manu = ts_manu_appl
+         WHERE u.cd_unidade = cd_unidade;
+        SET return_code = 0, return_msgm = 'Unidade alterada.';
+    ELSEIF funcao = 'UE' THEN
+        UPDATE unidade u
+           SET u.nr_andares = COALESCE(nr_andares, u.nr_andares),
+               u.nr_metro_quadrado = COALESCE(nr_metro_quadrado, u.nr_metro_quadrado),
+               u.cd_tipo_edificacao = COALESCE(cd_tipo_edificacao, u.cd_tipo_edificacao),
+               u.cd_tipo_iluminacao = COALESCE(cd_tipo_iluminacao, u.cd_tipo_iluminacao),
+               u.cd_tipo_fechamento = COALESCE(cd_tipo_fechamento, u.cd_tipo_fechamento),
+               u.cd_tipo_piso = COALESCE(cd_tipo_piso, u.cd_tipo_piso),
+               u.cd_tipo_ventilacao = COALESCE(cd_tipo_ventilacao, u.cd_tipo_ventilacao),
+               u.cd_user_manu = cd_user_manu, u.ts_user_manu = ts_manu_appl
+         WHERE u.cd_unidade = cd_unidade;
+        SET return_code = 0, return_msgm = 'Dados da edificação alterados.';
+    ELSE
+        SET return_code = 400, return_msgm = 'Função inválida.';
+    END IF;
+    IF return_code = 0 AND nr_crm IS NOT NULL THEN
+        CALL medico_coordenador_salvar(cd_medico_coordenador, nm_medico_coordenador, nr_crm, cd_estado_medico, nr_cpf_medico,
+                                       ds_telefone, cd_assinatura, cd_grupo,
+                                       (SELECT u.cd_empresa FROM unidade u WHERE u.cd_unidade = return_id),
+                                       return_id, cd_user_manu, ts_manu_appl, v_medico);
+        UPDATE unidade u SET u.cd_medico_coordenador = v_medico WHERE u.cd_unidade = return_id;
+    END IF;
+END //
+
+-- Setor: "S" lists the sectors by filter (paged when PageSize is sent), "K" gives the sector of
+-- the keys sent, "C" lists them for a combo; a unit's sectors are those of its company.
+CREATE OR REPLACE PROCEDURE s006w1(
+    IN funcao VARCHAR(10), IN cd_setor INT, IN cd_unidade INT, IN cd_empresa INT, IN cd_grupo INT,
+    IN nr_cnpj VARCHAR(20), IN cd_assinatura INT, IN nm_setor VARCHAR(100), IN cd_interno_setor VARCHAR(30),
+    IN fl_status VARCHAR(1), IN PageSize INT, IN PageNumber INT, IN tp_filtro INT, IN cd_idio VARCHAR(10))
+BEGIN
+    DECLARE v_lim INT DEFAULT COALESCE(PageSize, 2147483647);
+    DECLARE v_off INT DEFAULT COALESCE(PageSize, 0) * (COALESCE(PageNumber, 1) - 1);
+    SELECT s.cd_setor, s.cd_empresa, e.nm_razao_social AS nm_empresa, e.cd_grupo, g.nm_grupo, e.nr_cnpj,
+           cd_unidade AS cd_unidade, s.nm_setor, s.ds_setor, s.cd_interno_setor, s.fl_status,
+           IF(s.fl_status = 'A', 'Ativo', 'Inativo') AS ds_status, s.fl_ds_setor_esocial, e.cd_assinatura,
+           s.cd_tipo_edificacao, s.cd_tipo_fechamento, s.cd_tipo_piso, s.cd_tipo_iluminacao, s.cd_tipo_ventilacao,
+           s.cd_tipo_cobertura, s.nr_metro_quadrado, s.nr_altura_pe_direito,
+           s.cd_user_cadm, uc.nm_usuario AS nm_user_cadm, s.ts_user_cadm,
+           s.cd_user_manu, um.nm_usuario AS nm_user_manu, s.ts_user_manu
+      FROM setor s
+      LEFT JOIN empresa e ON e.cd_empresa = s.cd_empresa
+      LEFT JOIN grupo g ON g.cd_grupo = e.cd_grupo
+      LEFT JOIN usuario uc ON uc.cd_usuario = s.cd_user_cadm
+      LEFT JOIN usuario um ON um.cd_usuario = s.cd_user_manu
+     WHERE (cd_setor IS NULL OR s.cd_setor = cd_setor)
+       AND (cd_interno_setor IS NULL OR s.cd_interno_setor = cd_interno_setor)
+       AND (cd_empresa IS NULL OR s.cd_empresa = cd_empresa)
+       AND (cd_unidade IS NULL OR EXISTS (SELECT 1 FROM unidade u WHERE u.cd_unidade = cd_unidade AND u.cd_empresa = s.cd_empresa))
+       AND (cd_grupo IS NULL OR e.cd_grupo = cd_grupo)
+       AND (nr_cnpj IS NULL OR e.nr_cnpj = nr_cnpj)
+       AND (cd_assinatura IS NULL OR e.cd_assinatura = cd_assinatura)
+       AND (nm_setor IS NULL OR s.nm_setor LIKE CONCAT('%', nm_setor, '%'))
+       AND (fl_status IS NULL OR s.fl_status = fl_status)
+     ORDER BY s.nm_setor, s.cd_setor
+     LIMIT v_lim OFFSET v_off;
+END //
+
+-- Setor.Save: "I" adds a sector of cd_empresa, "U" changes the fields it is sent.
+CREATE OR REPLACE PROCEDURE s006m1(
+    IN funcao VARCHAR(10), IN cd_empresa INT, IN cd_setor INT, IN nm_setor VARCHAR(100), IN ds_setor VARCHAR(500),
+    IN cd_interno_setor VARCHAR(30), IN fl_status VARCHAR(1), IN fl_ds_setor_esocial VARCHAR(1),
+    IN nr_altura_pe_direito DECIMAL(8,2), IN nr_metro_quadrado DECIMAL(12,2), IN cd_tipo_edificacao INT,
+    IN cd_tipo_fechamento INT, IN cd_tipo_piso INT, IN cd_tipo_iluminacao INT, IN cd_tipo_ventilacao INT,
+    IN cd_tipo_cobertura INT, IN cd_user_manu INT, IN ts_manu_appl VARCHAR(30), IN cd_idio VARCHAR(10),
+    OUT return_code INT, OUT return_msgm VARCHAR(255), OUT return_id INT, OUT request_id CHAR(36))
+BEGIN
+    SET request_id = UUID(), return_id = COALESCE(cd_setor, 0);
+    IF funcao = 'I' THEN
+        INSERT INTO setor (cd_empresa, nm_setor, ds_setor, cd_interno_setor, fl_status, fl_ds_setor_esocial,
+                           nr_altura_pe_direito, nr_metro_quadrado, cd_tipo_edificacao, cd_tipo_fechamento, cd_tipo_piso,
+                           cd_tipo_iluminacao, cd_tipo_ventilacao, cd_tipo_cobertura, cd_user_cadm, ts_user_cadm,
+                           cd_user_manu, ts_user_manu)
+        VALUES (cd_empresa, nm_setor, ds_setor, cd_interno_setor, COALESCE(fl_status, 'A'), fl_ds_setor_esocial,
+                nr_altura_pe_direito, nr_metro_quadrado, cd_tipo_edificacao, cd_tipo_fechamento, cd_tipo_piso,
+                cd_tipo_iluminacao, cd_tipo_ventilacao, cd_tipo_cobertura, cd_user_manu, ts_manu_appl,
+                cd_user_manu, ts_manu_appl);
+        SET return_id = LAST_INSERT_ID(), return_code = 0, return_msgm = 'Setor incluído.';
+    ELSEIF funcao = 'U' AND NOT EXISTS (SELECT 1 FROM setor s WHERE s.cd_setor = cd_setor) THEN
+        SET return_code = 404, return_msgm = 'Registro não encontrado.';
+    ELSEIF funcao = 'U' THEN
+        UPDATE setor s
+           SET s.cd_empresa = COALESCE(cd_empresa, s.cd_empresa),
+               s.nm_setor = COALESCE(nm_setor, s.nm_setor),
+               s.ds_setor = COALESCE(ds_setor, s.ds_setor),
+               s.cd_interno_setor = COALESCE(cd_interno_setor, s.cd_interno_setor),
+               s.fl_status = COALESCE(fl_status, s.fl_status),
+               s.fl_ds_setor_esocial = COALESCE(fl_ds_setor_esocial, s.fl_ds_setor_esocial),
+               s.nr_altura_pe_direito = COALESCE(nr_altura_pe_direito, s.nr_altura_pe_direito),
+               s.nr_metro_quadrado = COALESCE(nr_metro_quadrado, s.nr_metro_quadrado),
+               s.cd_tipo_edificacao = COALESCE(cd_tipo_edificacao, s.cd_tipo_edificacao),
+               s.cd_tipo_fechamento = COALESCE(cd_tipo_fechamento, s.cd_tipo_fechamento),
+               s.cd_tipo_piso = COALESCE(cd_tipo_piso, s.cd_tipo_piso),
+               s.cd_tipo_iluminacao = COALESCE(cd_tipo_iluminacao, s.cd_tipo_iluminacao),
+               s.cd_tipo_ventilacao = COALESCE(cd_tipo_ventilacao, s.cd_tipo_ventilacao),
+               s.cd_tipo_cobertura = COALESCE(cd_tipo_cobertura, s.cd_tipo_cobertura),
+               s.cd_user_manu = cd_user_manu, s.ts_user_manu = ts_manu_appl
+         WHERE s.cd_setor = cd_setor;
+        SET return_code = 0, return_msgm = 'Setor alterado.';
+    ELSE
+        SET return_code = 400, return_msgm = 'Função inválida.';
+    END IF;
+END //
+
+-- Funcao: "S" lists the functions by filter (paged when PageSize is sent) with their number of
+-- active employees, "K" gives the function of the keys sent, "C" lists them for a combo, "SN"
+-- gives the number of active employees of cd_funcao in cd_unidade (0 = any unit). A unit's or
+-- sector's functions are those of its company.
+CREATE OR REPLACE PROCEDURE s007w1(
+    IN funcao VARCHAR(10), IN cd_funcao INT, IN cd_grupo INT, IN cd_empresa INT, IN nr_cnpj VARCHAR(20),
+    IN cd_unidade INT, IN cd_setor INT, IN cd_assinatura INT, IN nm_funcao VARCHAR(100),
+    IN cd_interno_funcao VARCHAR(30), IN fl_status VARCHAR(1), IN PageSize INT, IN PageNumber INT,
+    IN tp_filtro INT, IN cd_idio VARCHAR(10))
+BEGIN
+    DECLARE v_lim INT DEFAULT COALESCE(PageSize, 2147483647);
+    DECLARE v_off INT DEFAULT COALESCE(PageSize, 0) * (COALESCE(PageNumber, 1) - 1);
+    IF funcao = 'SN' THEN
+        SELECT cd_funcao AS cd_funcao, COUNT(*) AS nr_funcionario
+          FROM funcionario f
+         WHERE f.cd_funcao = cd_funcao AND f.fl_status = 'A'
+           AND (COALESCE(cd_unidade, 0) = 0 OR f.cd_unidade = cd_unidade);
+    ELSE
+        SELECT fn.cd_funcao, fn.nm_funcao, fn.cd_empresa, e.nm_razao_social AS nm_empresa, e.cd_grupo, g.nm_grupo,
+               e.nr_cnpj, fn.cd_cbo, fn.ds_funcao, fn.cd_interno_funcao, fn.fl_status,
+               IF(fn.fl_status = 'A', 'Ativo', 'Inativo') AS ds_status, e.cd_assinatura,
+               (SELECT COUNT(*) FROM funcionario f WHERE f.cd_funcao = fn.cd_funcao AND f.fl_status = 'A') AS nr_funcionario,
+               fn.cd_user_cadm, uc.nm_usuario AS nm_user_cadm, fn.ts_user_cadm,
+               fn.cd_user_manu, um.nm_usuario AS nm_user_manu, fn.ts_user_manu
+          FROM funcao fn
+          LEFT JOIN empresa e ON e.cd_empresa = fn.cd_empresa
+          LEFT JOIN grupo g ON g.cd_grupo = e.cd_grupo
+          LEFT JOIN usuario uc ON uc.cd_usuario = fn.cd_user_cadm
+          LEFT JOIN usuario um ON um.cd_usuario = fn.cd_user_manu
+         WHERE (cd_funcao IS NULL OR fn.cd_funcao = cd_funcao)
+           AND (cd_interno_funcao IS NULL OR fn.cd_interno_funcao = cd_interno_funcao)
+           AND (cd_empresa IS NULL OR fn.cd_empresa = cd_empresa)
+           AND (cd_grupo IS NULL OR e.cd_grupo = cd_grupo)
+           AND (nr_cnpj IS NULL OR e.nr_cnpj = nr_cnpj)
+           AND (cd_unidade IS NULL OR EXISTS (SELECT 1 FROM unidade u WHERE u.cd_unidade = cd_unidade AND u.cd_empresa = fn.cd_empresa))
+           AND (cd_setor IS NULL OR EXISTS (SELECT 1 FROM setor s WHERE s.cd_setor = cd_setor AND s.cd_empresa = fn.cd_empresa))
+           AND (cd_assinatura IS NULL OR e.cd_assinatura = cd_assinatura)
+           AND (nm_funcao IS NULL OR fn.nm_funcao LIKE CONCAT('%', nm_funcao, '%'))
+           AND (fl_status IS NULL OR fn.fl_status = fl_status)
+         ORDER BY fn.nm_funcao, fn.cd_funcao
+         LIMIT v_lim OFFSET v_off;
+    END IF;
+END //
+
+-- Funcao.Save: "I" adds a function of cd_empresa, "U" changes the fields it is sent.
+CREATE OR REPLACE PROCEDURE s007m1(
+    IN funcao VARCHAR(10), IN cd_funcao INT, IN cd_empresa INT, IN nm_funcao VARCHAR(100), IN cd_cbo VARCHAR(10),
+    IN ds_funcao VARCHAR(1000), IN cd_interno_funcao VARCHAR(30), IN fl_status VARCHAR(1), IN cd_user_manu INT,
+    IN ts_manu_appl VARCHAR(30), IN cd_idio VARCHAR(10),
+    OUT return_code INT, OUT return_msgm VARCHAR(255), OUT return_id INT, OUT request_id CHAR(36))
+BEGIN
+    SET request_id = UUID(), return_id = COALESCE(cd_funcao, 0);
+    IF funcao = 'I' THEN
+        INSERT INTO funcao (cd_empresa, nm_funcao, cd_cbo, ds_funcao, cd_interno_funcao, fl_status,
+                            cd_user_cadm, ts_user_cadm, cd_user_manu, ts_user_manu)
+        VALUES (cd_empresa, nm_funcao, cd_cbo, ds_funcao, cd_interno_funcao, COALESCE(fl_status, 'A'),
+                cd_user_manu, ts_manu_appl, cd_user_manu, ts_manu_appl);
+        SET return_id = LAST_INSERT_ID(), return_code = 0, return_msgm = 'Função incluída.';
+    ELSEIF funcao = 'U' AND NOT EXISTS (SELECT 1 FROM funcao fn WHERE fn.cd_funcao = cd_funcao) THEN
+        SET return_code = 404, return_msgm = 'Registro não encontrado.';
+    ELSEIF funcao = 'U' THEN
+        UPDATE funcao fn
+           SET fn.cd_empresa = COALESCE(cd_empresa, fn.cd_empresa),
+               fn.nm_funcao = COALESCE(nm_funcao, fn.nm_funcao),
+               fn.cd_cbo = COALESCE(cd_cbo, fn.cd_cbo),
+               fn.ds_funcao = COALESCE(ds_funcao, fn.ds_funcao),
+               fn.cd_interno_funcao = COALESCE(cd_interno_funcao, fn.cd_interno_funcao),
+               fn.fl_status = COALESCE(fl_status, fn.fl_status),
+               fn.cd_user_manu = cd_user_manu, fn.ts_user_manu = ts_manu_appl
+         WHERE fn.cd_funcao = cd_funcao;
+        SET return_code = 0, return_msgm = 'Função alterada.';
+    ELSE
+        SET return_code = 400, return_msgm = 'Função inválida.';
+    END IF;
+END //
+
 DELIMITER ;

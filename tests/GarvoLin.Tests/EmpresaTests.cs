@@ -73,5 +73,87 @@ namespace GarvoLin.Tests
             Assert.Equal(404, new Empresa { funcao = "U", cd_empresa = 9999 }.Save().return_code);
             Assert.Null(new Empresa { cd_empresa = 9999 }.SelectKey());
         }
+
+        private int NovaEmpresa()
+        {
+            var grupo = new Grupo { funcao = "I", nm_grupo = marca, cd_assinatura = 2 }.Save().return_id;
+            return new Empresa { funcao = "I", cd_grupo = grupo, cd_assinatura = 2, nm_fantasia = marca, nm_razao_social = marca + " Ltda", nr_cnpj = cnpj }.Save().return_id;
+        }
+
+        [Fact]
+        public void Unidade_salva_lista_altera_e_le_pela_chave()
+        {
+            var empresa = NovaEmpresa();
+            var a = new Unidade { funcao = "I", cd_empresa = empresa, cd_assinatura = 2, nm_fantasia = marca + " Norte", nr_cnpj = cnpj, cd_interno_unidade = "N1", cd_estado = 35, nr_vidas = 12,
+                MedicoCoordenador = new MedicoCoordenador { nm_medico_coordenador = "Dr. " + marca, nr_crm = "777", cd_estado_medico = 33 } }.Save();
+            var b = new Unidade { funcao = "I", cd_empresa = empresa, cd_assinatura = 2, nm_fantasia = marca + " Sul", nm_razao_social = marca + " Sul Ltda" }.Save();
+            Ok(a); Ok(b);
+
+            var lista = new Unidade { cd_empresa = empresa, fl_status = "A" }.Select();
+            Assert.Equal(new[] { a.return_id, b.return_id }, lista.Select(u => u.cd_unidade));
+            Assert.Equal(new object[] { marca, marca, "SP", (short)12, "Dr. " + marca, "RJ" }, new object[] { lista[0].nm_fantasia_empresa, lista[0].nm_grupo, lista[0].sgl_estado, lista[0].nr_vidas, lista[0].nm_medico_coordenador, lista[0].uf_crm });
+            Assert.Equal(2, new Unidade { cd_empresa = empresa }.SelectCombo().Count);
+
+            Assert.Equal(0, new Unidade { funcao = "U", cd_unidade = b.return_id, cd_empresa = empresa, nm_gestor = "Gestora " + marca, fl_status = "I" }.Save().return_code);
+            Assert.Equal(0, new Unidade { cd_unidade = b.return_id, nr_andares = 3, nr_metro_quadrado = 250.5m }.SaveDadosEdificacao().return_code);
+            var lido = new Unidade { cd_unidade = b.return_id }.SelectKey();
+            Assert.Equal(new object[] { marca + " Sul", marca + " Sul Ltda", "Gestora " + marca, "I", 3, 250.5m }, new object[] { lido.nm_fantasia, lido.nm_razao_social, lido.nm_gestor, lido.fl_status, lido.nr_andares, lido.nr_metro_quadrado });
+            Assert.Equal(a.return_id, new Unidade { cd_interno_unidade = "N1", cd_empresa = empresa }.SelectKey().cd_unidade);
+            Assert.Equal("Unidade Centro", new Unidade { cd_unidade = 1 }.SelectKey().nm_fantasia);
+
+            Apoio.Executar("DELETE FROM unidade WHERE cd_unidade = 9999");
+            Assert.Equal(404, new Unidade { funcao = "U", cd_unidade = 9999 }.Save().return_code);
+            Assert.Equal(404, new Unidade { cd_unidade = 9999, nr_andares = 1 }.SaveDadosEdificacao().return_code);
+        }
+
+        [Fact]
+        public void Setor_salva_lista_altera_e_le_pela_chave()
+        {
+            var empresa = NovaEmpresa();
+            var unidade = new Unidade { funcao = "I", cd_empresa = empresa, nm_fantasia = marca }.Save().return_id;
+            var a = new Setor { funcao = "I", cd_empresa = empresa, nm_setor = marca + " Almoxarifado", cd_interno_setor = "S1", nr_metro_quadrado = 40m, cd_user_manu = 1, ts_user_manu = Agora }.Save();
+            var b = new Setor { funcao = "I", cd_empresa = empresa, nm_setor = marca + " Produção", ds_setor = "Linha de montagem" }.Save();
+            Ok(a); Ok(b);
+
+            var lista = new Setor { cd_unidade = unidade, nm_setor = marca }.Select();
+            Assert.Equal(new[] { a.return_id, b.return_id }, lista.Select(x => x.cd_setor));
+            Assert.Equal(new object[] { marca + " Ltda", marca, "Operador do Almoxarifado" }, new object[] { lista[0].nm_empresa, lista[0].nm_grupo, lista[0].nm_user_cadm });
+            Assert.Equal(2, new Setor { cd_empresa = empresa, fl_status = "A" }.SelectCombo().Count);
+
+            Assert.Equal(0, new Setor { funcao = "U", cd_setor = b.return_id, fl_status = "I", nr_altura_pe_direito = 3.5m }.Save().return_code);
+            var lido = new Setor { funcao = "K", cd_setor = b.return_id, cd_assinatura = 2 }.SelectKey();
+            Assert.Equal(new object[] { marca + " Produção", "Linha de montagem", "I", 3.5m }, new object[] { lido.nm_setor, lido.ds_setor, lido.fl_status, lido.nr_altura_pe_direito });
+
+            Apoio.Executar("DELETE FROM setor WHERE cd_setor = 9999");
+            Assert.Equal(404, new Setor { funcao = "U", cd_setor = 9999, nm_setor = "x" }.Save().return_code);
+            Assert.Null(new Setor { cd_setor = 9999 }.SelectKey());
+        }
+
+        [Fact]
+        public void Funcao_salva_lista_conta_funcionarios_altera_e_le_pela_chave()
+        {
+            var empresa = NovaEmpresa();
+            var unidade = new Unidade { funcao = "I", cd_empresa = empresa, nm_fantasia = marca }.Save().return_id;
+            var a = new Funcao { funcao = "I", cd_empresa = empresa, nm_funcao = marca + " Almoxarife", cd_cbo = "414105", cd_interno_funcao = "F1" }.Save();
+            var b = new Funcao { funcao = "I", cd_empresa = empresa, nm_funcao = marca + " Soldador", ds_funcao = "Solda peças" }.Save();
+            Ok(a); Ok(b);
+            Apoio.Executar("REPLACE INTO funcionario (cd_funcionario, cd_unidade, cd_funcao, nm_funcionario, nr_matricula, fl_status) VALUES (9001, @unidade, @funcao, 'Empregado EmpT', '9001', 'A'), (9002, @unidade, @funcao, 'Inativo EmpT', '9002', 'I')",
+                new { unidade, funcao = a.return_id });
+
+            var lista = new Funcao { cd_unidade = unidade, nm_funcao = marca }.Select();
+            Assert.Equal(new[] { a.return_id, b.return_id }, lista.Select(x => x.cd_funcao));
+            Assert.Equal(new object[] { 1, marca + " Ltda", "414105" }, new object[] { lista[0].nr_funcionario, lista[0].nm_empresa, lista[0].cd_cbo });
+            Assert.Equal(1, new Funcao().SelectNumFuncionarios(a.return_id, unidade));
+            Assert.Equal(2, new Funcao { cd_empresa = empresa, fl_status = "A" }.SelectCombo().Count);
+
+            Assert.Equal(0, new Funcao { funcao = "U", cd_funcao = b.return_id, fl_status = "I" }.Save().return_code);
+            var lido = new Funcao { cd_funcao = b.return_id }.SelectKey();
+            Assert.Equal(new object[] { marca + " Soldador", "Solda peças", "I" }, new object[] { lido.nm_funcao, lido.ds_funcao, lido.fl_status });
+            Assert.Equal(a.return_id, new Funcao { cd_interno_funcao = "F1", cd_empresa = empresa }.SelectKey().cd_funcao);
+
+            Apoio.Executar("DELETE FROM funcao WHERE cd_funcao = 9999");
+            Assert.Equal(404, new Funcao { funcao = "U", cd_funcao = 9999, nm_funcao = "x" }.Save().return_code);
+            Assert.Equal(0, new Funcao().SelectNumFuncionarios(9999, unidade));
+        }
     }
 }
