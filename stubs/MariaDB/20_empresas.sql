@@ -665,4 +665,274 @@ BEGIN
     END IF;
 END //
 
+-- Lotacao: "S" lists the periods of cd_lotacao and/or of the workplaces of cd_funcionario (those
+-- of the employee's unit, sector and function); "K" gives the period cd_lotacao_historico, or the
+-- latest period of cd_lotacao (0 = not sent).
+CREATE OR REPLACE PROCEDURE s005w1(
+    IN funcao VARCHAR(10), IN cd_funcionario INT, IN cd_lotacao INT, IN cd_lotacao_historico INT)
+BEGIN
+    SET cd_lotacao = NULLIF(cd_lotacao, 0), cd_lotacao_historico = NULLIF(cd_lotacao_historico, 0);
+    SELECT l.cd_lotacao, l.cd_lotacao_historico, cd_funcionario AS cd_funcionario, l.cd_grupo, g.nm_grupo,
+           l.cd_empresa, e.nm_razao_social AS nm_empresa, e.nr_cnpj AS nr_inscricao_empresa, l.cd_unidade, u.nm_unidade,
+           u.cd_interno_unidade, u.nr_cnpj AS nr_inscricao_unidade, l.cd_setor, s.nm_setor, s.cd_interno_setor,
+           l.cd_funcao, fn.nm_funcao, fn.ds_funcao, l.ds_funcao_ppp, fn.cd_interno_funcao, fn.cd_cbo, l.cd_gfip,
+           l.dt_inicio, l.dt_fim, l.fl_status, IF(l.fl_status = 'A', 'Ativo', 'Inativo') AS ds_status,
+           l.cd_user_cadm, uc.nm_usuario AS nm_user_cadm, l.ts_user_cadm,
+           l.cd_user_manu, um.nm_usuario AS nm_user_manu, l.ts_user_manu
+      FROM lotacao l
+      LEFT JOIN grupo g ON g.cd_grupo = l.cd_grupo
+      LEFT JOIN empresa e ON e.cd_empresa = l.cd_empresa
+      LEFT JOIN unidade u ON u.cd_unidade = l.cd_unidade
+      LEFT JOIN setor s ON s.cd_setor = l.cd_setor
+      LEFT JOIN funcao fn ON fn.cd_funcao = l.cd_funcao
+      LEFT JOIN usuario uc ON uc.cd_usuario = l.cd_user_cadm
+      LEFT JOIN usuario um ON um.cd_usuario = l.cd_user_manu
+     WHERE (funcao = 'K' AND l.cd_lotacao_historico = COALESCE(cd_lotacao_historico,
+               (SELECT MAX(h.cd_lotacao_historico) FROM lotacao h WHERE h.cd_lotacao = cd_lotacao)))
+        OR (funcao <> 'K' AND (cd_lotacao IS NULL OR l.cd_lotacao = cd_lotacao)
+            AND (cd_funcionario IS NULL OR EXISTS (SELECT 1 FROM funcionario f WHERE f.cd_funcionario = cd_funcionario
+                 AND f.cd_unidade = l.cd_unidade AND f.cd_setor = l.cd_setor AND f.cd_funcao = l.cd_funcao)))
+     ORDER BY l.cd_lotacao, l.dt_inicio, l.cd_lotacao_historico;
+END //
+
+-- Lotacao.Save: "I" adds a period (a new workplace, or a new period of cd_lotacao) and returns
+-- its cd_lotacao_historico; "U" changes the fields it is sent in the period cd_lotacao_historico,
+-- or in the latest period of cd_lotacao.
+CREATE OR REPLACE PROCEDURE s005m1(
+    IN funcao VARCHAR(10), IN cd_grupo INT, IN cd_empresa INT, IN cd_unidade INT, IN cd_setor INT, IN cd_funcao INT,
+    IN cd_lotacao INT, IN cd_lotacao_historico INT, IN fl_status VARCHAR(1), IN cd_user_manu INT,
+    IN ts_manu_appl VARCHAR(30), IN dt_fim DATETIME, IN dt_inicio DATETIME, IN cd_gfip VARCHAR(10),
+    IN ds_funcao_ppp VARCHAR(1000), IN cd_idio VARCHAR(10),
+    OUT return_code INT, OUT return_msgm VARCHAR(255), OUT return_id INT, OUT request_id CHAR(36))
+BEGIN
+    DECLARE v_hist INT;
+    SET v_hist = COALESCE(cd_lotacao_historico, (SELECT MAX(h.cd_lotacao_historico) FROM lotacao h WHERE h.cd_lotacao = cd_lotacao));
+    SET request_id = UUID(), return_id = COALESCE(v_hist, 0);
+    IF funcao = 'I' THEN
+        INSERT INTO lotacao (cd_lotacao, cd_grupo, cd_empresa, cd_unidade, cd_setor, cd_funcao, dt_inicio, dt_fim, cd_gfip,
+                             ds_funcao_ppp, fl_status, cd_user_cadm, ts_user_cadm, cd_user_manu, ts_user_manu)
+        VALUES (cd_lotacao, cd_grupo, cd_empresa, cd_unidade, cd_setor, cd_funcao, dt_inicio, dt_fim, cd_gfip,
+                ds_funcao_ppp, COALESCE(fl_status, 'A'), cd_user_manu, ts_manu_appl, cd_user_manu, ts_manu_appl);
+        SET return_id = LAST_INSERT_ID(), return_code = 0, return_msgm = 'Lotação incluída.';
+        UPDATE lotacao l SET l.cd_lotacao = return_id WHERE l.cd_lotacao_historico = return_id AND l.cd_lotacao IS NULL;
+    ELSEIF funcao = 'U' AND NOT EXISTS (SELECT 1 FROM lotacao l WHERE l.cd_lotacao_historico = v_hist) THEN
+        SET return_code = 404, return_msgm = 'Registro não encontrado.';
+    ELSEIF funcao = 'U' THEN
+        UPDATE lotacao l
+           SET l.cd_grupo = COALESCE(cd_grupo, l.cd_grupo),
+               l.cd_empresa = COALESCE(cd_empresa, l.cd_empresa),
+               l.cd_unidade = COALESCE(cd_unidade, l.cd_unidade),
+               l.cd_setor = COALESCE(cd_setor, l.cd_setor),
+               l.cd_funcao = COALESCE(cd_funcao, l.cd_funcao),
+               l.dt_inicio = COALESCE(dt_inicio, l.dt_inicio),
+               l.dt_fim = COALESCE(dt_fim, l.dt_fim),
+               l.cd_gfip = COALESCE(cd_gfip, l.cd_gfip),
+               l.ds_funcao_ppp = COALESCE(ds_funcao_ppp, l.ds_funcao_ppp),
+               l.fl_status = COALESCE(fl_status, l.fl_status),
+               l.cd_user_manu = cd_user_manu, l.ts_user_manu = ts_manu_appl
+         WHERE l.cd_lotacao_historico = v_hist;
+        SET return_code = 0, return_msgm = 'Lotação alterada.';
+    ELSE
+        SET return_code = 400, return_msgm = 'Função inválida.';
+    END IF;
+END //
+
+-- MedicoCoordenador: "S" lists the physicians by filter, "K" gives the one of the keys sent; a
+-- company's (unit's) physician is one saved for it or the one it names, an employee's is its
+-- unit's, else its company's.
+CREATE OR REPLACE PROCEDURE s008w1(
+    IN funcao VARCHAR(10), IN cd_medico_coordenador INT, IN uf_crm VARCHAR(2), IN nr_crm VARCHAR(20),
+    IN nm_medico_coordenador VARCHAR(100), IN fl_status VARCHAR(1), IN cd_funcionario INT, IN cd_assinatura INT,
+    IN cd_empresa INT, IN cd_unidade INT, IN cd_idio VARCHAR(10))
+BEGIN
+    SELECT m.cd_medico_coordenador, m.nm_medico_coordenador, m.cd_grupo, g.nm_grupo, m.cd_empresa,
+           e.nr_cnpj AS nr_cnpj_empresa, m.cd_unidade, u.nr_cnpj AS nr_cnpj_unidade, u.cd_interno_unidade, m.nr_crm,
+           es.sgl_estado AS uf_crm, m.cd_estado AS cd_estado_medico, m.nr_mtb, m.ds_telefone, m.fl_status,
+           IF(m.fl_status = 'A', 'Ativo', 'Inativo') AS ds_status, m.nr_cpf, m.cd_assinatura,
+           cd_funcionario AS cd_funcionario, m.cd_user_manu, m.ts_user_manu, um.nm_usuario AS nm_user_manu
+      FROM medico_coordenador m
+      LEFT JOIN grupo g ON g.cd_grupo = m.cd_grupo
+      LEFT JOIN empresa e ON e.cd_empresa = m.cd_empresa
+      LEFT JOIN unidade u ON u.cd_unidade = m.cd_unidade
+      LEFT JOIN estado es ON es.cd_estado = m.cd_estado
+      LEFT JOIN usuario um ON um.cd_usuario = m.cd_user_manu
+     WHERE (cd_medico_coordenador IS NULL OR m.cd_medico_coordenador = cd_medico_coordenador)
+       AND (uf_crm IS NULL OR es.sgl_estado = uf_crm)
+       AND (nr_crm IS NULL OR m.nr_crm = nr_crm)
+       AND (nm_medico_coordenador IS NULL OR m.nm_medico_coordenador LIKE CONCAT('%', nm_medico_coordenador, '%'))
+       AND (fl_status IS NULL OR m.fl_status = fl_status)
+       AND (cd_assinatura IS NULL OR m.cd_assinatura = cd_assinatura)
+       AND (cd_empresa IS NULL OR m.cd_empresa = cd_empresa OR EXISTS (SELECT 1 FROM empresa x
+             WHERE x.cd_empresa = cd_empresa AND x.cd_medico_coordenador = m.cd_medico_coordenador))
+       AND (cd_unidade IS NULL OR m.cd_unidade = cd_unidade OR EXISTS (SELECT 1 FROM unidade x
+             WHERE x.cd_unidade = cd_unidade AND x.cd_medico_coordenador = m.cd_medico_coordenador))
+       AND (cd_funcionario IS NULL OR EXISTS (SELECT 1 FROM funcionario f JOIN unidade x ON x.cd_unidade = f.cd_unidade
+             LEFT JOIN empresa y ON y.cd_empresa = x.cd_empresa
+             WHERE f.cd_funcionario = cd_funcionario AND COALESCE(x.cd_medico_coordenador, y.cd_medico_coordenador) = m.cd_medico_coordenador))
+     ORDER BY m.nm_medico_coordenador, m.cd_medico_coordenador;
+END //
+
+-- MedicoCoordenador.Save: "I" adds a physician, "U" changes the fields it is sent.
+CREATE OR REPLACE PROCEDURE s008m1(
+    IN funcao VARCHAR(10), IN cd_medico_coordenador INT, IN nm_medico_coordenador VARCHAR(100), IN nr_crm VARCHAR(20),
+    IN cd_estado SMALLINT, IN nr_mtb VARCHAR(20), IN ds_telefone VARCHAR(30), IN cd_assinatura INT, IN cd_grupo INT,
+    IN cd_empresa INT, IN cd_unidade INT, IN fl_status VARCHAR(1), IN nr_cpf VARCHAR(14), IN cd_idio VARCHAR(10),
+    IN cd_user_manu INT, IN ts_manu_appl VARCHAR(30),
+    OUT return_code INT, OUT return_msgm VARCHAR(255), OUT return_id INT, OUT request_id CHAR(36))
+BEGIN
+    SET request_id = UUID(), return_id = COALESCE(cd_medico_coordenador, 0);
+    IF funcao = 'I' THEN
+        INSERT INTO medico_coordenador (nm_medico_coordenador, nr_crm, cd_estado, nr_mtb, ds_telefone, nr_cpf, cd_assinatura,
+                                        cd_grupo, cd_empresa, cd_unidade, fl_status, cd_user_manu, ts_user_manu)
+        VALUES (nm_medico_coordenador, nr_crm, cd_estado, nr_mtb, ds_telefone, nr_cpf, cd_assinatura,
+                cd_grupo, cd_empresa, cd_unidade, COALESCE(fl_status, 'A'), cd_user_manu, ts_manu_appl);
+        SET return_id = LAST_INSERT_ID(), return_code = 0, return_msgm = 'Médico coordenador incluído.';
+    ELSEIF funcao = 'U' AND NOT EXISTS (SELECT 1 FROM medico_coordenador m WHERE m.cd_medico_coordenador = cd_medico_coordenador) THEN
+        SET return_code = 404, return_msgm = 'Registro não encontrado.';
+    ELSEIF funcao = 'U' THEN
+        UPDATE medico_coordenador m
+           SET m.nm_medico_coordenador = COALESCE(nm_medico_coordenador, m.nm_medico_coordenador),
+               m.nr_crm = COALESCE(nr_crm, m.nr_crm),
+               m.cd_estado = COALESCE(cd_estado, m.cd_estado),
+               m.nr_mtb = COALESCE(nr_mtb, m.nr_mtb),
+               m.ds_telefone = COALESCE(ds_telefone, m.ds_telefone),
+               m.nr_cpf = COALESCE(nr_cpf, m.nr_cpf),
+               m.cd_assinatura = COALESCE(cd_assinatura, m.cd_assinatura),
+               m.cd_grupo = COALESCE(cd_grupo, m.cd_grupo),
+               m.cd_empresa = COALESCE(cd_empresa, m.cd_empresa),
+               m.cd_unidade = COALESCE(cd_unidade, m.cd_unidade),
+               m.fl_status = COALESCE(fl_status, m.fl_status),
+               m.cd_user_manu = cd_user_manu, m.ts_user_manu = ts_manu_appl
+         WHERE m.cd_medico_coordenador = cd_medico_coordenador;
+        SET return_code = 0, return_msgm = 'Médico coordenador alterado.';
+    ELSE
+        SET return_code = 400, return_msgm = 'Função inválida.';
+    END IF;
+END //
+
+-- Ghe: "S" lists the GHE by filter, "K" gives the one of cd_ghe, "SF" the one that cd_funcionario
+-- is in (by company and unit alone when no employee is sent), with the employee's exposure date.
+CREATE OR REPLACE PROCEDURE s100w1(
+    IN funcao VARCHAR(10), IN cd_ghe INT, IN cd_empresa INT, IN cd_unidade INT, IN cd_funcionario INT,
+    IN nm_referencia VARCHAR(150), IN fl_status VARCHAR(1), IN cd_assinatura INT)
+BEGIN
+    SELECT g.cd_ghe, gf.cd_funcionario, g.cd_interno_ghe, gf.dt_inicio_exposicao, e.cd_assinatura, g.cd_empresa,
+           g.cd_unidade, u.nm_unidade, g.fl_status, IF(g.fl_status = 'A', 'Ativo', 'Inativo') AS ds_status,
+           g.nm_referencia, g.ds_atividade, (SELECT COUNT(*) FROM ghe_funcionario x WHERE x.cd_ghe = g.cd_ghe) AS nr_funcionario,
+           g.cd_tipo_edificacao, g.cd_tipo_fechamento, g.cd_tipo_piso, g.cd_tipo_iluminacao, g.cd_tipo_ventilacao,
+           g.cd_tipo_cobertura, g.nr_metro_quadrado, g.nr_altura_pe_direito,
+           g.cd_user_cadm, g.ts_user_cadm, uc.nm_usuario AS nm_user_cadm, g.cd_user_manu, g.ts_user_manu, um.nm_usuario AS nm_user_manu
+      FROM ghe g
+      LEFT JOIN ghe_funcionario gf ON gf.cd_ghe = g.cd_ghe AND gf.cd_funcionario = cd_funcionario
+      LEFT JOIN empresa e ON e.cd_empresa = g.cd_empresa
+      LEFT JOIN unidade u ON u.cd_unidade = g.cd_unidade
+      LEFT JOIN usuario uc ON uc.cd_usuario = g.cd_user_cadm
+      LEFT JOIN usuario um ON um.cd_usuario = g.cd_user_manu
+     WHERE (cd_ghe IS NULL OR g.cd_ghe = cd_ghe)
+       AND (cd_funcionario IS NULL OR gf.cd_funcionario IS NOT NULL)
+       AND (cd_empresa IS NULL OR g.cd_empresa = cd_empresa)
+       AND (cd_unidade IS NULL OR g.cd_unidade = cd_unidade)
+       AND (nm_referencia IS NULL OR g.nm_referencia LIKE CONCAT('%', nm_referencia, '%'))
+       AND (fl_status IS NULL OR g.fl_status = fl_status)
+       AND (cd_assinatura IS NULL OR e.cd_assinatura = cd_assinatura)
+     ORDER BY g.nm_referencia, g.cd_ghe;
+END //
+
+-- Ghe.SelectCompleto ("SC"): the GHE by filter, then their employees, the sectors and functions
+-- of those employees, the employee statuses, and per GHE each sector and function with its
+-- number of employees and the sector's building details.
+CREATE OR REPLACE PROCEDURE s100w2(
+    IN funcao VARCHAR(10), IN cd_ghe INT, IN cd_empresa INT, IN cd_unidade INT, IN nm_referencia VARCHAR(150),
+    IN fl_status VARCHAR(1))
+BEGIN
+    CREATE OR REPLACE TEMPORARY TABLE tmp_ghe AS
+    SELECT g.cd_ghe, g.cd_interno_ghe, g.cd_empresa, g.cd_unidade, u.nm_unidade, g.fl_status,
+           IF(g.fl_status = 'A', 'Ativo', 'Inativo') AS ds_status, g.nm_referencia, g.ds_atividade,
+           (SELECT COUNT(*) FROM ghe_funcionario x WHERE x.cd_ghe = g.cd_ghe) AS nr_funcionario,
+           g.cd_tipo_edificacao, g.cd_tipo_fechamento, g.cd_tipo_piso, g.cd_tipo_iluminacao, g.cd_tipo_ventilacao,
+           g.cd_tipo_cobertura, g.nr_metro_quadrado, g.nr_altura_pe_direito,
+           g.cd_user_cadm, g.ts_user_cadm, g.cd_user_manu, g.ts_user_manu
+      FROM ghe g
+      LEFT JOIN unidade u ON u.cd_unidade = g.cd_unidade
+     WHERE (cd_ghe IS NULL OR g.cd_ghe = cd_ghe)
+       AND (cd_empresa IS NULL OR g.cd_empresa = cd_empresa)
+       AND (cd_unidade IS NULL OR g.cd_unidade = cd_unidade)
+       AND (nm_referencia IS NULL OR g.nm_referencia LIKE CONCAT('%', nm_referencia, '%'))
+       AND (fl_status IS NULL OR g.fl_status = fl_status);
+
+    SELECT t.* FROM tmp_ghe t ORDER BY t.nm_referencia, t.cd_ghe;
+    CREATE OR REPLACE TEMPORARY TABLE tmp_ghe_funcionario AS
+    SELECT f.cd_funcionario, f.nm_funcionario, f.nr_matricula, f.cd_unidade, f.cd_setor, f.cd_funcao, f.fl_status,
+           gf.cd_ghe, gf.dt_inicio_exposicao
+      FROM ghe_funcionario gf
+      JOIN tmp_ghe t ON t.cd_ghe = gf.cd_ghe
+      JOIN funcionario f ON f.cd_funcionario = gf.cd_funcionario;
+    SELECT x.* FROM tmp_ghe_funcionario x ORDER BY x.nm_funcionario;
+    SELECT s.cd_setor, s.cd_empresa, s.nm_setor, s.ds_setor, s.fl_status, s.nr_metro_quadrado, s.nr_altura_pe_direito
+      FROM setor s WHERE s.cd_setor IN (SELECT x.cd_setor FROM tmp_ghe_funcionario x);
+    SELECT fn.cd_funcao, fn.cd_empresa, fn.nm_funcao, fn.ds_funcao, fn.cd_cbo, fn.fl_status
+      FROM funcao fn WHERE fn.cd_funcao IN (SELECT x.cd_funcao FROM tmp_ghe_funcionario x);
+    SELECT 1 AS cd_status_funcionario, 'A' AS fl_status, 'Ativo' AS ds_status_funcionario
+    UNION ALL SELECT 2, 'I', 'Inativo';
+    SELECT x.cd_ghe, fn.cd_funcao, fn.nm_funcao, fn.ds_funcao, fn.cd_cbo, s.cd_setor, s.nm_setor, s.ds_setor,
+           COUNT(*) AS nr_funcionario, s.nr_metro_quadrado, s.nr_altura_pe_direito
+      FROM tmp_ghe_funcionario x
+      LEFT JOIN funcao fn ON fn.cd_funcao = x.cd_funcao
+      LEFT JOIN setor s ON s.cd_setor = x.cd_setor
+     GROUP BY x.cd_ghe, fn.cd_funcao, fn.nm_funcao, fn.ds_funcao, fn.cd_cbo, s.cd_setor, s.nm_setor, s.ds_setor,
+              s.nr_metro_quadrado, s.nr_altura_pe_direito
+     ORDER BY x.cd_ghe, s.nm_setor, fn.nm_funcao;
+    DROP TEMPORARY TABLE tmp_ghe_funcionario;
+    DROP TEMPORARY TABLE tmp_ghe;
+END //
+
+-- Ghe.Save: "I" adds a GHE, "U" changes the fields it is sent; SaveFuncionarioGhe: "F" puts
+-- cd_funcionario in the GHE cd_ghe from dt_inicio_exposicao (out of any other GHE).
+CREATE OR REPLACE PROCEDURE s100m1(
+    IN funcao VARCHAR(10), IN cd_ghe INT, IN cd_empresa INT, IN cd_unidade INT, IN cd_funcionario INT,
+    IN fl_status VARCHAR(1), IN cd_interno_ghe VARCHAR(30), IN nm_referencia VARCHAR(150), IN ds_atividade VARCHAR(1000),
+    IN nr_altura_pe_direito DECIMAL(8,2), IN nr_metro_quadrado DECIMAL(12,2), IN cd_tipo_edificacao INT,
+    IN cd_tipo_fechamento INT, IN cd_tipo_piso INT, IN cd_tipo_iluminacao INT, IN cd_tipo_ventilacao INT,
+    IN cd_tipo_cobertura INT, IN dt_inicio_exposicao DATETIME, IN cd_user_manu INT, IN ts_user_manu VARCHAR(30),
+    OUT return_code INT, OUT return_msgm VARCHAR(255), OUT return_id INT)
+BEGIN
+    SET return_id = COALESCE(cd_ghe, 0);
+    IF funcao = 'I' THEN
+        INSERT INTO ghe (cd_empresa, cd_unidade, cd_interno_ghe, nm_referencia, ds_atividade, fl_status, nr_altura_pe_direito,
+                         nr_metro_quadrado, cd_tipo_edificacao, cd_tipo_fechamento, cd_tipo_piso, cd_tipo_iluminacao,
+                         cd_tipo_ventilacao, cd_tipo_cobertura, cd_user_cadm, ts_user_cadm, cd_user_manu, ts_user_manu)
+        VALUES (cd_empresa, cd_unidade, cd_interno_ghe, nm_referencia, ds_atividade, COALESCE(fl_status, 'A'), nr_altura_pe_direito,
+                nr_metro_quadrado, cd_tipo_edificacao, cd_tipo_fechamento, cd_tipo_piso, cd_tipo_iluminacao,
+                cd_tipo_ventilacao, cd_tipo_cobertura, cd_user_manu, ts_user_manu, cd_user_manu, ts_user_manu);
+        SET return_id = LAST_INSERT_ID(), return_code = 0, return_msgm = 'GHE incluído.';
+    ELSEIF funcao IN ('U', 'F') AND NOT EXISTS (SELECT 1 FROM ghe g WHERE g.cd_ghe = cd_ghe) THEN
+        SET return_code = 404, return_msgm = 'Registro não encontrado.';
+    ELSEIF funcao = 'U' THEN
+        UPDATE ghe g
+           SET g.cd_empresa = COALESCE(cd_empresa, g.cd_empresa),
+               g.cd_unidade = COALESCE(cd_unidade, g.cd_unidade),
+               g.cd_interno_ghe = COALESCE(cd_interno_ghe, g.cd_interno_ghe),
+               g.nm_referencia = COALESCE(nm_referencia, g.nm_referencia),
+               g.ds_atividade = COALESCE(ds_atividade, g.ds_atividade),
+               g.fl_status = COALESCE(fl_status, g.fl_status),
+               g.nr_altura_pe_direito = COALESCE(nr_altura_pe_direito, g.nr_altura_pe_direito),
+               g.nr_metro_quadrado = COALESCE(nr_metro_quadrado, g.nr_metro_quadrado),
+               g.cd_tipo_edificacao = COALESCE(cd_tipo_edificacao, g.cd_tipo_edificacao),
+               g.cd_tipo_fechamento = COALESCE(cd_tipo_fechamento, g.cd_tipo_fechamento),
+               g.cd_tipo_piso = COALESCE(cd_tipo_piso, g.cd_tipo_piso),
+               g.cd_tipo_iluminacao = COALESCE(cd_tipo_iluminacao, g.cd_tipo_iluminacao),
+               g.cd_tipo_ventilacao = COALESCE(cd_tipo_ventilacao, g.cd_tipo_ventilacao),
+               g.cd_tipo_cobertura = COALESCE(cd_tipo_cobertura, g.cd_tipo_cobertura),
+               g.cd_user_manu = cd_user_manu, g.ts_user_manu = ts_user_manu
+         WHERE g.cd_ghe = cd_ghe;
+        SET return_code = 0, return_msgm = 'GHE alterado.';
+    ELSEIF funcao = 'F' THEN
+        REPLACE INTO ghe_funcionario (cd_funcionario, cd_ghe, dt_inicio_exposicao, cd_user_manu, ts_user_manu)
+        VALUES (cd_funcionario, cd_ghe, dt_inicio_exposicao, cd_user_manu, ts_user_manu);
+        SET return_code = 0, return_msgm = 'Funcionário incluído no GHE.';
+    ELSE
+        SET return_code = 400, return_msgm = 'Função inválida.';
+    END IF;
+END //
+
 DELIMITER ;

@@ -155,5 +155,102 @@ namespace GarvoLin.Tests
             Assert.Equal(404, new Funcao { funcao = "U", cd_funcao = 9999, nm_funcao = "x" }.Save().return_code);
             Assert.Equal(0, new Funcao().SelectNumFuncionarios(9999, unidade));
         }
+
+        /// <summary>A company with a unit, a sector and a function, and employees of them (ids given).</summary>
+        private (int empresa, int unidade, int setor, int funcao) Estrutura(params int[] funcionarios)
+        {
+            int empresa = NovaEmpresa();
+            int unidade = new Unidade { funcao = "I", cd_empresa = empresa, nm_fantasia = marca + " Unidade" }.Save().return_id;
+            int setor = new Setor { funcao = "I", cd_empresa = empresa, nm_setor = marca + " Setor", nr_metro_quadrado = 80m }.Save().return_id;
+            int funcao = new Funcao { funcao = "I", cd_empresa = empresa, nm_funcao = marca + " Função", cd_cbo = "414105" }.Save().return_id;
+            foreach (var id in funcionarios)
+                Apoio.Executar("REPLACE INTO funcionario (cd_funcionario, cd_empresa, cd_unidade, cd_setor, cd_funcao, nm_funcionario, nr_matricula, fl_status) VALUES (@id, @empresa, @unidade, @setor, @funcao, @nome, @id, 'A')",
+                    new { id, empresa, unidade, setor, funcao, nome = "Empregado " + id });
+            return (empresa, unidade, setor, funcao);
+        }
+
+        [Fact]
+        public void Lotacao_salva_periodos_lista_altera_e_le_pela_chave()
+        {
+            var e = Estrutura(9003);
+            var a = new Lotacao { funcao = "I", cd_empresa = e.empresa, cd_unidade = e.unidade, cd_setor = e.setor, cd_funcao = e.funcao, dt_inicio = new DateTime(2025, 1, 1), cd_gfip = "01", cd_user_manu = 1, ts_user_manu = Agora }.Save();
+            Ok(a);
+            var b = new Lotacao { funcao = "I", cd_lotacao = a.return_id, cd_empresa = e.empresa, cd_unidade = e.unidade, cd_setor = e.setor, cd_funcao = e.funcao, dt_inicio = new DateTime(2026, 1, 1), ds_funcao_ppp = "Almoxarife" }.Save();
+            Ok(b);
+
+            var lista = new Lotacao { cd_funcionario = 9003 }.Select().Where(l => l.cd_lotacao == a.return_id).ToList();
+            Assert.Equal(new[] { a.return_id, b.return_id }, lista.Select(l => l.cd_lotacao_historico));
+            Assert.Equal(2, new Lotacao { cd_lotacao = a.return_id }.Select().Count);
+            Assert.Equal(new object[] { marca + " Ltda", marca + " Unidade", marca + " Setor", marca + " Função", "Operador do Almoxarifado" }, new object[] { lista[0].nm_empresa, lista[0].nm_unidade, lista[0].nm_setor, lista[0].nm_funcao, lista[0].nm_user_cadm });
+
+            Assert.Equal(0, new Lotacao { funcao = "U", cd_lotacao_historico = a.return_id, dt_fim = new DateTime(2025, 12, 31) }.Save().return_code);
+            var lido = new Lotacao { cd_lotacao_historico = a.return_id }.SelectKey();
+            Assert.Equal(new object[] { new DateTime(2025, 1, 1), new DateTime(2025, 12, 31), "01", a.return_id }, new object[] { lido.dt_inicio, lido.dt_fim, lido.cd_gfip, lido.cd_lotacao });
+            Assert.Equal(b.return_id, new Lotacao { cd_lotacao = a.return_id }.SelectKey().cd_lotacao_historico);
+
+            Apoio.Executar("DELETE FROM lotacao WHERE cd_lotacao_historico = 9999 OR cd_lotacao = 9999");
+            Assert.Equal(404, new Lotacao { funcao = "U", cd_lotacao_historico = 9999, cd_gfip = "02" }.Save().return_code);
+            Assert.Null(new Lotacao { cd_lotacao = 9999 }.SelectKey());
+        }
+
+        [Fact]
+        public void MedicoCoordenador_salva_lista_altera_e_le_pela_chave()
+        {
+            var e = Estrutura(9004);
+            var a = new MedicoCoordenador { nm_medico_coordenador = marca + " Ana", nr_crm = "1001", cd_estado_medico = 35, nr_mtb = "55", cd_assinatura = 2 }.Save();
+            var b = new MedicoCoordenador { nm_medico_coordenador = marca + " Bia", nr_crm = "1002", cd_estado_medico = 33, cd_assinatura = 2, cd_empresa = e.empresa }.Save();
+            Ok(a); Ok(b);
+
+            var lista = new MedicoCoordenador { nm_medico_coordenador = marca, cd_assinatura = 2 }.Select();
+            Assert.Equal(new[] { a.return_id, b.return_id }, lista.Select(m => m.cd_medico_coordenador));
+            Assert.Equal(new[] { "SP", "RJ" }, lista.Select(m => m.uf_crm));
+            Assert.Equal(b.return_id, new MedicoCoordenador { nm_medico_coordenador = marca, uf_crm = "RJ" }.Select().Single().cd_medico_coordenador);
+
+            Assert.Equal(0, new MedicoCoordenador { funcao = "U", cd_medico_coordenador = b.return_id, ds_telefone = "2122223333", fl_status = "I" }.Save().return_code);
+            var lido = new MedicoCoordenador { cd_medico_coordenador = b.return_id }.SelectKey();
+            Assert.Equal(new object[] { marca + " Bia", "1002", "2122223333", "I", e.empresa }, new object[] { lido.nm_medico_coordenador, lido.nr_crm, lido.ds_telefone, lido.fl_status, lido.cd_empresa });
+            Assert.Equal(b.return_id, new MedicoCoordenador { cd_empresa = e.empresa }.SelectKey().cd_medico_coordenador);
+
+            // The company names physician a (Empresa.Save with its id), so a is the physician of the company's employees.
+            Assert.Equal(0, new Empresa { funcao = "U", cd_empresa = e.empresa, MedicoCoordenador = new MedicoCoordenador { cd_medico_coordenador = a.return_id, nr_crm = "1001" } }.Save().return_code);
+            Assert.Equal(a.return_id, new MedicoCoordenador { cd_funcionario = 9004 }.Select().Single().cd_medico_coordenador);
+
+            Apoio.Executar("DELETE FROM medico_coordenador WHERE cd_medico_coordenador = 9999");
+            Assert.Equal(404, new MedicoCoordenador { funcao = "U", cd_medico_coordenador = 9999, nr_crm = "1" }.Save().return_code);
+            Assert.Null(new MedicoCoordenador { cd_medico_coordenador = 9999 }.SelectKey());
+        }
+
+        [Fact]
+        public void Ghe_salva_inclui_funcionarios_lista_altera_e_le_completo()
+        {
+            var e = Estrutura(9005, 9006);
+            var a = new Ghe { funcao = "I", cd_empresa = e.empresa, cd_unidade = e.unidade, nm_referencia = marca + " A", ds_atividade = "Armazenagem", cd_user_manu = 1, ts_user_manu = Agora }.Save();
+            var b = new Ghe { funcao = "I", cd_empresa = e.empresa, cd_unidade = e.unidade, nm_referencia = marca + " B", cd_interno_ghe = "G2" }.Save();
+            Assert.Equal(0, a.return_code); Assert.Equal(0, b.return_code);
+            foreach (var f in new[] { 9005, 9006 })
+                Assert.Equal(0, new Ghe { funcao = "F", cd_ghe = a.return_id, cd_funcionario = f, dt_inicio_exposicao = new DateTime(2026, 1, 5) }.SaveFuncionarioGhe().return_code);
+
+            var lista = new Ghe { cd_unidade = e.unidade, nm_referencia = marca, cd_assinatura = 2 }.Select();
+            Assert.Equal(new[] { a.return_id, b.return_id }, lista.Select(g => g.cd_ghe));
+            Assert.Equal(new object[] { 2, marca + " Unidade", "Operador do Almoxarifado" }, new object[] { lista[0].nr_funcionario, lista[0].nm_unidade, lista[0].nm_user_cadm });
+
+            Assert.Equal(0, new Ghe { funcao = "U", cd_ghe = b.return_id, ds_atividade = "Solda", fl_status = "I" }.Save().return_code);
+            var lido = new Ghe { cd_ghe = b.return_id }.SelectKey();
+            Assert.Equal(new object[] { marca + " B", "G2", "Solda", "I" }, new object[] { lido.nm_referencia, lido.cd_interno_ghe, lido.ds_atividade, lido.fl_status });
+
+            var doFuncionario = new Ghe { cd_funcionario = 9005 }.BuscaGhePorFuncionario();
+            Assert.Equal(new object[] { a.return_id, new DateTime(2026, 1, 5) }, new object[] { doFuncionario.cd_ghe, doFuncionario.dt_inicio_exposicao });
+
+            var completo = new Ghe { cd_ghe = a.return_id }.SelectCompleto().Single();
+            Assert.Equal(new[] { 9005, 9006 }, completo.Funcionarios.Select(f => f.cd_funcionario).OrderBy(x => x));
+            Assert.All(completo.Funcionarios, f => Assert.Equal(new object[] { marca + " Setor", marca + " Função", "Ativo" }, new object[] { f.Setor.nm_setor, f.Funcao.nm_funcao, f.Status.ds_status_funcionario }));
+            var gheFuncao = completo.GheFuncoes.Single();
+            Assert.Equal(new object[] { e.funcao, e.setor, 2, 80m }, new object[] { gheFuncao.cd_funcao, gheFuncao.cd_setor, gheFuncao.nr_funcionario, gheFuncao.nr_metro_quadrado });
+            Assert.Equal(2, new Ghe { cd_unidade = e.unidade, nm_referencia = marca }.SelectCompletoPerigosRiscos().Count);
+
+            Apoio.Executar("DELETE FROM ghe WHERE cd_ghe = 9999");
+            Assert.Equal(404, new Ghe { funcao = "U", cd_ghe = 9999, ds_atividade = "x" }.Save().return_code);
+            Assert.Null(new Ghe { cd_ghe = 9999 }.SelectKey());
+        }
     }
 }
