@@ -4,8 +4,9 @@
 -- MedicoCoordenador, Ghe; procedures s001 to s008 and s100). A company belongs to a group
 -- (cd_grupo), a unit to a company (cd_empresa), sectors and functions to a company, a workplace
 -- (lotacao) joins group, company, unit, sector and function, and a GHE belongs to a company and
--- unit with its employees in ghe_funcionario. Loaded by start.sh after garvolin.sql; it can be
--- loaded again.
+-- unit with its employees in ghe_funcionario. An employee's company, unit, sector and function
+-- are the funcionario columns of the employees' area (30_funcionarios.sql). Loaded by start.sh
+-- after garvolin.sql; it can be loaded again.
 
 CREATE TABLE IF NOT EXISTS grupo (
     cd_grupo INT AUTO_INCREMENT PRIMARY KEY,
@@ -271,8 +272,8 @@ BEGIN
 END //
 
 -- Empresa: "S" lists the companies by filter (paged when PageSize is sent), "K" gives the
--- company of cd_empresa and/or nr_cnpj, "C" lists them for a combo; each row carries its group
--- and its coordinating physician.
+-- company of cd_empresa and/or nr_cnpj, "C" lists them for a combo (cd_usuario and tp_filtro are
+-- taken and not used); each row carries its group and its coordinating physician.
 CREATE OR REPLACE PROCEDURE s002w1(
     IN funcao VARCHAR(10), IN tp_filtro INT, IN cd_grupo INT, IN cd_empresa INT, IN cd_cidade INT,
     IN fl_status VARCHAR(1), IN nr_cnpj VARCHAR(20), IN nm_fantasia VARCHAR(150),
@@ -838,7 +839,7 @@ BEGIN
      ORDER BY g.nm_referencia, g.cd_ghe;
 END //
 
--- Ghe.SelectCompleto ("SC"): the GHE by filter, then their employees, the sectors and functions
+-- Ghe.SelectCompleto and SelectCompletoPerigosRiscos ("SC"): the GHE by filter, then their employees, the sectors and functions
 -- of those employees, the employee statuses, and per GHE each sector and function with its
 -- number of employees and the sector's building details.
 CREATE OR REPLACE PROCEDURE s100w2(
