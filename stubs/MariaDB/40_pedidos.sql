@@ -158,17 +158,26 @@ CREATE TABLE IF NOT EXISTS ordem_servico_item_historico (
 DELIMITER //
 
 -- Used by the readers below (no caller of its own): the guides with their order's subscription
--- and status and their employee's data, in the temporary table tmp_guia.
+-- and status, their employee's data and workplace (companies and employees areas) and their
+-- provider unit (providers area), in the temporary table tmp_guia.
 CREATE OR REPLACE PROCEDURE s030_tmp_guia()
 BEGIN
     CREATE OR REPLACE TEMPORARY TABLE tmp_guia AS
     SELECT g.cd_guia, g.guid_guia, g.cd_pedido, p.guid_pedido, p.cd_assinatura, p.fl_status AS fl_status_pedido,
-           p.fl_pedido_interno, g.cd_funcionario, f.nm_funcionario, f.cd_unidade, u.nm_unidade,
-           g.cd_ambulatorio, g.cd_prestador_unidade, g.fl_status, g.dt_agendamento
+           p.fl_pedido_interno, g.cd_funcionario, f.nm_funcionario, f.nr_cpf AS nr_cpf_funcionario,
+           f.cd_grupo, gr.nm_grupo, f.cd_empresa, e.nm_razao_social AS nm_empresa, e.nr_cnpj,
+           f.cd_unidade, u.nm_unidade, u.cd_interno_unidade, f.cd_setor, s.nm_setor, s.cd_interno_setor,
+           f.cd_funcao, fn.nm_funcao, fn.cd_interno_funcao, g.cd_ambulatorio, g.cd_prestador_unidade,
+           pu.cd_prestador, pu.nm_referencia, g.fl_status, g.dt_agendamento
       FROM pedido_guia g
       JOIN pedido p ON p.cd_pedido = g.cd_pedido
       LEFT JOIN funcionario f ON f.cd_funcionario = g.cd_funcionario
-      LEFT JOIN unidade u ON u.cd_unidade = f.cd_unidade;
+      LEFT JOIN grupo gr ON gr.cd_grupo = f.cd_grupo
+      LEFT JOIN empresa e ON e.cd_empresa = f.cd_empresa
+      LEFT JOIN unidade u ON u.cd_unidade = f.cd_unidade
+      LEFT JOIN setor s ON s.cd_setor = f.cd_setor
+      LEFT JOIN funcao fn ON fn.cd_funcao = f.cd_funcao
+      LEFT JOIN prestador_unidade pu ON pu.cd_unidade = g.cd_prestador_unidade;
 END //
 
 -- PedidoGuia.Save: "I" adds an order with one guide per row of tabela_pedido_guia (its
@@ -356,18 +365,32 @@ CREATE OR REPLACE PROCEDURE s030w1(
 BEGIN
     CALL s030_tmp_guia();
     SELECT p.cd_pedido, p.guid_pedido, p.cd_assinatura, p.fl_status, p.fl_status_transacao, p.valor_total,
-           t.cd_guia, t.guid_guia, t.cd_funcionario, t.nm_funcionario, t.cd_unidade, t.nm_unidade, t.cd_ambulatorio,
-           t.dt_agendamento, e.cd_pedido_guia_exame, e.cd_exame, e.fl_resultado, e.fl_status_exame,
+           t.cd_guia, t.guid_guia, t.cd_funcionario, t.nm_funcionario, t.nr_cpf_funcionario, t.cd_grupo, t.nm_grupo,
+           t.cd_empresa, t.nm_empresa, t.nr_cnpj, t.cd_unidade, t.nm_unidade, t.cd_interno_unidade, t.cd_setor,
+           t.cd_interno_setor, t.cd_funcao, t.cd_interno_funcao, t.cd_ambulatorio, t.cd_prestador, t.nm_referencia,
+           t.dt_agendamento, e.cd_pedido_guia_exame, e.cd_exame, x.ds_exame, x.ds_apelido AS ds_exame_apelido,
+           e.fl_resultado, e.fl_status_exame,
            e.fl_status_exame_faturamento, e.valor AS valor_exame, e.dt_realizacao, e.cd_registro_biometrico,
            e.ts_registro_biometrico
       FROM tmp_guia t
       JOIN pedido p ON p.cd_pedido = t.cd_pedido
       JOIN pedido_guia_exame e ON e.cd_guia = t.cd_guia
+      LEFT JOIN prestador_exame x ON x.cd_exame = e.cd_exame
      WHERE (cd_funcionario IS NULL OR t.cd_funcionario = cd_funcionario)
        AND (cd_exame IS NULL OR e.cd_exame = cd_exame)
        AND (nm_funcionario IS NULL OR t.nm_funcionario LIKE CONCAT('%', nm_funcionario, '%'))
        AND (cd_guia IS NULL OR t.cd_guia = cd_guia)
+       AND (nr_cpf IS NULL OR t.nr_cpf_funcionario = nr_cpf)
+       AND (cd_grupo IS NULL OR t.cd_grupo = cd_grupo)
+       AND (nm_grupo IS NULL OR t.nm_grupo LIKE CONCAT('%', nm_grupo, '%'))
+       AND (cd_empresa IS NULL OR t.cd_empresa = cd_empresa)
+       AND (nr_cnpj IS NULL OR t.nr_cnpj = nr_cnpj)
        AND (cd_unidade IS NULL OR t.cd_unidade = cd_unidade)
+       AND (cd_interno_unidade IS NULL OR t.cd_interno_unidade = cd_interno_unidade)
+       AND (cd_setor IS NULL OR t.cd_setor = cd_setor)
+       AND (cd_interno_setor IS NULL OR t.cd_interno_setor = cd_interno_setor)
+       AND (cd_funcao IS NULL OR t.cd_funcao = cd_funcao)
+       AND (cd_interno_funcao IS NULL OR t.cd_interno_funcao = cd_interno_funcao)
        AND (cd_ambulatorio IS NULL OR t.cd_ambulatorio = cd_ambulatorio)
        AND (cd_assinatura IS NULL OR p.cd_assinatura = cd_assinatura)
        AND (fl_status IS NULL OR p.fl_status = fl_status)
@@ -400,22 +423,39 @@ BEGIN
         SELECT p.*, u.nm_usuario AS nm_user_cadm FROM pedido p LEFT JOIN usuario u ON u.cd_usuario = p.cd_user_cadm
          WHERE p.cd_pedido = v_pedido;
         SELECT t.* FROM tmp_guia t WHERE t.cd_pedido = v_pedido ORDER BY t.cd_guia;
-        SELECT o.* FROM ordem_servico o WHERE o.cd_pedido = v_pedido ORDER BY o.cd_os;
-        SELECT e.*, t.cd_pedido, t.guid_guia, t.cd_funcionario, t.nm_funcionario, t.dt_agendamento, t.cd_ambulatorio,
-               t.cd_prestador_unidade AS cd_unidade_prestador
+        SELECT o.*, pu.cd_prestador FROM ordem_servico o
+          LEFT JOIN prestador_unidade pu ON pu.cd_unidade = o.cd_unidade_prestador
+         WHERE o.cd_pedido = v_pedido ORDER BY o.cd_os;
+        SELECT e.*, x.ds_exame, t.cd_pedido, t.guid_guia, t.cd_funcionario, t.nm_funcionario, t.dt_agendamento,
+               t.cd_ambulatorio, t.cd_prestador_unidade AS cd_unidade_prestador, t.cd_prestador
           FROM pedido_guia_exame e JOIN tmp_guia t ON t.cd_guia = e.cd_guia
+          LEFT JOIN prestador_exame x ON x.cd_exame = e.cd_exame
          WHERE t.cd_pedido = v_pedido ORDER BY e.cd_pedido_guia_exame;
-        SELECT i.*, o.cd_pedido, o.guid_os, o.cd_unidade_prestador AS cd_prestador_unidade
+        SELECT i.*, o.cd_pedido, o.guid_os, o.cd_unidade_prestador AS cd_prestador_unidade, ps.nm_produto_servico
           FROM ordem_servico_item i JOIN ordem_servico o ON o.cd_os = i.cd_os
+          LEFT JOIN produto_servico ps ON ps.cd_produto_servico = i.cd_produto_servico
          WHERE o.cd_pedido = v_pedido ORDER BY i.cd_pedido_os_servico;
-        SELECT CAST(NULL AS INT) AS cd_unidade, CAST(NULL AS INT) AS cd_prestador LIMIT 0;
-        SELECT CAST(NULL AS INT) AS cd_ambulatorio LIMIT 0;
+        SELECT pu.* FROM prestador_unidade pu
+         WHERE pu.cd_unidade IN (SELECT t.cd_prestador_unidade FROM tmp_guia t WHERE t.cd_pedido = v_pedido)
+            OR pu.cd_unidade IN (SELECT o.cd_unidade_prestador FROM ordem_servico o WHERE o.cd_pedido = v_pedido);
+        SELECT a.* FROM ambulatorio a
+         WHERE a.cd_ambulatorio IN (SELECT t.cd_ambulatorio FROM tmp_guia t WHERE t.cd_pedido = v_pedido);
     ELSE
         SELECT DISTINCT p.* FROM pedido p
           LEFT JOIN tmp_guia t ON t.cd_pedido = p.cd_pedido
          WHERE (cd_funcionario IS NULL OR t.cd_funcionario = cd_funcionario)
            AND (nm_funcionario IS NULL OR t.nm_funcionario LIKE CONCAT('%', nm_funcionario, '%'))
+           AND (nr_cpf IS NULL OR t.nr_cpf_funcionario = nr_cpf)
+           AND (cd_grupo IS NULL OR t.cd_grupo = cd_grupo)
+           AND (nm_grupo IS NULL OR t.nm_grupo LIKE CONCAT('%', nm_grupo, '%'))
+           AND (cd_empresa IS NULL OR t.cd_empresa = cd_empresa)
+           AND (nr_cnpj IS NULL OR t.nr_cnpj = nr_cnpj)
            AND (cd_unidade IS NULL OR t.cd_unidade = cd_unidade)
+           AND (cd_interno_unidade IS NULL OR t.cd_interno_unidade = cd_interno_unidade)
+           AND (cd_setor IS NULL OR t.cd_setor = cd_setor)
+           AND (cd_interno_setor IS NULL OR t.cd_interno_setor = cd_interno_setor)
+           AND (cd_funcao IS NULL OR t.cd_funcao = cd_funcao)
+           AND (cd_interno_funcao IS NULL OR t.cd_interno_funcao = cd_interno_funcao)
            AND (cd_ambulatorio IS NULL OR t.cd_ambulatorio = cd_ambulatorio)
            AND (cd_assinatura IS NULL OR p.cd_assinatura = cd_assinatura)
            AND (fl_status IS NULL OR p.fl_status = fl_status)
@@ -437,11 +477,12 @@ BEGIN
     DECLARE v_limite INT DEFAULT COALESCE(PageSize, 2147483647);
     DECLARE v_inicio INT DEFAULT (COALESCE(PageNumber, 1) - 1) * COALESCE(PageSize, 0);
     IF funcao = 'SE' THEN
-        SELECT e.*, g.cd_pedido, g.guid_guia, g.cd_funcionario, f.nm_funcionario, g.dt_agendamento, g.cd_ambulatorio,
-               g.cd_prestador_unidade AS cd_unidade_prestador
+        SELECT e.*, x.ds_exame, g.cd_pedido, g.guid_guia, g.cd_funcionario, f.nm_funcionario, g.dt_agendamento,
+               g.cd_ambulatorio, g.cd_prestador_unidade AS cd_unidade_prestador
           FROM pedido_guia_exame e
           JOIN pedido_guia g ON g.cd_guia = e.cd_guia
           LEFT JOIN funcionario f ON f.cd_funcionario = g.cd_funcionario
+          LEFT JOIN prestador_exame x ON x.cd_exame = e.cd_exame
          WHERE (cd_guia IS NULL OR e.cd_guia = cd_guia)
            AND (fl_status_exame IS NULL OR e.fl_status_exame = fl_status_exame)
          ORDER BY e.cd_pedido_guia_exame
@@ -449,18 +490,21 @@ BEGIN
     ELSEIF funcao = 'KE' THEN
         SELECT p.cd_pedido, p.guid_pedido, p.cd_assinatura, p.fl_status, p.fl_status_transacao, p.valor_total,
                g.cd_guia, g.guid_guia, g.cd_funcionario, f.nm_funcionario, g.cd_ambulatorio, g.dt_agendamento,
-               e.cd_pedido_guia_exame, e.cd_exame, e.fl_resultado, e.fl_status_exame, e.fl_status_exame_faturamento,
-               e.valor AS valor_exame, e.dt_realizacao, e.cd_registro_biometrico, e.ts_registro_biometrico
+               e.cd_pedido_guia_exame, e.cd_exame, x.ds_exame, e.fl_resultado, e.fl_status_exame,
+               e.fl_status_exame_faturamento, e.valor AS valor_exame, e.dt_realizacao, e.cd_registro_biometrico,
+               e.ts_registro_biometrico
           FROM pedido_guia_exame e
           JOIN pedido_guia g ON g.cd_guia = e.cd_guia
           JOIN pedido p ON p.cd_pedido = g.cd_pedido
           LEFT JOIN funcionario f ON f.cd_funcionario = g.cd_funcionario
+          LEFT JOIN prestador_exame x ON x.cd_exame = e.cd_exame
          WHERE e.cd_pedido_guia_exame = cd_pedido_guia_exame;
     ELSE
         CALL s030_tmp_guia();
         SELECT t.cd_guia, t.guid_guia, t.cd_pedido, t.guid_pedido, t.cd_assinatura AS cd_assinatura_pedido,
-               t.fl_pedido_interno, t.cd_funcionario, t.nm_funcionario, t.cd_unidade AS cd_unidade_funcionario,
-               t.cd_ambulatorio, t.cd_prestador_unidade, t.fl_status, t.dt_agendamento, g.cd_profissional_emitente,
+               t.fl_pedido_interno, t.cd_funcionario, t.nm_funcionario, t.nr_cpf_funcionario, t.cd_grupo, t.cd_empresa,
+               t.nm_empresa, t.cd_unidade AS cd_unidade_funcionario, t.nm_setor, t.nm_funcao, t.cd_ambulatorio,
+               t.cd_prestador, t.cd_prestador_unidade, t.nm_referencia, t.fl_status, t.dt_agendamento, g.cd_profissional_emitente,
                g.dtExame, g.cnpjLab, g.codSeqExame, g.cd_sorteio_toxicologico, g.dtAso, g.resAso, g.fl_apto_altura,
                g.fl_apto_confinado, g.fl_apto_alimentos, g.fl_apto_eletricidade, p.fl_resultado, p.ds_observacao,
                p.fl_nota, p.ds_tipo_doc, p.nr_doc, p.cd_forma_pagamento_pedido, p.valor_total, g.cd_user_manu,
@@ -478,6 +522,9 @@ BEGIN
                        (SELECT e.cd_guia FROM pedido_guia_exame e WHERE e.cd_pedido_guia_exame = cd_pedido_guia_exame)),
                   (cd_guia IS NULL OR t.cd_guia = cd_guia)
                   AND (cd_pedido IS NULL OR t.cd_pedido = cd_pedido)
+                  AND (cd_grupo IS NULL OR t.cd_grupo = cd_grupo)
+                  AND (cd_empresa IS NULL OR t.cd_empresa = cd_empresa)
+                  AND (cd_prestador IS NULL OR t.cd_prestador = cd_prestador)
                   AND (nm_funcionario IS NULL OR t.nm_funcionario LIKE CONCAT('%', nm_funcionario, '%'))
                   AND (cd_ambulatorio IS NULL OR t.cd_ambulatorio = cd_ambulatorio)
                   AND (cd_prestador_unidade IS NULL OR t.cd_prestador_unidade = cd_prestador_unidade)
@@ -522,12 +569,13 @@ BEGIN
     CALL s030_tmp_guia();
     DELETE FROM tmp_guia
      WHERE NOT COALESCE(tmp_guia.dt_agendamento >= NOW() AND tmp_guia.dt_agendamento < NOW() + INTERVAL 30 DAY, FALSE);
-    SELECT t.cd_funcionario, MIN(t.nm_funcionario) AS nm_funcionario, MIN(t.cd_unidade) AS cd_unidade,
-           MIN(t.cd_assinatura) AS cd_assinatura
+    SELECT t.cd_funcionario, MIN(t.nm_funcionario) AS nm_funcionario, MIN(t.nr_cpf_funcionario) AS nr_cpf,
+           MIN(t.cd_unidade) AS cd_unidade, MIN(t.nm_unidade) AS nm_unidade, MIN(t.cd_assinatura) AS cd_assinatura
       FROM tmp_guia t GROUP BY t.cd_funcionario ORDER BY t.cd_funcionario;
     SELECT t.* FROM tmp_guia t ORDER BY t.dt_agendamento, t.cd_guia;
-    SELECT e.*, t.cd_pedido, t.guid_guia, t.cd_funcionario, t.nm_funcionario, t.dt_agendamento
-      FROM pedido_guia_exame e JOIN tmp_guia t ON t.cd_guia = e.cd_guia ORDER BY e.cd_pedido_guia_exame;
+    SELECT e.*, x.ds_exame, t.cd_pedido, t.guid_guia, t.cd_funcionario, t.nm_funcionario, t.dt_agendamento
+      FROM pedido_guia_exame e JOIN tmp_guia t ON t.cd_guia = e.cd_guia
+      LEFT JOIN prestador_exame x ON x.cd_exame = e.cd_exame ORDER BY e.cd_pedido_guia_exame;
     SELECT DISTINCT u.cd_usuario, u.nm_usuario, u.nm_login, u.cd_assinatura, u.fl_status
       FROM usuario u JOIN tmp_guia t ON t.cd_assinatura = u.cd_assinatura ORDER BY u.cd_usuario;
     DROP TEMPORARY TABLE tmp_guia;
@@ -635,8 +683,10 @@ BEGIN
     DECLARE v_limite INT DEFAULT COALESCE(PageSize, 2147483647);
     DECLARE v_inicio INT DEFAULT (COALESCE(PageNumber, 1) - 1) * COALESCE(PageSize, 0);
     CREATE OR REPLACE TEMPORARY TABLE tmp_os AS
-    SELECT o.* FROM ordem_servico o
-     WHERE IF(funcao = 'K',
+    SELECT o.*, pu.cd_prestador FROM ordem_servico o
+      LEFT JOIN prestador_unidade pu ON pu.cd_unidade = o.cd_unidade_prestador
+     WHERE (cd_prestador IS NULL OR pu.cd_prestador = cd_prestador)
+       AND IF(funcao = 'K',
               (cd_os IS NOT NULL OR guid_os IS NOT NULL)
               AND (cd_os IS NULL OR o.cd_os = cd_os) AND (guid_os IS NULL OR o.guid_os = guid_os),
               (cd_pedido IS NULL OR o.cd_pedido = cd_pedido) AND (cd_os IS NULL OR o.cd_os = cd_os)
@@ -645,9 +695,10 @@ BEGIN
      ORDER BY o.cd_os
      LIMIT v_limite OFFSET v_inicio;
     SELECT t.* FROM tmp_os t ORDER BY t.cd_os;
-    SELECT i.*, t.cd_pedido, t.guid_os, t.cd_unidade_prestador AS cd_prestador_unidade
-      FROM ordem_servico_item i JOIN tmp_os t ON t.cd_os = i.cd_os ORDER BY i.cd_pedido_os_servico;
-    SELECT CAST(NULL AS INT) AS cd_unidade, CAST(NULL AS INT) AS cd_prestador LIMIT 0;
+    SELECT i.*, t.cd_pedido, t.guid_os, t.cd_unidade_prestador AS cd_prestador_unidade, ps.nm_produto_servico
+      FROM ordem_servico_item i JOIN tmp_os t ON t.cd_os = i.cd_os
+      LEFT JOIN produto_servico ps ON ps.cd_produto_servico = i.cd_produto_servico ORDER BY i.cd_pedido_os_servico;
+    SELECT pu.* FROM prestador_unidade pu WHERE pu.cd_unidade IN (SELECT t.cd_unidade_prestador FROM tmp_os t);
     DROP TEMPORARY TABLE tmp_os;
 END //
 
@@ -702,7 +753,8 @@ BEGIN
 END //
 
 -- OrdemServicoItem.Select ("S", by filter, paged; dt_inicio/dt_final on the planned date) and
--- SelectKey ("K"): the items with their service order's order and provider unit.
+-- SelectKey ("K"): the items with their service order's order and provider unit, their client
+-- unit (whose responsible's CPF nr_cpf_responsavel filters) and their latest file.
 CREATE OR REPLACE PROCEDURE s038w1(
     IN funcao VARCHAR(10), IN cd_assinatura INT, IN cd_pedido INT, IN cd_os INT, IN cd_pedido_os_servico INT,
     IN cd_prestador_unidade INT, IN cd_produto_servico INT, IN fl_status VARCHAR(2), IN nr_cpf_responsavel VARCHAR(14),
@@ -710,11 +762,14 @@ CREATE OR REPLACE PROCEDURE s038w1(
 BEGIN
     DECLARE v_limite INT DEFAULT COALESCE(PageSize, 2147483647);
     DECLARE v_inicio INT DEFAULT (COALESCE(PageNumber, 1) - 1) * COALESCE(PageSize, 0);
-    SELECT i.*, o.cd_pedido, o.guid_os, o.cd_unidade_prestador AS cd_prestador_unidade, p.cd_assinatura,
-           p.fl_status AS fl_status_pedido, un.nm_unidade, a.cd_arquivo, a.nm_arquivo, a.ds_mimetype, a.nr_tamanho
+    SELECT i.*, o.cd_pedido, o.guid_os, o.cd_unidade_prestador AS cd_prestador_unidade, pu.cd_prestador,
+           pu.nm_referencia AS nm_prestador_unidade, ps.nm_produto_servico, p.cd_assinatura, un.nm_unidade,
+           un.nr_cpf_responsavel, a.cd_arquivo, a.nm_arquivo, a.ds_mimetype, a.nr_tamanho
       FROM ordem_servico_item i
       LEFT JOIN ordem_servico o ON o.cd_os = i.cd_os
       LEFT JOIN pedido p ON p.cd_pedido = o.cd_pedido
+      LEFT JOIN prestador_unidade pu ON pu.cd_unidade = o.cd_unidade_prestador
+      LEFT JOIN produto_servico ps ON ps.cd_produto_servico = i.cd_produto_servico
       LEFT JOIN unidade un ON un.cd_unidade = i.cd_unidade
       LEFT JOIN ordem_servico_item_arquivo a ON a.cd_arquivo =
            (SELECT MAX(x.cd_arquivo) FROM ordem_servico_item_arquivo x WHERE x.cd_pedido_os_servico = i.cd_pedido_os_servico)
@@ -726,7 +781,7 @@ BEGIN
               AND (cd_prestador_unidade IS NULL OR o.cd_unidade_prestador = cd_prestador_unidade)
               AND (cd_produto_servico IS NULL OR i.cd_produto_servico = cd_produto_servico)
               AND (fl_status IS NULL OR i.fl_status = fl_status)
-              AND nr_cpf_responsavel IS NULL
+              AND (nr_cpf_responsavel IS NULL OR un.nr_cpf_responsavel = nr_cpf_responsavel)
               AND (dt_inicio IS NULL OR i.dt_previsao >= dt_inicio)
               AND (dt_final IS NULL OR i.dt_previsao <= dt_final))
      ORDER BY i.cd_pedido_os_servico

@@ -10,7 +10,8 @@ namespace GarvoLin.Tests
     /// Orders, their guides and exams, transactions and service orders through their classes'
     /// methods on the database stand-in. The orders of these tests belong to subscription 11001,
     /// their transactions to account 11001 and their service orders to provider unit 11001; each
-    /// test clears those first. Employees 201 and 202 are Apoio's.
+    /// test clears those first. Employees 201 and 202 are Apoio's; exam 11001, provider unit 11001
+    /// and clinic 11001 are put in here.
     /// </summary>
     public class PedidoTests
     {
@@ -20,6 +21,9 @@ namespace GarvoLin.Tests
         private static void Limpar()
         {
             Apoio.Executar(@"
+REPLACE INTO prestador_exame (cd_exame, ds_exame) VALUES (@m, 'Audiometria 11001');
+REPLACE INTO prestador_unidade (cd_unidade, cd_prestador, nm_referencia) VALUES (@m, @m, 'Clínica 11001');
+REPLACE INTO ambulatorio (cd_ambulatorio, nm_referencia) VALUES (@m, 'Ambulatório 11001');
 DELETE e FROM pedido_guia_exame e JOIN pedido_guia g ON g.cd_guia = e.cd_guia JOIN pedido p ON p.cd_pedido = g.cd_pedido WHERE p.cd_assinatura = @m;
 DELETE g FROM pedido_guia g JOIN pedido p ON p.cd_pedido = g.cd_pedido WHERE p.cd_assinatura = @m;
 DELETE FROM pedido_transacao WHERE cd_conta_corrente = @m;
@@ -118,7 +122,7 @@ DELETE FROM ordem_servico WHERE cd_unidade_prestador = @m;", new { m = Marca });
             Assert.Equal(new object[] { cd_pedido, "Pedido 11001", "P", 180m }, new object[] { pedido.cd_pedido, pedido.ds_observacao, pedido.fl_status_transacao, pedido.valor_total });
 
             var exame = new Pedido { cd_assinatura = Marca, cd_funcionario = 202 }.SelectExames().Single();
-            Assert.Equal(new object[] { 11001, "Bruno Teste" }, new object[] { exame.cd_exame, exame.nm_funcionario });
+            Assert.Equal(new object[] { 11001, "Audiometria 11001", "Bruno Teste" }, new object[] { exame.cd_exame, exame.ds_exame, exame.nm_funcionario });
             Assert.Equal(2, new Pedido { cd_assinatura = Marca, cd_exame = 11001 }.SelecteSocialApi().Count);
 
             var quando = new DateTime(2026, 12, 15, 9, 30, 0);
@@ -126,6 +130,10 @@ DELETE FROM ordem_servico WHERE cd_unidade_prestador = @m;", new { m = Marca });
             Assert.Equal(0, r.return_code);
             var lido = new Pedido { cd_pedido_guia_exame = exame.cd_pedido_guia_exame }.SelectKeyExame();
             Assert.Equal(new object[] { cd_pedido, 201, quando }, new object[] { lido.cd_pedido, lido.cd_registro_biometrico, lido.ts_registro_biometrico });
+
+            r = new PedidoGuia { cd_assinatura = Marca, cd_funcionario = 201, cd_ambulatorio = Marca, cd_prestador_unidade = Marca, cd_user_manu = 1, ts_user_manu = Agora }.SaveToxicologico();
+            var guia = new Pedido { cd_pedido = r.return_id }.SelectKey().Guias.Single();
+            Assert.Equal(new[] { "Clínica 11001", "Ambulatório 11001" }, new[] { guia.UnidadePrestador.nm_referencia, guia.Ambulatorio.nm_referencia });
 
             Assert.Null(new Pedido().SelectKey());
             Assert.Equal(404, new Pedido { funcao = "U", cd_pedido = int.MaxValue, ds_observacao = "x" }.Update().return_code);
@@ -192,7 +200,8 @@ DELETE FROM ordem_servico WHERE cd_unidade_prestador = @m;", new { m = Marca });
             var os = new OrdemServico { cd_os = a }.SelectKey();
             Assert.Equal(new object[] { "F", 5, 300m, "OS 11001 A" }, new object[] { os.fl_status, os.nr_nota_atendimento, os.valor, os.ds_comentario });
             Assert.Equal(new[] { 100m, 200m }, os.Servicos.Select(s => s.valor));
-            Assert.Equal(a, new OrdemServico { guid_os = os.guid_os }.SelectKey().cd_os);
+            Assert.Equal(new object[] { Marca, "Clínica 11001" }, new object[] { os.cd_prestador, os.UnidadePrestador.nm_referencia });
+            Assert.Equal(a, new OrdemServico { guid_os = os.guid_os, cd_prestador = Marca }.SelectKey().cd_os);
 
             Assert.Null(new OrdemServico { cd_os = int.MaxValue }.SelectKey());
             Assert.Equal(404, new OrdemServico { funcao = "U", cd_os = int.MaxValue, fl_status = "F" }.Save().return_code);
