@@ -801,7 +801,7 @@ BEGIN
     ELSEIF funcao = 'ID' THEN
         REPLACE INTO ordem_servico_item_arquivo (cd_arquivo, cd_pedido_os_servico, nm_arquivo, ds_mimetype, nr_tamanho, arquivo, cd_user_manu)
         VALUES (cd_arquivo, cd_pedido_os_servico, nm_arquivo, ds_mimetype, nr_tamanho, arquivo, cd_user_manu);
-        SET return_code = 0, return_msgm = 'Arquivo registrado.', return_id = LAST_INSERT_ID();
+        SET return_code = 0, return_msgm = 'Arquivo registrado.', return_id = COALESCE(cd_arquivo, LAST_INSERT_ID());
     ELSEIF funcao = 'DD' THEN
         DELETE FROM ordem_servico_item_arquivo WHERE ordem_servico_item_arquivo.cd_pedido_os_servico = cd_pedido_os_servico;
         SET v_alterados = ROW_COUNT();
