@@ -3,7 +3,10 @@
 -- (ExameToxicologico, ExameToxicologicoSorteio, SorteioToxicologico), eSocial event lots and
 -- their queries (Lote, LoteEvento, LoteConsulta) and certificates (Certificado,
 -- CertificadoNotaFiscal). Table-valued parameters arrive as JSON text (see ProvedorMariaDB.cs)
--- and are read with JSON_TABLE. Loaded by start.sh after garvolin.sql; it can be loaded again.
+-- and are read with JSON_TABLE. Display names come by LEFT JOIN from the tables of the other
+-- areas (grupo, empresa, unidade, setor, funcao: 20_empresas.sql; funcionario: garvolin.sql and
+-- 30_funcionarios.sql; usuario, assinatura). Loaded by start.sh after garvolin.sql and the files
+-- before it; it can be loaded again.
 
 CREATE TABLE IF NOT EXISTS evento_cronograma (
     cd_evento_cronograma INT AUTO_INCREMENT PRIMARY KEY,
@@ -276,7 +279,7 @@ CREATE OR REPLACE PROCEDURE s140w1(
     IN dt_evento_inicio DATETIME, IN dt_evento_fim DATETIME, IN cd_assinatura INT)
 BEGIN
     CREATE OR REPLACE TEMPORARY TABLE tmp_evento AS
-    SELECT e.cd_evento_cronograma, e.cd_unidade, un.nm_unidade, e.cd_plano_acao, e.nm_referencia, e.dt_evento,
+    SELECT e.cd_evento_cronograma, un.cd_empresa, e.cd_unidade, un.nm_unidade, e.cd_plano_acao, e.nm_referencia, e.dt_evento,
            e.ds_descricao, e.ds_local, e.ds_link, e.fl_mensageria, e.fl_status, e.nm_responsavel, e.fl_signatario_func,
            e.nm_signatario_adicional, e.nr_carga_horaria, e.dt_conclusao_evento, e.dt_validade_treinamento,
            e.ds_conteudo, e.fl_pcmso, e.fl_pgr, e.cd_user_cadm, e.ts_user_cadm, uc.nm_usuario AS nm_user_cadm,
@@ -289,6 +292,8 @@ BEGIN
      WHERE (cd_evento_cronograma IS NULL OR e.cd_evento_cronograma = cd_evento_cronograma)
        AND (funcao = 'K' OR ((cd_plano_acao IS NULL OR e.cd_plano_acao = cd_plano_acao)
        AND (cd_unidade IS NULL OR e.cd_unidade = cd_unidade)
+       AND (cd_empresa IS NULL OR un.cd_empresa = cd_empresa)
+       AND (cd_assinatura IS NULL OR un.cd_assinatura = cd_assinatura)
        AND (nm_referencia IS NULL OR e.nm_referencia LIKE CONCAT('%', nm_referencia, '%'))
        AND (fl_status IS NULL OR e.fl_status = fl_status)
        AND (dt_evento IS NULL OR DATE(e.dt_evento) = DATE(dt_evento))
@@ -296,9 +301,9 @@ BEGIN
        AND (dt_evento_fim IS NULL OR e.dt_evento <= dt_evento_fim)));
 
     IF funcao = 'SD' THEN
-        SELECT t.cd_unidade, CAST(t.dt_evento AS DATE) AS dt_evento, t.fl_status, COUNT(*) AS nr_eventos_data
+        SELECT t.cd_empresa, t.cd_unidade, CAST(t.dt_evento AS DATE) AS dt_evento, t.fl_status, COUNT(*) AS nr_eventos_data
           FROM tmp_evento t
-         GROUP BY t.cd_unidade, CAST(t.dt_evento AS DATE), t.fl_status
+         GROUP BY t.cd_empresa, t.cd_unidade, CAST(t.dt_evento AS DATE), t.fl_status
          ORDER BY 2;
     ELSE
         SELECT * FROM tmp_evento t ORDER BY t.dt_evento, t.cd_evento_cronograma;
@@ -341,15 +346,17 @@ CREATE OR REPLACE PROCEDURE s340w1(
     IN fl_status VARCHAR(1), IN dt_realizacao DATETIME, IN dt_inicio DATETIME, IN dt_fim DATETIME)
 BEGIN
     CREATE OR REPLACE TEMPORARY TABLE tmp_exame AS
-    SELECT x.cd_exame_toxicologico, x.cd_funcionario, f.cd_unidade, x.cd_sorteio_exame_toxicologico, x.dt_realizacao,
+    SELECT x.cd_exame_toxicologico, x.cd_funcionario, un.cd_empresa, f.cd_unidade, x.cd_sorteio_exame_toxicologico, x.dt_realizacao,
            x.fl_status, x.cd_user_cadm, x.ts_user_cadm, uc.nm_usuario AS nm_user_cadm, x.cd_user_manu, x.ts_user_manu,
            um.nm_usuario AS nm_user_manu
       FROM exame_toxicologico x
       LEFT JOIN funcionario f ON f.cd_funcionario = x.cd_funcionario
+      LEFT JOIN unidade un ON un.cd_unidade = f.cd_unidade
       LEFT JOIN usuario uc ON uc.cd_usuario = x.cd_user_cadm
       LEFT JOIN usuario um ON um.cd_usuario = x.cd_user_manu
      WHERE (cd_exame_toxicologico IS NULL OR x.cd_exame_toxicologico = cd_exame_toxicologico)
        AND (funcao = 'K' OR ((cd_unidade IS NULL OR f.cd_unidade = cd_unidade)
+       AND (cd_empresa IS NULL OR un.cd_empresa = cd_empresa)
        AND (fl_status IS NULL OR x.fl_status = fl_status)
        AND (dt_realizacao IS NULL OR DATE(x.dt_realizacao) = DATE(dt_realizacao))
        AND (dt_inicio IS NULL OR x.dt_realizacao >= dt_inicio)
@@ -405,15 +412,17 @@ CREATE OR REPLACE PROCEDURE s344w1(
     IN fl_status VARCHAR(1), IN dt_sorteio DATETIME)
 BEGIN
     CREATE OR REPLACE TEMPORARY TABLE tmp_sorteio AS
-    SELECT s.cd_sorteio_exame_toxicologico, s.cd_unidade, un.nm_unidade, s.dt_sorteio, s.ds_descricao, s.fl_status,
-           s.cd_user_cadm, s.ts_user_cadm, uc.nm_usuario AS nm_user_cadm, s.cd_user_manu, s.ts_user_manu, um.nm_usuario AS nm_user_manu,
+    SELECT s.cd_sorteio_exame_toxicologico, un.cd_empresa, em.nm_razao_social AS nm_empresa, s.cd_unidade, un.nm_unidade,
+           s.dt_sorteio, s.ds_descricao, s.fl_status, s.cd_user_cadm, s.ts_user_cadm, uc.nm_usuario AS nm_user_cadm, s.cd_user_manu, s.ts_user_manu, um.nm_usuario AS nm_user_manu,
            (SELECT COUNT(*) FROM exame_toxicologico x WHERE x.cd_sorteio_exame_toxicologico = s.cd_sorteio_exame_toxicologico) AS nr_funcionario
       FROM exame_toxicologico_sorteio s
       LEFT JOIN unidade un ON un.cd_unidade = s.cd_unidade
+      LEFT JOIN empresa em ON em.cd_empresa = un.cd_empresa
       LEFT JOIN usuario uc ON uc.cd_usuario = s.cd_user_cadm
       LEFT JOIN usuario um ON um.cd_usuario = s.cd_user_manu
      WHERE (cd_sorteio_exame_toxicologico IS NULL OR s.cd_sorteio_exame_toxicologico = cd_sorteio_exame_toxicologico)
        AND (funcao = 'K' OR ((cd_unidade IS NULL OR s.cd_unidade = cd_unidade)
+       AND (cd_empresa IS NULL OR un.cd_empresa = cd_empresa)
        AND (fl_status IS NULL OR s.fl_status = fl_status)
        AND (dt_sorteio IS NULL OR DATE(s.dt_sorteio) = DATE(dt_sorteio))));
 
@@ -501,12 +510,17 @@ CREATE OR REPLACE PROCEDURE s520w1(
 BEGIN
     CREATE OR REPLACE TEMPORARY TABLE tmp_sorteio AS
     SELECT s.cd_sorteio_toxicologico, s.guid_sorteio_toxicologico, s.cd_assinatura, s.cd_tipo_sorteio, s.nm_referencia,
-           s.cd_grupo, s.cd_empresa, s.cd_unidade, un.nm_unidade, s.cd_setor, s.cd_funcao, s.arquivo, s.ds_mimetype,
+           s.cd_grupo, g.nm_grupo, s.cd_empresa, em.nm_razao_social AS nm_empresa, s.cd_unidade, un.nm_unidade,
+           s.cd_setor, se.nm_setor, s.cd_funcao, fu.nm_funcao, s.arquivo, s.ds_mimetype,
            s.dt_sorteio, s.fl_status, s.cd_user_cadm, s.ts_user_cadm, uc.nm_usuario AS nm_user_cadm,
            s.cd_user_manu, s.ts_user_manu, um.nm_usuario AS nm_user_manu,
            (SELECT COUNT(*) FROM sorteio_toxicologico_funcionario x WHERE x.cd_sorteio_toxicologico = s.cd_sorteio_toxicologico) AS nr_funcionarios
       FROM sorteio_toxicologico s
+      LEFT JOIN grupo g ON g.cd_grupo = s.cd_grupo
+      LEFT JOIN empresa em ON em.cd_empresa = s.cd_empresa
       LEFT JOIN unidade un ON un.cd_unidade = s.cd_unidade
+      LEFT JOIN setor se ON se.cd_setor = s.cd_setor
+      LEFT JOIN funcao fu ON fu.cd_funcao = s.cd_funcao
       LEFT JOIN usuario uc ON uc.cd_usuario = s.cd_user_cadm
       LEFT JOIN usuario um ON um.cd_usuario = s.cd_user_manu
      WHERE IF(funcao = 'K',
@@ -525,10 +539,11 @@ BEGIN
 
     SELECT * FROM tmp_sorteio t ORDER BY t.dt_sorteio, t.cd_sorteio_toxicologico;
     SELECT x.cd_sorteio_toxicologico_funcionario, x.cd_sorteio_toxicologico, x.cd_funcionario, f.nm_funcionario,
-           f.nr_matricula, x.cd_lotacao, x.fl_status, x.ds_motivo_exclusao, x.cd_user_manu, x.ts_user_manu
+           f.nr_matricula, f.nr_cpf, x.cd_lotacao, fu.nm_funcao, x.fl_status, x.ds_motivo_exclusao, x.cd_user_manu, x.ts_user_manu
       FROM sorteio_toxicologico_funcionario x
       JOIN tmp_sorteio t ON t.cd_sorteio_toxicologico = x.cd_sorteio_toxicologico
       LEFT JOIN funcionario f ON f.cd_funcionario = x.cd_funcionario
+      LEFT JOIN funcao fu ON fu.cd_funcao = f.cd_funcao
      WHERE funcao <> 'K' OR cd_funcionario IS NULL OR x.cd_funcionario = cd_funcionario
      ORDER BY x.cd_sorteio_toxicologico, f.nm_funcionario;
     DROP TEMPORARY TABLE tmp_sorteio;
@@ -626,12 +641,13 @@ BEGIN
         SELECT s.fl_status, s.ds_status FROM lote_status s ORDER BY s.ds_status;
     ELSE
         CREATE OR REPLACE TEMPORARY TABLE tmp_lote AS
-        SELECT l.cd_lote, l.cd_assinatura, l.cd_empresa, l.empTpInsc, l.empNrInsc, l.transTpInsc, l.transNrInsc,
+        SELECT l.cd_lote, l.cd_assinatura, l.cd_empresa, em.nm_razao_social AS nm_empresa, em.cd_grupo, l.empTpInsc, l.empNrInsc, l.transTpInsc, l.transNrInsc,
                l.cdResposta, l.descResposta, l.nr_eventos, l.dhRecepcao, l.versaoAplicativoRecp, l.versaoAplicativoPro,
                l.protocoloEnvio, l.dt_proxima_consulta, l.fl_status, s.ds_status, l.fl_ambiente, l.dt_geracao_lote,
                l.xml_lote, l.xml_retorno_lote, l.cd_user_cadm, l.ts_user_cadm, uc.nm_usuario AS nm_user_cadm,
                l.cd_user_manu, l.ts_user_manu, um.nm_usuario AS nm_user_manu
           FROM lote l
+          LEFT JOIN empresa em ON em.cd_empresa = l.cd_empresa
           LEFT JOIN lote_status s ON s.fl_status = l.fl_status
           LEFT JOIN usuario uc ON uc.cd_usuario = l.cd_user_cadm
           LEFT JOIN usuario um ON um.cd_usuario = l.cd_user_manu
@@ -651,9 +667,11 @@ BEGIN
         SELECT * FROM tmp_lote t ORDER BY t.cd_lote;
         IF funcao IN ('S', 'K') THEN
             SELECT e.cd_evento, e.id_evento, e.cd_origem, e.cd_evento_origem, e.cd_lote, e.cd_tipo_evento, e.cdResposta,
-                   e.descResposta, e.nrRecibo, e.fl_status, e.xml_evento, t.cd_assinatura, t.cd_empresa, t.dt_geracao_lote,
+                   e.descResposta, e.nrRecibo, e.fl_status, e.xml_evento, t.cd_assinatura, t.cd_grupo, g.nm_grupo,
+                   t.cd_empresa, t.nm_empresa, t.dt_geracao_lote,
                    e.cd_user_cadm, e.ts_user_cadm, e.cd_user_manu, e.ts_user_manu
               FROM lote_evento e JOIN tmp_lote t ON t.cd_lote = e.cd_lote
+              LEFT JOIN grupo g ON g.cd_grupo = t.cd_grupo
              ORDER BY e.cd_lote, e.cd_evento;
         END IF;
         IF funcao = 'K' THEN
@@ -709,10 +727,13 @@ CREATE OR REPLACE PROCEDURE s455w1(
     IN funcao VARCHAR(10), IN cd_evento INT, IN cd_lote INT, IN cd_assinatura INT, IN fl_status VARCHAR(1))
 BEGIN
     SELECT e.cd_evento, e.id_evento, e.cd_origem, e.cd_evento_origem, e.cd_lote, e.cd_tipo_evento, e.cdResposta,
-           e.descResposta, e.nrRecibo, e.fl_status, e.xml_evento, l.cd_assinatura, l.cd_empresa, l.dt_geracao_lote,
+           e.descResposta, e.nrRecibo, e.fl_status, e.xml_evento, l.cd_assinatura, em.cd_grupo, g.nm_grupo, l.cd_empresa,
+           em.nm_razao_social AS nm_empresa, l.dt_geracao_lote,
            e.cd_user_cadm, e.ts_user_cadm, uc.nm_usuario AS nm_user_cadm, e.cd_user_manu, e.ts_user_manu, um.nm_usuario AS nm_user_manu
       FROM lote_evento e
       LEFT JOIN lote l ON l.cd_lote = e.cd_lote
+      LEFT JOIN empresa em ON em.cd_empresa = l.cd_empresa
+      LEFT JOIN grupo g ON g.cd_grupo = em.cd_grupo
       LEFT JOIN usuario uc ON uc.cd_usuario = e.cd_user_cadm
       LEFT JOIN usuario um ON um.cd_usuario = e.cd_user_manu
      WHERE (cd_assinatura IS NULL OR l.cd_assinatura = cd_assinatura)
@@ -911,8 +932,11 @@ BEGIN
         SELECT u.cd_usuario, u.nm_usuario, u.nm_login, u.cd_assinatura, u.fl_status FROM usuario u
          WHERE u.fl_status = 'A' AND u.cd_assinatura IN (SELECT t.cd_assinatura FROM tmp_certificado t);
     ELSE
-        SELECT ce.cd_certificado_empresa, ce.cd_certificado, ce.cd_empresa, ce.cd_assinatura, ce.cd_user_manu, ce.ts_user_manu
+        SELECT ce.cd_certificado_empresa, ce.cd_certificado, ce.cd_empresa, em.nm_fantasia, em.cd_grupo, g.nm_grupo,
+               ce.cd_assinatura, ce.cd_user_manu, ce.ts_user_manu
           FROM certificado_empresa ce JOIN tmp_certificado t ON t.cd_certificado = ce.cd_certificado
+          LEFT JOIN empresa em ON em.cd_empresa = ce.cd_empresa
+          LEFT JOIN grupo g ON g.cd_grupo = em.cd_grupo
          ORDER BY ce.cd_certificado, ce.cd_empresa;
     END IF;
     DROP TEMPORARY TABLE tmp_certificado;

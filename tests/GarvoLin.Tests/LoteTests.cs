@@ -8,8 +8,9 @@ namespace GarvoLin.Tests
 {
     /// <summary>
     /// Event schedules, toxicology exams and draws, eSocial lots and certificates through their
-    /// classes on the database stand-in (60_lotes.sql). Test data: unit 13000, employees 13001 and
-    /// 13002, subscription 13000 with user 13000; each test first clears what these left.
+    /// classes on the database stand-in (60_lotes.sql). Test data: group 13000, companies 13001 and
+    /// 13002, unit 13000 of company 13001, employees 13001 and 13002 (function 13000), subscription
+    /// 13000 with user 13000; each test first clears what the tests left.
     /// </summary>
     public class LoteTests
     {
@@ -18,11 +19,15 @@ namespace GarvoLin.Tests
         public LoteTests()
         {
             Apoio.Executar(@"
-REPLACE INTO unidade (cd_unidade, nm_unidade) VALUES (13000, 'Unidade Lotes');
+REPLACE INTO grupo (cd_grupo, nm_grupo, cd_assinatura) VALUES (13000, 'Grupo Lotes', 13000);
+REPLACE INTO empresa (cd_empresa, cd_grupo, cd_assinatura, nm_razao_social, nm_fantasia) VALUES (13001, 13000, 13000, 'Lotes Ltda', 'Lotes'), (13002, 13000, 13000, 'Lotes Filial Ltda', 'Lotes Filial');
+REPLACE INTO unidade (cd_unidade, nm_unidade, cd_empresa, cd_assinatura) VALUES (13000, 'Unidade Lotes', 13001, 13000);
+REPLACE INTO setor (cd_setor, cd_empresa, nm_setor) VALUES (13000, 13001, 'Pátio');
+REPLACE INTO funcao (cd_funcao, cd_empresa, nm_funcao) VALUES (13000, 13001, 'Motorista');
 REPLACE INTO assinatura (cd_assinatura, fl_status) VALUES (13000, 'A');
 REPLACE INTO usuario (cd_usuario, nm_usuario, nm_login, cd_senha, cd_assinatura, cd_unidade_prestador_principal, fl_status, fl_email_valido, qt_senha_errada)
     VALUES (13000, 'Responsável Lotes', 'lotes@empresa.example', 'x', 13000, 13000, 'A', 1, 0);
-REPLACE INTO funcionario (cd_funcionario, cd_unidade, nm_funcionario, nr_matricula, fl_status) VALUES (13001, 13000, 'Ana Lotes', '13001', 'A'), (13002, 13000, 'Bia Lotes', '13002', 'A');
+REPLACE INTO funcionario (cd_funcionario, cd_unidade, cd_funcao, nm_funcionario, nr_matricula, fl_status) VALUES (13001, 13000, 13000, 'Ana Lotes', '13001', 'A'), (13002, 13000, 13000, 'Bia Lotes', '13002', 'A');
 DELETE x FROM evento_cronograma_funcionario x JOIN evento_cronograma e ON e.cd_evento_cronograma = x.cd_evento_cronograma WHERE e.cd_unidade = 13000;
 DELETE FROM evento_cronograma WHERE cd_unidade = 13000;
 DELETE FROM exame_toxicologico WHERE cd_funcionario IN (13001, 13002);
@@ -65,10 +70,11 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
             var lista = new EventoCronograma { cd_unidade = 13000, dt_evento_inicio = new DateTime(2026, 3, 1), dt_evento_fim = new DateTime(2026, 3, 31) }.Select();
             Assert.Equal(new[] { a, b }, lista.Select(x => x.cd_evento_cronograma));
             Assert.Equal("Unidade Lotes", lista[0].nm_unidade);
+            Assert.Equal(13001, lista[0].cd_empresa);
             Assert.Equal("Ana Lotes", lista[0].Funcionarios.Single().nm_funcionario);
             Assert.Equal("S", lista[0].Funcionarios.Single().fl_participou);
             Assert.Empty(lista[1].Funcionarios);
-            Assert.Equal(a, new EventoCronograma { cd_unidade = 13000, nm_referencia = "NR-35" }.Select().Single().cd_evento_cronograma);
+            Assert.Equal(a, new EventoCronograma { cd_empresa = 13001, cd_assinatura = 13000, nm_referencia = "NR-35" }.Select().Single().cd_evento_cronograma);
 
             Assert.Equal(0, new EventoCronograma { funcao = "U", cd_evento_cronograma = b, dt_evento = new DateTime(2026, 3, 13, 14, 0, 0), ds_local = "Auditório", cd_user_manu = 13000, ts_user_manu = Ts }.Save().return_code);
             var lido = new EventoCronograma { cd_evento_cronograma = b }.SelectKey();
@@ -90,7 +96,7 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
             Salvo(Evento("CIPA", new DateTime(2026, 4, 2, 8, 0, 0)).Save());
             Salvo(Evento("Cancelado", new DateTime(2026, 4, 2, 9, 0, 0), "C").Save());
 
-            var grupos = new EventoCronogramaAgrupado { cd_unidade = 13000, fl_status = "A" }.Select();
+            var grupos = new EventoCronogramaAgrupado { cd_empresa = 13001, cd_unidade = 13000, fl_status = "A" }.Select();
             Assert.Equal(new[] { new DateTime(2026, 4, 1), new DateTime(2026, 4, 2) }, grupos.Select(g => g.dt_evento));
             Assert.Equal(new[] { 2, 1 }, grupos.Select(g => g.nr_eventos_data));
             Assert.Empty(new EventoCronogramaAgrupado { cd_unidade = 13000, fl_status = "X" }.Select());
@@ -105,7 +111,7 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
             var lista = new ExameToxicologico { cd_unidade = 13000 }.Select();
             Assert.Equal(new[] { a, b }, lista.Select(x => x.cd_exame_toxicologico));
             Assert.All(lista, x => Assert.Null(x.Sorteio));
-            Assert.Equal(a, new ExameToxicologico { cd_unidade = 13000, dt_inicio = new DateTime(2026, 5, 1), dt_fim = new DateTime(2026, 5, 31) }.Select().Single().cd_exame_toxicologico);
+            Assert.Equal(a, new ExameToxicologico { cd_empresa = 13001, dt_inicio = new DateTime(2026, 5, 1), dt_fim = new DateTime(2026, 5, 31) }.Select().Single().cd_exame_toxicologico);
 
             Assert.Equal(0, new ExameToxicologico { funcao = "U", cd_exame_toxicologico = b, dt_realizacao = new DateTime(2026, 6, 1), fl_status = "R", cd_user_manu = 13000, ts_user_manu = Ts }.Save().return_code);
             var lido = new ExameToxicologico { cd_exame_toxicologico = b }.SelectKey();
@@ -126,7 +132,7 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
             foreach (var f in new[] { 13001, 13002 })
                 Salvo(new ExameToxicologicoSorteio { funcao = "I", cd_sorteio_exame_toxicologico = a, cd_funcionario = f, cd_user_manu = 13000, ts_user_manu = Ts }.SaveFuncionarioExameToxicologicoSorteio());
 
-            var lista = new ExameToxicologicoSorteio { cd_unidade = 13000 }.Select();
+            var lista = new ExameToxicologicoSorteio { cd_empresa = 13001 }.Select();
             Assert.Equal(new[] { a, b }, lista.Select(x => x.cd_sorteio_exame_toxicologico));
             Assert.Equal(new[] { "Ana Lotes", "Bia Lotes" }, lista[0].Funcionarios.Select(f => f.nm_funcionario));
             Assert.Equal(2, lista[0].nr_funcionario);
@@ -140,7 +146,7 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
             Assert.Equal(new DateTime(2026, 8, 3), lido.dt_sorteio);
             Assert.Equal("C", lido.fl_status);
             Assert.Equal("Sorteio de agosto", lido.ds_descricao);
-            Assert.Equal("Unidade Lotes", lido.nm_unidade);
+            Assert.Equal("Lotes Ltda", lido.nm_empresa);
 
             Assert.Equal(404, new ExameToxicologicoSorteio { funcao = "I", cd_sorteio_exame_toxicologico = 13999, cd_funcionario = 13001 }.SaveFuncionarioExameToxicologicoSorteio().return_code);
         }
@@ -150,7 +156,7 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
         {
             var novo = new SorteioToxicologico
             {
-                cd_assinatura = 13000, cd_unidade = 13000, cd_tipo_sorteio = 1, nm_referencia = "Sorteio trimestral", dt_sorteio = new DateTime(2026, 9, 1),
+                cd_assinatura = 13000, cd_grupo = 13000, cd_empresa = 13001, cd_unidade = 13000, cd_setor = 13000, cd_funcao = 13000, cd_tipo_sorteio = 1, nm_referencia = "Sorteio trimestral", dt_sorteio = new DateTime(2026, 9, 1),
                 arquivo = new byte[] { 1, 2, 3 }, ds_mimetype = "application/pdf", cd_user_manu = 13000, ts_user_manu = Ts,
                 FuncionariosSorteio = new List<SorteioToxicologicoFuncionario> { new SorteioToxicologicoFuncionario { cd_funcionario = 13001, fl_acao = "I" }, new SorteioToxicologicoFuncionario { cd_funcionario = 13002, fl_acao = "I" } }
             };
@@ -173,8 +179,9 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
             var lido = new SorteioToxicologico { guid_sorteio_toxicologico = r.request_id }.SelectKey();
             Assert.Equal(a, lido.cd_sorteio_toxicologico);
             Assert.Equal("Sorteio do trimestre", lido.nm_referencia);
-            Assert.Equal("Unidade Lotes", lido.nm_unidade);
+            Assert.Equal(new[] { "Grupo Lotes", "Lotes Ltda", "Unidade Lotes", "Pátio", "Motorista" }, new[] { lido.nm_grupo, lido.nm_empresa, lido.nm_unidade, lido.nm_setor, lido.nm_funcao });
             Assert.Equal(13001, lido.FuncionariosSorteio.Single().cd_funcionario);
+            Assert.Equal("Motorista", lido.FuncionariosSorteio.Single().nm_funcao);
 
             Assert.Null(new SorteioToxicologico { cd_sorteio_toxicologico = a, cd_funcionario = 13002 }.SelectKey());
             Assert.Equal(404, new SorteioToxicologico { funcao = "U", cd_sorteio_toxicologico = 13999, nm_referencia = "x" }.Save().return_code);
@@ -212,7 +219,7 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
             Assert.Equal("E", lido.fl_status);
             Assert.Equal("Enviado", lido.ds_status);
             Assert.Equal("1.2.13000", lido.protocoloEnvio);
-            Assert.Equal(13001, lido.cd_empresa);
+            Assert.Equal("Lotes Ltda", lido.nm_empresa);
             Assert.Equal(2, lido.Eventos.Count);
             Assert.Contains(new Lote().SelectComboStatus(), s => s.fl_status == "E" && s.ds_status == "Enviado");
             Assert.Contains(new Lote { fl_ambiente = "2" }.SelectServicoAguardandoProcessamento(), l => l.cd_lote == a);
@@ -225,7 +232,7 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
         [Fact]
         public void Evento_de_lote_salvo_listado_pelo_lote_alterado_e_excluido()
         {
-            Apoio.Executar("REPLACE INTO lote (cd_lote, cd_assinatura, fl_status) VALUES (13000, 13000, 'G')");
+            Apoio.Executar("REPLACE INTO lote (cd_lote, cd_assinatura, cd_empresa, fl_status) VALUES (13000, 13000, 13002, 'G')");
             int a = Salvo(new LoteEvento { cd_lote = 13000, cd_origem = 13001, cd_user_manu = 13000, ts_user_manu = Ts }.Save());
             int b = Salvo(new LoteEvento { cd_lote = 13000, cd_origem = 13002, cd_evento_origem = a, cd_user_manu = 13000, ts_user_manu = Ts }.Save());
 
@@ -238,6 +245,7 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
             Assert.Equal("E", lido.fl_status);
             Assert.Equal(13002, lido.cd_origem);
             Assert.Equal(13000, lido.cd_assinatura);
+            Assert.Equal(new[] { "Lotes Filial Ltda", "Grupo Lotes" }, new[] { lido.nm_empresa, lido.nm_grupo });
 
             Assert.Equal(0, new LoteEvento { cd_evento = a, cd_user_manu = 13000, ts_user_manu = Ts }.DeleteEvento().return_code);
             Assert.Equal(b, new LoteEvento { cd_lote = 13000 }.Select().Single().cd_evento);
@@ -290,7 +298,8 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
 
             var lista = new Certificado { cd_assinatura = 13000 }.Select();
             Assert.Equal(new[] { a, b }, lista.Select(c => c.cd_certificado));
-            Assert.Equal(new[] { 13001, 13002 }, lista[0].Empresas.Select(e => e.cd_empresa));
+            Assert.Equal(new[] { "Lotes", "Lotes Filial" }, lista[0].Empresas.Select(e => e.nm_fantasia));
+            Assert.Equal("Grupo Lotes", lista[0].Empresas[0].nm_grupo);
             Assert.Equal(2, lista[0].nr_empresas);
             Assert.Equal(new byte[] { 9, 8 }, lista[0].arquivo);
             Assert.Equal(a, new Certificado { cd_assinatura = 13000, cd_empresa = 13002 }.Select().Single().cd_certificado);
