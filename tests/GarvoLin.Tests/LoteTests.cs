@@ -65,7 +65,7 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
             e.nr_carga_horaria = 2;
             e.ds_local = "Refeitório";
             int b = Salvo(e.Save());
-            Salvo(new EventoCronograma { funcao = "I", cd_evento_cronograma = a, cd_funcionario = 13001, fl_participou = "S", cd_user_manu = 13000, ts_user_manu = Ts }.SaveFuncionarioEventoCronograma());
+            Salvo(new EventoCronograma { funcao = "I", cd_evento_cronograma = a, cd_funcionario = 13001, fl_participou = "S" }.SaveFuncionarioEventoCronograma());
 
             var lista = new EventoCronograma { cd_unidade = 13000, dt_evento_inicio = new DateTime(2026, 3, 1), dt_evento_fim = new DateTime(2026, 3, 31) }.Select();
             Assert.Equal(new[] { a, b }, lista.Select(x => x.cd_evento_cronograma));
@@ -76,7 +76,7 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
             Assert.Empty(lista[1].Funcionarios);
             Assert.Equal(a, new EventoCronograma { cd_empresa = 13001, cd_assinatura = 13000, nm_referencia = "NR-35" }.Select().Single().cd_evento_cronograma);
 
-            Assert.Equal(0, new EventoCronograma { funcao = "U", cd_evento_cronograma = b, dt_evento = new DateTime(2026, 3, 13, 14, 0, 0), ds_local = "Auditório", cd_user_manu = 13000, ts_user_manu = Ts }.Save().return_code);
+            Assert.Equal(0, new EventoCronograma { funcao = "U", cd_evento_cronograma = b, dt_evento = new DateTime(2026, 3, 13, 14, 0, 0), ds_local = "Auditório" }.Save().return_code);
             var lido = new EventoCronograma { cd_evento_cronograma = b }.SelectKey();
             Assert.Equal(new DateTime(2026, 3, 13, 14, 0, 0), lido.dt_evento);
             Assert.Equal("Auditório", lido.ds_local);
@@ -105,15 +105,15 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
         [Fact]
         public void Exame_toxicologico_salvo_listado_pela_unidade_e_pelo_periodo_alterado_e_lido_pela_chave()
         {
-            int a = Salvo(new ExameToxicologico { funcao = "I", cd_funcionario = 13001, dt_realizacao = new DateTime(2026, 5, 4), fl_status = "A", cd_user_manu = 13000, ts_user_manu = Ts }.Save());
-            int b = Salvo(new ExameToxicologico { funcao = "I", cd_funcionario = 13002, cd_user_manu = 13000, ts_user_manu = Ts }.Save());
+            int a = Salvo(new ExameToxicologico { funcao = "I", cd_funcionario = 13001, dt_realizacao = new DateTime(2026, 5, 4), fl_status = "A" }.Save());
+            int b = Salvo(new ExameToxicologico { funcao = "I", cd_funcionario = 13002 }.Save());
 
             var lista = new ExameToxicologico { cd_unidade = 13000 }.Select();
             Assert.Equal(new[] { a, b }, lista.Select(x => x.cd_exame_toxicologico));
             Assert.All(lista, x => Assert.Null(x.Sorteio));
             Assert.Equal(a, new ExameToxicologico { cd_empresa = 13001, dt_inicio = new DateTime(2026, 5, 1), dt_fim = new DateTime(2026, 5, 31) }.Select().Single().cd_exame_toxicologico);
 
-            Assert.Equal(0, new ExameToxicologico { funcao = "U", cd_exame_toxicologico = b, dt_realizacao = new DateTime(2026, 6, 1), fl_status = "R", cd_user_manu = 13000, ts_user_manu = Ts }.Save().return_code);
+            Assert.Equal(0, new ExameToxicologico { funcao = "U", cd_exame_toxicologico = b, dt_realizacao = new DateTime(2026, 6, 1), fl_status = "R" }.Save().return_code);
             var lido = new ExameToxicologico { cd_exame_toxicologico = b }.SelectKey();
             Assert.Equal(13002, lido.cd_funcionario);
             Assert.Equal(new DateTime(2026, 6, 1), lido.dt_realizacao);
@@ -126,11 +126,11 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
         [Fact]
         public void Sorteio_de_exame_com_dois_funcionarios_que_ganham_seus_exames()
         {
-            var s = new ExameToxicologicoSorteio { funcao = "I", cd_unidade = 13000, dt_sorteio = new DateTime(2026, 7, 1), ds_descricao = "Sorteio de julho", cd_user_manu = 13000, ts_user_manu = Ts };
+            var s = new ExameToxicologicoSorteio { funcao = "I", cd_unidade = 13000, dt_sorteio = new DateTime(2026, 7, 1), ds_descricao = "Sorteio de julho" };
             int a = Salvo(s.Save());
-            int b = Salvo(new ExameToxicologicoSorteio { funcao = "I", cd_unidade = 13000, dt_sorteio = new DateTime(2026, 8, 1), ds_descricao = "Sorteio de agosto", cd_user_manu = 13000, ts_user_manu = Ts }.Save());
+            int b = Salvo(new ExameToxicologicoSorteio { funcao = "I", cd_unidade = 13000, dt_sorteio = new DateTime(2026, 8, 1), ds_descricao = "Sorteio de agosto" }.Save());
             foreach (var f in new[] { 13001, 13002 })
-                Salvo(new ExameToxicologicoSorteio { funcao = "I", cd_sorteio_exame_toxicologico = a, cd_funcionario = f, cd_user_manu = 13000, ts_user_manu = Ts }.SaveFuncionarioExameToxicologicoSorteio());
+                Salvo(new ExameToxicologicoSorteio { funcao = "I", cd_sorteio_exame_toxicologico = a, cd_funcionario = f }.SaveFuncionarioExameToxicologicoSorteio());
 
             var lista = new ExameToxicologicoSorteio { cd_empresa = 13001 }.Select();
             Assert.Equal(new[] { a, b }, lista.Select(x => x.cd_sorteio_exame_toxicologico));
@@ -141,7 +141,7 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
             Assert.Equal(2, exames.Count);
             Assert.All(exames, x => Assert.Equal("Sorteio de julho", x.Sorteio.ds_descricao));
 
-            Assert.Equal(0, new ExameToxicologicoSorteio { funcao = "U", cd_sorteio_exame_toxicologico = b, dt_sorteio = new DateTime(2026, 8, 3), fl_status = "C", cd_user_manu = 13000, ts_user_manu = Ts }.Save().return_code);
+            Assert.Equal(0, new ExameToxicologicoSorteio { funcao = "U", cd_sorteio_exame_toxicologico = b, dt_sorteio = new DateTime(2026, 8, 3), fl_status = "C" }.Save().return_code);
             var lido = new ExameToxicologicoSorteio { cd_sorteio_exame_toxicologico = b }.SelectKey();
             Assert.Equal(new DateTime(2026, 8, 3), lido.dt_sorteio);
             Assert.Equal("C", lido.fl_status);
@@ -157,13 +157,13 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
             var novo = new SorteioToxicologico
             {
                 cd_assinatura = 13000, cd_grupo = 13000, cd_empresa = 13001, cd_unidade = 13000, cd_setor = 13000, cd_funcao = 13000, cd_tipo_sorteio = 1, nm_referencia = "Sorteio trimestral", dt_sorteio = new DateTime(2026, 9, 1),
-                arquivo = new byte[] { 1, 2, 3 }, ds_mimetype = "application/pdf", cd_user_manu = 13000, ts_user_manu = Ts,
+                arquivo = new byte[] { 1, 2, 3 }, ds_mimetype = "application/pdf",
                 FuncionariosSorteio = new List<SorteioToxicologicoFuncionario> { new SorteioToxicologicoFuncionario { cd_funcionario = 13001, fl_acao = "I" }, new SorteioToxicologicoFuncionario { cd_funcionario = 13002, fl_acao = "I" } }
             };
             var r = novo.Save();
             int a = Salvo(r);
             Assert.NotEqual(Guid.Empty, r.request_id);
-            int b = Salvo(new SorteioToxicologico { cd_assinatura = 13000, cd_unidade = 13000, nm_referencia = "Sorteio extra", dt_sorteio = new DateTime(2026, 9, 15), cd_user_manu = 13000, ts_user_manu = Ts }.Save());
+            int b = Salvo(new SorteioToxicologico { cd_assinatura = 13000, cd_unidade = 13000, nm_referencia = "Sorteio extra", dt_sorteio = new DateTime(2026, 9, 15) }.Save());
 
             var lista = new SorteioToxicologico { cd_assinatura = 13000 }.Select();
             Assert.Equal(new[] { a, b }, lista.Select(x => x.cd_sorteio_toxicologico));
@@ -175,7 +175,7 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
 
             var bia = lista[0].FuncionariosSorteio[1];
             bia.fl_acao = "D";
-            Assert.Equal(0, new SorteioToxicologico { funcao = "U", cd_sorteio_toxicologico = a, nm_referencia = "Sorteio do trimestre", FuncionariosSorteio = new List<SorteioToxicologicoFuncionario> { bia }, cd_user_manu = 13000, ts_user_manu = Ts }.Save().return_code);
+            Assert.Equal(0, new SorteioToxicologico { funcao = "U", cd_sorteio_toxicologico = a, nm_referencia = "Sorteio do trimestre", FuncionariosSorteio = new List<SorteioToxicologicoFuncionario> { bia } }.Save().return_code);
             var lido = new SorteioToxicologico { guid_sorteio_toxicologico = r.request_id }.SelectKey();
             Assert.Equal(a, lido.cd_sorteio_toxicologico);
             Assert.Equal("Sorteio do trimestre", lido.nm_referencia);
@@ -192,12 +192,12 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
         {
             var lote = new Lote
             {
-                cd_assinatura = 13000, cd_empresa = 13001, empTpInsc = 1, empNrInsc = "13000000", fl_ambiente = "2", xml_lote = "<eSocial/>", cd_user_manu = 13000, ts_user_manu = Ts,
+                cd_assinatura = 13000, cd_empresa = 13001, empTpInsc = 1, empNrInsc = "13000000", fl_ambiente = "2", xml_lote = "<eSocial/>",
                 Eventos = new List<LoteEvento> { new LoteEvento { id_evento = "ID13000000000000001", cd_origem = 13001, cd_tipo_evento = 2220, xml_evento = "<evtMonit/>" }, new LoteEvento { id_evento = "ID13000000000000002", cd_origem = 13002, cd_tipo_evento = 2240 } },
                 Ocorrencias = new List<LoteOcorrencia> { new LoteOcorrencia { codigo = 301, descricao = "Schema inválido", tipo = 1, localizacao = "/eSocial", obs_ocorrencia = "não vai" } }
             };
             int a = Salvo(lote.Save());
-            int b = Salvo(new Lote { cd_assinatura = 13000, cd_empresa = 13001, fl_ambiente = "1", cd_user_manu = 13000, ts_user_manu = Ts }.Save());
+            int b = Salvo(new Lote { cd_assinatura = 13000, cd_empresa = 13001, fl_ambiente = "1" }.Save());
 
             var lido = new Lote { cd_lote = a }.SelectKey();
             Assert.Equal("<eSocial/>", lido.xml_lote);
@@ -214,7 +214,7 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
             Assert.Equal(new[] { 2, 0 }, lista.Select(l => l.Eventos.Count));
             Assert.Equal(b, new Lote { cd_assinatura = 13000, fl_ambiente = "1" }.Select().Single().cd_lote);
 
-            Assert.Equal(0, new Lote { funcao = "U", cd_lote = a, fl_status = "E", protocoloEnvio = "1.2.13000", cd_user_manu = 13000, ts_user_manu = Ts }.Save().return_code);
+            Assert.Equal(0, new Lote { funcao = "U", cd_lote = a, fl_status = "E", protocoloEnvio = "1.2.13000" }.Save().return_code);
             lido = new Lote { cd_lote = a }.SelectKey();
             Assert.Equal("E", lido.fl_status);
             Assert.Equal("Enviado", lido.ds_status);
@@ -233,21 +233,22 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
         public void Evento_de_lote_salvo_listado_pelo_lote_alterado_e_excluido()
         {
             Apoio.Executar("REPLACE INTO lote (cd_lote, cd_assinatura, cd_empresa, fl_status) VALUES (13000, 13000, 13002, 'G')");
-            int a = Salvo(new LoteEvento { cd_lote = 13000, cd_origem = 13001, cd_user_manu = 13000, ts_user_manu = Ts }.Save());
-            int b = Salvo(new LoteEvento { cd_lote = 13000, cd_origem = 13002, cd_evento_origem = a, cd_user_manu = 13000, ts_user_manu = Ts }.Save());
+            int a = Salvo(new LoteEvento { cd_lote = 13000, cd_origem = 13001 }.Save());
+            int b = Salvo(new LoteEvento { cd_lote = 13000, cd_origem = 13002, cd_evento_origem = a, cd_user_manu = 13000 }.Save());
 
             var lista = new LoteEvento { cd_lote = 13000 }.Select();
             Assert.Equal(new[] { a, b }, lista.Select(e => e.cd_evento));
             Assert.Equal(new int?[] { null, a }, lista.Select(e => e.cd_evento_origem));
 
-            Assert.Equal(0, new LoteEvento { funcao = "U", cd_evento = b, fl_status = "E", cd_user_manu = 13000, ts_user_manu = Ts }.Save().return_code);
+            Assert.Equal(0, new LoteEvento { funcao = "U", cd_evento = b, fl_status = "E" }.Save().return_code);
             var lido = new LoteEvento { cd_evento = b, cd_assinatura = 13000 }.SelectKey();
+            Assert.Equal("Responsável Lotes", lido.nm_user_cadm);
             Assert.Equal("E", lido.fl_status);
             Assert.Equal(13002, lido.cd_origem);
             Assert.Equal(13000, lido.cd_assinatura);
             Assert.Equal(new[] { "Lotes Filial Ltda", "Grupo Lotes" }, new[] { lido.nm_empresa, lido.nm_grupo });
 
-            Assert.Equal(0, new LoteEvento { cd_evento = a, cd_user_manu = 13000, ts_user_manu = Ts }.DeleteEvento().return_code);
+            Assert.Equal(0, new LoteEvento { cd_evento = a }.DeleteEvento().return_code);
             Assert.Equal(b, new LoteEvento { cd_lote = 13000 }.Select().Single().cd_evento);
             Assert.Equal(404, new LoteEvento { cd_evento = a }.DeleteEvento().return_code);
             Assert.Null(new LoteEvento { cd_evento = a }.SelectKey());
@@ -261,12 +262,12 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
             var consulta = new LoteConsulta
             {
                 cd_lote = 13001, cd_assinatura = 13000, cd_empresa = 13001, cdResposta = 201, descResposta = "Lote processado com sucesso", dhRecepcao = new DateTime(2026, 10, 1, 12, 0, 0),
-                protocoloEnvio = "1.2.13001", xml_resposta = "<retorno/>", cd_user_manu = 13000, ts_user_manu = Ts,
+                protocoloEnvio = "1.2.13001", xml_resposta = "<retorno/>",
                 Ocorrencias = new List<LoteConsultaOcorrencia> { new LoteConsultaOcorrencia { codigo = 1, descricao = "Primeira" }, new LoteConsultaOcorrencia { codigo = 2, descricao = "Segunda" } },
                 OcorrenciasEventos = new List<LoteConsultaEventoOcorrencia> { new LoteConsultaEventoOcorrencia { id_evento = "ID13001", codigo = 1010, descricao = "Evento com alerta", tipo = 2 } }
             };
             int a = Salvo(consulta.Save());
-            int b = Salvo(new LoteConsulta { cd_lote = 13001, cd_assinatura = 13000, cdResposta = 101, cd_user_manu = 13000, ts_user_manu = Ts }.Save());
+            int b = Salvo(new LoteConsulta { cd_lote = 13001, cd_assinatura = 13000, cdResposta = 101 }.Save());
 
             var lista = new LoteConsulta { cd_lote = 13001 }.Select();
             Assert.Equal(new[] { a, b }, lista.Select(c => c.cd_lote_consulta));
@@ -277,7 +278,7 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
             Assert.Equal(1, lista[0].nr_ocorrencias_eventos);
             Assert.Empty(lista[1].Ocorrencias);
 
-            Assert.Equal(0, new LoteConsulta { funcao = "U", cd_lote_consulta = b, cdResposta = 201, fl_status = "P", cd_user_manu = 13000, ts_user_manu = Ts }.Save().return_code);
+            Assert.Equal(0, new LoteConsulta { funcao = "U", cd_lote_consulta = b, cdResposta = 201, fl_status = "P" }.Save().return_code);
             var lido = new LoteConsulta { cd_lote_consulta = b }.SelectKey();
             Assert.Equal(201, lido.cdResposta);
             Assert.Equal("P", lido.fl_status);
@@ -293,8 +294,8 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
         public void Certificado_salvo_com_empresas_listado_alterado_vencendo_e_excluido()
         {
             var empresas = new List<CertificadoEmpresa> { new CertificadoEmpresa { cd_empresa = 13001, fl_acao = "I" }, new CertificadoEmpresa { cd_empresa = 13002, fl_acao = "I" } };
-            int a = Salvo(new Certificado { cd_assinatura = 13000, cd_usuario = 13000, nm_referencia = "Certificado A1", nr_documento = "13000000000113", cd_tipo_documento = 1, dt_validade = DateTime.Today.AddDays(10), arquivo = new byte[] { 9, 8 }, cd_senha = "segredo", fl_transmissao_eSocial = "S", Empresas = empresas, cd_user_manu = 13000, ts_user_manu = Ts }.Save());
-            int b = Salvo(new Certificado { cd_assinatura = 13000, nm_referencia = "Certificado B1", dt_validade = DateTime.Today.AddYears(1), Empresas = empresas.Take(1).ToList(), cd_user_manu = 13000, ts_user_manu = Ts }.Save());
+            int a = Salvo(new Certificado { cd_assinatura = 13000, cd_usuario = 13000, nm_referencia = "Certificado A1", nr_documento = "13000000000113", cd_tipo_documento = 1, dt_validade = DateTime.Today.AddDays(10), arquivo = new byte[] { 9, 8 }, cd_senha = "segredo", fl_transmissao_eSocial = "S", Empresas = empresas }.Save());
+            int b = Salvo(new Certificado { cd_assinatura = 13000, nm_referencia = "Certificado B1", dt_validade = DateTime.Today.AddYears(1), Empresas = empresas.Take(1).ToList() }.Save());
 
             var lista = new Certificado { cd_assinatura = 13000 }.Select();
             Assert.Equal(new[] { a, b }, lista.Select(c => c.cd_certificado));
@@ -311,13 +312,13 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
             Assert.Equal("lotes@empresa.example", vencendo.Assinatura.UsuariosResponsaveis.Single().nm_login);
 
             var sai = new CertificadoEmpresa { cd_empresa = 13002, fl_acao = "D" };
-            Assert.Equal(0, new Certificado { funcao = "U", cd_certificado = a, nm_referencia = "Certificado A1 renovado", Empresas = new List<CertificadoEmpresa> { sai }, cd_user_manu = 13000, ts_user_manu = Ts }.Save().return_code);
+            Assert.Equal(0, new Certificado { funcao = "U", cd_certificado = a, nm_referencia = "Certificado A1 renovado", Empresas = new List<CertificadoEmpresa> { sai } }.Save().return_code);
             var lido = new Certificado { cd_certificado = a }.SelectKey();
             Assert.Equal("Certificado A1 renovado", lido.nm_referencia);
             Assert.Equal("13000000000113", lido.nr_documento);
             Assert.Equal(13001, lido.Empresas.Single().cd_empresa);
 
-            Assert.Equal(0, new Certificado { cd_certificado = b, cd_user_manu = 13000, ts_user_manu = Ts }.Delete().return_code);
+            Assert.Equal(0, new Certificado { cd_certificado = b }.Delete().return_code);
             Assert.Null(new Certificado { cd_certificado = b }.SelectKey());
             Assert.Equal(404, new Certificado { cd_certificado = b }.Delete().return_code);
         }
@@ -325,14 +326,14 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
         [Fact]
         public void Certificado_de_nota_fiscal_salvo_listado_alterado_e_excluido()
         {
-            int a = Salvo(new CertificadoNotaFiscal { nm_referencia = "NF lotes matriz", nr_cnpj = "13000000000113", dt_validade = new DateTime(2027, 1, 31), arquivo = new byte[] { 7 }, cd_senha = "nf", cd_user_manu = 13000, ts_user_manu = Ts }.Save());
-            int b = Salvo(new CertificadoNotaFiscal { nm_referencia = "NF lotes filial", nr_cnpj = "13000000000113", cd_user_manu = 13000, ts_user_manu = Ts }.Save());
+            int a = Salvo(new CertificadoNotaFiscal { nm_referencia = "NF lotes matriz", nr_cnpj = "13000000000113", dt_validade = new DateTime(2027, 1, 31), arquivo = new byte[] { 7 }, cd_senha = "nf" }.Save());
+            int b = Salvo(new CertificadoNotaFiscal { nm_referencia = "NF lotes filial", nr_cnpj = "13000000000113" }.Save());
 
             var lista = new CertificadoNotaFiscal { nm_referencia = "NF lotes" }.Select();
             Assert.Equal(new[] { b, a }, lista.Select(c => c.cd_certificado_nota_fiscal));
             Assert.Equal(new byte[] { 7 }, lista[1].arquivo);
 
-            Assert.Equal(0, new CertificadoNotaFiscal { funcao = "U", cd_certificado_nota_fiscal = b, fl_status = "I", dt_validade = new DateTime(2027, 6, 30), cd_user_manu = 13000, ts_user_manu = Ts }.Save().return_code);
+            Assert.Equal(0, new CertificadoNotaFiscal { funcao = "U", cd_certificado_nota_fiscal = b, fl_status = "I", dt_validade = new DateTime(2027, 6, 30) }.Save().return_code);
             var lido = new CertificadoNotaFiscal { cd_certificado_nota_fiscal = b }.SelectKey();
             Assert.Equal("I", lido.fl_status);
             Assert.Equal(new DateTime(2027, 6, 30), lido.dt_validade);
