@@ -304,7 +304,7 @@ BEGIN
         SELECT t.cd_empresa, t.cd_unidade, CAST(t.dt_evento AS DATE) AS dt_evento, t.fl_status, COUNT(*) AS nr_eventos_data
           FROM tmp_evento t
          GROUP BY t.cd_empresa, t.cd_unidade, CAST(t.dt_evento AS DATE), t.fl_status
-         ORDER BY 2;
+         ORDER BY 2, 3;
     ELSE
         SELECT * FROM tmp_evento t ORDER BY t.dt_evento, t.cd_evento_cronograma;
         SELECT x.cd_evento_cronograma, x.cd_funcionario, f.nm_funcionario, f.nr_matricula, x.fl_participou

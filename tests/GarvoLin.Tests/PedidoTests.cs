@@ -21,7 +21,7 @@ namespace GarvoLin.Tests
         private static void Limpar()
         {
             Apoio.Executar(@"
-REPLACE INTO prestador_exame (cd_exame, ds_exame) VALUES (@m, 'Audiometria 11001');
+REPLACE INTO prestador_exame (cd_exame, ds_exame) VALUES (@m, 'Exame 11001');
 REPLACE INTO prestador_unidade (cd_unidade, cd_prestador, nm_referencia) VALUES (@m, @m, 'Clínica 11001');
 REPLACE INTO ambulatorio (cd_ambulatorio, nm_referencia) VALUES (@m, 'Ambulatório 11001');
 DELETE e FROM pedido_guia_exame e JOIN pedido_guia g ON g.cd_guia = e.cd_guia JOIN pedido p ON p.cd_pedido = g.cd_pedido WHERE p.cd_assinatura = @m;
@@ -122,7 +122,7 @@ DELETE FROM ordem_servico WHERE cd_unidade_prestador = @m;", new { m = Marca });
             Assert.Equal(new object[] { cd_pedido, "Pedido 11001", "P", 180m }, new object[] { pedido.cd_pedido, pedido.ds_observacao, pedido.fl_status_transacao, pedido.valor_total });
 
             var exame = new Pedido { cd_assinatura = Marca, cd_funcionario = 202 }.SelectExames().Single();
-            Assert.Equal(new object[] { 11001, "Audiometria 11001", "Bruno Teste" }, new object[] { exame.cd_exame, exame.ds_exame, exame.nm_funcionario });
+            Assert.Equal(new object[] { 11001, "Exame 11001", "Bruno Teste" }, new object[] { exame.cd_exame, exame.ds_exame, exame.nm_funcionario });
             Assert.Equal(2, new Pedido { cd_assinatura = Marca, cd_exame = 11001 }.SelecteSocialApi().Count);
 
             var quando = new DateTime(2026, 12, 15, 9, 30, 0);
