@@ -18,7 +18,7 @@ CREATE TABLE IF NOT EXISTS estado (
 );
 
 CREATE TABLE IF NOT EXISTS cidade (
-    cd_cidade INT PRIMARY KEY, -- the IBGE code
+    cd_cidade INT PRIMARY KEY, -- an internal key (Empresa and Unidade read it as Int16); cd_ibge holds the IBGE code
     cd_estado INT NOT NULL,
     nm_cidade VARCHAR(100) NOT NULL,
     cd_ibge INT NOT NULL,
@@ -241,16 +241,16 @@ REPLACE INTO estado (cd_estado, cd_pais, nm_estado, sgl_estado, cd_ibge) VALUES
     (53, 76, 'Distrito Federal', 'DF', 53);
 
 REPLACE INTO cidade (cd_cidade, cd_estado, nm_cidade, cd_ibge, fl_capital) VALUES
-    (3550308, 35, 'São Paulo', 3550308, 'S'), (3509502, 35, 'Campinas', 3509502, 'N'),
-    (3548500, 35, 'Santos', 3548500, 'N'), (3543402, 35, 'Ribeirão Preto', 3543402, 'N'),
-    (3549904, 35, 'São José dos Campos', 3549904, 'N'),
-    (3304557, 33, 'Rio de Janeiro', 3304557, 'S'), (3303302, 33, 'Niterói', 3303302, 'N'),
-    (3106200, 31, 'Belo Horizonte', 3106200, 'S'), (3170206, 31, 'Uberlândia', 3170206, 'N'),
-    (4106902, 41, 'Curitiba', 4106902, 'S'), (4205407, 42, 'Florianópolis', 4205407, 'S'),
-    (4314902, 43, 'Porto Alegre', 4314902, 'S'), (2927408, 29, 'Salvador', 2927408, 'S'),
-    (2611606, 26, 'Recife', 2611606, 'S'), (2304400, 23, 'Fortaleza', 2304400, 'S'),
-    (1302603, 13, 'Manaus', 1302603, 'S'), (5208707, 52, 'Goiânia', 5208707, 'S'),
-    (5300108, 53, 'Brasília', 5300108, 'S');
+    (1, 35, 'São Paulo', 3550308, 'S'), (2, 35, 'Campinas', 3509502, 'N'),
+    (3, 35, 'Santos', 3548500, 'N'), (4, 35, 'Ribeirão Preto', 3543402, 'N'),
+    (5, 35, 'São José dos Campos', 3549904, 'N'),
+    (6, 33, 'Rio de Janeiro', 3304557, 'S'), (7, 33, 'Niterói', 3303302, 'N'),
+    (8, 31, 'Belo Horizonte', 3106200, 'S'), (9, 31, 'Uberlândia', 3170206, 'N'),
+    (10, 41, 'Curitiba', 4106902, 'S'), (11, 42, 'Florianópolis', 4205407, 'S'),
+    (12, 43, 'Porto Alegre', 4314902, 'S'), (13, 29, 'Salvador', 2927408, 'S'),
+    (14, 26, 'Recife', 2611606, 'S'), (15, 23, 'Fortaleza', 2304400, 'S'),
+    (16, 13, 'Manaus', 1302603, 'S'), (17, 52, 'Goiânia', 5208707, 'S'),
+    (18, 53, 'Brasília', 5300108, 'S');
 
 REPLACE INTO cbo (cd_cbo, cd_familia_cbo, nm_cbo, nr_cbo, fl_status) VALUES
     (223505, 2235, 'Enfermeiro', '223505', 'A'),
@@ -297,6 +297,6 @@ REPLACE INTO unidade_medida_risco (cd_unidade_medida, ds_unidade_medida) VALUES
     (1, 'dB(A)'), (2, 'dB(C)'), (3, 'm/s²'), (4, 'ppm'), (5, 'mg/m³'), (6, 'f/cm³'), (7, '°C'), (8, 'mSv');
 
 REPLACE INTO cep (cep, sigla_uf, nm_localidade, nm_bairro_inicial, nm_logradouro_compl, cd_cidade) VALUES
-    ('01001000', 'SP', 'São Paulo', 'Sé', 'Praça da Sé - lado ímpar', 3550308),
-    ('01310100', 'SP', 'São Paulo', 'Bela Vista', 'Avenida Paulista - até 610 - lado par', 3550308),
-    ('70150900', 'DF', 'Brasília', 'Zona Cívico-Administrativa', 'Praça dos Três Poderes', 5300108);
+    ('01001000', 'SP', 'São Paulo', 'Sé', 'Praça da Sé - lado ímpar', 1),
+    ('01310100', 'SP', 'São Paulo', 'Bela Vista', 'Avenida Paulista - até 610 - lado par', 1),
+    ('70150900', 'DF', 'Brasília', 'Zona Cívico-Administrativa', 'Praça dos Três Poderes', 18);

@@ -908,11 +908,11 @@ REPLACE INTO prestador_especialidade (cd_especialidade, ds_especialidade, fl_sta
 REPLACE INTO prestador_unidade (cd_unidade, cd_prestador, cd_atividade, cd_especialidade, nm_listagem, nm_referencia, nm_contato, email, nr_cnpj,
     ds_logradouro, nm_bairro, ds_numero, cep, cd_cidade, cd_tipo_atendimento, nr_limite_exames_dia, fl_status, matriz, nr_tel) VALUES
     (1, 1, 1, 1, 'Saúde do Trabalho Centro', 'Clínica Centro', 'Paula Lima', 'centro@clinica.example', '11.222.333/0001-81',
-     'Rua das Flores', 'Centro', '100', '01001-000', 3550308, 1, 40, 'A', 1, '(11) 3000-1000'),
+     'Rua das Flores', 'Centro', '100', '01001-000', 1, 1, 40, 'A', 1, '(11) 3000-1000'),
     (2, 1, 1, 1, 'Saúde do Trabalho Norte', 'Clínica Norte', 'Rui Alves', 'norte@clinica.example', '11.222.333/0002-62',
-     'Avenida Norte', 'Santana', '2000', '02012-000', 3550308, 1, 20, 'A', 0, '(11) 3000-2000'),
+     'Avenida Norte', 'Santana', '2000', '02012-000', 1, 1, 20, 'A', 0, '(11) 3000-2000'),
     (3, 2, 2, 2, 'Laboratório Vida', 'Laboratório Vida Sul', 'Ana Reis', 'sul@vida.example', '44.555.666/0001-10',
-     'Rua do Sul', 'Vila Mariana', '50', '04101-000', 3550308, 2, 60, 'I', 1, '(11) 3000-3000');
+     'Rua do Sul', 'Vila Mariana', '50', '04101-000', 1, 2, 60, 'I', 1, '(11) 3000-3000');
 REPLACE INTO prestador_unidade_horario (cd_unidade, cd_dia_atendimento, horario_abertura, horario_fechamento, horario_intervalo_inicio, horario_intervalo_fim) VALUES
     (1, 2, '07:00', '17:00', '12:00', '13:00'), (1, 3, '07:00', '17:00', '12:00', '13:00'), (1, 7, '08:00', '12:00', NULL, NULL),
     (2, 2, '08:00', '18:00', NULL, NULL);

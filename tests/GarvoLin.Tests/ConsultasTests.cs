@@ -38,8 +38,8 @@ namespace GarvoLin.Tests
             Assert.Equal("São Paulo", capital.nm_estado);
             Assert.Equal(4, new Cidade { cd_estado = 35, fl_capital = "N" }.Select().Count);
 
-            Assert.Equal("Niterói", new Cidade { cd_cidade = 3303302 }.SelectKey().nm_cidade);
-            Assert.Equal(3509502, new Cidade { nm_cidade = "Campinas", sgl_estado = "SP" }.SelectKey().cd_cidade);
+            Assert.Equal("Niterói", new Cidade { cd_cidade = 7 }.SelectKey().nm_cidade);
+            Assert.Equal(2, new Cidade { nm_cidade = "Campinas", sgl_estado = "SP" }.SelectKey().cd_cidade);
             Assert.Null(new Cidade { nm_cidade = "Campinas", sgl_estado = "RJ" }.SelectKey());
             Assert.Null(new Cidade { cd_cidade = 8999 }.SelectKey());
         }
@@ -127,7 +127,7 @@ namespace GarvoLin.Tests
             var paulista = new Cep { cep = "01310100" }.SelectKey();
             Assert.Equal("Bela Vista", paulista.nm_bairro_inicial);
             Assert.StartsWith("Avenida Paulista", paulista.nm_logradouro_compl);
-            Assert.Equal(new object[] { "SP", 35, 3550308, "São Paulo" }, new object[] { paulista.sigla_uf, paulista.cd_estado, paulista.cd_cidade, paulista.nm_cidade });
+            Assert.Equal(new object[] { "SP", 35, 1, "São Paulo" }, new object[] { paulista.sigla_uf, paulista.cd_estado, paulista.cd_cidade, paulista.nm_cidade });
             Assert.Null(new Cep { cep = "89999999" }.SelectKey());
             Assert.Null(new Cep().SelectKey());
         }

@@ -52,14 +52,14 @@ namespace GarvoLin.Tests
             var grupo = new Grupo { funcao = "I", nm_grupo = marca }.Save().return_id;
             var medico = new MedicoCoordenador { nm_medico_coordenador = "Dra. " + marca, nr_crm = "12345", cd_estado_medico = 35, nr_cpf = "12345678909", ds_telefone = "1133334444" };
             var a = new Empresa { funcao = "I", cd_grupo = grupo, cd_assinatura = 2, nm_razao_social = marca + " A Ltda", nm_fantasia = marca + " A", nr_cnpj = cnpj,
-                Cnae = new Cnae { cd_cnae = "41204", nr_grau_risco = 3 }, cd_estado = 35, dt_fundacao = new DateTime(2001, 2, 3), MedicoCoordenador = medico }.Save();
+                Cnae = new Cnae { cd_cnae = "41204", nr_grau_risco = 3 }, cd_estado = 35, cd_cidade = 2, dt_fundacao = new DateTime(2001, 2, 3), MedicoCoordenador = medico }.Save();
             var b = new Empresa { funcao = "I", cd_grupo = grupo, cd_assinatura = 2, nm_razao_social = marca + " B SA", nm_fantasia = marca + " B", fl_regra_padrao_pcmso = true }.Save();
             Ok(a); Ok(b);
 
             var lista = new Empresa { cd_grupo = grupo, nm_fantasia = marca }.Select();
             Assert.Equal(new[] { a.return_id, b.return_id }, lista.Select(e => e.cd_empresa));
             Assert.Equal(new[] { marca, marca }, lista.Select(e => e.nm_grupo));
-            Assert.Equal(new object[] { "Dra. " + marca, "12345", "SP", "Construção de edifícios", (short)3 }, new object[] { lista[0].nm_medico_coordenador, lista[0].nr_crm, lista[0].uf_crm, lista[0].ds_cnae, lista[0].nr_grau_risco });
+            Assert.Equal(new object[] { "Dra. " + marca, "12345", "SP", "Construção de edifícios", (short)3, "Campinas" }, new object[] { lista[0].nm_medico_coordenador, lista[0].nr_crm, lista[0].uf_crm, lista[0].ds_cnae, lista[0].nr_grau_risco, lista[0].nm_cidade });
             Assert.Single(new Empresa { cd_grupo = grupo, pa_PageSize = 1, pa_PageNumber = 2 }.Select(), e => e.cd_empresa == b.return_id);
             Assert.Equal(2, new Empresa { cd_grupo = grupo, fl_status = "A" }.SelectCombo().Count);
 

@@ -14,7 +14,7 @@ namespace GarvoLin.Tests
     /// </summary>
     public class PrestadorTests
     {
-        private const string SaoPaulo = "3550308", Campinas = "3509502";
+        private const int SaoPaulo = 1, Campinas = 2;
         private static readonly string marca = "i12 " + Guid.NewGuid().ToString("N").Substring(0, 8);
 
         [Fact]
@@ -96,8 +96,8 @@ namespace GarvoLin.Tests
         public void PrestadorProdutoServico_grava_com_graus_e_cidades_filtra_e_altera()
         {
             int produto = NovoProduto("Oferta " + marca, "N");
-            var r1 = NovaOferta(produto, 1, new[] { 1, 2 }, new[] { int.Parse(SaoPaulo), int.Parse(Campinas) });
-            var r2 = NovaOferta(produto, 2, new[] { 3 }, new[] { int.Parse(SaoPaulo) });
+            var r1 = NovaOferta(produto, 1, new[] { 1, 2 }, new[] { SaoPaulo, Campinas });
+            var r2 = NovaOferta(produto, 2, new[] { 3 }, new[] { SaoPaulo });
             Assert.Equal(0, r1.return_code);
             Assert.NotEqual(Guid.Empty, r1.request_id);
 
@@ -108,7 +108,7 @@ namespace GarvoLin.Tests
             Assert.Equal("Oferta " + marca, oferta.ProdutoServico.nm_produto_servico);
             Assert.Equal(new[] { 1, 2 }, oferta.TabelaPrestadorUnidadeProdutoGrauRisco.Select(g => g.nr_grau_risco));
             Assert.Equal(2, oferta.TabelaPrestadorUnidadeProdutoCidade.Count);
-            Assert.Equal(r1.return_id, new PrestadorProdutoServico { cd_produto = produto, cd_cidade = int.Parse(Campinas) }.Select().Single().cd_produto_unidade);
+            Assert.Equal(r1.return_id, new PrestadorProdutoServico { cd_produto = produto, cd_cidade = Campinas }.Select().Single().cd_produto_unidade);
             Assert.Equal(2, new PrestadorProdutoServico { cd_produto = produto, cd_estado = 35, nr_vidas = 10 }.Select().Count);
 
             Assert.Equal(0, NovaOferta(produto, 2, new[] { 4 }, null, "U", r2.return_id).return_code);
@@ -119,7 +119,7 @@ namespace GarvoLin.Tests
 
             Assert.Null(new PrestadorProdutoServico { cd_produto_unidade = int.MaxValue }.SelectKey());
             Assert.Equal(404, NovaOferta(produto, 2, null, null, "U", int.MaxValue).return_code);
-            var faltante = new PrestadorProdutoServico { funcao = "I", cd_produto = produto, cd_cidade = int.Parse(Campinas), cd_user_manu = 2 }.SaveProdutosFaltantes();
+            var faltante = new PrestadorProdutoServico { funcao = "I", cd_produto = produto, cd_cidade = Campinas, cd_user_manu = 2 }.SaveProdutosFaltantes();
             Assert.Equal(0, faltante.return_code);
             Assert.Equal(produto, Apoio.Consultar<int>("SELECT cd_produto FROM prestador_produto_servico_faltante WHERE cd_produto_faltante = @id", new { id = faltante.return_id }).Single());
         }
@@ -127,11 +127,11 @@ namespace GarvoLin.Tests
         [Fact]
         public void PrestadorProdutoServicoGrauRisco_e_Cidade_dao_as_linhas_da_oferta()
         {
-            var r = NovaOferta(NovoProduto("Graus " + marca, "N"), 1, new[] { 3, 1 }, new[] { int.Parse(SaoPaulo), int.Parse(Campinas) });
+            var r = NovaOferta(NovoProduto("Graus " + marca, "N"), 1, new[] { 3, 1 }, new[] { SaoPaulo, Campinas });
             var graus = new PrestadorProdutoServicoGrauRisco { cd_produto_unidade = r.return_id }.Select();
             Assert.Equal(new[] { 1, 3 }, graus.Select(g => g.nr_grau_risco));
             var cidades = new PrestadorProdutoServicoCidade { cd_produto_unidade = r.return_id }.Select();
-            Assert.Equal(new[] { "Campinas", "São Paulo" }, cidades.Select(c => c.Cidade.nm_cidade));
+            Assert.Equal(new[] { "São Paulo", "Campinas" }, cidades.Select(c => c.Cidade.nm_cidade));
             Assert.Equal("SP", cidades[0].Cidade.sgl_estado);
 
             Assert.Empty(new PrestadorProdutoServicoGrauRisco().Select());
@@ -152,7 +152,7 @@ namespace GarvoLin.Tests
             Assert.Equal(45m, oferecido.valor);
             Assert.Null(new PrestadorExame { cd_exame = 12999 }.SelectKey());
 
-            var r = new PrestadorExame { funcao = "I", cd_exame = 2, cd_cidade = int.Parse(Campinas), cd_user_manu = 2, ts_user_manu = "2026-01-02 03:04:05" }.SaveExamesFaltantes();
+            var r = new PrestadorExame { funcao = "I", cd_exame = 2, cd_cidade = Campinas, cd_user_manu = 2, ts_user_manu = "2026-01-02 03:04:05" }.SaveExamesFaltantes();
             Assert.Equal(0, r.return_code);
             Assert.True(r.return_id > 0);
             Assert.Equal(400, new PrestadorExame { funcao = "X" }.SaveExamesFaltantes().return_code);
@@ -199,7 +199,7 @@ namespace GarvoLin.Tests
 
         private static int NovoAmbulatorio(string nome)
         {
-            var r = new Ambulatorio { funcao = "I", cd_assinatura = 2, nm_referencia = nome, nm_contato = "Contato", cd_cidade = int.Parse(SaoPaulo), cd_estado = 35,
+            var r = new Ambulatorio { funcao = "I", cd_assinatura = 2, nm_referencia = nome, nm_contato = "Contato", cd_cidade = SaoPaulo, cd_estado = 35,
                 ds_logradouro = "Rua A", ds_numero = "1", nr_tel = "1111", cd_user_manu = 2, ts_user_manu = DateTime.Now }.Save();
             Assert.Equal(0, r.return_code);
             return r.return_id;
