@@ -408,12 +408,11 @@ BEGIN
        AND (fl_status IS NULL OR o.fl_status = fl_status)));
 
     SELECT * FROM tmp_oferta ORDER BY cd_produto_unidade;
-    SELECT u.cd_unidade, u.cd_prestador, p.nm_prestador, u.nm_listagem, u.nm_referencia, u.cd_cidade, u.fl_status
+    SELECT u.*, p.nm_prestador
       FROM prestador_unidade u
       LEFT JOIN prestador p ON p.cd_prestador = u.cd_prestador
      WHERE u.cd_unidade IN (SELECT t.cd_unidade FROM tmp_oferta t);
-    SELECT s.cd_produto_servico, s.cd_categoria_produto_servico, s.nm_produto_servico, s.ds_produto_servico,
-           s.fl_metragem_obrigatoria, s.fl_marketplace, s.fl_status
+    SELECT s.*, IF(s.fl_status = 'A', 'Ativo', 'Inativo') AS ds_status
       FROM produto_servico s
      WHERE s.cd_produto_servico IN (SELECT t.cd_produto FROM tmp_oferta t);
     SELECT c.cd_produto_unidade, c.cd_cidade
@@ -443,7 +442,7 @@ BEGIN
       FROM prestador_produto_servico_cidade c
      WHERE c.cd_produto_unidade = cd_produto_unidade
      ORDER BY c.cd_cidade;
-    SELECT m.cd_cidade, m.cd_estado, e.sgl_estado, e.nm_estado, m.nm_cidade
+    SELECT m.cd_cidade, m.cd_estado, e.sgl_estado, e.nm_estado, m.nm_cidade, m.cd_ibge, m.fl_capital
       FROM prestador_produto_servico_cidade c
       JOIN cidade m ON m.cd_cidade = c.cd_cidade
       LEFT JOIN estado e ON e.cd_estado = m.cd_estado
@@ -625,10 +624,11 @@ BEGIN
     SELECT * FROM tmp_lote ORDER BY cd_lote_pagamento;
     SELECT p.cd_prestador, p.nm_prestador, p.cd_assinatura
       FROM prestador p WHERE p.cd_prestador IN (SELECT t.cd_prestador FROM tmp_lote t);
-    SELECT a.cd_assinatura, a.fl_status
+    SELECT a.cd_assinatura, a.fl_status, a.cd_usuario_titular, a.guid_assinatura, a.cd_tabela_preco, a.cd_sistema,
+           a.cd_tipo_assinatura, a.dt_validade, a.fl_producao_esocial, a.cd_idioma
       FROM assinatura a
      WHERE a.cd_assinatura IN (SELECT p.cd_assinatura FROM prestador p JOIN tmp_lote t ON t.cd_prestador = p.cd_prestador);
-    SELECT u.cd_usuario, u.nm_usuario, u.nm_login, u.cd_assinatura, p.cd_prestador, u.fl_status
+    SELECT u.cd_usuario, u.nm_usuario, u.nm_login, u.ds_email, u.ds_telefone, u.fcm_id, u.cd_assinatura, p.cd_prestador, u.fl_status
       FROM usuario u
       JOIN prestador p ON p.cd_assinatura = u.cd_assinatura
      WHERE p.cd_prestador IN (SELECT t.cd_prestador FROM tmp_lote t)
