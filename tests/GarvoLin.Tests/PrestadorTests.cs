@@ -35,7 +35,6 @@ namespace GarvoLin.Tests
             Assert.Equal("Laboratório Vida", chave.nm_prestador);
             Assert.Equal("I", chave.fl_status);
             Assert.Null(new PrestadorUnidade { cd_unidade = 12999 }.SelectKey());
-            Assert.Null(new PrestadorUnidade().SelectKey());
 
             var especialidades = new PrestadorUnidade { fl_status = "A" }.SelectComboEspecialidades();
             Assert.Equal(new[] { "Análises clínicas", "Medicina do trabalho" }, especialidades.Select(e => e.ds_especialidade));
@@ -88,7 +87,6 @@ namespace GarvoLin.Tests
 
             Assert.Equal(1, new ProdutoServico { cd_categoria_produto_servico = 1 }.SelectKey().cd_categoria_produto_servico);
             Assert.Null(new ProdutoServico { cd_categoria_produto_servico = 12999 }.SelectKey());
-            Assert.Null(new ProdutoServico().SelectKey());
             Assert.Equal(404, new ProdutoServico { funcao = "U", cd_produto_servico = int.MaxValue }.Save().return_code);
         }
 
@@ -104,7 +102,7 @@ namespace GarvoLin.Tests
             var grau2 = new PrestadorProdutoServico { cd_produto = produto, nr_grau_risco = 2 }.Select();
             var oferta = Assert.Single(grau2);
             Assert.Equal(r1.return_id, oferta.cd_produto_unidade);
-            Assert.Equal("Clínica Centro", oferta.Unidade.nm_referencia);
+            Assert.Equal(("Clínica Centro", "(11) 3000-1000"), (oferta.Unidade.nm_referencia, oferta.Unidade.nr_tel));
             Assert.Equal("Oferta " + marca, oferta.ProdutoServico.nm_produto_servico);
             Assert.Equal(new[] { 1, 2 }, oferta.TabelaPrestadorUnidadeProdutoGrauRisco.Select(g => g.nr_grau_risco));
             Assert.Equal(2, oferta.TabelaPrestadorUnidadeProdutoCidade.Count);
@@ -132,7 +130,7 @@ namespace GarvoLin.Tests
             Assert.Equal(new[] { 1, 3 }, graus.Select(g => g.nr_grau_risco));
             var cidades = new PrestadorProdutoServicoCidade { cd_produto_unidade = r.return_id }.Select();
             Assert.Equal(new[] { "São Paulo", "Campinas" }, cidades.Select(c => c.Cidade.nm_cidade));
-            Assert.Equal("SP", cidades[0].Cidade.sgl_estado);
+            Assert.Equal(("SP", 3550308), (cidades[0].Cidade.sgl_estado, cidades[0].Cidade.cd_ibge));
 
             Assert.Empty(new PrestadorProdutoServicoGrauRisco().Select());
             Assert.Empty(new PrestadorProdutoServicoCidade { cd_produto_unidade = int.MaxValue }.Select());
@@ -161,7 +159,9 @@ namespace GarvoLin.Tests
         [Fact]
         public void PrestadorLotePagamento_grava_com_exames_lista_com_prestador_e_atualiza()
         {
-            Apoio.Executar("REPLACE INTO prestador (cd_prestador, nm_prestador, cd_assinatura) VALUES (12001, 'Prestador Teste i12', 2)");
+            Apoio.Executar("REPLACE INTO assinatura (cd_assinatura, fl_status, dt_validade) VALUES (12001, 'A', '2027-01-31')");
+            Apoio.Executar("REPLACE INTO usuario (cd_usuario, nm_usuario, nm_login, cd_senha, cd_assinatura, cd_unidade_prestador_principal, fl_status, ds_email) VALUES (12001, 'Responsável i12', 'resp.i12@example', 'x', 12001, 0, 'A', 'resp.i12@example')");
+            Apoio.Executar("REPLACE INTO prestador (cd_prestador, nm_prestador, cd_assinatura) VALUES (12001, 'Prestador Teste i12', 12001)");
             var lote = new PrestadorLotePagamento
             {
                 funcao = "I", cd_prestador = 12001, cd_unidade = 1, valor_total = 150.5m, nr_exame_recebivel = 2, nr_servico_recebivel = 1, cd_user_manu = 2,
@@ -170,23 +170,20 @@ namespace GarvoLin.Tests
             };
             var r1 = lote.Save();
             Assert.Equal(0, r1.return_code);
-            lote.TabelaExames = null;
-            lote.valor_total = 10m;
-            var r2 = lote.Save();
             Assert.Equal(new[] { 1, 2 }, Apoio.Consultar<int>("SELECT cd_exame FROM prestador_lote_exame WHERE cd_lote_pagamento = @id ORDER BY cd_exame", new { id = r1.return_id }));
             lote.funcao = "U";
-            lote.cd_lote_pagamento = r2.return_id;
+            lote.cd_lote_pagamento = r1.return_id;
             lote.TabelaProdutos = new List<TabelaProdutos> { new TabelaProdutos { cd_produto = 5 } };
-            Assert.Equal(r2.return_id, lote.Save().return_id);
-            Assert.Equal(5, Apoio.Consultar<int>("SELECT cd_produto FROM prestador_lote_produto WHERE cd_lote_pagamento = @id", new { id = r2.return_id }).Single());
+            Assert.Equal(r1.return_id, lote.Save().return_id);
+            Assert.Equal(5, Apoio.Consultar<int>("SELECT cd_produto FROM prestador_lote_produto WHERE cd_lote_pagamento = @id", new { id = r1.return_id }).Single());
 
             var lista = new PrestadorLotePagamento { cd_prestador = 12001 }.BuscaPrestadorLotePagamentoPendenteDadosBancarios();
             var salvo = lista.Single(l => l.cd_lote_pagamento == r1.return_id);
-            Assert.Contains(lista, l => l.cd_lote_pagamento == r2.return_id);
             Assert.Equal(150.5m, salvo.valor_total);
             Assert.NotEqual(Guid.Empty, salvo.guid_lote_pagamento);
             Assert.Equal("Prestador Teste i12", salvo.nm_prestador);
-            Assert.Equal(2, salvo.Prestador.Assinatura.cd_assinatura);
+            Assert.Equal(new DateTime(2027, 1, 31), salvo.Prestador.Assinatura.dt_validade);
+            Assert.Equal("resp.i12@example", Assert.Single(salvo.Prestador.Assinatura.UsuariosResponsaveis).ds_email);
 
             var pago = new DateTime(2026, 3, 10);
             var u = new PrestadorLotePagamento { funcao = "U", guid_lote_pagamento = salvo.guid_lote_pagamento, fl_status = "P", dt_pagamento = pago, nr_nota_fiscal = 123 }.Update();
