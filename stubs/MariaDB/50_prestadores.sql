@@ -464,10 +464,11 @@ BEGIN
         SELECT x.cd_exame_oferecido, e.cd_exame, x.cd_unidade, u.cd_prestador, p.nm_prestador, u.nm_referencia,
                e.ds_exame, e.cod_esocial, e.ds_exame_esocial, e.ds_apelido, e.cid, e.ds_preparativos,
                COALESCE(x.nr_dias_resultado, e.nr_dias_resultado) AS nr_dias_resultado, x.valor,
-               u.cd_cidade, COALESCE(x.fl_status, e.fl_status) AS fl_status
+               u.cd_cidade, c.cd_estado, COALESCE(x.fl_status, e.fl_status) AS fl_status
           FROM prestador_exame e
           LEFT JOIN prestador_unidade_exame x ON x.cd_exame = e.cd_exame AND x.cd_exame_oferecido = cd_exame_oferecido
           LEFT JOIN prestador_unidade u ON u.cd_unidade = x.cd_unidade
+          LEFT JOIN cidade c ON c.cd_cidade = u.cd_cidade
           LEFT JOIN prestador p ON p.cd_prestador = u.cd_prestador
          WHERE (cd_exame IS NULL OR e.cd_exame = cd_exame)
            AND (cod_esocial IS NULL OR e.cod_esocial = cod_esocial)

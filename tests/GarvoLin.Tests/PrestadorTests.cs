@@ -147,7 +147,7 @@ namespace GarvoLin.Tests
             var oferecido = new PrestadorExame { cd_exame_oferecido = 2 }.SelectKey();
             Assert.Equal("Audiometria tonal", oferecido.ds_exame);
             Assert.Equal("Clínica Saúde do Trabalho", oferecido.nm_prestador);
-            Assert.Equal(45m, oferecido.valor);
+            Assert.Equal((45m, 35), (oferecido.valor, oferecido.cd_estado));
             Assert.Null(new PrestadorExame { cd_exame = 12999 }.SelectKey());
 
             var r = new PrestadorExame { funcao = "I", cd_exame = 2, cd_cidade = Campinas, cd_user_manu = 2, ts_user_manu = "2026-01-02 03:04:05" }.SaveExamesFaltantes();
