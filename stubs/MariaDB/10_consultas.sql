@@ -2,7 +2,8 @@
 -- written from the callers in GarvoLin.DAL: the lookups (Estado, Cidade, Pais, Cbo, Cid, Cnae,
 -- EPI, TipoExame, UnidadeMedidaRisco, Cep), their tables, read procedures and sample rows.
 -- Loaded by start.sh after garvolin.sql; it can be loaded again. Language (cd_idio) and
--- tp_filtro are taken and not used; PageSize/PageNumber, when sent, page the rows.
+-- tp_filtro are taken and not used; PageSize/PageNumber, when sent, page the rows; a "K" sent
+-- without its key gives no row.
 
 CREATE TABLE IF NOT EXISTS pais (
     cd_pais INT PRIMARY KEY, -- ISO 3166-1 numeric code
@@ -101,6 +102,7 @@ BEGIN
       FROM estado e
      WHERE (cd_estado IS NULL OR e.cd_estado = cd_estado)
        AND (sgl_estado IS NULL OR e.sgl_estado = sgl_estado)
+       AND (funcao <> 'K' OR cd_estado IS NOT NULL OR sgl_estado IS NOT NULL)
        AND (funcao = 'K' OR ((cd_pais IS NULL OR e.cd_pais = cd_pais)
        AND (nm_estado IS NULL OR e.nm_estado LIKE CONCAT('%', nm_estado, '%'))))
      ORDER BY e.nm_estado
@@ -119,6 +121,7 @@ BEGIN
       FROM cidade c
       JOIN estado e ON e.cd_estado = c.cd_estado
      WHERE (COALESCE(cd_cidade, 0) = 0 OR c.cd_cidade = cd_cidade)
+       AND (funcao <> 'K' OR cd_cidade > 0 OR nm_cidade IS NOT NULL)
        AND (sgl_estado IS NULL OR e.sgl_estado = sgl_estado)
        AND (nm_cidade IS NULL OR c.nm_cidade = nm_cidade)
        AND (cd_estado IS NULL OR c.cd_estado = cd_estado)
@@ -136,7 +139,7 @@ BEGIN
     DECLARE v_inicio INT DEFAULT (COALESCE(PageNumber, 1) - 1) * v_limite;
     SELECT p.cd_pais, p.nm_pais
       FROM pais p
-     WHERE (cd_pais IS NULL OR p.cd_pais = cd_pais)
+     WHERE ((cd_pais IS NULL AND funcao <> 'K') OR p.cd_pais = cd_pais)
        AND (funcao = 'K' OR nm_pais IS NULL OR p.nm_pais LIKE CONCAT('%', nm_pais, '%'))
      ORDER BY p.nm_pais
      LIMIT v_limite OFFSET v_inicio;
@@ -148,7 +151,7 @@ BEGIN
     SELECT c.cd_cbo, c.cd_familia_cbo, c.nm_cbo, c.nr_cbo, c.nr_cbo_94, c.nr_ciuo, c.sg_cbo, c.fl_status,
            c.cd_user_cadm, c.ts_user_cadm, c.cd_user_manu, c.ts_user_manu
       FROM cbo c
-     WHERE nr_cbo IS NULL OR c.nr_cbo = nr_cbo
+     WHERE (nr_cbo IS NULL AND funcao <> 'K') OR c.nr_cbo = nr_cbo
      ORDER BY c.nr_cbo;
 END //
 
@@ -157,7 +160,7 @@ CREATE OR REPLACE PROCEDURE s860w1(IN funcao VARCHAR(10), IN cd_cid VARCHAR(10),
 BEGIN
     SELECT c.cd_cid, c.nm_cid
       FROM cid c
-     WHERE (cd_cid IS NULL OR c.cd_cid = cd_cid)
+     WHERE ((cd_cid IS NULL AND funcao <> 'K') OR c.cd_cid = cd_cid)
        AND (funcao = 'K' OR nm_cid IS NULL OR c.nm_cid LIKE CONCAT('%', nm_cid, '%'))
      ORDER BY c.cd_cid;
 END //
@@ -167,7 +170,7 @@ CREATE OR REPLACE PROCEDURE s908w1(IN funcao VARCHAR(10), IN cd_cnae VARCHAR(10)
 BEGIN
     SELECT c.cd_cnae, c.ds_secao, c.ds_cnae, c.nr_grau_risco, c.fl_status, c.cd_user_manu, c.ts_user_manu
       FROM cnae c
-     WHERE cd_cnae IS NULL OR c.cd_cnae = cd_cnae
+     WHERE (cd_cnae IS NULL AND funcao <> 'K') OR c.cd_cnae = cd_cnae
      ORDER BY c.cd_cnae;
 END //
 

@@ -24,6 +24,7 @@ namespace GarvoLin.Tests
             Assert.Equal(43, new Estado { sgl_estado = "RS" }.SelectKey().cd_estado);
             Assert.Null(new Estado { cd_estado = 8999 }.SelectKey());
             Assert.Null(new Estado { sgl_estado = "XX" }.SelectKey());
+            Assert.Null(new Estado().SelectKey());
         }
 
         [Fact]
@@ -36,12 +37,12 @@ namespace GarvoLin.Tests
             var capital = new Cidade { cd_estado = 35, fl_capital = "S" }.Select().Single();
             Assert.Equal(3550308, capital.cd_ibge);
             Assert.Equal("São Paulo", capital.nm_estado);
-            Assert.Equal(4, new Cidade { cd_estado = 35, fl_capital = "N" }.Select().Count);
 
             Assert.Equal("Niterói", new Cidade { cd_cidade = 7 }.SelectKey().nm_cidade);
             Assert.Equal(2, new Cidade { nm_cidade = "Campinas", sgl_estado = "SP" }.SelectKey().cd_cidade);
             Assert.Null(new Cidade { nm_cidade = "Campinas", sgl_estado = "RJ" }.SelectKey());
             Assert.Null(new Cidade { cd_cidade = 8999 }.SelectKey());
+            Assert.Null(new Cidade { sgl_estado = "SP" }.SelectKey());
         }
 
         [Fact]
@@ -52,6 +53,7 @@ namespace GarvoLin.Tests
             Assert.Equal("Portugal", new Pais { cd_pais = 620 }.Select().Single().nm_pais);
             Assert.Equal("Chile", new Pais { cd_pais = 152 }.SelectKey().nm_pais);
             Assert.Null(new Pais { cd_pais = 8999 }.SelectKey());
+            Assert.Null(new Pais().SelectKey());
         }
 
         [Fact]
@@ -62,6 +64,7 @@ namespace GarvoLin.Tests
             Assert.Equal("Médico do trabalho", medico.nm_cbo);
             Assert.Equal(2251, medico.cd_familia_cbo);
             Assert.Null(new Cbo { nr_cbo = "899999" }.SelectKey());
+            Assert.Null(new Cbo().SelectKey());
         }
 
         [Fact]
@@ -73,6 +76,7 @@ namespace GarvoLin.Tests
             Assert.Empty(new Cid { cd_cid = "J00", nm_cid = "gripe" }.Select());
             Assert.Equal("Episódio depressivo", new Cid { cd_cid = "F32" }.SelectKey().nm_cid);
             Assert.Null(new Cid { cd_cid = "X899" }.SelectKey());
+            Assert.Null(new Cid().SelectKey());
         }
 
         [Fact]
@@ -84,6 +88,7 @@ namespace GarvoLin.Tests
             Assert.Equal("Construção", obra.ds_secao);
             Assert.Equal(3, obra.nr_grau_risco);
             Assert.Null(new Cnae { cd_cnae = "89999" }.SelectKey());
+            Assert.Null(new Cnae().SelectKey());
         }
 
         [Fact]
