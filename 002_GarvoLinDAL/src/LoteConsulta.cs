@@ -87,7 +87,7 @@ namespace GarvoLin.DAL
             _dynamicParameters.Add("tabela_lote_consulta_ocorrencias", tabela_lote_consulta_ocorrencias.AsTableValuedParameter());
             // Event occurrences carry id_evento as well, so each can be linked back to its event
             // inside the batch.
-            DataTable tabela_lote_consulta_evento_ocorrencias = ToDataTable<LoteConsultaEventoOcorrencia>(OcorrenciasEventos, new[] { "obs_ocorrencia" }, true);
+            DataTable tabela_lote_consulta_evento_ocorrencias = ToDataTable<LoteConsultaEventoOcorrencia>(OcorrenciasEventos, new[] { "id_evento", "obs_ocorrencia" }, true);
             _dynamicParameters.Add("tabela_lote_consulta_evento_ocorrencias", tabela_lote_consulta_evento_ocorrencias.AsTableValuedParameter());
             // Unlike the other fields, the maintenance user and timestamp are always sent, even
             // when 0 or null.

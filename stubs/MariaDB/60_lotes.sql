@@ -745,8 +745,7 @@ BEGIN
 END //
 
 -- LoteConsulta.Save: "I" adds a query result, "U" changes what it is sent; the rows of both
--- tables are added to it (an event occurrence sent with id_evento and no cd_evento goes to the
--- lot's event of that id).
+-- tables are added to it (an event occurrence names its event by cd_evento).
 CREATE OR REPLACE PROCEDURE s465m1(
     IN funcao VARCHAR(10), IN cd_lote INT, IN cd_lote_consulta INT, IN cd_assinatura INT, IN cd_empresa INT,
     IN cdResposta INT, IN descResposta VARCHAR(500), IN dhRecepcao DATETIME, IN versaoAplicativoRecp VARCHAR(50),
@@ -793,12 +792,10 @@ BEGIN
                descricao VARCHAR(1000) PATH '$.descricao', tipo INT PATH '$.tipo', localizacao VARCHAR(500) PATH '$.localizacao')) j
          WHERE COALESCE(j.cd_lote_consulta_ocorrencia, 0) = 0;
         INSERT INTO lote_consulta_evento_ocorrencia (cd_lote_consulta, cd_lote, cd_evento, codigo, descricao, tipo, localizacao)
-        SELECT v_id, v_lote, COALESCE(NULLIF(j.cd_evento, 0),
-               (SELECT e.cd_evento FROM lote_evento e WHERE e.cd_lote = v_lote AND e.id_evento = j.id_evento LIMIT 1)),
-               j.codigo, j.descricao, j.tipo, j.localizacao
+        SELECT v_id, v_lote, NULLIF(j.cd_evento, 0), j.codigo, j.descricao, j.tipo, j.localizacao
           FROM JSON_TABLE(COALESCE(tabela_lote_consulta_evento_ocorrencias, '[]'), '$[*]' COLUMNS (
                cd_consulta_evento_ocorrencia INT PATH '$.cd_consulta_evento_ocorrencia', cd_evento INT PATH '$.cd_evento',
-               id_evento VARCHAR(50) PATH '$.id_evento', codigo INT PATH '$.codigo', descricao VARCHAR(1000) PATH '$.descricao',
+               codigo INT PATH '$.codigo', descricao VARCHAR(1000) PATH '$.descricao',
                tipo INT PATH '$.tipo', localizacao VARCHAR(500) PATH '$.localizacao')) j
          WHERE COALESCE(j.cd_consulta_evento_ocorrencia, 0) = 0;
     END IF;

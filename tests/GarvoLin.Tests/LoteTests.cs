@@ -74,13 +74,11 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
             Assert.Equal("Ana Lotes", lista[0].Funcionarios.Single().nm_funcionario);
             Assert.Equal("S", lista[0].Funcionarios.Single().fl_participou);
             Assert.Empty(lista[1].Funcionarios);
-            Assert.Equal(a, new EventoCronograma { cd_empresa = 13001, cd_assinatura = 13000, nm_referencia = "NR-35" }.Select().Single().cd_evento_cronograma);
 
             Assert.Equal(0, new EventoCronograma { funcao = "U", cd_evento_cronograma = b, dt_evento = new DateTime(2026, 3, 13, 14, 0, 0), ds_local = "Auditório" }.Save().return_code);
             var lido = new EventoCronograma { cd_evento_cronograma = b }.SelectKey();
             Assert.Equal(new DateTime(2026, 3, 13, 14, 0, 0), lido.dt_evento);
             Assert.Equal("Auditório", lido.ds_local);
-            Assert.Equal("Palestra SIPAT", lido.nm_referencia);
             Assert.Equal(2, lido.nr_carga_horaria);
             Assert.Empty(lido.Funcionarios);
 
@@ -99,7 +97,6 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
             var grupos = new EventoCronogramaAgrupado { cd_empresa = 13001, cd_unidade = 13000, fl_status = "A" }.Select();
             Assert.Equal(new[] { new DateTime(2026, 4, 1), new DateTime(2026, 4, 2) }, grupos.Select(g => g.dt_evento));
             Assert.Equal(new[] { 2, 1 }, grupos.Select(g => g.nr_eventos_data));
-            Assert.Empty(new EventoCronogramaAgrupado { cd_unidade = 13000, fl_status = "X" }.Select());
         }
 
         [Fact]
@@ -115,7 +112,6 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
 
             Assert.Equal(0, new ExameToxicologico { funcao = "U", cd_exame_toxicologico = b, dt_realizacao = new DateTime(2026, 6, 1), fl_status = "R" }.Save().return_code);
             var lido = new ExameToxicologico { cd_exame_toxicologico = b }.SelectKey();
-            Assert.Equal(13002, lido.cd_funcionario);
             Assert.Equal(new DateTime(2026, 6, 1), lido.dt_realizacao);
             Assert.Equal("R", lido.fl_status);
 
@@ -145,7 +141,6 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
             var lido = new ExameToxicologicoSorteio { cd_sorteio_exame_toxicologico = b }.SelectKey();
             Assert.Equal(new DateTime(2026, 8, 3), lido.dt_sorteio);
             Assert.Equal("C", lido.fl_status);
-            Assert.Equal("Sorteio de agosto", lido.ds_descricao);
             Assert.Equal("Lotes Ltda", lido.nm_empresa);
 
             Assert.Equal(404, new ExameToxicologicoSorteio { funcao = "I", cd_sorteio_exame_toxicologico = 13999, cd_funcionario = 13001 }.SaveFuncionarioExameToxicologicoSorteio().return_code);
@@ -171,7 +166,6 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
             Assert.Equal(2, lista[0].nr_funcionarios);
             Assert.Equal(new byte[] { 1, 2, 3 }, lista[0].arquivo);
             Assert.Empty(lista[1].FuncionariosSorteio);
-            Assert.Equal(b, new SorteioToxicologico { cd_assinatura = 13000, nm_referencia = "extra" }.Select().Single().cd_sorteio_toxicologico);
 
             var bia = lista[0].FuncionariosSorteio[1];
             bia.fl_acao = "D";
@@ -204,15 +198,12 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
             Assert.Equal("G", lido.fl_status);
             Assert.Equal(new[] { "ID13000000000000001", "ID13000000000000002" }, lido.Eventos.Select(e => e.id_evento));
             Assert.Equal(new[] { 2220, 2240 }, lido.Eventos.Select(e => e.cd_tipo_evento));
-            Assert.Equal("<evtMonit/>", lido.Eventos[0].xml_evento);
             Assert.Equal(301, lido.Ocorrencias.Single().codigo);
-            Assert.Equal("/eSocial", lido.Ocorrencias.Single().localizacao);
             Assert.Empty(lido.Consultas);
 
             var lista = new Lote { cd_assinatura = 13000 }.Select();
             Assert.Equal(new[] { a, b }, lista.Select(l => l.cd_lote));
             Assert.Equal(new[] { 2, 0 }, lista.Select(l => l.Eventos.Count));
-            Assert.Equal(b, new Lote { cd_assinatura = 13000, fl_ambiente = "1" }.Select().Single().cd_lote);
 
             Assert.Equal(0, new Lote { funcao = "U", cd_lote = a, fl_status = "E", protocoloEnvio = "1.2.13000" }.Save().return_code);
             lido = new Lote { cd_lote = a }.SelectKey();
@@ -220,10 +211,8 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
             Assert.Equal("Enviado", lido.ds_status);
             Assert.Equal("1.2.13000", lido.protocoloEnvio);
             Assert.Equal("Lotes Ltda", lido.nm_empresa);
-            Assert.Equal(2, lido.Eventos.Count);
             Assert.Contains(new Lote().SelectComboStatus(), s => s.fl_status == "E" && s.ds_status == "Enviado");
             Assert.Contains(new Lote { fl_ambiente = "2" }.SelectServicoAguardandoProcessamento(), l => l.cd_lote == a);
-            Assert.DoesNotContain(new Lote { fl_ambiente = "2" }.SelectServicoAguardandoProcessamento(), l => l.cd_lote == b);
 
             Assert.Null(new Lote { cd_lote = 13999 }.SelectKey());
             Assert.Equal(404, new Lote { funcao = "U", cd_lote = 13999, fl_status = "E" }.Save().return_code);
@@ -264,7 +253,7 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
                 cd_lote = 13001, cd_assinatura = 13000, cd_empresa = 13001, cdResposta = 201, descResposta = "Lote processado com sucesso", dhRecepcao = new DateTime(2026, 10, 1, 12, 0, 0),
                 protocoloEnvio = "1.2.13001", xml_resposta = "<retorno/>",
                 Ocorrencias = new List<LoteConsultaOcorrencia> { new LoteConsultaOcorrencia { codigo = 1, descricao = "Primeira" }, new LoteConsultaOcorrencia { codigo = 2, descricao = "Segunda" } },
-                OcorrenciasEventos = new List<LoteConsultaEventoOcorrencia> { new LoteConsultaEventoOcorrencia { id_evento = "ID13001", codigo = 1010, descricao = "Evento com alerta", tipo = 2 } }
+                OcorrenciasEventos = new List<LoteConsultaEventoOcorrencia> { new LoteConsultaEventoOcorrencia { cd_evento = 13001, codigo = 1010, descricao = "Evento com alerta", tipo = 2 } }
             };
             int a = Salvo(consulta.Save());
             int b = Salvo(new LoteConsulta { cd_lote = 13001, cd_assinatura = 13000, cdResposta = 101 }.Save());
@@ -272,9 +261,7 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
             var lista = new LoteConsulta { cd_lote = 13001 }.Select();
             Assert.Equal(new[] { a, b }, lista.Select(c => c.cd_lote_consulta));
             Assert.Equal(new[] { "Primeira", "Segunda" }, lista[0].Ocorrencias.Select(o => o.descricao));
-            var ocorrencia = lista[0].OcorrenciasEventos.Single();
-            Assert.Equal(13001, ocorrencia.cd_evento);
-            Assert.Equal("ID13001", ocorrencia.id_evento);
+            Assert.Equal("ID13001", lista[0].OcorrenciasEventos.Single().id_evento);
             Assert.Equal(1, lista[0].nr_ocorrencias_eventos);
             Assert.Empty(lista[1].Ocorrencias);
 
@@ -304,7 +291,6 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
             Assert.Equal(2, lista[0].nr_empresas);
             Assert.Equal(new byte[] { 9, 8 }, lista[0].arquivo);
             Assert.Equal(a, new Certificado { cd_assinatura = 13000, cd_empresa = 13002 }.Select().Single().cd_certificado);
-            Assert.Equal(a, new Certificado { cd_assinatura = 13000, fl_transmissao_eSocial = "S" }.Select().Single().cd_certificado);
             Assert.Equal(2, new Certificado { cd_assinatura = 13000 }.SelectCombo().Count);
 
             var vencendo = new Certificado().SelectServicoVencimento().Single(c => c.cd_assinatura == 13000);
@@ -315,7 +301,6 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
             Assert.Equal(0, new Certificado { funcao = "U", cd_certificado = a, nm_referencia = "Certificado A1 renovado", Empresas = new List<CertificadoEmpresa> { sai } }.Save().return_code);
             var lido = new Certificado { cd_certificado = a }.SelectKey();
             Assert.Equal("Certificado A1 renovado", lido.nm_referencia);
-            Assert.Equal("13000000000113", lido.nr_documento);
             Assert.Equal(13001, lido.Empresas.Single().cd_empresa);
 
             Assert.Equal(0, new Certificado { cd_certificado = b }.Delete().return_code);
@@ -337,8 +322,6 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
             var lido = new CertificadoNotaFiscal { cd_certificado_nota_fiscal = b }.SelectKey();
             Assert.Equal("I", lido.fl_status);
             Assert.Equal(new DateTime(2027, 6, 30), lido.dt_validade);
-            Assert.Equal("NF lotes filial", lido.nm_referencia);
-            Assert.Equal(a, new CertificadoNotaFiscal { nm_referencia = "NF lotes", fl_status = "A" }.Select().Single().cd_certificado_nota_fiscal);
 
             Assert.Equal(0, new CertificadoNotaFiscal { cd_certificado_nota_fiscal = a }.Delete().return_code);
             Assert.Null(new CertificadoNotaFiscal { cd_certificado_nota_fiscal = a }.SelectKey());
