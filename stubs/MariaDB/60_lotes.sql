@@ -363,9 +363,14 @@ BEGIN
        AND (dt_fim IS NULL OR x.dt_realizacao <= dt_fim)));
 
     SELECT * FROM tmp_exame t ORDER BY t.cd_exame_toxicologico;
-    SELECT s.cd_sorteio_exame_toxicologico, s.cd_unidade, un.nm_unidade, s.dt_sorteio, s.ds_descricao, s.fl_status
+    SELECT s.cd_sorteio_exame_toxicologico, un.cd_empresa, em.nm_razao_social AS nm_empresa, s.cd_unidade, un.nm_unidade,
+           s.dt_sorteio, s.ds_descricao, s.fl_status, s.cd_user_cadm, s.ts_user_cadm, uc.nm_usuario AS nm_user_cadm,
+           s.cd_user_manu, s.ts_user_manu, um.nm_usuario AS nm_user_manu
       FROM exame_toxicologico_sorteio s
       LEFT JOIN unidade un ON un.cd_unidade = s.cd_unidade
+      LEFT JOIN empresa em ON em.cd_empresa = un.cd_empresa
+      LEFT JOIN usuario uc ON uc.cd_usuario = s.cd_user_cadm
+      LEFT JOIN usuario um ON um.cd_usuario = s.cd_user_manu
      WHERE s.cd_sorteio_exame_toxicologico IN (SELECT t.cd_sorteio_exame_toxicologico FROM tmp_exame t);
     DROP TEMPORARY TABLE tmp_exame;
 END //
@@ -539,11 +544,13 @@ BEGIN
 
     SELECT * FROM tmp_sorteio t ORDER BY t.dt_sorteio, t.cd_sorteio_toxicologico;
     SELECT x.cd_sorteio_toxicologico_funcionario, x.cd_sorteio_toxicologico, x.cd_funcionario, f.nm_funcionario,
-           f.nr_matricula, f.nr_cpf, x.cd_lotacao, fu.nm_funcao, x.fl_status, x.ds_motivo_exclusao, x.cd_user_manu, x.ts_user_manu
+           f.nr_matricula, f.nr_cpf, x.cd_lotacao, fu.nm_funcao, x.fl_status, x.ds_motivo_exclusao, x.cd_user_manu, x.ts_user_manu,
+           um.nm_usuario AS nm_user_manu
       FROM sorteio_toxicologico_funcionario x
       JOIN tmp_sorteio t ON t.cd_sorteio_toxicologico = x.cd_sorteio_toxicologico
       LEFT JOIN funcionario f ON f.cd_funcionario = x.cd_funcionario
       LEFT JOIN funcao fu ON fu.cd_funcao = f.cd_funcao
+      LEFT JOIN usuario um ON um.cd_usuario = x.cd_user_manu
      WHERE funcao <> 'K' OR cd_funcionario IS NULL OR x.cd_funcionario = cd_funcionario
      ORDER BY x.cd_sorteio_toxicologico, f.nm_funcionario;
     DROP TEMPORARY TABLE tmp_sorteio;
@@ -668,10 +675,12 @@ BEGIN
         IF funcao IN ('S', 'K') THEN
             SELECT e.cd_evento, e.id_evento, e.cd_origem, e.cd_evento_origem, e.cd_lote, e.cd_tipo_evento, e.cdResposta,
                    e.descResposta, e.nrRecibo, e.fl_status, e.xml_evento, t.cd_assinatura, t.cd_grupo, g.nm_grupo,
-                   t.cd_empresa, t.nm_empresa, t.dt_geracao_lote,
-                   e.cd_user_cadm, e.ts_user_cadm, e.cd_user_manu, e.ts_user_manu
+                   t.cd_empresa, t.nm_empresa, t.dt_geracao_lote, e.cd_user_cadm, e.ts_user_cadm, uc.nm_usuario AS nm_user_cadm,
+                   e.cd_user_manu, e.ts_user_manu, um.nm_usuario AS nm_user_manu
               FROM lote_evento e JOIN tmp_lote t ON t.cd_lote = e.cd_lote
               LEFT JOIN grupo g ON g.cd_grupo = t.cd_grupo
+              LEFT JOIN usuario uc ON uc.cd_usuario = e.cd_user_cadm
+              LEFT JOIN usuario um ON um.cd_usuario = e.cd_user_manu
              ORDER BY e.cd_lote, e.cd_evento;
         END IF;
         IF funcao = 'K' THEN
@@ -679,8 +688,11 @@ BEGIN
               FROM lote_ocorrencia o WHERE o.cd_lote = cd_lote ORDER BY o.cd_lote_ocorrencia;
             SELECT c.cd_lote_consulta, c.cd_lote, c.cd_assinatura, c.cd_empresa, c.cdResposta, c.descResposta, c.dhRecepcao,
                    c.versaoAplicativoRecp, c.versaoAplicativoPro, c.protocoloEnvio, c.fl_status, c.fl_ambiente, c.xml_resposta,
-                   c.cd_user_cadm, c.ts_user_cadm, c.cd_user_manu, c.ts_user_manu
-              FROM lote_consulta c WHERE c.cd_lote = cd_lote ORDER BY c.cd_lote_consulta;
+                   c.cd_user_cadm, c.ts_user_cadm, uc.nm_usuario AS nm_user_cadm, c.cd_user_manu, c.ts_user_manu, um.nm_usuario AS nm_user_manu
+              FROM lote_consulta c
+              LEFT JOIN usuario uc ON uc.cd_usuario = c.cd_user_cadm
+              LEFT JOIN usuario um ON um.cd_usuario = c.cd_user_manu
+             WHERE c.cd_lote = cd_lote ORDER BY c.cd_lote_consulta;
             SELECT o.cd_lote_consulta_ocorrencia, o.cd_lote_consulta, o.codigo, o.descricao, o.tipo, o.localizacao
               FROM lote_consulta_ocorrencia o JOIN lote_consulta c ON c.cd_lote_consulta = o.cd_lote_consulta
              WHERE c.cd_lote = cd_lote ORDER BY o.cd_lote_consulta_ocorrencia;
@@ -896,8 +908,8 @@ BEGIN
     END IF;
 END //
 
--- Certificado: "S" lists certificates by filter (cd_empresa: those linked to it), "K" gives the
--- one of the key (and company); then their company links. "S15": the active certificates that
+-- Certificado: "S" lists certificates by filter (cd_empresa: those linked to it, with that
+-- company's inscription), "K" gives the one of the key (and company); then their company links. "S15": the active certificates that
 -- expire within 15 days, then their subscriptions, then those subscriptions' users.
 CREATE OR REPLACE PROCEDURE s480w1(
     IN funcao VARCHAR(10), IN cd_certificado INT, IN cd_assinatura INT, IN cd_empresa INT, IN nm_referencia VARCHAR(200),
@@ -907,9 +919,10 @@ BEGIN
     SELECT c.cd_certificado, c.cd_assinatura, c.cd_usuario, c.cd_senha, c.nm_referencia, c.nr_documento, c.cd_tipo_documento,
            c.arquivo, c.assinatura_certificado, c.dt_validade, c.fl_status, c.fl_exclusivo_usuario, c.fl_transmissao_eSocial,
            c.fl_assinar_documento, c.cd_user_cadm, c.ts_user_cadm, uc.nm_usuario AS nm_user_cadm, c.cd_user_manu, c.ts_user_manu,
-           um.nm_usuario AS nm_user_manu,
+           um.nm_usuario AS nm_user_manu, em.cd_empresa, em.cd_tipo_inscricao AS cd_tipo_inscricao_empresa, em.nr_cnpj AS nr_documento_empresa,
            (SELECT COUNT(*) FROM certificado_empresa ce WHERE ce.cd_certificado = c.cd_certificado) AS nr_empresas
       FROM certificado c
+      LEFT JOIN empresa em ON em.cd_empresa = cd_empresa
       LEFT JOIN usuario uc ON uc.cd_usuario = c.cd_user_cadm
       LEFT JOIN usuario um ON um.cd_usuario = c.cd_user_manu
      WHERE (cd_empresa IS NULL OR EXISTS (SELECT 1 FROM certificado_empresa ce WHERE ce.cd_certificado = c.cd_certificado AND ce.cd_empresa = cd_empresa))
@@ -930,10 +943,11 @@ BEGIN
          WHERE u.fl_status = 'A' AND u.cd_assinatura IN (SELECT t.cd_assinatura FROM tmp_certificado t);
     ELSE
         SELECT ce.cd_certificado_empresa, ce.cd_certificado, ce.cd_empresa, em.nm_fantasia, em.cd_grupo, g.nm_grupo,
-               ce.cd_assinatura, ce.cd_user_manu, ce.ts_user_manu
+               ce.cd_assinatura, ce.cd_user_manu, ce.ts_user_manu, um.nm_usuario AS nm_user_manu
           FROM certificado_empresa ce JOIN tmp_certificado t ON t.cd_certificado = ce.cd_certificado
           LEFT JOIN empresa em ON em.cd_empresa = ce.cd_empresa
           LEFT JOIN grupo g ON g.cd_grupo = em.cd_grupo
+          LEFT JOIN usuario um ON um.cd_usuario = ce.cd_user_manu
          ORDER BY ce.cd_certificado, ce.cd_empresa;
     END IF;
     DROP TEMPORARY TABLE tmp_certificado;

@@ -20,7 +20,7 @@ namespace GarvoLin.Tests
         {
             Apoio.Executar(@"
 REPLACE INTO grupo (cd_grupo, nm_grupo, cd_assinatura) VALUES (13000, 'Grupo Lotes', 13000);
-REPLACE INTO empresa (cd_empresa, cd_grupo, cd_assinatura, nm_razao_social, nm_fantasia) VALUES (13001, 13000, 13000, 'Lotes Ltda', 'Lotes'), (13002, 13000, 13000, 'Lotes Filial Ltda', 'Lotes Filial');
+REPLACE INTO empresa (cd_empresa, cd_grupo, cd_assinatura, nm_razao_social, nm_fantasia, nr_cnpj) VALUES (13001, 13000, 13000, 'Lotes Ltda', 'Lotes', NULL), (13002, 13000, 13000, 'Lotes Filial Ltda', 'Lotes Filial', '13002000000100');
 REPLACE INTO unidade (cd_unidade, nm_unidade, cd_empresa, cd_assinatura) VALUES (13000, 'Unidade Lotes', 13001, 13000);
 REPLACE INTO setor (cd_setor, cd_empresa, nm_setor) VALUES (13000, 13001, 'Pátio');
 REPLACE INTO funcao (cd_funcao, cd_empresa, nm_funcao) VALUES (13000, 13001, 'Motorista');
@@ -135,7 +135,7 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
             Assert.Empty(lista[1].Funcionarios);
             var exames = new ExameToxicologico { cd_unidade = 13000 }.Select();
             Assert.Equal(2, exames.Count);
-            Assert.All(exames, x => Assert.Equal("Sorteio de julho", x.Sorteio.ds_descricao));
+            Assert.All(exames, x => Assert.Equal(("Sorteio de julho", "Lotes Ltda"), (x.Sorteio.ds_descricao, x.Sorteio.nm_empresa)));
 
             Assert.Equal(0, new ExameToxicologicoSorteio { funcao = "U", cd_sorteio_exame_toxicologico = b, dt_sorteio = new DateTime(2026, 8, 3), fl_status = "C" }.Save().return_code);
             var lido = new ExameToxicologicoSorteio { cd_sorteio_exame_toxicologico = b }.SelectKey();
@@ -290,7 +290,8 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
             Assert.Equal("Grupo Lotes", lista[0].Empresas[0].nm_grupo);
             Assert.Equal(2, lista[0].nr_empresas);
             Assert.Equal(new byte[] { 9, 8 }, lista[0].arquivo);
-            Assert.Equal(a, new Certificado { cd_assinatura = 13000, cd_empresa = 13002 }.Select().Single().cd_certificado);
+            var daFilial = new Certificado { cd_assinatura = 13000, cd_empresa = 13002 }.Select().Single();
+            Assert.Equal((a, "13002000000100"), (daFilial.cd_certificado, daFilial.nr_documento_empresa));
             Assert.Equal(2, new Certificado { cd_assinatura = 13000 }.SelectCombo().Count);
 
             var vencendo = new Certificado().SelectServicoVencimento().Single(c => c.cd_assinatura == 13000);
