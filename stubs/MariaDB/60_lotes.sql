@@ -394,7 +394,8 @@ BEGIN
             SELECT cd_funcionario, cd_sorteio_exame_toxicologico, 'A', cd_user_manu, ts_user_manu, cd_user_manu, ts_user_manu
              WHERE NOT EXISTS (SELECT 1 FROM exame_toxicologico x WHERE x.cd_funcionario = cd_funcionario
                                   AND x.cd_sorteio_exame_toxicologico = cd_sorteio_exame_toxicologico);
-            SET return_msgm = 'Funcionário sorteado.', return_id = LAST_INSERT_ID();
+            SET return_msgm = 'Funcionário sorteado.', return_id = (SELECT MAX(x.cd_exame_toxicologico) FROM exame_toxicologico x
+                WHERE x.cd_funcionario = cd_funcionario AND x.cd_sorteio_exame_toxicologico = cd_sorteio_exame_toxicologico);
         END IF;
     ELSEIF funcao = 'I' THEN
         INSERT INTO exame_toxicologico_sorteio (cd_unidade, dt_sorteio, ds_descricao, fl_status, cd_user_cadm, ts_user_cadm, cd_user_manu, ts_user_manu)
