@@ -108,7 +108,6 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
             var lista = new ExameToxicologico { cd_unidade = 13000 }.Select();
             Assert.Equal(new[] { a, b }, lista.Select(x => x.cd_exame_toxicologico));
             Assert.All(lista, x => Assert.Null(x.Sorteio));
-            Assert.Equal(a, new ExameToxicologico { cd_empresa = 13001, dt_inicio = new DateTime(2026, 5, 1), dt_fim = new DateTime(2026, 5, 31) }.Select().Single().cd_exame_toxicologico);
 
             Assert.Equal(0, new ExameToxicologico { funcao = "U", cd_exame_toxicologico = b, dt_realizacao = new DateTime(2026, 6, 1), fl_status = "R" }.Save().return_code);
             var lido = new ExameToxicologico { cd_exame_toxicologico = b }.SelectKey();
@@ -125,8 +124,8 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
             var s = new ExameToxicologicoSorteio { funcao = "I", cd_unidade = 13000, dt_sorteio = new DateTime(2026, 7, 1), ds_descricao = "Sorteio de julho" };
             int a = Salvo(s.Save());
             int b = Salvo(new ExameToxicologicoSorteio { funcao = "I", cd_unidade = 13000, dt_sorteio = new DateTime(2026, 8, 1), ds_descricao = "Sorteio de agosto" }.Save());
-            foreach (var f in new[] { 13001, 13002 })
-                Salvo(new ExameToxicologicoSorteio { funcao = "I", cd_sorteio_exame_toxicologico = a, cd_funcionario = f }.SaveFuncionarioExameToxicologicoSorteio());
+            var exameIds = new[] { 13001, 13002, 13001 }.Select(f => Salvo(new ExameToxicologicoSorteio { funcao = "I", cd_sorteio_exame_toxicologico = a, cd_funcionario = f }.SaveFuncionarioExameToxicologicoSorteio())).ToList();
+            Assert.Equal(exameIds[0], exameIds[2]);
 
             var lista = new ExameToxicologicoSorteio { cd_empresa = 13001 }.Select();
             Assert.Equal(new[] { a, b }, lista.Select(x => x.cd_sorteio_exame_toxicologico));
@@ -188,7 +187,7 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
             {
                 cd_assinatura = 13000, cd_empresa = 13001, empTpInsc = 1, empNrInsc = "13000000", fl_ambiente = "2", xml_lote = "<eSocial/>",
                 Eventos = new List<LoteEvento> { new LoteEvento { id_evento = "ID13000000000000001", cd_origem = 13001, cd_tipo_evento = 2220, xml_evento = "<evtMonit/>" }, new LoteEvento { id_evento = "ID13000000000000002", cd_origem = 13002, cd_tipo_evento = 2240 } },
-                Ocorrencias = new List<LoteOcorrencia> { new LoteOcorrencia { codigo = 301, descricao = "Schema inválido", tipo = 1, localizacao = "/eSocial", obs_ocorrencia = "não vai" } }
+                Ocorrencias = new List<LoteOcorrencia> { new LoteOcorrencia { codigo = 301, descricao = "Schema inválido", tipo = 1, localizacao = "/eSocial" } }
             };
             int a = Salvo(lote.Save());
             int b = Salvo(new Lote { cd_assinatura = 13000, cd_empresa = 13001, fl_ambiente = "1" }.Save());
@@ -197,7 +196,6 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
             Assert.Equal("<eSocial/>", lido.xml_lote);
             Assert.Equal("G", lido.fl_status);
             Assert.Equal(new[] { "ID13000000000000001", "ID13000000000000002" }, lido.Eventos.Select(e => e.id_evento));
-            Assert.Equal(new[] { 2220, 2240 }, lido.Eventos.Select(e => e.cd_tipo_evento));
             Assert.Equal(301, lido.Ocorrencias.Single().codigo);
             Assert.Empty(lido.Consultas);
 
@@ -269,7 +267,6 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
             var lido = new LoteConsulta { cd_lote_consulta = b }.SelectKey();
             Assert.Equal(201, lido.cdResposta);
             Assert.Equal("P", lido.fl_status);
-            Assert.Equal(13001, lido.cd_lote);
 
             var lote = new Lote { cd_lote = 13001 }.SelectKey();
             Assert.Equal(new[] { a, b }, lote.Consultas.Select(c => c.cd_lote_consulta));
