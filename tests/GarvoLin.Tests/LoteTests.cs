@@ -77,9 +77,7 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
 
             Assert.Equal(0, new EventoCronograma { funcao = "U", cd_evento_cronograma = b, dt_evento = new DateTime(2026, 3, 13, 14, 0, 0), ds_local = "Auditório" }.Save().return_code);
             var lido = new EventoCronograma { cd_evento_cronograma = b }.SelectKey();
-            Assert.Equal(new DateTime(2026, 3, 13, 14, 0, 0), lido.dt_evento);
-            Assert.Equal("Auditório", lido.ds_local);
-            Assert.Equal(2, lido.nr_carga_horaria);
+            Assert.Equal((new DateTime(2026, 3, 13, 14, 0, 0), "Auditório", (int?)2), (lido.dt_evento, lido.ds_local, lido.nr_carga_horaria));
             Assert.Empty(lido.Funcionarios);
 
             Assert.Null(new EventoCronograma { cd_evento_cronograma = 13999 }.SelectKey());
@@ -111,8 +109,7 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
 
             Assert.Equal(0, new ExameToxicologico { funcao = "U", cd_exame_toxicologico = b, dt_realizacao = new DateTime(2026, 6, 1), fl_status = "R" }.Save().return_code);
             var lido = new ExameToxicologico { cd_exame_toxicologico = b }.SelectKey();
-            Assert.Equal(new DateTime(2026, 6, 1), lido.dt_realizacao);
-            Assert.Equal("R", lido.fl_status);
+            Assert.Equal(((DateTime?)new DateTime(2026, 6, 1), "R"), (lido.dt_realizacao, lido.fl_status));
 
             Assert.Null(new ExameToxicologico { cd_exame_toxicologico = 13999 }.SelectKey());
             Assert.Equal(404, new ExameToxicologico { funcao = "U", cd_exame_toxicologico = 13999, fl_status = "R" }.Save().return_code);
@@ -138,9 +135,7 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
 
             Assert.Equal(0, new ExameToxicologicoSorteio { funcao = "U", cd_sorteio_exame_toxicologico = b, dt_sorteio = new DateTime(2026, 8, 3), fl_status = "C" }.Save().return_code);
             var lido = new ExameToxicologicoSorteio { cd_sorteio_exame_toxicologico = b }.SelectKey();
-            Assert.Equal(new DateTime(2026, 8, 3), lido.dt_sorteio);
-            Assert.Equal("C", lido.fl_status);
-            Assert.Equal("Lotes Ltda", lido.nm_empresa);
+            Assert.Equal((new DateTime(2026, 8, 3), "C", "Lotes Ltda"), (lido.dt_sorteio, lido.fl_status, lido.nm_empresa));
 
             Assert.Equal(404, new ExameToxicologicoSorteio { funcao = "I", cd_sorteio_exame_toxicologico = 13999, cd_funcionario = 13001 }.SaveFuncionarioExameToxicologicoSorteio().return_code);
         }
@@ -205,10 +200,7 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
 
             Assert.Equal(0, new Lote { funcao = "U", cd_lote = a, fl_status = "E", protocoloEnvio = "1.2.13000" }.Save().return_code);
             lido = new Lote { cd_lote = a }.SelectKey();
-            Assert.Equal("E", lido.fl_status);
-            Assert.Equal("Enviado", lido.ds_status);
-            Assert.Equal("1.2.13000", lido.protocoloEnvio);
-            Assert.Equal("Lotes Ltda", lido.nm_empresa);
+            Assert.Equal(("E", "Enviado", "1.2.13000", "Lotes Ltda"), (lido.fl_status, lido.ds_status, lido.protocoloEnvio, lido.nm_empresa));
             Assert.Contains(new Lote().SelectComboStatus(), s => s.fl_status == "E" && s.ds_status == "Enviado");
             Assert.Contains(new Lote { fl_ambiente = "2" }.SelectServicoAguardandoProcessamento(), l => l.cd_lote == a);
 
@@ -229,11 +221,7 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
 
             Assert.Equal(0, new LoteEvento { funcao = "U", cd_evento = b, fl_status = "E" }.Save().return_code);
             var lido = new LoteEvento { cd_evento = b, cd_assinatura = 13000 }.SelectKey();
-            Assert.Equal("Responsável Lotes", lido.nm_user_cadm);
-            Assert.Equal("E", lido.fl_status);
-            Assert.Equal(13002, lido.cd_origem);
-            Assert.Equal(13000, lido.cd_assinatura);
-            Assert.Equal(new[] { "Lotes Filial Ltda", "Grupo Lotes" }, new[] { lido.nm_empresa, lido.nm_grupo });
+            Assert.Equal(("Responsável Lotes", "E", 13002, 13000, "Lotes Filial Ltda", "Grupo Lotes"), (lido.nm_user_cadm, lido.fl_status, lido.cd_origem, lido.cd_assinatura, lido.nm_empresa, lido.nm_grupo));
 
             Assert.Equal(0, new LoteEvento { cd_evento = a }.DeleteEvento().return_code);
             Assert.Equal(b, new LoteEvento { cd_lote = 13000 }.Select().Single().cd_evento);
@@ -265,8 +253,7 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
 
             Assert.Equal(0, new LoteConsulta { funcao = "U", cd_lote_consulta = b, cdResposta = 201, fl_status = "P" }.Save().return_code);
             var lido = new LoteConsulta { cd_lote_consulta = b }.SelectKey();
-            Assert.Equal(201, lido.cdResposta);
-            Assert.Equal("P", lido.fl_status);
+            Assert.Equal((201, "P"), (lido.cdResposta, lido.fl_status));
 
             var lote = new Lote { cd_lote = 13001 }.SelectKey();
             Assert.Equal(new[] { a, b }, lote.Consultas.Select(c => c.cd_lote_consulta));
