@@ -910,8 +910,9 @@ BEGIN
 END //
 
 -- Certificado: "S" lists certificates by filter (cd_empresa: those linked to it, with that
--- company's inscription), "K" gives the one of the key (and company); then their company links. "S15": the active certificates that
--- expire within 15 days, then their subscriptions, then those subscriptions' users.
+-- company's inscription), "K" gives the one of the key (and company); then their company links.
+-- "S15": the active certificates that expire within 15 days, then their subscriptions, then
+-- those subscriptions' users.
 CREATE OR REPLACE PROCEDURE s480w1(
     IN funcao VARCHAR(10), IN cd_certificado INT, IN cd_assinatura INT, IN cd_empresa INT, IN nm_referencia VARCHAR(200),
     IN fl_status VARCHAR(1), IN fl_assinar_documento VARCHAR(1), IN fl_transmissao_eSocial VARCHAR(1))
