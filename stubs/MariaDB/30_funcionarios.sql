@@ -38,6 +38,7 @@ ALTER TABLE biometria
     MODIFY cd_registro_biometrico INT NOT NULL AUTO_INCREMENT,
     MODIFY cd_funcionario INT NULL,
     MODIFY ds_variacao_registro_biometrico VARCHAR(60) NULL,
+    MODIFY firData BLOB NULL,
     ADD COLUMN IF NOT EXISTS cd_sistema INT NULL,
     ADD COLUMN IF NOT EXISTS cd_tipo_registro_biometrico INT NULL,
     ADD COLUMN IF NOT EXISTS cd_variacao_registro_biometrico INT NULL,
@@ -183,9 +184,7 @@ CREATE OR REPLACE PROCEDURE s010w2(
 BEGIN
     IF funcao = 'KG' THEN
         SELECT f.* FROM funcionario_dados f WHERE f.cd_funcionario = cd_funcionario;
-        SELECT b.cd_registro_biometrico, b.cd_funcionario, b.ds_variacao_registro_biometrico, b.firData,
-               b.Format, b.Purpose, b.DataLength, b.DataType, b.Length, b.Quality, b.Reserved, b.Version, b.fl_status
-          FROM biometria b
+        SELECT b.* FROM biometria b
          WHERE b.cd_funcionario = cd_funcionario AND b.fl_status = 'A'
          ORDER BY b.cd_registro_biometrico;
     ELSE

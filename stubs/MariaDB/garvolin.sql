@@ -131,8 +131,8 @@ END //
 
 -- Funcionario (s010w2) and EpiAlmoxarifado (s440w1) are read by the procedures in 30_funcionarios.sql.
 
--- EpiControle: "S" lists handouts by filter, "K" gives one; each row carries the item's and
--- the employee's names.
+-- EpiControle: "S" lists handouts by filter, "K" gives one; each row carries the item's, the
+-- employee's and the users' names.
 CREATE OR REPLACE PROCEDURE s442w1(
     IN funcao VARCHAR(10), IN cd_epi_almoxarifado INT, IN cd_epi_controle INT, IN cd_funcionario INT,
     IN cd_unidade INT, IN fl_status VARCHAR(1), IN dt_inicio DATETIME, IN dt_final DATETIME)
@@ -140,11 +140,14 @@ BEGIN
     SELECT c.cd_epi_controle, c.cd_epi_almoxarifado, a.ds_epi, c.cd_funcionario, f.nm_funcionario,
            f.cd_unidade, u.nm_unidade, c.dt_retirada, c.dt_entrega, c.qtd_retirada, c.ca_item,
            c.fl_status, IF(c.fl_status = 'E', 'Emprestado', 'Devolvido') AS ds_status,
-           c.cd_registro_biometrico, c.cd_user_cadm, c.ts_user_cadm, c.cd_user_manu, c.ts_user_manu
+           c.cd_registro_biometrico, c.cd_user_cadm, c.ts_user_cadm, uc.nm_usuario AS nm_user_cadm,
+           c.cd_user_manu, c.ts_user_manu, um.nm_usuario AS nm_user_manu
       FROM epi_controle c
       JOIN epi_almoxarifado a ON a.cd_epi_almoxarifado = c.cd_epi_almoxarifado
       JOIN funcionario f ON f.cd_funcionario = c.cd_funcionario
-      JOIN unidade u ON u.cd_unidade = f.cd_unidade
+      LEFT JOIN unidade u ON u.cd_unidade = f.cd_unidade
+      LEFT JOIN usuario uc ON uc.cd_usuario = c.cd_user_cadm
+      LEFT JOIN usuario um ON um.cd_usuario = c.cd_user_manu
      WHERE (cd_epi_controle IS NULL OR c.cd_epi_controle = cd_epi_controle)
        AND (funcao = 'K' OR ((cd_epi_almoxarifado IS NULL OR c.cd_epi_almoxarifado = cd_epi_almoxarifado)
        AND (cd_funcionario IS NULL OR c.cd_funcionario = cd_funcionario)
