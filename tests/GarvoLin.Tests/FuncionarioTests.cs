@@ -1,6 +1,8 @@
 using GarvoLin.DAL;
+using GarvoLin.Windows;
 using System;
 using System.Linq;
+using Telerik.WinControls.UI;
 using Xunit;
 
 namespace GarvoLin.Tests
@@ -98,6 +100,37 @@ REPLACE INTO funcionario (cd_funcionario, cd_unidade, nm_funcionario, nr_matricu
             Assert.Null(new Biometria { cd_registro_biometrico = polegar }.SelectKey());
             Assert.Equal(404, new Biometria { funcao = "D", cd_registro_biometrico = polegar }.Save().return_code);
             Assert.Equal(0, new Biometria { funcao = "I", cd_funcionario = 10000, imagem = new byte[] { 1 }, cd_user_manu = 2 }.Save().return_code);
+        }
+
+        [Fact]
+        public void Funcionario_com_digital_salva_pelas_classes_retira_EPI_com_o_dedo()
+        {
+            var usuario = Apoio.Entrar();
+            int cd_funcionario = NovoFuncionario("Dora", "i10-3");
+            byte[] dedo = System.Text.Encoding.ASCII.GetBytes("dedo-dora-i10");
+            int cd_digital = new Biometria { funcao = "I", cd_funcionario = cd_funcionario, cd_variacao_registro_biometrico = 2, firData = dedo, Purpose = 1, cd_user_manu = 2 }.Save().return_id;
+
+            Apoio.Dedo(dedo);
+            using (var frm = new FormRetiradaEPI { usuario = usuario })
+            {
+                frm.Show();
+                var funcionarios = Apoio.Campo<RadDropDownList>(frm, "cbo_funcionarios");
+                funcionarios.SelectedItem = funcionarios.Items.Cast<RadListDataItem>().Single(i => Equals(i.Value, cd_funcionario));
+                Assert.True(Apoio.Campo<System.Windows.Forms.PictureBox>(frm, "picDigital").Visible);
+
+                var epis = Apoio.Campo<RadDropDownList>(frm, "cbo_epi");
+                epis.SelectedItem = epis.Items.Cast<RadListDataItem>().First(i => Equals(i["cd_epi_almoxarifado"], 201));
+                Apoio.Campo<RadTextBox>(frm, "tbxQtdEpi").Text = "1";
+                Apoio.Campo<RadTextBox>(frm, "tbxCA").Text = "111";
+                Apoio.Chamar(frm, "btnIncluir_Click");
+                Assert.Equal("indicador direito", frm.funcionario.Biometrias.Single().ds_variacao_registro_biometrico);
+                Assert.Empty(Apoio.Mensagens(() => Apoio.Chamar(frm, "btnConfirmarRetiradaEPI_Click")));
+                Assert.Equal("A retirada dos EPIs pelo funcionário foi registrada com sucesso!", Apoio.Campo<RadDesktopAlert>(frm, "radDesktopAlert").ContentText);
+            }
+
+            var salvo = new EpiControle { cd_funcionario = cd_funcionario }.Select().Single();
+            Assert.Equal("E", salvo.fl_status);
+            Assert.Equal(cd_digital, salvo.cd_registro_biometrico);
         }
 
         [Fact]
