@@ -186,7 +186,7 @@ CREATE TABLE IF NOT EXISTS mensageria_supressao (
 DELIMITER //
 
 -- Usuario.Save and SolicitaRecuperarSenha: "I" adds a user (and, when no subscription is sent,
--- a new one of the type, expiry and status sent) and gives it access to cd_sistema; "U" changes
+-- a new one held by that user, of the type, expiry and status sent) and gives it access to cd_sistema; "U" changes
 -- the fields sent (a new password only with the right current one when cd_senha_atual is sent:
 -- else 114), with the subscription's type, expiry and status; "E" asks for a new password for the
 -- user of ds_email or cd_guid (fl_troca_pass 'S').
@@ -226,6 +226,9 @@ BEGIN
                 fl_convertido, ds_ip, fcm_id, ds_origem, ds_meio, ds_campanha, cd_passo_cadastro, cd_user_manu,
                 cd_user_manu, ts_manu_appl);
         SET v_id = LAST_INSERT_ID();
+        IF cd_assinatura IS NULL THEN
+            UPDATE assinatura a SET a.cd_usuario_titular = v_id WHERE a.cd_assinatura = v_assinatura;
+        END IF;
         IF cd_sistema IS NOT NULL THEN
             INSERT IGNORE INTO usuario_sistema (cd_usuario, cd_sistema) VALUES (v_id, cd_sistema);
         END IF;
@@ -314,7 +317,7 @@ BEGIN
            a.cd_tipo_assinatura, t.ds_tipo_assinatura, a.fl_status AS fl_status_assinatura,
            a.dt_validade AS dt_validade_assinatura, a.cd_usuario_titular AS cd_usuario_titular_assinatura,
            u.cd_prestador, u.fl_status, u.fl_acesso_api, u.fl_alteracao_email, u.fl_email_valido, u.fl_convertido,
-           u.cd_perfil, u.ds_perfil, u.fcm_id, u.cd_passo_cadastro, u.ds_origem, u.ds_meio, u.ds_campanha,
+           u.cd_perfil, u.ds_perfil, u.ds_ip, u.fcm_id, u.cd_passo_cadastro, u.ds_origem, u.ds_meio, u.ds_campanha,
            u.imagem_perfil, u.cd_user_cadm, u.ts_user_cadm, u.cd_user_manu, u.ts_user_manu
       FROM usuario u
       LEFT JOIN assinatura a ON a.cd_assinatura = u.cd_assinatura
@@ -356,14 +359,15 @@ CREATE OR REPLACE PROCEDURE s_aut_990w1(
     IN dt_inicio DATETIME, IN dt_final DATETIME)
 BEGIN
     SELECT a.cd_assinatura, a.cd_usuario_titular, a.cd_usuario_titular AS cd_usuario, a.guid_assinatura,
-           a.cd_tabela_preco, u.nm_usuario, u.nm_login, u.ds_email, u.nr_cpf AS nr_cpf_us, a.dt_validade, a.cd_sistema,
+           a.cd_tabela_preco, u.nm_usuario, u.nm_login, u.ds_email, u.nr_cpf AS nr_cpf_us, u.ds_telefone, a.dt_validade, a.cd_sistema,
            a.cd_tipo_assinatura, t.ds_tipo_assinatura, a.fl_status,
            CASE a.fl_status WHEN 'A' THEN 'Ativa' WHEN 'S' THEN 'Suspensa' WHEN 'C' THEN 'Cancelada' END AS ds_status,
            a.fl_producao_esocial, a.nm_pessoa, a.nr_doc_faturamento, a.cd_idioma, a.cd_motivo_cancelamento,
-           a.cd_motivo_suspensao, a.cd_user_cadm, a.ts_user_cadm, a.cd_user_manu, a.ts_user_manu,
-           (SELECT COUNT(*) FROM usuario x WHERE x.cd_assinatura = a.cd_assinatura) AS qtd_usuarios
+           a.cd_motivo_suspensao, a.cd_user_cadm, a.ts_user_cadm, a.cd_user_manu, um.nm_usuario AS nm_user_manu,
+           a.ts_user_manu, (SELECT COUNT(*) FROM usuario x WHERE x.cd_assinatura = a.cd_assinatura) AS qtd_usuarios
       FROM assinatura a
       LEFT JOIN usuario u ON u.cd_usuario = a.cd_usuario_titular
+      LEFT JOIN usuario um ON um.cd_usuario = a.cd_user_manu
       LEFT JOIN tipo_assinatura t ON t.cd_tipo_assinatura = a.cd_tipo_assinatura
      WHERE IF(funcao = 'K', a.cd_assinatura = cd_assinatura
                   OR a.cd_assinatura = (SELECT x.cd_assinatura FROM usuario x WHERE x.cd_usuario = cd_usuario),
@@ -381,23 +385,17 @@ BEGIN
      ORDER BY a.cd_assinatura;
 END //
 
--- Assinatura.SelectCompleto: the subscriptions (all, or cd_assinatura's), then their users.
+-- Assinatura.SelectCompleto: the subscriptions (all, or cd_assinatura's) as Select gives them,
+-- then their users as Usuario.Select gives them (its later sets are not read).
 CREATE OR REPLACE PROCEDURE s_aut_990w2(IN funcao VARCHAR(10), IN cd_assinatura INT, IN cd_idio VARCHAR(10))
 BEGIN
-    SELECT a.cd_assinatura, a.cd_usuario_titular, a.cd_tabela_preco, a.dt_validade, a.cd_sistema,
-           a.cd_tipo_assinatura, t.ds_tipo_assinatura, a.fl_status, a.fl_producao_esocial, a.cd_idioma
-      FROM assinatura a
-      LEFT JOIN tipo_assinatura t ON t.cd_tipo_assinatura = a.cd_tipo_assinatura
-     WHERE cd_assinatura IS NULL OR a.cd_assinatura = cd_assinatura
-     ORDER BY a.cd_assinatura;
-    SELECT u.cd_usuario, u.nm_usuario, u.nm_login, u.ds_email, u.cd_assinatura, u.fl_status
-      FROM usuario u
-     WHERE cd_assinatura IS NULL OR u.cd_assinatura = cd_assinatura
-     ORDER BY u.nm_usuario;
+    CALL s_aut_990w1('S', NULL, cd_assinatura, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL);
+    CALL s_aut_002w1('S', NULL, cd_assinatura, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL);
 END //
 
 -- Assinatura.Save: "I" adds a subscription held by cd_usuario (active unless a status is sent);
--- "U" changes the fields sent (a status 'S' or 'C' with its reason suspends or cancels it).
+-- "U" changes the fields sent (a status 'S' or 'C' with its reason suspends or cancels it);
+-- nm_usuario, when sent, is the holder's name.
 CREATE OR REPLACE PROCEDURE s_aut_990m1(
     IN funcao VARCHAR(10), IN cd_usuario INT, IN cd_assinatura INT, IN cd_tabela_preco INT,
     IN nm_usuario VARCHAR(100), IN fl_status VARCHAR(1), IN fl_producao_esocial VARCHAR(1),
@@ -411,6 +409,7 @@ BEGIN
         VALUES (cd_usuario, UUID(), cd_tabela_preco, COALESCE(fl_status, 'A'), fl_producao_esocial, cd_idio,
                 cd_motivo_cancelamento, cd_motivo_suspensao, cd_user_manu, cd_user_manu, ts_manu_appl);
         SET return_code = 0, return_msgm = 'Assinatura cadastrada.', return_id = LAST_INSERT_ID();
+        UPDATE usuario u SET u.nm_usuario = nm_usuario WHERE u.cd_usuario = cd_usuario AND nm_usuario IS NOT NULL;
     ELSEIF funcao = 'U' THEN
         UPDATE assinatura a
            SET a.cd_usuario_titular = COALESCE(cd_usuario, a.cd_usuario_titular),
@@ -425,6 +424,9 @@ BEGIN
         SET return_code = IF(ROW_COUNT() > 0, 0, 404),
             return_msgm = IF(return_code = 0, 'Assinatura alterada.', 'Registro não encontrado.'),
             return_id = COALESCE(cd_assinatura, 0);
+        UPDATE usuario u JOIN assinatura a ON a.cd_usuario_titular = u.cd_usuario
+           SET u.nm_usuario = nm_usuario
+         WHERE a.cd_assinatura = cd_assinatura AND nm_usuario IS NOT NULL;
     ELSE
         SET return_code = 400, return_msgm = 'Função inválida.', return_id = 0;
     END IF;
@@ -549,8 +551,9 @@ BEGIN
 END //
 
 -- ConsultaCnpj (cache of CNPJ lookups): "S" by filter and "K" by key give the rows as Empresa
--- reads them; "KS" (ConsultaSerpro.SelectKey) gives the latest lookup of nr_cnpj in the registry's
--- shape: the company, its status, main CNAE, address, city and phones.
+-- reads them (CNAE, state and city from their tables); "KS" (ConsultaSerpro.SelectKey) gives the
+-- latest lookup of nr_cnpj in the registry's shape: the company, its status, main CNAE, address,
+-- city and phones.
 CREATE OR REPLACE PROCEDURE s975w1(
     IN funcao VARCHAR(10), IN cd_consulta_cnpj INT, IN nr_cnpj VARCHAR(14), IN cd_assinatura INT, IN dt_consulta DATETIME)
 BEGIN
@@ -559,11 +562,13 @@ BEGIN
         SELECT * FROM consulta_cnpj c WHERE c.nr_cnpj = nr_cnpj ORDER BY c.cd_consulta_cnpj DESC LIMIT 1;
         SELECT c.nr_cnpj AS ni, c.ds_tipo_estabelecimento AS tipoEstabelecimento, c.nm_razao_social AS nomeEmpresarial,
                c.nm_fantasia AS nomeFantasia, c.dt_abertura AS dataAbertura, c.ds_email AS correioEletronico,
-               c.capital_social AS capitalSocial, c.cd_assinatura, c.cd_user_cadm
+               c.capital_social AS capitalSocial, c.cd_assinatura, c.cd_user_cadm,
+               DATE_FORMAT(c.ts_user_cadm, '%Y-%m-%d %H:%i:%s') AS ts_user_cadm
           FROM tmp_cnpj c;
         SELECT c.codigo_situacao_cadastral AS codigo, c.data_situacao_cadastral AS data, c.motivo_situacao_cadastral AS motivo
           FROM tmp_cnpj c;
-        SELECT c.cd_cnae AS codigo FROM tmp_cnpj c WHERE c.cd_cnae IS NOT NULL;
+        SELECT c.cd_cnae AS codigo, n.ds_cnae AS descricao
+          FROM tmp_cnpj c LEFT JOIN cnae n ON n.cd_cnae = c.cd_cnae WHERE c.cd_cnae IS NOT NULL;
         SELECT c.ds_logradouro AS logradouro, c.ds_numero AS numero, c.ds_complemento AS complemento, c.ds_cep AS cep,
                c.ds_bairro AS bairro, c.sgl_estado AS uf
           FROM tmp_cnpj c;
@@ -571,10 +576,14 @@ BEGIN
         SELECT c.ddd_telefone AS ddd, c.ds_telefone AS numero FROM tmp_cnpj c WHERE c.ds_telefone IS NOT NULL;
         DROP TEMPORARY TABLE tmp_cnpj;
     ELSE
-        SELECT c.cd_consulta_cnpj, c.cd_assinatura, c.nm_razao_social, c.nm_fantasia, c.nr_cnpj, c.cd_cnae,
-               c.ds_logradouro, c.ds_numero, c.ds_complemento, c.ds_bairro, c.ds_cep, c.sgl_estado, c.nm_cidade,
-               c.ds_email, c.ddd_telefone, c.ds_telefone, c.dt_abertura AS dt_fundacao, c.dt_consulta
+        SELECT c.cd_consulta_cnpj, c.cd_assinatura, c.nm_razao_social, c.nm_fantasia, c.nr_cnpj, c.cd_cnae, n.ds_cnae,
+               n.nr_grau_risco, c.ds_logradouro, c.ds_numero, c.ds_complemento, c.ds_bairro, c.ds_cep, es.cd_estado,
+               c.sgl_estado, ci.cd_cidade, c.nm_cidade, c.ds_email, c.ddd_telefone, c.ds_telefone,
+               c.dt_abertura AS dt_fundacao, c.dt_consulta
           FROM consulta_cnpj c
+          LEFT JOIN cnae n ON n.cd_cnae = c.cd_cnae
+          LEFT JOIN estado es ON es.sgl_estado = c.sgl_estado
+          LEFT JOIN cidade ci ON ci.cd_estado = es.cd_estado AND ci.nm_cidade = c.nm_cidade
          WHERE (cd_consulta_cnpj IS NULL OR c.cd_consulta_cnpj = cd_consulta_cnpj)
            AND (nr_cnpj IS NULL OR c.nr_cnpj = nr_cnpj)
            AND (cd_assinatura IS NULL OR c.cd_assinatura = cd_assinatura)

@@ -13,7 +13,7 @@ namespace GarvoLin.Tests
     /// </summary>
     public class UsuarioTests
     {
-        private const string Cnpj = "11222333000181", CnpjDesconhecido = "99888777000100";
+        private const string Cnpj = "22333444000181", CnpjDesconhecido = "99888777000100";
 
         private static string Marca() { return "i14-" + Guid.NewGuid().ToString("N").Substring(0, 10); }
 
@@ -35,16 +35,16 @@ namespace GarvoLin.Tests
             var lista = new Usuario { nm_usuario = marca }.Select();
             Assert.Equal(new[] { ana, bia }, lista.Select(u => u.cd_usuario));
             Assert.Equal("Mensal", lista[0].ds_tipo_assinatura);
-            Assert.Equal(lista[0].cd_assinatura, lista[0].Assinatura.cd_assinatura);
+            Assert.Equal(new[] { lista[0].cd_assinatura, ana }, new[] { lista[0].Assinatura.cd_assinatura, lista[0].cd_usuario_titular_assinatura });
             Assert.Equal(new[] { bia }, new Usuario { nm_usuario = marca, pa_PageSize = 1, pa_PageNumber = 2 }.SelectSimples().Select(u => u.cd_usuario));
 
             // A new password needs the current one; the other fields stay as they were.
             Assert.Equal(114, new Usuario { funcao = "U", cd_usuario = ana, cd_senha_atual = nova, cd_senha = nova }.Save().return_code);
-            Assert.Equal(0, new Usuario { funcao = "U", cd_usuario = ana, cd_senha_atual = senha, cd_senha = nova, ds_telefone = "11 4004-1414" }.Save().return_code);
+            Assert.Equal(0, new Usuario { funcao = "U", cd_usuario = ana, cd_senha_atual = senha, cd_senha = nova, ds_telefone = "11 4004-1414", ds_ip = "10.0.0.14" }.Save().return_code);
             Assert.Equal(0, new Usuario { cd_usuario = ana, imagem_perfil = new byte[] { 1, 4 } }.SaveImagem().return_code);
             var lido = new Usuario { cd_usuario = ana }.SelectKey();
             Assert.Equal(marca + " Ana", lido.nm_usuario);
-            Assert.Equal("11 4004-1414", lido.ds_telefone);
+            Assert.Equal(new[] { "11 4004-1414", "10.0.0.14" }, new[] { lido.ds_telefone, lido.ds_ip });
             Assert.Equal(new byte[] { 1, 4 }, lido.imagem_perfil);
             Assert.Equal(ana, new Usuario { cd_usuario = 0, cd_guid = lido.cd_guid }.SelectKey().cd_usuario);
             Assert.Equal(0, new Usuario { nm_login = lido.nm_login, cd_senha = nova, cd_sistema = 2 }.Login().return_code);
@@ -66,21 +66,24 @@ namespace GarvoLin.Tests
             int a1 = new Assinatura { funcao = "I", cd_usuario = titular, cd_tabela_preco = 1, fl_producao_esocial = "N", cd_user_manu = 1 }.Save().return_id;
             int a2 = new Assinatura { funcao = "I", cd_usuario = titular, cd_tabela_preco = 2, cd_user_manu = 1 }.Save().return_id;
 
-            var lista = new Assinatura { nm_usuario = marca }.Select();
-            Assert.Equal(new[] { a1, a2 }, lista.Select(a => a.cd_assinatura));
-            Assert.Equal(marca + "@empresa.example", lista[0].ds_email);
-
-            Assert.Equal(0, new Assinatura { funcao = "U", cd_assinatura = a2, fl_status = "S", cd_motivo_suspensao = 2, cd_user_manu = 1 }.Save().return_code);
-            var suspensa = new Assinatura { cd_assinatura = a2 }.SelectKey();
-            Assert.Equal(new[] { "S", "Suspensa" }, new[] { suspensa.fl_status, suspensa.ds_status });
-            Assert.Equal(2, suspensa.cd_tabela_preco);
-            Assert.Equal(new[] { a1 }, new Assinatura { nm_usuario = marca, fl_status = "A" }.Select().Select(a => a.cd_assinatura));
-
-            // The user's own subscription (made with the user), by the user and with its users.
+            // The user's own subscription (made with the user) and the two added: all held by the user.
             var doUsuario = new Assinatura { cd_usuario = titular }.SelectKey();
             Assert.Equal("Mensal", doUsuario.ds_tipo_assinatura);
+            var lista = new Assinatura { nm_usuario = marca }.Select();
+            Assert.Equal(new[] { doUsuario.cd_assinatura, a1, a2 }, lista.Select(a => a.cd_assinatura));
+            Assert.Equal(marca + "@empresa.example", lista[1].ds_email);
+
+            // Suspended, and the holder renamed.
+            Assert.Equal(0, new Assinatura { funcao = "U", cd_assinatura = a2, fl_status = "S", cd_motivo_suspensao = 2, nm_usuario = marca + " Titular 2", cd_user_manu = 1 }.Save().return_code);
+            var suspensa = new Assinatura { cd_assinatura = a2 }.SelectKey();
+            Assert.Equal(new[] { "S", "Suspensa", marca + " Titular 2", "Operador do Almoxarifado" }, new[] { suspensa.fl_status, suspensa.ds_status, suspensa.nm_usuario, suspensa.nm_user_manu });
+            Assert.Equal(2, suspensa.cd_tabela_preco);
+            Assert.Equal(new[] { doUsuario.cd_assinatura, a1 }, new Assinatura { nm_usuario = marca, fl_status = "A" }.Select().Select(a => a.cd_assinatura));
+
+            // With its users, and as Select gives it.
             var completa = new Assinatura { cd_assinatura = doUsuario.cd_assinatura }.SelectCompleto().Single();
             Assert.Equal(new[] { titular }, completa.UsuariosResponsaveis.Select(u => u.cd_usuario));
+            Assert.Equal(doUsuario.guid_assinatura, completa.guid_assinatura);
             Assert.Equal(404, new Assinatura { funcao = "U", cd_assinatura = int.MaxValue, fl_status = "A" }.Save().return_code);
 
             var c1 = new AssinaturaCustomizacao { funcao = "I", cd_assinatura = a1, nm_consultoria = marca + " Consultoria", logo = new byte[] { 7, 7 }, fl_logo_doc = "S", fl_logo_cliente_doc = "N", cd_user_manu = 1 }.Save();
@@ -126,20 +129,21 @@ namespace GarvoLin.Tests
                 new { Cnpj, CnpjDesconhecido });
 
             var api = new ConsultaSerpro { ni = Cnpj, cd_assinatura = 1, cd_user_cadm = 1 }.ConsultaApi();
-            Assert.Equal("METALURGICA EXEMPLO LTDA", api.nomeEmpresarial);
-            Assert.Equal(new[] { "2599399", "DIADEMA", "40041234" }, new[] { api.cnaePrincipal.codigo, api.endereco.municipio.descricao, api.telefones[0].numero });
+            Assert.Equal("CONSTRUTORA MODELO S.A.", api.nomeEmpresarial);
+            Assert.Equal(new[] { "4120400", "BELO HORIZONTE", "32105500" }, new[] { api.cnaePrincipal.codigo, api.endereco.municipio.descricao, api.telefones[0].numero });
             var acesso = new DadosAcessoSerpro().SelectKey();
             Assert.NotEqual("token-vencido", acesso.bearerToken);
             Assert.Equal("chave-local-garvolin", acesso.consumerKey);
 
-            // Saved once; the second lookup comes from the cache (which keeps CNAE's first five digits).
+            // Saved once; the second lookup comes from the cache (which keeps CNAE's first five digits,
+            // described by the CNAE table).
             var cache = new ConsultaSerpro { ni = Cnpj }.ConsultaApi();
-            Assert.Equal(new[] { "METALURGICA EXEMPLO LTDA", "25993", "DIADEMA", "40041234", "2" },
-                new[] { cache.nomeEmpresarial, cache.cnaePrincipal.codigo, cache.endereco.municipio.descricao, cache.telefones.Single().numero, cache.situacaoCadastral.codigo });
-            Assert.Equal(new DateTime(2015, 3, 10), cache.dataAbertura);
-            var salvas = new ConsultaCnpj { nr_cnpj = Cnpj }.Select();
-            Assert.Equal("METAL EXEMPLO", salvas.Single().nm_fantasia);
-            Assert.Equal("DIADEMA", new ConsultaCnpj { nr_cnpj = Cnpj, cd_assinatura = 1 }.SelectKey().nm_cidade);
+            Assert.Equal(new[] { "CONSTRUTORA MODELO S.A.", "41204", "Construção de edifícios", "BELO HORIZONTE", "32105500", "2" },
+                new[] { cache.nomeEmpresarial, cache.cnaePrincipal.codigo, cache.cnaePrincipal.descricao, cache.endereco.municipio.descricao, cache.telefones.Single().numero, cache.situacaoCadastral.codigo });
+            Assert.Equal(new DateTime(2008, 7, 1), cache.dataAbertura);
+            var salva = new ConsultaCnpj { nr_cnpj = Cnpj }.Select().Single();
+            Assert.Equal(new object[] { "MODELO OBRAS", "Construção de edifícios", (short)31, (short)8 }, new object[] { salva.nm_fantasia, salva.ds_cnae, salva.cd_estado, salva.cd_cidade });
+            Assert.Equal("BELO HORIZONTE", new ConsultaCnpj { nr_cnpj = Cnpj, cd_assinatura = 1 }.SelectKey().nm_cidade);
             Assert.Equal(acesso.bearerToken, new DadosAcessoSerpro().SelectKey().bearerToken);
 
             // A company the registry doesn't have: nothing, and nothing saved.
