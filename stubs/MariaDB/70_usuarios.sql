@@ -186,10 +186,10 @@ CREATE TABLE IF NOT EXISTS mensageria_supressao (
 DELIMITER //
 
 -- Usuario.Save and SolicitaRecuperarSenha: "I" adds a user (and, when no subscription is sent,
--- a new one held by that user, of the type, expiry and status sent) and gives it access to cd_sistema; "U" changes
--- the fields sent (a new password only with the right current one when cd_senha_atual is sent:
--- else 114), with the subscription's type, expiry and status; "E" asks for a new password for the
--- user of ds_email or cd_guid (fl_troca_pass 'S').
+-- a new one held by that user, of the type, expiry and status sent) and gives it access to
+-- cd_sistema; "U" changes the fields sent (a new password only with the right current one when
+-- cd_senha_atual is sent: else 114), with the subscription's type, expiry and status; "E" asks for
+-- a new password for the user of ds_email or cd_guid (fl_troca_pass 'S').
 CREATE OR REPLACE PROCEDURE s_aut_002m1(
     IN funcao VARCHAR(10), IN cd_sistema INT, IN cd_assinatura INT, IN cd_usuario INT,
     IN cd_tipo_assinatura INT, IN dt_validade_assinatura DATETIME, IN cd_senha VARCHAR(64),
@@ -359,8 +359,8 @@ CREATE OR REPLACE PROCEDURE s_aut_990w1(
     IN dt_inicio DATETIME, IN dt_final DATETIME)
 BEGIN
     SELECT a.cd_assinatura, a.cd_usuario_titular, a.cd_usuario_titular AS cd_usuario, a.guid_assinatura,
-           a.cd_tabela_preco, u.nm_usuario, u.nm_login, u.ds_email, u.nr_cpf AS nr_cpf_us, u.ds_telefone, a.dt_validade, a.cd_sistema,
-           a.cd_tipo_assinatura, t.ds_tipo_assinatura, a.fl_status,
+           a.cd_tabela_preco, u.nm_usuario, u.nm_login, u.ds_email, u.nr_cpf AS nr_cpf_us, u.ds_telefone, a.dt_validade,
+           a.cd_sistema, a.cd_tipo_assinatura, t.ds_tipo_assinatura, a.fl_status,
            CASE a.fl_status WHEN 'A' THEN 'Ativa' WHEN 'S' THEN 'Suspensa' WHEN 'C' THEN 'Cancelada' END AS ds_status,
            a.fl_producao_esocial, a.nm_pessoa, a.nr_doc_faturamento, a.cd_idioma, a.cd_motivo_cancelamento,
            a.cd_motivo_suspensao, a.cd_user_cadm, a.ts_user_cadm, a.cd_user_manu, um.nm_usuario AS nm_user_manu,
