@@ -158,17 +158,19 @@ CREATE TABLE IF NOT EXISTS ordem_servico_item_historico (
 DELIMITER //
 
 -- Used by the readers below (no caller of its own): the guides with their order's subscription
--- and status, their employee's data and workplace (companies and employees areas) and their
--- provider unit (providers area), in the temporary table tmp_guia.
+-- and status, their employee's data and workplace (companies and employees areas), their
+-- provider unit and provider and their clinic (providers area), in the temporary table tmp_guia.
 CREATE OR REPLACE PROCEDURE s030_tmp_guia()
 BEGIN
     CREATE OR REPLACE TEMPORARY TABLE tmp_guia AS
     SELECT g.cd_guia, g.guid_guia, g.cd_pedido, p.guid_pedido, p.cd_assinatura, p.fl_status AS fl_status_pedido,
-           p.fl_pedido_interno, g.cd_funcionario, f.nm_funcionario, f.nr_cpf AS nr_cpf_funcionario,
+           p.fl_pedido_interno, g.cd_funcionario, f.guid_funcionario, f.nm_funcionario, f.nr_cpf AS nr_cpf_funcionario,
+           f.fl_consentimento_lgpd,
            f.cd_grupo, gr.nm_grupo, f.cd_empresa, e.nm_razao_social AS nm_empresa, e.nr_cnpj,
            f.cd_unidade, u.nm_unidade, u.cd_interno_unidade, f.cd_setor, s.nm_setor, s.cd_interno_setor,
            f.cd_funcao, fn.nm_funcao, fn.cd_interno_funcao, g.cd_ambulatorio, g.cd_prestador_unidade,
-           pu.cd_prestador, pu.nm_referencia, g.fl_status, g.dt_agendamento
+           pu.cd_prestador, pu.nm_referencia, pr.nm_prestador, a.nm_referencia AS nm_ambulatorio, g.fl_status,
+           g.dt_agendamento
       FROM pedido_guia g
       JOIN pedido p ON p.cd_pedido = g.cd_pedido
       LEFT JOIN funcionario f ON f.cd_funcionario = g.cd_funcionario
@@ -177,7 +179,9 @@ BEGIN
       LEFT JOIN unidade u ON u.cd_unidade = f.cd_unidade
       LEFT JOIN setor s ON s.cd_setor = f.cd_setor
       LEFT JOIN funcao fn ON fn.cd_funcao = f.cd_funcao
-      LEFT JOIN prestador_unidade pu ON pu.cd_unidade = g.cd_prestador_unidade;
+      LEFT JOIN prestador_unidade pu ON pu.cd_unidade = g.cd_prestador_unidade
+      LEFT JOIN prestador pr ON pr.cd_prestador = pu.cd_prestador
+      LEFT JOIN ambulatorio a ON a.cd_ambulatorio = g.cd_ambulatorio;
 END //
 
 -- PedidoGuia.Save: "I" adds an order with one guide per row of tabela_pedido_guia (its
@@ -194,9 +198,10 @@ BEGIN
     DECLARE v_pedido INT;
     DECLARE v_alterados INT;
     IF funcao = 'I' THEN
-        INSERT INTO pedido (cd_assinatura, fl_status, fl_pedido_interno, fl_resultado, ds_observacao, fl_nota, ds_tipo_doc,
-                            nr_doc, cd_forma_pagamento_pedido, valor_total, cd_user_cadm, ts_user_cadm, cd_user_manu, ts_user_manu)
-        VALUES (cd_assinatura, COALESCE(fl_status, 'A'), fl_pedido_interno, fl_resultado, ds_observacao, fl_nota, ds_tipo_doc,
+        INSERT INTO pedido (guid_pedido, cd_assinatura, fl_status, fl_pedido_interno, fl_resultado, ds_observacao, fl_nota,
+                            ds_tipo_doc, nr_doc, cd_forma_pagamento_pedido, valor_total, cd_user_cadm, ts_user_cadm, cd_user_manu,
+                            ts_user_manu)
+        VALUES (COALESCE(guid_pedido, UUID()), cd_assinatura, COALESCE(fl_status, 'A'), fl_pedido_interno, fl_resultado, ds_observacao, fl_nota, ds_tipo_doc,
                 nr_doc, cd_forma_pagamento_pedido, valor_total, cd_user_manu, COALESCE(ts_manu_appl, NOW()),
                 cd_user_manu, COALESCE(ts_manu_appl, NOW()));
         SET v_pedido = LAST_INSERT_ID();
@@ -365,17 +370,18 @@ CREATE OR REPLACE PROCEDURE s030w1(
 BEGIN
     CALL s030_tmp_guia();
     SELECT p.cd_pedido, p.guid_pedido, p.cd_assinatura, p.fl_status, p.fl_status_transacao, p.valor_total,
-           t.cd_guia, t.guid_guia, t.cd_funcionario, t.nm_funcionario, t.nr_cpf_funcionario, t.cd_grupo, t.nm_grupo,
-           t.cd_empresa, t.nm_empresa, t.nr_cnpj, t.cd_unidade, t.nm_unidade, t.cd_interno_unidade, t.cd_setor,
-           t.cd_interno_setor, t.cd_funcao, t.cd_interno_funcao, t.cd_ambulatorio, t.cd_prestador, t.nm_referencia,
-           t.dt_agendamento, e.cd_pedido_guia_exame, e.cd_exame, x.ds_exame, x.ds_apelido AS ds_exame_apelido,
-           e.fl_resultado, e.fl_status_exame,
-           e.fl_status_exame_faturamento, e.valor AS valor_exame, e.dt_realizacao, e.cd_registro_biometrico,
-           e.ts_registro_biometrico
+           t.cd_guia, t.guid_guia, t.fl_status AS fl_status_guia, t.cd_funcionario, t.nm_funcionario,
+           t.nr_cpf_funcionario, t.cd_grupo, t.nm_grupo, t.cd_empresa, t.nm_empresa, t.nr_cnpj, t.cd_unidade,
+           t.nm_unidade, t.cd_interno_unidade, t.cd_setor, t.cd_interno_setor, t.cd_funcao, t.cd_interno_funcao,
+           t.cd_ambulatorio, t.cd_prestador, t.nm_prestador, t.nm_referencia, t.dt_agendamento, e.cd_pedido_guia_exame,
+           e.cd_exame, x.ds_exame, x.ds_apelido AS ds_exame_apelido, ps.nm_profissional, e.fl_resultado,
+           e.fl_status_exame, e.fl_status_exame_faturamento, e.valor AS valor_exame, e.dt_realizacao,
+           e.cd_registro_biometrico, e.ts_registro_biometrico
       FROM tmp_guia t
       JOIN pedido p ON p.cd_pedido = t.cd_pedido
       JOIN pedido_guia_exame e ON e.cd_guia = t.cd_guia
       LEFT JOIN prestador_exame x ON x.cd_exame = e.cd_exame
+      LEFT JOIN profissional_saude ps ON ps.cd_profissional_saude = e.cd_profissional
      WHERE (cd_funcionario IS NULL OR t.cd_funcionario = cd_funcionario)
        AND (cd_exame IS NULL OR e.cd_exame = cd_exame)
        AND (nm_funcionario IS NULL OR t.nm_funcionario LIKE CONCAT('%', nm_funcionario, '%'))
@@ -420,19 +426,25 @@ BEGIN
            AND (cd_pedido IS NULL OR p.cd_pedido = cd_pedido)
            AND (guid_pedido IS NULL OR p.guid_pedido = guid_pedido)
            AND (cd_assinatura IS NULL OR p.cd_assinatura = cd_assinatura);
-        SELECT p.*, u.nm_usuario AS nm_user_cadm FROM pedido p LEFT JOIN usuario u ON u.cd_usuario = p.cd_user_cadm
+        SELECT p.*, u.nm_usuario AS nm_user_cadm, um.nm_usuario AS nm_user_manu FROM pedido p
+          LEFT JOIN usuario u ON u.cd_usuario = p.cd_user_cadm LEFT JOIN usuario um ON um.cd_usuario = p.cd_user_manu
          WHERE p.cd_pedido = v_pedido;
-        SELECT t.* FROM tmp_guia t WHERE t.cd_pedido = v_pedido ORDER BY t.cd_guia;
+        SELECT t.*, t.nr_cpf_funcionario AS nr_cpf FROM tmp_guia t WHERE t.cd_pedido = v_pedido ORDER BY t.cd_guia;
         SELECT o.*, pu.cd_prestador FROM ordem_servico o
           LEFT JOIN prestador_unidade pu ON pu.cd_unidade = o.cd_unidade_prestador
          WHERE o.cd_pedido = v_pedido ORDER BY o.cd_os;
-        SELECT e.*, x.ds_exame, t.cd_pedido, t.guid_guia, t.cd_funcionario, t.nm_funcionario, t.dt_agendamento,
-               t.cd_ambulatorio, t.cd_prestador_unidade AS cd_unidade_prestador, t.cd_prestador
+        SELECT e.*, x.ds_exame, ps.nm_profissional, t.cd_pedido, t.guid_guia, t.cd_funcionario, t.nm_funcionario,
+               t.nr_cpf_funcionario, t.cd_grupo, t.nm_grupo, t.cd_empresa, t.nm_empresa, t.dt_agendamento, t.cd_ambulatorio,
+               t.nm_ambulatorio, t.cd_prestador_unidade AS cd_unidade_prestador, t.nm_referencia AS nm_unidade_prestador,
+               t.cd_prestador, t.nm_prestador
           FROM pedido_guia_exame e JOIN tmp_guia t ON t.cd_guia = e.cd_guia
           LEFT JOIN prestador_exame x ON x.cd_exame = e.cd_exame
+          LEFT JOIN profissional_saude ps ON ps.cd_profissional_saude = e.cd_profissional
          WHERE t.cd_pedido = v_pedido ORDER BY e.cd_pedido_guia_exame;
-        SELECT i.*, o.cd_pedido, o.guid_os, o.cd_unidade_prestador AS cd_prestador_unidade, ps.nm_produto_servico
+        SELECT i.*, o.cd_pedido, o.guid_os, o.cd_unidade_prestador AS cd_prestador_unidade, pu.cd_prestador,
+               pu.nm_referencia AS nm_prestador_unidade, ps.nm_produto_servico
           FROM ordem_servico_item i JOIN ordem_servico o ON o.cd_os = i.cd_os
+          LEFT JOIN prestador_unidade pu ON pu.cd_unidade = o.cd_unidade_prestador
           LEFT JOIN produto_servico ps ON ps.cd_produto_servico = i.cd_produto_servico
          WHERE o.cd_pedido = v_pedido ORDER BY i.cd_pedido_os_servico;
         SELECT pu.* FROM prestador_unidade pu
@@ -477,43 +489,56 @@ BEGIN
     DECLARE v_limite INT DEFAULT COALESCE(PageSize, 2147483647);
     DECLARE v_inicio INT DEFAULT (COALESCE(PageNumber, 1) - 1) * COALESCE(PageSize, 0);
     IF funcao = 'SE' THEN
-        SELECT e.*, x.ds_exame, g.cd_pedido, g.guid_guia, g.cd_funcionario, f.nm_funcionario, g.dt_agendamento,
-               g.cd_ambulatorio, g.cd_prestador_unidade AS cd_unidade_prestador
-          FROM pedido_guia_exame e
-          JOIN pedido_guia g ON g.cd_guia = e.cd_guia
-          LEFT JOIN funcionario f ON f.cd_funcionario = g.cd_funcionario
+        CALL s030_tmp_guia();
+        SELECT e.*, x.ds_exame, ps.nm_profissional, t.cd_pedido, t.guid_guia, t.cd_funcionario, t.nm_funcionario,
+               t.nr_cpf_funcionario, t.cd_grupo, t.nm_grupo, t.cd_empresa, t.nm_empresa, t.dt_agendamento, t.cd_ambulatorio,
+               t.nm_ambulatorio, t.cd_prestador_unidade AS cd_unidade_prestador, t.nm_referencia AS nm_unidade_prestador,
+               t.cd_prestador, t.nm_prestador
+          FROM pedido_guia_exame e JOIN tmp_guia t ON t.cd_guia = e.cd_guia
           LEFT JOIN prestador_exame x ON x.cd_exame = e.cd_exame
+          LEFT JOIN profissional_saude ps ON ps.cd_profissional_saude = e.cd_profissional
          WHERE (cd_guia IS NULL OR e.cd_guia = cd_guia)
            AND (fl_status_exame IS NULL OR e.fl_status_exame = fl_status_exame)
          ORDER BY e.cd_pedido_guia_exame
          LIMIT v_limite OFFSET v_inicio;
+        DROP TEMPORARY TABLE tmp_guia;
     ELSEIF funcao = 'KE' THEN
+        CALL s030_tmp_guia();
         SELECT p.cd_pedido, p.guid_pedido, p.cd_assinatura, p.fl_status, p.fl_status_transacao, p.valor_total,
-               g.cd_guia, g.guid_guia, g.cd_funcionario, f.nm_funcionario, g.cd_ambulatorio, g.dt_agendamento,
-               e.cd_pedido_guia_exame, e.cd_exame, x.ds_exame, e.fl_resultado, e.fl_status_exame,
-               e.fl_status_exame_faturamento, e.valor AS valor_exame, e.dt_realizacao, e.cd_registro_biometrico,
-               e.ts_registro_biometrico
-          FROM pedido_guia_exame e
-          JOIN pedido_guia g ON g.cd_guia = e.cd_guia
-          JOIN pedido p ON p.cd_pedido = g.cd_pedido
-          LEFT JOIN funcionario f ON f.cd_funcionario = g.cd_funcionario
+               t.cd_guia, t.guid_guia, t.fl_status AS fl_status_guia, t.cd_funcionario, t.nm_funcionario,
+               t.nr_cpf_funcionario, t.cd_grupo, t.nm_grupo, t.cd_empresa, t.nm_empresa, t.nr_cnpj, t.cd_unidade,
+               t.nm_unidade, t.cd_interno_unidade, t.cd_setor, t.cd_interno_setor, t.cd_funcao, t.cd_interno_funcao,
+               t.cd_ambulatorio, t.cd_prestador, t.nm_prestador, t.nm_referencia, t.dt_agendamento, e.cd_pedido_guia_exame,
+               e.cd_exame, x.ds_exame, x.ds_apelido AS ds_exame_apelido, ps.nm_profissional, e.fl_resultado,
+               e.fl_status_exame, e.fl_status_exame_faturamento, e.valor AS valor_exame, e.dt_realizacao,
+               e.cd_registro_biometrico, e.ts_registro_biometrico
+          FROM tmp_guia t
+          JOIN pedido p ON p.cd_pedido = t.cd_pedido
+          JOIN pedido_guia_exame e ON e.cd_guia = t.cd_guia
           LEFT JOIN prestador_exame x ON x.cd_exame = e.cd_exame
+          LEFT JOIN profissional_saude ps ON ps.cd_profissional_saude = e.cd_profissional
          WHERE e.cd_pedido_guia_exame = cd_pedido_guia_exame;
+        DROP TEMPORARY TABLE tmp_guia;
     ELSE
         CALL s030_tmp_guia();
         SELECT t.cd_guia, t.guid_guia, t.cd_pedido, t.guid_pedido, t.cd_assinatura AS cd_assinatura_pedido,
-               t.fl_pedido_interno, t.cd_funcionario, t.nm_funcionario, t.nr_cpf_funcionario, t.cd_grupo, t.cd_empresa,
+               t.fl_pedido_interno, t.cd_funcionario, t.guid_funcionario, t.nm_funcionario, t.nr_cpf_funcionario,
+               t.fl_consentimento_lgpd, t.cd_grupo, t.cd_empresa,
                t.nm_empresa, t.cd_unidade AS cd_unidade_funcionario, t.nm_setor, t.nm_funcao, t.cd_ambulatorio,
                t.cd_prestador, t.cd_prestador_unidade, t.nm_referencia, t.fl_status, t.dt_agendamento, g.cd_profissional_emitente,
                g.dtExame, g.cnpjLab, g.codSeqExame, g.cd_sorteio_toxicologico, g.dtAso, g.resAso, g.fl_apto_altura,
                g.fl_apto_confinado, g.fl_apto_alimentos, g.fl_apto_eletricidade, p.fl_resultado, p.ds_observacao,
                p.fl_nota, p.ds_tipo_doc, p.nr_doc, p.cd_forma_pagamento_pedido, p.valor_total, g.cd_user_manu,
-               g.ts_user_manu, g.cd_user_cadm, g.ts_user_cadm,
+               g.ts_user_manu, um.nm_usuario AS nm_user_manu, g.cd_user_cadm, g.ts_user_cadm, uc.nm_usuario AS nm_user_cadm,
                (SELECT GROUP_CONCAT(e.cd_exame ORDER BY e.cd_pedido_guia_exame) FROM pedido_guia_exame e
-                 WHERE e.cd_guia = t.cd_guia) AS cd_exames_guia
+                 WHERE e.cd_guia = t.cd_guia) AS cd_exames_guia,
+               (SELECT GROUP_CONCAT(x.ds_exame ORDER BY e.cd_pedido_guia_exame) FROM pedido_guia_exame e
+                  JOIN prestador_exame x ON x.cd_exame = e.cd_exame WHERE e.cd_guia = t.cd_guia) AS ds_exames_guia
           FROM tmp_guia t
           JOIN pedido_guia g ON g.cd_guia = t.cd_guia
           JOIN pedido p ON p.cd_pedido = t.cd_pedido
+          LEFT JOIN usuario um ON um.cd_usuario = g.cd_user_manu
+          LEFT JOIN usuario uc ON uc.cd_usuario = g.cd_user_cadm
          WHERE IF(funcao = 'K',
                   (cd_guia IS NOT NULL OR guid_guia IS NOT NULL OR cd_pedido_guia_exame IS NOT NULL)
                   AND (cd_guia IS NULL OR t.cd_guia = cd_guia)
@@ -569,14 +594,18 @@ BEGIN
     CALL s030_tmp_guia();
     DELETE FROM tmp_guia
      WHERE NOT COALESCE(tmp_guia.dt_agendamento >= NOW() AND tmp_guia.dt_agendamento < NOW() + INTERVAL 30 DAY, FALSE);
-    SELECT t.cd_funcionario, MIN(t.nm_funcionario) AS nm_funcionario, MIN(t.nr_cpf_funcionario) AS nr_cpf,
-           MIN(t.cd_unidade) AS cd_unidade, MIN(t.nm_unidade) AS nm_unidade, MIN(t.cd_assinatura) AS cd_assinatura
-      FROM tmp_guia t GROUP BY t.cd_funcionario ORDER BY t.cd_funcionario;
-    SELECT t.* FROM tmp_guia t ORDER BY t.dt_agendamento, t.cd_guia;
-    SELECT e.*, x.ds_exame, t.cd_pedido, t.guid_guia, t.cd_funcionario, t.nm_funcionario, t.dt_agendamento
+    SELECT f.*, MIN(t.nm_unidade) AS nm_unidade, MIN(t.cd_assinatura) AS cd_assinatura
+      FROM tmp_guia t JOIN funcionario f ON f.cd_funcionario = t.cd_funcionario
+     GROUP BY f.cd_funcionario ORDER BY f.cd_funcionario;
+    SELECT t.*, t.nr_cpf_funcionario AS nr_cpf FROM tmp_guia t ORDER BY t.dt_agendamento, t.cd_guia;
+    SELECT e.*, x.ds_exame, ps.nm_profissional, t.cd_pedido, t.guid_guia, t.cd_funcionario, t.nm_funcionario,
+           t.nr_cpf_funcionario, t.cd_grupo, t.nm_grupo, t.cd_empresa, t.nm_empresa, t.dt_agendamento, t.cd_ambulatorio,
+           t.nm_ambulatorio, t.cd_prestador_unidade AS cd_unidade_prestador, t.nm_referencia AS nm_unidade_prestador,
+           t.cd_prestador, t.nm_prestador
       FROM pedido_guia_exame e JOIN tmp_guia t ON t.cd_guia = e.cd_guia
-      LEFT JOIN prestador_exame x ON x.cd_exame = e.cd_exame ORDER BY e.cd_pedido_guia_exame;
-    SELECT DISTINCT u.cd_usuario, u.nm_usuario, u.nm_login, u.cd_assinatura, u.fl_status
+      LEFT JOIN prestador_exame x ON x.cd_exame = e.cd_exame
+      LEFT JOIN profissional_saude ps ON ps.cd_profissional_saude = e.cd_profissional ORDER BY e.cd_pedido_guia_exame;
+    SELECT DISTINCT u.cd_usuario, u.nm_usuario, u.nm_login, u.ds_email, u.ds_telefone, u.fcm_id, u.cd_assinatura, u.fl_status
       FROM usuario u JOIN tmp_guia t ON t.cd_assinatura = u.cd_assinatura ORDER BY u.cd_usuario;
     DROP TEMPORARY TABLE tmp_guia;
 END //
@@ -625,7 +654,7 @@ BEGIN
         SET v_alterados = ROW_COUNT();
         SET return_code = IF(v_alterados > 0, 0, 404),
             return_msgm = IF(v_alterados > 0, 'Transação alterada.', 'Registro não encontrado.'),
-            return_id = COALESCE(cd_transacao, 0);
+            return_id = COALESCE(cd_transacao, (SELECT t.cd_transacao FROM pedido_transacao t WHERE t.guid_transacao = guid_transacao), 0);
     ELSE
         SET return_code = 400, return_msgm = 'Função inválida.', return_id = 0;
     END IF;
@@ -683,7 +712,7 @@ BEGIN
     DECLARE v_limite INT DEFAULT COALESCE(PageSize, 2147483647);
     DECLARE v_inicio INT DEFAULT (COALESCE(PageNumber, 1) - 1) * COALESCE(PageSize, 0);
     CREATE OR REPLACE TEMPORARY TABLE tmp_os AS
-    SELECT o.*, pu.cd_prestador FROM ordem_servico o
+    SELECT o.*, pu.cd_prestador, pu.nm_referencia AS nm_prestador_unidade FROM ordem_servico o
       LEFT JOIN prestador_unidade pu ON pu.cd_unidade = o.cd_unidade_prestador
      WHERE (cd_prestador IS NULL OR pu.cd_prestador = cd_prestador)
        AND IF(funcao = 'K',
@@ -695,7 +724,8 @@ BEGIN
      ORDER BY o.cd_os
      LIMIT v_limite OFFSET v_inicio;
     SELECT t.* FROM tmp_os t ORDER BY t.cd_os;
-    SELECT i.*, t.cd_pedido, t.guid_os, t.cd_unidade_prestador AS cd_prestador_unidade, ps.nm_produto_servico
+    SELECT i.*, t.cd_pedido, t.guid_os, t.cd_unidade_prestador AS cd_prestador_unidade, t.cd_prestador,
+           t.nm_prestador_unidade, ps.nm_produto_servico
       FROM ordem_servico_item i JOIN tmp_os t ON t.cd_os = i.cd_os
       LEFT JOIN produto_servico ps ON ps.cd_produto_servico = i.cd_produto_servico ORDER BY i.cd_pedido_os_servico;
     SELECT pu.* FROM prestador_unidade pu WHERE pu.cd_unidade IN (SELECT t.cd_unidade_prestador FROM tmp_os t);
@@ -754,7 +784,8 @@ END //
 
 -- OrdemServicoItem.Select ("S", by filter, paged; dt_inicio/dt_final on the planned date) and
 -- SelectKey ("K"): the items with their service order's order and provider unit, their client
--- unit (whose responsible's CPF nr_cpf_responsavel filters) and their latest file.
+-- unit (whose responsible's CPF nr_cpf_responsavel filters) with its company and group, their
+-- users' names and their latest file.
 CREATE OR REPLACE PROCEDURE s038w1(
     IN funcao VARCHAR(10), IN cd_assinatura INT, IN cd_pedido INT, IN cd_os INT, IN cd_pedido_os_servico INT,
     IN cd_prestador_unidade INT, IN cd_produto_servico INT, IN fl_status VARCHAR(2), IN nr_cpf_responsavel VARCHAR(14),
@@ -764,13 +795,19 @@ BEGIN
     DECLARE v_inicio INT DEFAULT (COALESCE(PageNumber, 1) - 1) * COALESCE(PageSize, 0);
     SELECT i.*, o.cd_pedido, o.guid_os, o.cd_unidade_prestador AS cd_prestador_unidade, pu.cd_prestador,
            pu.nm_referencia AS nm_prestador_unidade, ps.nm_produto_servico, p.cd_assinatura, un.nm_unidade,
-           un.nr_cpf_responsavel, a.cd_arquivo, a.nm_arquivo, a.ds_mimetype, a.nr_tamanho
+           un.nr_cpf_responsavel, un.cd_empresa, em.nm_razao_social AS nm_empresa, em.cd_grupo, gr.nm_grupo,
+           uc.nm_usuario AS nm_user_cadm, um.nm_usuario AS nm_user_manu, a.cd_arquivo, a.nm_arquivo, a.ds_mimetype,
+           a.nr_tamanho
       FROM ordem_servico_item i
       LEFT JOIN ordem_servico o ON o.cd_os = i.cd_os
       LEFT JOIN pedido p ON p.cd_pedido = o.cd_pedido
       LEFT JOIN prestador_unidade pu ON pu.cd_unidade = o.cd_unidade_prestador
       LEFT JOIN produto_servico ps ON ps.cd_produto_servico = i.cd_produto_servico
       LEFT JOIN unidade un ON un.cd_unidade = i.cd_unidade
+      LEFT JOIN empresa em ON em.cd_empresa = un.cd_empresa
+      LEFT JOIN grupo gr ON gr.cd_grupo = em.cd_grupo
+      LEFT JOIN usuario uc ON uc.cd_usuario = i.cd_user_cadm
+      LEFT JOIN usuario um ON um.cd_usuario = i.cd_user_manu
       LEFT JOIN ordem_servico_item_arquivo a ON a.cd_arquivo =
            (SELECT MAX(x.cd_arquivo) FROM ordem_servico_item_arquivo x WHERE x.cd_pedido_os_servico = i.cd_pedido_os_servico)
      WHERE IF(funcao = 'K', i.cd_pedido_os_servico = cd_pedido_os_servico,

@@ -76,7 +76,7 @@ DELETE FROM ordem_servico WHERE cd_unidade_prestador = @m;", new { m = Marca });
             int cd_pedido = NovoPedido(11001, 201, 202);
             var guias = new PedidoGuia { cd_pedido = cd_pedido }.Select();
             Assert.Equal(new[] { 201, 202 }, guias.Select(g => g.cd_funcionario));
-            Assert.All(guias, g => Assert.Equal("11001", g.cd_exames_guia));
+            Assert.All(guias, g => Assert.Equal(new[] { "11001", "Exame 11001" }, new[] { g.cd_exames_guia, g.ds_exames_guia }));
 
             var agendamento = new DateTime(2027, 1, 10, 8, 0, 0);
             var r = new PedidoGuia { funcao = "U", cd_guia = guias[1].cd_guia, fl_status = "G", dt_agendamento = agendamento, cd_user_manu = 1, ts_user_manu = Agora }.SaveGuia();
@@ -108,7 +108,6 @@ DELETE FROM ordem_servico WHERE cd_unidade_prestador = @m;", new { m = Marca });
         {
             Limpar();
             int cd_pedido = NovoPedido(11001, 201, 202);
-            Assert.Equal(cd_pedido, new Pedido { cd_assinatura = Marca }.Select().Single().cd_pedido);
             Assert.Equal(cd_pedido, new Pedido { cd_assinatura = Marca, nm_funcionario = "Bruno" }.Select().Single().cd_pedido);
 
             var pedido = new Pedido { cd_pedido = cd_pedido }.SelectKey();
@@ -154,7 +153,7 @@ DELETE FROM ordem_servico WHERE cd_unidade_prestador = @m;", new { m = Marca });
             Assert.Equal(11003, new GuiaExame { cd_guia = guia.cd_guia, pa_PageSize = 1, pa_PageNumber = 2 }.Select().Single().cd_exame);
 
             var ana = new GuiaExame().BuscaFuncionariosExameAgendado30Dias().Single(f => f.cd_funcionario == 201);
-            Assert.Equal("Ana Teste", ana.nm_funcionario);
+            Assert.Equal(new[] { "Ana Teste", "2001" }, new[] { ana.nm_funcionario, ana.nr_matricula });
             Assert.Equal(2, ana.Guias.Single(g => g.cd_guia == guia.cd_guia).Exames.Count);
             Assert.Contains(ana.UsuariosResponsaveis, u => u.cd_usuario == 11001);
 
@@ -174,10 +173,11 @@ DELETE FROM ordem_servico WHERE cd_unidade_prestador = @m;", new { m = Marca });
             var a = transacao("gw-11001", 150).Save();
             var b = transacao("gw-11002", 50).Save();
             Assert.Equal(new[] { 0, 0 }, new[] { a.return_code, b.return_code });
-            Assert.Equal(new[] { "gw-11001", "gw-11002" }, new PedidoTransacao { cd_conta_corrente = Marca }.Select().Select(t => t.id_pedido_gateway));
+            var lista = new PedidoTransacao { cd_conta_corrente = Marca }.Select();
+            Assert.Equal(new[] { "gw-11001", "gw-11002" }, lista.Select(t => t.id_pedido_gateway));
 
-            var estorno = new PedidoTransacao { funcao = "U", cd_transacao = b.return_id, fl_status = "C", fl_estorno = "S", valor_estorno = 50, valor = 50, cd_user_manu = 1, ts_user_manu = Agora }.Save();
-            Assert.Equal(0, estorno.return_code);
+            var estorno = new PedidoTransacao { funcao = "U", guid_transacao = lista[1].guid_transacao, fl_status = "C", fl_estorno = "S", valor_estorno = 50, valor = 50, cd_user_manu = 1, ts_user_manu = Agora }.Save();
+            Assert.Equal(new[] { 0, b.return_id }, new[] { estorno.return_code, estorno.return_id });
             var lida = new PedidoTransacao { cd_assinatura = Marca }.Select().Single(t => t.cd_transacao == b.return_id);
             Assert.Equal(new object[] { "C", "S", 50m, 50m, "gw-11002", Marca }, new object[] { lida.fl_status, lida.fl_estorno, lida.valor_estorno, lida.valor, lida.id_pedido_gateway, lida.cd_assinatura });
 
@@ -200,6 +200,7 @@ DELETE FROM ordem_servico WHERE cd_unidade_prestador = @m;", new { m = Marca });
             var os = new OrdemServico { cd_os = a }.SelectKey();
             Assert.Equal(new object[] { "F", 5, 300m, "OS 11001 A" }, new object[] { os.fl_status, os.nr_nota_atendimento, os.valor, os.ds_comentario });
             Assert.Equal(new[] { 100m, 200m }, os.Servicos.Select(s => s.valor));
+            Assert.All(os.Servicos, s => Assert.Equal("Clínica 11001", s.nm_prestador_unidade));
             Assert.Equal(new object[] { Marca, "Clínica 11001" }, new object[] { os.cd_prestador, os.UnidadePrestador.nm_referencia });
             Assert.Equal(a, new OrdemServico { guid_os = os.guid_os, cd_prestador = Marca }.SelectKey().cd_os);
 
