@@ -196,8 +196,8 @@ CREATE TABLE IF NOT EXISTS ghe_funcionario (
 
 DELIMITER //
 
--- Grupo: "S" lists the groups by filter, "K" gives one (cd_usuario is taken and not used: the
--- stand-in keeps no link of users to groups).
+-- Grupo: "S" lists the groups by filter, "K" gives one; cd_usuario keeps the groups of that
+-- user's subscription.
 CREATE OR REPLACE PROCEDURE s001w1(
     IN funcao VARCHAR(10), IN cd_grupo INT, IN nm_grupo VARCHAR(100), IN fl_status VARCHAR(1),
     IN cd_assinatura INT, IN cd_usuario INT, IN cd_idio VARCHAR(10))
@@ -212,6 +212,7 @@ BEGIN
        AND (nm_grupo IS NULL OR g.nm_grupo LIKE CONCAT('%', nm_grupo, '%'))
        AND (fl_status IS NULL OR g.fl_status = fl_status)
        AND (cd_assinatura IS NULL OR g.cd_assinatura = cd_assinatura)
+       AND (cd_usuario IS NULL OR g.cd_assinatura = (SELECT us.cd_assinatura FROM usuario us WHERE us.cd_usuario = cd_usuario))
      ORDER BY g.nm_grupo, g.cd_grupo;
 END //
 
@@ -272,8 +273,9 @@ BEGIN
 END //
 
 -- Empresa: "S" lists the companies by filter (paged when PageSize is sent), "K" gives the
--- company of cd_empresa and/or nr_cnpj, "C" lists them for a combo (cd_usuario and tp_filtro are
--- taken and not used); each row carries its group and its coordinating physician.
+-- company of cd_empresa and/or nr_cnpj, "C" lists them for a combo (tp_filtro is taken and not
+-- used; cd_usuario keeps the companies of that user's subscription); each row carries its group,
+-- its coordinating physician and its certificate (certificado_empresa, 60_lotes.sql).
 CREATE OR REPLACE PROCEDURE s002w1(
     IN funcao VARCHAR(10), IN tp_filtro INT, IN cd_grupo INT, IN cd_empresa INT, IN cd_cidade INT,
     IN fl_status VARCHAR(1), IN nr_cnpj VARCHAR(20), IN nm_fantasia VARCHAR(150),
@@ -290,6 +292,7 @@ BEGIN
            m.cd_estado AS cd_estado_medico, em.sgl_estado AS sgl_estado_medico, m.nr_cpf AS nr_cpf_medico,
            m.ds_telefone, e.fl_status, IF(e.fl_status = 'A', 'Ativo', 'Inativo') AS ds_status,
            e.fl_regra_padrao_pcmso, e.cd_assinatura, e.cd_tipo_inscricao, e.cd_grupo_esocial,
+           (SELECT MAX(ce.cd_certificado) FROM certificado_empresa ce WHERE ce.cd_empresa = e.cd_empresa) AS cd_certificado,
            e.cd_user_manu, e.ts_user_manu, um.nm_usuario AS nm_user_manu
       FROM empresa e
       LEFT JOIN grupo g ON g.cd_grupo = e.cd_grupo
@@ -302,6 +305,7 @@ BEGIN
      WHERE (cd_empresa IS NULL OR e.cd_empresa = cd_empresa)
        AND (nr_cnpj IS NULL OR e.nr_cnpj = nr_cnpj)
        AND (cd_assinatura IS NULL OR e.cd_assinatura = cd_assinatura)
+       AND (cd_usuario IS NULL OR e.cd_assinatura = (SELECT us.cd_assinatura FROM usuario us WHERE us.cd_usuario = cd_usuario))
        AND (cd_grupo IS NULL OR e.cd_grupo = cd_grupo)
        AND (cd_cidade IS NULL OR e.cd_cidade = cd_cidade)
        AND (fl_status IS NULL OR e.fl_status = fl_status)
@@ -677,7 +681,7 @@ BEGIN
            l.cd_empresa, e.nm_razao_social AS nm_empresa, e.nr_cnpj AS nr_inscricao_empresa, l.cd_unidade, u.nm_unidade,
            u.cd_interno_unidade, u.nr_cnpj AS nr_inscricao_unidade, l.cd_setor, s.nm_setor, s.cd_interno_setor,
            l.cd_funcao, fn.nm_funcao, fn.ds_funcao, l.ds_funcao_ppp, fn.cd_interno_funcao, fn.cd_cbo, l.cd_gfip,
-           l.dt_inicio, l.dt_fim, l.fl_status, IF(l.fl_status = 'A', 'Ativo', 'Inativo') AS ds_status,
+           l.dt_inicio, l.dt_fim, l.fl_status, IF(l.fl_status = 'A', 'Ativo', 'Inativo') AS ds_status, e.cd_assinatura,
            l.cd_user_cadm, uc.nm_usuario AS nm_user_cadm, l.ts_user_cadm,
            l.cd_user_manu, um.nm_usuario AS nm_user_manu, l.ts_user_manu
       FROM lotacao l

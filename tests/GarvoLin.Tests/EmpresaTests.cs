@@ -34,6 +34,9 @@ namespace GarvoLin.Tests
             var lista = new Grupo { nm_grupo = marca, cd_assinatura = 2 }.Select();
             Assert.Equal(new[] { a.return_id, b.return_id }, lista.Select(g => g.cd_grupo));
             Assert.Equal("Operador do Almoxarifado", lista[0].nm_user_manu);
+            Apoio.CriarUsuario(9001, "empt9001@teste.example"); // of subscription 2; user 1 is of subscription 1
+            Assert.Equal(2, new Grupo { nm_grupo = marca, cd_usuario = 9001 }.Select().Count);
+            Assert.Empty(new Grupo { nm_grupo = marca, cd_usuario = 1 }.Select());
 
             Assert.Equal(0, new Grupo { funcao = "U", cd_grupo = b.return_id, fl_status = "I", nr_cnpj = "99888777000166" }.Save().return_code);
             var lido = new Grupo { cd_grupo = b.return_id }.SelectKey();
@@ -62,12 +65,14 @@ namespace GarvoLin.Tests
             Assert.Equal(new object[] { "Dra. " + marca, "12345", "SP", "Construção de edifícios", (short)3, "Campinas" }, new object[] { lista[0].nm_medico_coordenador, lista[0].nr_crm, lista[0].uf_crm, lista[0].ds_cnae, lista[0].nr_grau_risco, lista[0].nm_cidade });
             Assert.Single(new Empresa { cd_grupo = grupo, pa_PageSize = 1, pa_PageNumber = 2 }.Select(), e => e.cd_empresa == b.return_id);
             Assert.Equal(2, new Empresa { cd_grupo = grupo, fl_status = "A" }.SelectCombo().Count);
+            Assert.Empty(new Empresa { cd_grupo = grupo, cd_usuario = 1 }.Select());
 
             Assert.Equal(0, new Empresa { funcao = "U", cd_empresa = b.return_id, nr_cnpj = "99888777000166", fl_status = "I" }.Save().return_code);
             var lido = new Empresa { cd_empresa = b.return_id }.SelectKey();
             Assert.Equal(new object[] { marca + " B", "99888777000166", "I", grupo }, new object[] { lido.nm_fantasia, lido.nr_cnpj, lido.fl_status, lido.cd_grupo });
-            Assert.Equal(a.return_id, new Empresa { nr_cnpj = cnpj, cd_assinatura = 2 }.SelectKey().cd_empresa);
-            Assert.Equal(new DateTime(2001, 2, 3), new Empresa { cd_empresa = a.return_id }.SelectKey().dt_fundacao);
+            Apoio.Executar("REPLACE INTO certificado_empresa (cd_certificado_empresa, cd_certificado, cd_empresa) VALUES (9001, 9001, @empresa)", new { empresa = a.return_id });
+            var porCnpj = new Empresa { nr_cnpj = cnpj, cd_assinatura = 2 }.SelectKey();
+            Assert.Equal(new object[] { a.return_id, new DateTime(2001, 2, 3), 9001 }, new object[] { porCnpj.cd_empresa, porCnpj.dt_fundacao, porCnpj.cd_certificado });
 
             Apoio.Executar("DELETE FROM empresa WHERE cd_empresa = 9999");
             Assert.Equal(404, new Empresa { funcao = "U", cd_empresa = 9999 }.Save().return_code);
