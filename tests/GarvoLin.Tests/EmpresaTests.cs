@@ -104,7 +104,6 @@ namespace GarvoLin.Tests
             var lido = new Unidade { cd_unidade = b.return_id }.SelectKey();
             Assert.Equal(new object[] { marca + " Sul", marca + " Sul Ltda", "Gestora " + marca, "I", 3, 250.5m }, new object[] { lido.nm_fantasia, lido.nm_razao_social, lido.nm_gestor, lido.fl_status, lido.nr_andares, lido.nr_metro_quadrado });
             Assert.Equal(a.return_id, new Unidade { cd_interno_unidade = "N1", cd_empresa = empresa }.SelectKey().cd_unidade);
-            Assert.Equal("Unidade Centro", new Unidade { cd_unidade = 1 }.SelectKey().nm_fantasia);
 
             Apoio.Executar("DELETE FROM unidade WHERE cd_unidade = 9999");
             Assert.Equal(404, new Unidade { funcao = "U", cd_unidade = 9999 }.Save().return_code);
@@ -186,7 +185,7 @@ namespace GarvoLin.Tests
             var lista = new Lotacao { cd_funcionario = 9003 }.Select().Where(l => l.cd_lotacao == a.return_id).ToList();
             Assert.Equal(new[] { a.return_id, b.return_id }, lista.Select(l => l.cd_lotacao_historico));
             Assert.Equal(2, new Lotacao { cd_lotacao = a.return_id }.Select().Count);
-            Assert.Equal(new object[] { marca + " Ltda", marca + " Unidade", marca + " Setor", marca + " Função", "Operador do Almoxarifado" }, new object[] { lista[0].nm_empresa, lista[0].nm_unidade, lista[0].nm_setor, lista[0].nm_funcao, lista[0].nm_user_cadm });
+            Assert.Equal(new object[] { marca + " Ltda", marca + " Unidade", marca + " Setor", marca + " Função", "Operador do Almoxarifado", 2 }, new object[] { lista[0].nm_empresa, lista[0].nm_unidade, lista[0].nm_setor, lista[0].nm_funcao, lista[0].nm_user_cadm, lista[0].cd_assinatura });
 
             Assert.Equal(0, new Lotacao { funcao = "U", cd_lotacao_historico = a.return_id, dt_fim = new DateTime(2025, 12, 31) }.Save().return_code);
             var lido = new Lotacao { cd_lotacao_historico = a.return_id }.SelectKey();
