@@ -34,6 +34,9 @@ namespace GarvoLin.Tests
             var lista = new Grupo { nm_grupo = marca, cd_assinatura = 2 }.Select();
             Assert.Equal(new[] { a.return_id, b.return_id }, lista.Select(g => g.cd_grupo));
             Assert.Equal("Operador do Almoxarifado", lista[0].nm_user_manu);
+            Apoio.CriarUsuario(9001, "empt9001@teste.example"); // of subscription 2; user 1 is of subscription 1
+            Assert.Equal(2, new Grupo { nm_grupo = marca, cd_usuario = 9001 }.Select().Count);
+            Assert.Empty(new Grupo { nm_grupo = marca, cd_usuario = 1 }.Select());
 
             Assert.Equal(0, new Grupo { funcao = "U", cd_grupo = b.return_id, fl_status = "I", nr_cnpj = "99888777000166" }.Save().return_code);
             var lido = new Grupo { cd_grupo = b.return_id }.SelectKey();
@@ -62,12 +65,14 @@ namespace GarvoLin.Tests
             Assert.Equal(new object[] { "Dra. " + marca, "12345", "SP", "Construção de edifícios", (short)3, "Campinas" }, new object[] { lista[0].nm_medico_coordenador, lista[0].nr_crm, lista[0].uf_crm, lista[0].ds_cnae, lista[0].nr_grau_risco, lista[0].nm_cidade });
             Assert.Single(new Empresa { cd_grupo = grupo, pa_PageSize = 1, pa_PageNumber = 2 }.Select(), e => e.cd_empresa == b.return_id);
             Assert.Equal(2, new Empresa { cd_grupo = grupo, fl_status = "A" }.SelectCombo().Count);
+            Assert.Empty(new Empresa { cd_grupo = grupo, cd_usuario = 1 }.Select());
 
             Assert.Equal(0, new Empresa { funcao = "U", cd_empresa = b.return_id, nr_cnpj = "99888777000166", fl_status = "I" }.Save().return_code);
             var lido = new Empresa { cd_empresa = b.return_id }.SelectKey();
             Assert.Equal(new object[] { marca + " B", "99888777000166", "I", grupo }, new object[] { lido.nm_fantasia, lido.nr_cnpj, lido.fl_status, lido.cd_grupo });
-            Assert.Equal(a.return_id, new Empresa { nr_cnpj = cnpj, cd_assinatura = 2 }.SelectKey().cd_empresa);
-            Assert.Equal(new DateTime(2001, 2, 3), new Empresa { cd_empresa = a.return_id }.SelectKey().dt_fundacao);
+            Apoio.Executar("REPLACE INTO certificado_empresa (cd_certificado_empresa, cd_certificado, cd_empresa) VALUES (9001, 9001, @empresa)", new { empresa = a.return_id });
+            var porCnpj = new Empresa { nr_cnpj = cnpj, cd_assinatura = 2 }.SelectKey();
+            Assert.Equal(new object[] { a.return_id, new DateTime(2001, 2, 3), 9001 }, new object[] { porCnpj.cd_empresa, porCnpj.dt_fundacao, porCnpj.cd_certificado });
 
             Apoio.Executar("DELETE FROM empresa WHERE cd_empresa = 9999");
             Assert.Equal(404, new Empresa { funcao = "U", cd_empresa = 9999 }.Save().return_code);
@@ -99,7 +104,6 @@ namespace GarvoLin.Tests
             var lido = new Unidade { cd_unidade = b.return_id }.SelectKey();
             Assert.Equal(new object[] { marca + " Sul", marca + " Sul Ltda", "Gestora " + marca, "I", 3, 250.5m }, new object[] { lido.nm_fantasia, lido.nm_razao_social, lido.nm_gestor, lido.fl_status, lido.nr_andares, lido.nr_metro_quadrado });
             Assert.Equal(a.return_id, new Unidade { cd_interno_unidade = "N1", cd_empresa = empresa }.SelectKey().cd_unidade);
-            Assert.Equal("Unidade Centro", new Unidade { cd_unidade = 1 }.SelectKey().nm_fantasia);
 
             Apoio.Executar("DELETE FROM unidade WHERE cd_unidade = 9999");
             Assert.Equal(404, new Unidade { funcao = "U", cd_unidade = 9999 }.Save().return_code);
@@ -181,7 +185,7 @@ namespace GarvoLin.Tests
             var lista = new Lotacao { cd_funcionario = 9003 }.Select().Where(l => l.cd_lotacao == a.return_id).ToList();
             Assert.Equal(new[] { a.return_id, b.return_id }, lista.Select(l => l.cd_lotacao_historico));
             Assert.Equal(2, new Lotacao { cd_lotacao = a.return_id }.Select().Count);
-            Assert.Equal(new object[] { marca + " Ltda", marca + " Unidade", marca + " Setor", marca + " Função", "Operador do Almoxarifado" }, new object[] { lista[0].nm_empresa, lista[0].nm_unidade, lista[0].nm_setor, lista[0].nm_funcao, lista[0].nm_user_cadm });
+            Assert.Equal(new object[] { marca + " Ltda", marca + " Unidade", marca + " Setor", marca + " Função", "Operador do Almoxarifado", 2 }, new object[] { lista[0].nm_empresa, lista[0].nm_unidade, lista[0].nm_setor, lista[0].nm_funcao, lista[0].nm_user_cadm, lista[0].cd_assinatura });
 
             Assert.Equal(0, new Lotacao { funcao = "U", cd_lotacao_historico = a.return_id, dt_fim = new DateTime(2025, 12, 31) }.Save().return_code);
             var lido = new Lotacao { cd_lotacao_historico = a.return_id }.SelectKey();
