@@ -18,6 +18,9 @@ namespace GarvoLin.DAL
     [Serializable]
     public class ConsultaSerpro : EntidadeBase
     {
+        // Serpro's address; the setting SerproUrl points it elsewhere (the stand-in in stubs/Serpro).
+        private static string serproUrl => ConfigurationManager.AppSettings["SerproUrl"] ?? "https://gateway.apiserpro.serpro.gov.br/";
+
         #region [ PROPRIEDADES ]
         public string ni { get; set; }
         public string tipoEstabelecimento { get; set; }
@@ -66,7 +69,7 @@ namespace GarvoLin.DAL
                     new DadosAcessoSerpro { bearerToken = bearerToken, cd_user_manu = 1, ts_user_manu = DateTime.Now }.SaveBearerToken();
                 }
 
-                var client = new RestClient((ConfigurationManager.AppSettings["SerproUrl"] ?? "https://gateway.apiserpro.serpro.gov.br/") + "consulta-cnpj-df/v2/");
+                var client = new RestClient(serproUrl + "consulta-cnpj-df/v2/");
                 var request = new RestRequest("basica/" + ni, Method.Get);
                 request.AddHeader("Authorization", "Bearer " + bearerToken);
                 var response = client.Execute<ConsultaSerpro>(request);
@@ -144,7 +147,7 @@ namespace GarvoLin.DAL
         /// </summary>
         public string GetToken(string client_id, string client_secret)
         {
-            var client = new RestClient((ConfigurationManager.AppSettings["SerproUrl"] ?? "https://gateway.apiserpro.serpro.gov.br/") + "token?grant_type=client_credentials");
+            var client = new RestClient(serproUrl + "token?grant_type=client_credentials");
             var request = new RestRequest
             {
                 Method = Method.Post
