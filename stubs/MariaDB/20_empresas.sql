@@ -228,7 +228,7 @@ BEGIN
     IF funcao = 'I' THEN
         INSERT INTO grupo (nm_grupo, nm_razao_social, nr_cnpj, ds_nome_logo, logo, cd_assinatura, fl_status, cd_user_manu, ts_user_manu)
         VALUES (nm_grupo, nm_razao_social, nr_cnpj, ds_nome_logo, logo, cd_assinatura, COALESCE(fl_status, 'A'), cd_user_manu, ts_manu_appl);
-        SET return_code = 0, return_msgm = 'Grupo incluído.', return_id = LAST_INSERT_ID();
+        SET return_code = 200, return_msgm = 'Grupo incluído.', return_id = LAST_INSERT_ID();
     ELSEIF funcao = 'U' AND NOT EXISTS (SELECT 1 FROM grupo g WHERE g.cd_grupo = cd_grupo) THEN
         SET return_code = 404, return_msgm = 'Registro não encontrado.';
     ELSEIF funcao = 'U' THEN
@@ -242,7 +242,7 @@ BEGIN
                g.fl_status = COALESCE(fl_status, g.fl_status),
                g.cd_user_manu = cd_user_manu, g.ts_user_manu = ts_manu_appl
          WHERE g.cd_grupo = cd_grupo;
-        SET return_code = 0, return_msgm = 'Grupo alterado.';
+        SET return_code = 200, return_msgm = 'Grupo alterado.';
     ELSE
         SET return_code = 400, return_msgm = 'Função inválida.';
     END IF;
@@ -341,7 +341,7 @@ BEGIN
                 nr_cnpj, cd_cnae, nr_grau_risco, ds_logradouro, ds_numero, ds_complemento, ds_bairro, ds_cep,
                 cd_estado, cd_cidade, ds_website, fl_matriz, fl_pendencia_financeira, COALESCE(fl_regra_padrao_pcmso, 0),
                 dt_fundacao, dt_relacionamento_inil, COALESCE(fl_status, 'A'), cd_user_manu, ts_manu_appl);
-        SET return_id = LAST_INSERT_ID(), return_code = 0, return_msgm = 'Empresa incluída.';
+        SET return_id = LAST_INSERT_ID(), return_code = 200, return_msgm = 'Empresa incluída.';
     ELSEIF funcao = 'U' AND NOT EXISTS (SELECT 1 FROM empresa e WHERE e.cd_empresa = cd_empresa) THEN
         SET return_code = 404, return_msgm = 'Registro não encontrado.';
     ELSEIF funcao = 'U' THEN
@@ -371,11 +371,11 @@ BEGIN
                e.fl_status = COALESCE(fl_status, e.fl_status),
                e.cd_user_manu = cd_user_manu, e.ts_user_manu = ts_manu_appl
          WHERE e.cd_empresa = cd_empresa;
-        SET return_code = 0, return_msgm = 'Empresa alterada.';
+        SET return_code = 200, return_msgm = 'Empresa alterada.';
     ELSE
         SET return_code = 400, return_msgm = 'Função inválida.';
     END IF;
-    IF return_code = 0 AND nr_crm IS NOT NULL THEN
+    IF return_code = 200 AND nr_crm IS NOT NULL THEN
         CALL medico_coordenador_salvar(cd_medico_coordenador, nm_medico_coordenador, nr_crm, cd_estado_medico, nr_cpf_medico,
                                        ds_telefone, cd_assinatura, NULLIF(cd_grupo, 0), return_id, NULL, cd_user_manu, ts_manu_appl, v_medico);
         UPDATE empresa e SET e.cd_medico_coordenador = v_medico WHERE e.cd_empresa = return_id;
@@ -458,7 +458,7 @@ BEGIN
                 cd_interno_unidade, nm_razao_social, nm_fantasia, nr_cnpj, cd_cnae, nr_grau_risco, ds_cep, ds_logradouro,
                 ds_numero, ds_complemento, ds_bairro, cd_estado, cd_cidade, cd_localAmb, nm_gestor, ds_email_gestor,
                 nr_telefone_gestor, nr_cpf_responsavel, nr_vidas, COALESCE(fl_status, 'A'), cd_user_manu, ts_manu_appl);
-        SET return_id = LAST_INSERT_ID(), return_code = 0, return_msgm = 'Unidade incluída.';
+        SET return_id = LAST_INSERT_ID(), return_code = 200, return_msgm = 'Unidade incluída.';
     ELSEIF funcao IN ('U', 'UE') AND NOT EXISTS (SELECT 1 FROM unidade u WHERE u.cd_unidade = cd_unidade) THEN
         SET return_code = 404, return_msgm = 'Registro não encontrado.';
     ELSEIF funcao = 'U' THEN
@@ -489,7 +489,7 @@ BEGIN
                u.fl_status = COALESCE(fl_status, u.fl_status),
                u.cd_user_manu = cd_user_manu, u.ts_user_manu = ts_manu_appl
          WHERE u.cd_unidade = cd_unidade;
-        SET return_code = 0, return_msgm = 'Unidade alterada.';
+        SET return_code = 200, return_msgm = 'Unidade alterada.';
     ELSEIF funcao = 'UE' THEN
         UPDATE unidade u
            SET u.nr_andares = COALESCE(nr_andares, u.nr_andares),
@@ -501,11 +501,11 @@ BEGIN
                u.cd_tipo_ventilacao = COALESCE(cd_tipo_ventilacao, u.cd_tipo_ventilacao),
                u.cd_user_manu = cd_user_manu, u.ts_user_manu = ts_manu_appl
          WHERE u.cd_unidade = cd_unidade;
-        SET return_code = 0, return_msgm = 'Dados da edificação alterados.';
+        SET return_code = 200, return_msgm = 'Dados da edificação alterados.';
     ELSE
         SET return_code = 400, return_msgm = 'Função inválida.';
     END IF;
-    IF return_code = 0 AND nr_crm IS NOT NULL THEN
+    IF return_code = 200 AND nr_crm IS NOT NULL THEN
         CALL medico_coordenador_salvar(cd_medico_coordenador, nm_medico_coordenador, nr_crm, cd_estado_medico, nr_cpf_medico,
                                        ds_telefone, cd_assinatura, cd_grupo,
                                        (SELECT u.cd_empresa FROM unidade u WHERE u.cd_unidade = return_id),
@@ -567,7 +567,7 @@ BEGIN
                 nr_altura_pe_direito, nr_metro_quadrado, cd_tipo_edificacao, cd_tipo_fechamento, cd_tipo_piso,
                 cd_tipo_iluminacao, cd_tipo_ventilacao, cd_tipo_cobertura, cd_user_manu, ts_manu_appl,
                 cd_user_manu, ts_manu_appl);
-        SET return_id = LAST_INSERT_ID(), return_code = 0, return_msgm = 'Setor incluído.';
+        SET return_id = LAST_INSERT_ID(), return_code = 200, return_msgm = 'Setor incluído.';
     ELSEIF funcao = 'U' AND NOT EXISTS (SELECT 1 FROM setor s WHERE s.cd_setor = cd_setor) THEN
         SET return_code = 404, return_msgm = 'Registro não encontrado.';
     ELSEIF funcao = 'U' THEN
@@ -588,7 +588,7 @@ BEGIN
                s.cd_tipo_cobertura = COALESCE(cd_tipo_cobertura, s.cd_tipo_cobertura),
                s.cd_user_manu = cd_user_manu, s.ts_user_manu = ts_manu_appl
          WHERE s.cd_setor = cd_setor;
-        SET return_code = 0, return_msgm = 'Setor alterado.';
+        SET return_code = 200, return_msgm = 'Setor alterado.';
     ELSE
         SET return_code = 400, return_msgm = 'Função inválida.';
     END IF;
@@ -651,7 +651,7 @@ BEGIN
                             cd_user_cadm, ts_user_cadm, cd_user_manu, ts_user_manu)
         VALUES (cd_empresa, nm_funcao, cd_cbo, ds_funcao, cd_interno_funcao, COALESCE(fl_status, 'A'),
                 cd_user_manu, ts_manu_appl, cd_user_manu, ts_manu_appl);
-        SET return_id = LAST_INSERT_ID(), return_code = 0, return_msgm = 'Função incluída.';
+        SET return_id = LAST_INSERT_ID(), return_code = 200, return_msgm = 'Função incluída.';
     ELSEIF funcao = 'U' AND NOT EXISTS (SELECT 1 FROM funcao fn WHERE fn.cd_funcao = cd_funcao) THEN
         SET return_code = 404, return_msgm = 'Registro não encontrado.';
     ELSEIF funcao = 'U' THEN
@@ -664,7 +664,7 @@ BEGIN
                fn.fl_status = COALESCE(fl_status, fn.fl_status),
                fn.cd_user_manu = cd_user_manu, fn.ts_user_manu = ts_manu_appl
          WHERE fn.cd_funcao = cd_funcao;
-        SET return_code = 0, return_msgm = 'Função alterada.';
+        SET return_code = 200, return_msgm = 'Função alterada.';
     ELSE
         SET return_code = 400, return_msgm = 'Função inválida.';
     END IF;
@@ -718,7 +718,7 @@ BEGIN
                              ds_funcao_ppp, fl_status, cd_user_cadm, ts_user_cadm, cd_user_manu, ts_user_manu)
         VALUES (cd_lotacao, cd_grupo, cd_empresa, cd_unidade, cd_setor, cd_funcao, dt_inicio, dt_fim, cd_gfip,
                 ds_funcao_ppp, COALESCE(fl_status, 'A'), cd_user_manu, ts_manu_appl, cd_user_manu, ts_manu_appl);
-        SET return_id = LAST_INSERT_ID(), return_code = 0, return_msgm = 'Lotação incluída.';
+        SET return_id = LAST_INSERT_ID(), return_code = 200, return_msgm = 'Lotação incluída.';
         UPDATE lotacao l SET l.cd_lotacao = return_id WHERE l.cd_lotacao_historico = return_id AND l.cd_lotacao IS NULL;
     ELSEIF funcao = 'U' AND NOT EXISTS (SELECT 1 FROM lotacao l WHERE l.cd_lotacao_historico = v_hist) THEN
         SET return_code = 404, return_msgm = 'Registro não encontrado.';
@@ -736,7 +736,7 @@ BEGIN
                l.fl_status = COALESCE(fl_status, l.fl_status),
                l.cd_user_manu = cd_user_manu, l.ts_user_manu = ts_manu_appl
          WHERE l.cd_lotacao_historico = v_hist;
-        SET return_code = 0, return_msgm = 'Lotação alterada.';
+        SET return_code = 200, return_msgm = 'Lotação alterada.';
     ELSE
         SET return_code = 400, return_msgm = 'Função inválida.';
     END IF;
@@ -791,7 +791,7 @@ BEGIN
                                         cd_grupo, cd_empresa, cd_unidade, fl_status, cd_user_manu, ts_user_manu)
         VALUES (nm_medico_coordenador, nr_crm, cd_estado, nr_mtb, ds_telefone, nr_cpf, cd_assinatura,
                 cd_grupo, cd_empresa, cd_unidade, COALESCE(fl_status, 'A'), cd_user_manu, ts_manu_appl);
-        SET return_id = LAST_INSERT_ID(), return_code = 0, return_msgm = 'Médico coordenador incluído.';
+        SET return_id = LAST_INSERT_ID(), return_code = 200, return_msgm = 'Médico coordenador incluído.';
     ELSEIF funcao = 'U' AND NOT EXISTS (SELECT 1 FROM medico_coordenador m WHERE m.cd_medico_coordenador = cd_medico_coordenador) THEN
         SET return_code = 404, return_msgm = 'Registro não encontrado.';
     ELSEIF funcao = 'U' THEN
@@ -809,7 +809,7 @@ BEGIN
                m.fl_status = COALESCE(fl_status, m.fl_status),
                m.cd_user_manu = cd_user_manu, m.ts_user_manu = ts_manu_appl
          WHERE m.cd_medico_coordenador = cd_medico_coordenador;
-        SET return_code = 0, return_msgm = 'Médico coordenador alterado.';
+        SET return_code = 200, return_msgm = 'Médico coordenador alterado.';
     ELSE
         SET return_code = 400, return_msgm = 'Função inválida.';
     END IF;
@@ -909,7 +909,7 @@ BEGIN
         VALUES (cd_empresa, cd_unidade, cd_interno_ghe, nm_referencia, ds_atividade, COALESCE(fl_status, 'A'), nr_altura_pe_direito,
                 nr_metro_quadrado, cd_tipo_edificacao, cd_tipo_fechamento, cd_tipo_piso, cd_tipo_iluminacao,
                 cd_tipo_ventilacao, cd_tipo_cobertura, cd_user_manu, ts_user_manu, cd_user_manu, ts_user_manu);
-        SET return_id = LAST_INSERT_ID(), return_code = 0, return_msgm = 'GHE incluído.';
+        SET return_id = LAST_INSERT_ID(), return_code = 200, return_msgm = 'GHE incluído.';
     ELSEIF funcao IN ('U', 'F') AND NOT EXISTS (SELECT 1 FROM ghe g WHERE g.cd_ghe = cd_ghe) THEN
         SET return_code = 404, return_msgm = 'Registro não encontrado.';
     ELSEIF funcao = 'U' THEN
@@ -930,11 +930,11 @@ BEGIN
                g.cd_tipo_cobertura = COALESCE(cd_tipo_cobertura, g.cd_tipo_cobertura),
                g.cd_user_manu = cd_user_manu, g.ts_user_manu = ts_user_manu
          WHERE g.cd_ghe = cd_ghe;
-        SET return_code = 0, return_msgm = 'GHE alterado.';
+        SET return_code = 200, return_msgm = 'GHE alterado.';
     ELSEIF funcao = 'F' THEN
         REPLACE INTO ghe_funcionario (cd_funcionario, cd_ghe, dt_inicio_exposicao, cd_user_manu, ts_user_manu)
         VALUES (cd_funcionario, cd_ghe, dt_inicio_exposicao, cd_user_manu, ts_user_manu);
-        SET return_code = 0, return_msgm = 'Funcionário incluído no GHE.';
+        SET return_code = 200, return_msgm = 'Funcionário incluído no GHE.';
     ELSE
         SET return_code = 400, return_msgm = 'Função inválida.';
     END IF;

@@ -297,7 +297,7 @@ BEGIN
                 nr_ctps, fl_consentimento_lgpd, fl_gerar_evento, ds_email, dt_ultimo_exame, dt_proximo_exame,
                 COALESCE(fl_status, 'A'), cd_categoria_trabalhador, ds_br_pdh, ds_regime_revez,
                 cd_user_manu, ts_manu_appl, cd_user_manu, ts_manu_appl);
-        SET return_code = 0, return_msgm = 'Funcionário cadastrado.', return_id = LAST_INSERT_ID();
+        SET return_code = 200, return_msgm = 'Funcionário cadastrado.', return_id = LAST_INSERT_ID();
     ELSEIF funcao = 'U' AND EXISTS (SELECT 1 FROM funcionario f WHERE f.cd_funcionario = cd_funcionario) THEN
         UPDATE funcionario f
            SET f.cd_grupo = COALESCE(NULLIF(cd_grupo, 0), f.cd_grupo), f.cd_empresa = COALESCE(NULLIF(cd_empresa, 0), f.cd_empresa),
@@ -315,7 +315,7 @@ BEGIN
                f.ds_br_pdh = COALESCE(ds_br_pdh, f.ds_br_pdh), f.ds_regime_revez = COALESCE(ds_regime_revez, f.ds_regime_revez),
                f.cd_user_manu = cd_user_manu, f.ts_user_manu = ts_manu_appl
          WHERE f.cd_funcionario = cd_funcionario;
-        SET return_code = 0, return_msgm = 'Funcionário alterado.', return_id = cd_funcionario;
+        SET return_code = 200, return_msgm = 'Funcionário alterado.', return_id = cd_funcionario;
     ELSEIF funcao = 'U' THEN
         SET return_code = 404, return_msgm = 'Registro não encontrado.', return_id = 0;
     ELSE
@@ -374,14 +374,14 @@ BEGIN
     IF funcao = 'I' THEN
         INSERT INTO epi_almoxarifado (cd_unidade, ds_epi, ca_epi, fl_status, cd_user_cadm, ts_user_cadm, cd_user_manu, ts_user_manu)
         VALUES (cd_unidade, ds_epi, ca_epi, COALESCE(fl_status, 'A'), cd_user_manu, ts_user_manu, cd_user_manu, ts_user_manu);
-        SET return_code = 0, return_msgm = 'EPI cadastrado.', return_id = LAST_INSERT_ID();
+        SET return_code = 200, return_msgm = 'EPI cadastrado.', return_id = LAST_INSERT_ID();
     ELSEIF funcao = 'U' AND EXISTS (SELECT 1 FROM epi_almoxarifado a WHERE a.cd_epi_almoxarifado = cd_epi_almoxarifado) THEN
         UPDATE epi_almoxarifado a
            SET a.cd_unidade = COALESCE(cd_unidade, a.cd_unidade), a.ds_epi = COALESCE(ds_epi, a.ds_epi),
                a.ca_epi = COALESCE(ca_epi, a.ca_epi), a.fl_status = COALESCE(fl_status, a.fl_status),
                a.cd_user_manu = cd_user_manu, a.ts_user_manu = ts_user_manu
          WHERE a.cd_epi_almoxarifado = cd_epi_almoxarifado;
-        SET return_code = 0, return_msgm = 'EPI alterado.', return_id = cd_epi_almoxarifado;
+        SET return_code = 200, return_msgm = 'EPI alterado.', return_id = cd_epi_almoxarifado;
     ELSEIF funcao = 'U' THEN
         SET return_code = 404, return_msgm = 'Registro não encontrado.', return_id = 0;
     ELSE
@@ -436,7 +436,7 @@ BEGIN
                 imagem, firData, COALESCE(Format, 0), COALESCE(Purpose, 0), COALESCE(DataLength, 0), COALESCE(DataType, 0),
                 COALESCE(Length, 0), COALESCE(Quality, 0), COALESCE(Reserved, 0), COALESCE(Version, 0),
                 cd_user_manu, NOW(), cd_user_manu, NOW());
-        SET return_code = 0, return_msgm = 'Biometria registrada.', return_id = LAST_INSERT_ID();
+        SET return_code = 200, return_msgm = 'Biometria registrada.', return_id = LAST_INSERT_ID();
     ELSEIF funcao IN ('U', 'D') AND NOT EXISTS (SELECT 1 FROM biometria b WHERE b.cd_registro_biometrico = cd_registro_biometrico
             OR (funcao = 'D' AND cd_registro_biometrico IS NULL AND b.cd_funcionario = cd_funcionario)) THEN
         SET return_code = 404, return_msgm = 'Registro não encontrado.', return_id = 0;
@@ -460,12 +460,12 @@ BEGIN
                b.Reserved = COALESCE(Reserved, b.Reserved), b.Version = COALESCE(Version, b.Version),
                b.cd_user_manu = cd_user_manu, b.ts_user_manu = NOW()
          WHERE b.cd_registro_biometrico = cd_registro_biometrico;
-        SET return_code = 0, return_msgm = 'Biometria alterada.', return_id = cd_registro_biometrico;
+        SET return_code = 200, return_msgm = 'Biometria alterada.', return_id = cd_registro_biometrico;
     ELSEIF funcao = 'D' THEN
         DELETE b FROM biometria b
          WHERE b.cd_registro_biometrico = cd_registro_biometrico
             OR (cd_registro_biometrico IS NULL AND b.cd_funcionario = cd_funcionario);
-        SET return_code = 0, return_msgm = 'Biometria removida.', return_id = COALESCE(cd_registro_biometrico, 0);
+        SET return_code = 200, return_msgm = 'Biometria removida.', return_id = COALESCE(cd_registro_biometrico, 0);
     ELSE
         SET return_code = 400, return_msgm = 'Função inválida.', return_id = 0;
     END IF;
@@ -520,7 +520,7 @@ BEGIN
         VALUES (cd_assinatura, cd_tipo_profissional, nm_profissional, COALESCE(fl_status, 'A'), COALESCE(fl_padrao, 'N'), ddd_nr,
                 nr_telefone, nr_rg, uf_rg, nr_cpf, cd_conselho_classe, nr_conselho_classe, uf_conselho_classe, ds_email,
                 cd_user_manu, ts_manu_appl, cd_user_manu, ts_manu_appl);
-        SET v_id = LAST_INSERT_ID(), return_code = 0, return_msgm = 'Profissional cadastrado.';
+        SET v_id = LAST_INSERT_ID(), return_code = 200, return_msgm = 'Profissional cadastrado.';
     ELSEIF funcao = 'U' AND EXISTS (SELECT 1 FROM profissional_seguranca p WHERE p.cd_profissional_seguranca = v_id) THEN
         UPDATE profissional_seguranca p
            SET p.cd_assinatura = COALESCE(cd_assinatura, p.cd_assinatura),
@@ -534,18 +534,18 @@ BEGIN
                p.uf_conselho_classe = COALESCE(uf_conselho_classe, p.uf_conselho_classe),
                p.ds_email = COALESCE(ds_email, p.ds_email), p.cd_user_manu = cd_user_manu, p.ts_user_manu = ts_manu_appl
          WHERE p.cd_profissional_seguranca = v_id;
-        SET return_code = 0, return_msgm = 'Profissional alterado.';
+        SET return_code = 200, return_msgm = 'Profissional alterado.';
     ELSEIF funcao = 'U' THEN
         SET return_code = 404, return_msgm = 'Registro não encontrado.';
     ELSE
         SET return_code = 400, return_msgm = 'Função inválida.';
     END IF;
-    IF return_code = 0 AND cd_profissional_seguranca_unidade_hist IS NOT NULL THEN
+    IF return_code = 200 AND cd_profissional_seguranca_unidade_hist IS NOT NULL THEN
         UPDATE profissional_seguranca_unidade_hist h
            SET h.cd_unidade = COALESCE(cd_unidade, h.cd_unidade), h.dt_inicio = COALESCE(dt_inicio, h.dt_inicio),
                h.dt_fim = COALESCE(dt_fim, h.dt_fim)
          WHERE h.cd_profissional_seguranca_unidade_hist = cd_profissional_seguranca_unidade_hist;
-    ELSEIF return_code = 0 AND cd_unidade IS NOT NULL THEN
+    ELSEIF return_code = 200 AND cd_unidade IS NOT NULL THEN
         INSERT INTO profissional_seguranca_unidade_hist (cd_profissional_seguranca, cd_unidade, dt_inicio, dt_fim)
         VALUES (v_id, cd_unidade, dt_inicio, dt_fim);
     END IF;
@@ -586,7 +586,7 @@ BEGIN
         VALUES (cd_assinatura, NULLIF(cd_tipo_profissional, 0), nm_profissional, COALESCE(fl_status, 'A'), ddd_nr, nr_telefone,
                 nr_rg, uf_rg, nr_cpf, cd_conselho_classe, nr_conselho_classe, uf_conselho_classe, ds_email, cd_usuario,
                 cd_user_manu, ts_manu_appl, cd_user_manu, ts_manu_appl);
-        SET return_code = 0, return_msgm = 'Profissional cadastrado.', return_id = LAST_INSERT_ID();
+        SET return_code = 200, return_msgm = 'Profissional cadastrado.', return_id = LAST_INSERT_ID();
     ELSEIF funcao = 'U' AND EXISTS (SELECT 1 FROM profissional_saude p WHERE p.cd_profissional_saude = cd_profissional_saude) THEN
         UPDATE profissional_saude p
            SET p.cd_assinatura = COALESCE(cd_assinatura, p.cd_assinatura),
@@ -600,7 +600,7 @@ BEGIN
                p.ds_email = COALESCE(ds_email, p.ds_email), p.cd_usuario = COALESCE(cd_usuario, p.cd_usuario),
                p.cd_user_manu = cd_user_manu, p.ts_user_manu = ts_manu_appl
          WHERE p.cd_profissional_saude = cd_profissional_saude;
-        SET return_code = 0, return_msgm = 'Profissional alterado.', return_id = cd_profissional_saude;
+        SET return_code = 200, return_msgm = 'Profissional alterado.', return_id = cd_profissional_saude;
     ELSEIF funcao = 'U' THEN
         SET return_code = 404, return_msgm = 'Registro não encontrado.', return_id = 0;
     ELSE
@@ -650,7 +650,7 @@ BEGIN
                fl_status, fl_exclusivo_premium, cd_user_cadm, ts_user_cadm, cd_user_manu, ts_user_manu)
         VALUES (cd_conhecimento_categoria, nr_ordem, slug, ds_titulo, ds_imagem, ds_imagem_sec, resumo, texto,
                 COALESCE(fl_status, 'A'), COALESCE(fl_exclusivo_premium, 'N'), cd_user_manu, ts_user_manu, cd_user_manu, ts_user_manu);
-        SET return_code = 0, return_msgm = 'Artigo cadastrado.', return_id = LAST_INSERT_ID();
+        SET return_code = 200, return_msgm = 'Artigo cadastrado.', return_id = LAST_INSERT_ID();
     ELSEIF funcao = 'U' AND EXISTS (SELECT 1 FROM conhecimento k WHERE k.cd_conhecimento = cd_conhecimento) THEN
         UPDATE conhecimento k
            SET k.cd_conhecimento_categoria = COALESCE(cd_conhecimento_categoria, k.cd_conhecimento_categoria),
@@ -661,7 +661,7 @@ BEGIN
                k.fl_exclusivo_premium = COALESCE(fl_exclusivo_premium, k.fl_exclusivo_premium),
                k.cd_user_manu = cd_user_manu, k.ts_user_manu = ts_user_manu
          WHERE k.cd_conhecimento = cd_conhecimento;
-        SET return_code = 0, return_msgm = 'Artigo alterado.', return_id = cd_conhecimento;
+        SET return_code = 200, return_msgm = 'Artigo alterado.', return_id = cd_conhecimento;
     ELSEIF funcao = 'U' THEN
         SET return_code = 404, return_msgm = 'Registro não encontrado.', return_id = 0;
     ELSE
@@ -695,7 +695,7 @@ BEGIN
                cd_user_cadm, ts_user_cadm, cd_user_manu, ts_user_manu)
         VALUES (cd_epi_almoxarifado, ds_item, COALESCE(qtd_item, 0), dt_validade, COALESCE(fl_status, 'A'),
                 cd_user_manu, ts_user_manu, cd_user_manu, ts_user_manu);
-        SET return_code = 0, return_msgm = 'Item cadastrado.', return_id = LAST_INSERT_ID();
+        SET return_code = 200, return_msgm = 'Item cadastrado.', return_id = LAST_INSERT_ID();
     ELSEIF funcao = 'U' AND EXISTS (SELECT 1 FROM epi_almoxarifado_item i WHERE i.cd_epi_almoxarifado_item = cd_epi_almoxarifado_item) THEN
         UPDATE epi_almoxarifado_item i
            SET i.cd_epi_almoxarifado = COALESCE(NULLIF(cd_epi_almoxarifado, 0), i.cd_epi_almoxarifado),
@@ -703,7 +703,7 @@ BEGIN
                i.dt_validade = COALESCE(dt_validade, i.dt_validade), i.fl_status = COALESCE(fl_status, i.fl_status),
                i.cd_user_manu = cd_user_manu, i.ts_user_manu = ts_user_manu
          WHERE i.cd_epi_almoxarifado_item = cd_epi_almoxarifado_item;
-        SET return_code = 0, return_msgm = 'Item alterado.', return_id = cd_epi_almoxarifado_item;
+        SET return_code = 200, return_msgm = 'Item alterado.', return_id = cd_epi_almoxarifado_item;
     ELSEIF funcao = 'U' THEN
         SET return_code = 404, return_msgm = 'Registro não encontrado.', return_id = 0;
     ELSE

@@ -213,7 +213,7 @@ BEGIN
         SELECT g.cd_guia, cd_exame, fl_resultado, cd_user_manu, COALESCE(ts_manu_appl, NOW())
           FROM pedido_guia g
          WHERE g.cd_pedido = v_pedido AND cd_exame IS NOT NULL;
-        SET return_code = 0, return_msgm = 'Pedido registrado.', return_id = v_pedido;
+        SET return_code = 200, return_msgm = 'Pedido registrado.', return_id = v_pedido;
     ELSEIF funcao = 'U' THEN
         UPDATE pedido p
            SET p.fl_status = COALESCE(fl_status, p.fl_status),
@@ -234,7 +234,7 @@ BEGIN
                e.ts_user_manu = COALESCE(ts_manu_appl, NOW())
          WHERE e.cd_guia = cd_guia AND e.cd_exame = cd_exame;
         SET v_alterados = v_alterados + ROW_COUNT();
-        SET return_code = IF(v_alterados > 0, 0, 404),
+        SET return_code = IF(v_alterados > 0, 200, 404),
             return_msgm = IF(v_alterados > 0, 'Pedido alterado.', 'Registro não encontrado.'),
             return_id = COALESCE(cd_pedido, (SELECT p.cd_pedido FROM pedido p WHERE p.guid_pedido = guid_pedido), 0);
     ELSE
@@ -267,7 +267,7 @@ BEGIN
                g.ts_user_manu = COALESCE(ts_manu_appl, NOW())
          WHERE g.cd_guia = cd_guia;
         SET v_alterados = ROW_COUNT();
-        SET return_code = IF(v_alterados > 0, 0, 404),
+        SET return_code = IF(v_alterados > 0, 200, 404),
             return_msgm = IF(v_alterados > 0, 'Guia alterada.', 'Registro não encontrado.'),
             return_id = cd_guia;
     ELSEIF funcao = 'U' THEN
@@ -284,7 +284,7 @@ BEGIN
                p.ts_user_manu = COALESCE(ts_manu_appl, NOW())
          WHERE p.cd_pedido = cd_pedido OR p.guid_pedido = guid_pedido;
         SET v_alterados = ROW_COUNT();
-        SET return_code = IF(v_alterados > 0, 0, 404),
+        SET return_code = IF(v_alterados > 0, 200, 404),
             return_msgm = IF(v_alterados > 0, 'Pedido alterado.', 'Registro não encontrado.'),
             return_id = COALESCE(cd_pedido, (SELECT p.cd_pedido FROM pedido p WHERE p.guid_pedido = guid_pedido), 0);
     ELSE
@@ -324,7 +324,7 @@ BEGIN
                    cd_profissional INT PATH '$.cd_profissional', fl_resultado VARCHAR(10) PATH '$.fl_resultado',
                    obsProc VARCHAR(1000) PATH '$.obsProc', ordExame INT PATH '$.ordExame')) j
           JOIN pedido_guia g ON g.cd_pedido = v_pedido AND g.cd_funcionario <=> j.cd_funcionario;
-        SET return_code = 0, return_msgm = 'Histórico registrado.', return_id = v_pedido;
+        SET return_code = 200, return_msgm = 'Histórico registrado.', return_id = v_pedido;
     ELSE
         SET return_code = 400, return_msgm = 'Função inválida.', return_id = 0;
     END IF;
@@ -352,7 +352,7 @@ BEGIN
         VALUES (v_pedido, cd_funcionario, cd_ambulatorio, cd_prestador_unidade, cd_profissional_emitente, dtExame, cnpjLab,
                 codSeqExame, cd_sorteio_toxicologico, cd_user_manu, COALESCE(ts_manu_appl, NOW()), cd_user_manu,
                 COALESCE(ts_manu_appl, NOW()));
-        SET return_code = 0, return_msgm = 'Exame toxicológico registrado.', return_id = v_pedido;
+        SET return_code = 200, return_msgm = 'Exame toxicológico registrado.', return_id = v_pedido;
     ELSE
         SET return_code = 400, return_msgm = 'Função inválida.', return_id = 0;
     END IF;
@@ -579,7 +579,7 @@ BEGIN
                e.ts_user_manu = NOW()
          WHERE e.cd_pedido_guia_exame = cd_pedido_guia_exame;
         SET v_alterados = ROW_COUNT();
-        SET return_code = IF(v_alterados > 0, 0, 404),
+        SET return_code = IF(v_alterados > 0, 200, 404),
             return_msgm = IF(v_alterados > 0, 'Exame alterado.', 'Registro não encontrado.'),
             return_id = COALESCE(cd_pedido_guia_exame, 0);
     ELSE
@@ -630,7 +630,7 @@ BEGIN
                 id_transacao_cartao, nsu_transacao_cartao, cd_autorizacao_cartao, bandeira_cartao, ultimos_digitos,
                 cd_motivo_cancelamento, valor, fl_status, fl_estorno, cd_tipo_estorno, valor_estorno, cd_user_manu,
                 COALESCE(ts_manu_appl, NOW()));
-        SET return_code = 0, return_msgm = 'Transação registrada.', return_id = LAST_INSERT_ID();
+        SET return_code = 200, return_msgm = 'Transação registrada.', return_id = LAST_INSERT_ID();
     ELSEIF funcao = 'U' THEN
         UPDATE pedido_transacao t
            SET t.cd_pedido = COALESCE(cd_pedido, t.cd_pedido),
@@ -652,7 +652,7 @@ BEGIN
                t.ts_user_manu = COALESCE(ts_manu_appl, NOW())
          WHERE t.cd_transacao = cd_transacao OR t.guid_transacao = guid_transacao;
         SET v_alterados = ROW_COUNT();
-        SET return_code = IF(v_alterados > 0, 0, 404),
+        SET return_code = IF(v_alterados > 0, 200, 404),
             return_msgm = IF(v_alterados > 0, 'Transação alterada.', 'Registro não encontrado.'),
             return_id = COALESCE(cd_transacao, (SELECT t.cd_transacao FROM pedido_transacao t WHERE t.guid_transacao = guid_transacao), 0);
     ELSE
@@ -683,7 +683,7 @@ BEGIN
                                    cd_user_cadm, ts_user_cadm, cd_user_manu, ts_user_manu)
         VALUES (cd_unidade_prestador, valor, COALESCE(fl_status, 'A'), nr_nota_atendimento, ds_comentario,
                 cd_user_manu, COALESCE(ts_manu_appl, NOW()), cd_user_manu, COALESCE(ts_manu_appl, NOW()));
-        SET return_code = 0, return_msgm = 'Ordem de serviço registrada.', return_id = LAST_INSERT_ID();
+        SET return_code = 200, return_msgm = 'Ordem de serviço registrada.', return_id = LAST_INSERT_ID();
     ELSEIF funcao = 'U' THEN
         UPDATE ordem_servico o
            SET o.cd_unidade_prestador = COALESCE(cd_unidade_prestador, o.cd_unidade_prestador),
@@ -695,7 +695,7 @@ BEGIN
                o.ts_user_manu = COALESCE(ts_manu_appl, NOW())
          WHERE o.cd_os = cd_os;
         SET v_alterados = ROW_COUNT();
-        SET return_code = IF(v_alterados > 0, 0, 404),
+        SET return_code = IF(v_alterados > 0, 200, 404),
             return_msgm = IF(v_alterados > 0, 'Ordem de serviço alterada.', 'Registro não encontrado.'),
             return_id = COALESCE(cd_os, 0);
     ELSE
@@ -752,7 +752,7 @@ BEGIN
                 fl_status_servico_faturamento, dt_previsao, dt_realizacao, cd_profissional, nm_profissional,
                 cd_motivo_cancelamento, ds_motivo_cancelamento, ds_observacao, cd_user_manu, COALESCE(ts_manu_appl, NOW()),
                 cd_user_manu, COALESCE(ts_manu_appl, NOW()));
-        SET return_code = 0, return_msgm = 'Serviço registrado.', return_id = LAST_INSERT_ID();
+        SET return_code = 200, return_msgm = 'Serviço registrado.', return_id = LAST_INSERT_ID();
     ELSEIF funcao IN ('U', 'CS') THEN
         UPDATE ordem_servico_item i
            SET i.cd_os = COALESCE(cd_os, i.cd_os),
@@ -774,7 +774,7 @@ BEGIN
                i.ts_user_manu = COALESCE(ts_manu_appl, NOW())
          WHERE i.cd_pedido_os_servico = cd_pedido_os_servico;
         SET v_alterados = ROW_COUNT();
-        SET return_code = IF(v_alterados > 0, 0, 404),
+        SET return_code = IF(v_alterados > 0, 200, 404),
             return_msgm = IF(v_alterados = 0, 'Registro não encontrado.', IF(funcao = 'CS', 'Serviço cancelado.', 'Serviço alterado.')),
             return_id = COALESCE(cd_pedido_os_servico, 0);
     ELSE
@@ -838,11 +838,11 @@ BEGIN
     ELSEIF funcao = 'ID' THEN
         REPLACE INTO ordem_servico_item_arquivo (cd_arquivo, cd_pedido_os_servico, nm_arquivo, ds_mimetype, nr_tamanho, arquivo, cd_user_manu)
         VALUES (cd_arquivo, cd_pedido_os_servico, nm_arquivo, ds_mimetype, nr_tamanho, arquivo, cd_user_manu);
-        SET return_code = 0, return_msgm = 'Arquivo registrado.', return_id = COALESCE(cd_arquivo, LAST_INSERT_ID());
+        SET return_code = 200, return_msgm = 'Arquivo registrado.', return_id = COALESCE(cd_arquivo, LAST_INSERT_ID());
     ELSEIF funcao = 'DD' THEN
         DELETE FROM ordem_servico_item_arquivo WHERE ordem_servico_item_arquivo.cd_pedido_os_servico = cd_pedido_os_servico;
         SET v_alterados = ROW_COUNT();
-        SET return_code = IF(v_alterados > 0, 0, 404),
+        SET return_code = IF(v_alterados > 0, 200, 404),
             return_msgm = IF(v_alterados > 0, 'Arquivo removido.', 'Registro não encontrado.'),
             return_id = COALESCE(cd_pedido_os_servico, 0);
     ELSE
@@ -872,7 +872,7 @@ BEGIN
                                                   cd_user_manu, ts_user_manu)
         VALUES (cd_pedido_os_servico, fl_status, ds_observacao, cd_user_manu, COALESCE(ts_manu_appl, NOW()),
                 cd_user_manu, COALESCE(ts_manu_appl, NOW()));
-        SET return_code = 0, return_msgm = 'Histórico registrado.', return_id = LAST_INSERT_ID();
+        SET return_code = 200, return_msgm = 'Histórico registrado.', return_id = LAST_INSERT_ID();
     ELSE
         SET return_code = 400, return_msgm = 'Função inválida.', return_id = 0;
     END IF;

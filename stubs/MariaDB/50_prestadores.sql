@@ -338,14 +338,14 @@ BEGIN
     IF funcao IN ('I', 'IA') AND cd_unidade IS NULL THEN
         INSERT INTO prestador_produto_servico_faltante (cd_produto, cd_cidade, cd_user_manu, ts_user_manu)
         VALUES (cd_produto, cd_cidade, cd_user_manu, ts_manu_appl);
-        SET return_code = 0, return_msgm = 'Produto faltante registrado.', return_id = LAST_INSERT_ID();
+        SET return_code = 200, return_msgm = 'Produto faltante registrado.', return_id = LAST_INSERT_ID();
     ELSEIF funcao = 'I' OR (funcao = 'IA' AND v_id = 0) THEN
         INSERT INTO prestador_produto_servico (cd_produto, cd_unidade, qtd_vidas_min, qtd_vidas_max, nr_valor,
                                                nr_valor_visita, observacoes, fl_status, cd_user_manu, ts_user_manu)
         VALUES (cd_produto, cd_unidade, qtd_vidas_min, qtd_vidas_max, nr_valor, nr_valor_visita, observacoes,
                 COALESCE(fl_status, 'A'), cd_user_manu, ts_manu_appl);
         SET v_id = LAST_INSERT_ID();
-        SET return_code = 0, return_msgm = 'Registro incluído.', return_id = v_id;
+        SET return_code = 200, return_msgm = 'Registro incluído.', return_id = v_id;
     ELSEIF funcao IN ('IA', 'U') THEN
         UPDATE prestador_produto_servico p
            SET p.cd_produto = COALESCE(NULLIF(cd_produto, 0), p.cd_produto),
@@ -362,7 +362,7 @@ BEGIN
             SET v_id = 0;
             SET return_code = 404, return_msgm = 'Registro não encontrado.', return_id = 0;
         ELSE
-            SET return_code = 0, return_msgm = 'Registro alterado.', return_id = v_id;
+            SET return_code = 200, return_msgm = 'Registro alterado.', return_id = v_id;
         END IF;
     ELSE
         SET v_id = 0;
@@ -495,7 +495,7 @@ BEGIN
     IF funcao = 'I' THEN
         INSERT INTO prestador_exame_faltante (cd_exame, cd_cidade, cd_user_manu, ts_user_manu)
         VALUES (cd_exame, cd_cidade, cd_user_manu, ts_manu_appl);
-        SET return_code = 0, return_msgm = 'Exame faltante registrado.', return_id = LAST_INSERT_ID();
+        SET return_code = 200, return_msgm = 'Exame faltante registrado.', return_id = LAST_INSERT_ID();
     ELSE
         SET return_code = 400, return_msgm = 'Função inválida.', return_id = 0;
     END IF;
@@ -525,7 +525,7 @@ BEGIN
                COALESCE(valor_total, 0), COALESCE(nr_servico_recebivel, 0), COALESCE(nr_exame_recebivel, 0),
                COALESCE(nr_produto_recebivel, 0), cd_user_manu, ts_manu_appl);
         SET v_id = LAST_INSERT_ID();
-        SET return_code = 0, return_msgm = 'Lote de pagamento incluído.', return_id = v_id;
+        SET return_code = 200, return_msgm = 'Lote de pagamento incluído.', return_id = v_id;
     ELSEIF funcao = 'U' THEN
         SELECT l.cd_lote_pagamento INTO v_id FROM prestador_lote_pagamento l
          WHERE l.cd_lote_pagamento = cd_lote_pagamento OR l.guid_lote_pagamento = guid_lote_pagamento LIMIT 1;
@@ -544,7 +544,7 @@ BEGIN
                l.nr_produto_recebivel = COALESCE(nr_produto_recebivel, l.nr_produto_recebivel),
                l.cd_user_manu = cd_user_manu, l.ts_user_manu = ts_manu_appl
          WHERE l.cd_lote_pagamento = v_id;
-        SET return_code = IF(v_id IS NULL, 404, 0),
+        SET return_code = IF(v_id IS NULL, 404, 200),
             return_msgm = IF(v_id IS NULL, 'Registro não encontrado.', 'Lote de pagamento alterado.'),
             return_id = COALESCE(v_id, 0);
     ELSE
@@ -598,7 +598,7 @@ BEGIN
                l.cd_prestador = COALESCE(cd_prestador, l.cd_prestador), l.cd_unidade = COALESCE(cd_unidade, l.cd_unidade),
                l.cd_user_manu = cd_user_manu, l.ts_user_manu = ts_manu_appl
          WHERE l.cd_lote_pagamento = v_id;
-        SET return_code = IF(v_id IS NULL, 404, 0),
+        SET return_code = IF(v_id IS NULL, 404, 200),
             return_msgm = IF(v_id IS NULL, 'Registro não encontrado.', 'Lote de pagamento alterado.'),
             return_id = COALESCE(v_id, 0);
     ELSE
@@ -660,7 +660,7 @@ BEGIN
                cd_tipo_local, nr_quantidade_atendimento, ds_instrucao_atendimento, COALESCE(fl_status, 'A'),
                fl_kit_impresso, website, nr_tel, cd_user_manu, COALESCE(ts_user_manu, NOW()), cd_user_manu,
                COALESCE(ts_user_manu, NOW()));
-        SET return_code = 0, return_msgm = 'Ambulatório incluído.', return_id = LAST_INSERT_ID();
+        SET return_code = 200, return_msgm = 'Ambulatório incluído.', return_id = LAST_INSERT_ID();
     ELSEIF funcao = 'U' THEN
         UPDATE ambulatorio a
            SET a.cd_assinatura = COALESCE(NULLIF(cd_assinatura, 0), a.cd_assinatura),
@@ -689,7 +689,7 @@ BEGIN
                a.ts_user_manu = COALESCE(ts_user_manu, NOW())
          WHERE a.cd_ambulatorio = cd_ambulatorio;
         SET v_alterados = ROW_COUNT();
-        SET return_code = IF(v_alterados > 0, 0, 404),
+        SET return_code = IF(v_alterados > 0, 200, 404),
             return_msgm = IF(v_alterados > 0, 'Ambulatório alterado.', 'Registro não encontrado.'),
             return_id = COALESCE(cd_ambulatorio, 0);
     ELSE
@@ -766,7 +766,7 @@ BEGIN
                cd_dia_atendimento INT PATH '$.cd_dia_atendimento', horario_abertura TIME PATH '$.horario_abertura',
                horario_fechamento TIME PATH '$.horario_fechamento', horario_intervalo_inicio TIME PATH '$.horario_intervalo_inicio',
                horario_intervalo_fim TIME PATH '$.horario_intervalo_fim')) j;
-        SET return_code = 0, return_msgm = 'Dias de atendimento gravados.', return_id = cd_ambulatorio;
+        SET return_code = 200, return_msgm = 'Dias de atendimento gravados.', return_id = cd_ambulatorio;
     END IF;
 END //
 
@@ -795,7 +795,7 @@ BEGIN
                                        cd_user_manu, ts_user_manu)
         VALUES (cd_ambulatorio, cd_exame, COALESCE(nr_dias_resultado, 0), COALESCE(valor, 0), ds_preparativos,
                 COALESCE(fl_status, 'A'), cd_user_manu, ts_manu_appl);
-        SET return_code = 0, return_msgm = 'Exame incluído.', return_id = LAST_INSERT_ID();
+        SET return_code = 200, return_msgm = 'Exame incluído.', return_id = LAST_INSERT_ID();
     ELSEIF funcao = 'U' THEN
         UPDATE ambulatorio_exame x
            SET x.cd_ambulatorio = COALESCE(cd_ambulatorio, x.cd_ambulatorio),
@@ -807,7 +807,7 @@ BEGIN
                x.cd_user_manu = cd_user_manu, x.ts_user_manu = ts_manu_appl
          WHERE x.cd_exame_oferecido = cd_exame_oferecido;
         SET v_alterados = ROW_COUNT();
-        SET return_code = IF(v_alterados > 0, 0, 404),
+        SET return_code = IF(v_alterados > 0, 200, 404),
             return_msgm = IF(v_alterados > 0, 'Exame alterado.', 'Registro não encontrado.'),
             return_id = COALESCE(cd_exame_oferecido, 0);
     ELSE
@@ -854,7 +854,7 @@ BEGIN
         VALUES (COALESCE(cd_categoria_produto_servico, 1), nm_produto_servico, ds_produto_servico,
                IF(fl_metragem_obrigatoria, 'S', 'N'), COALESCE(fl_marketplace, 'N'), COALESCE(fl_status, 'A'),
                cd_user_manu, ts_manu_appl, cd_user_manu, ts_manu_appl);
-        SET return_code = 0, return_msgm = 'Produto incluído.', return_id = LAST_INSERT_ID();
+        SET return_code = 200, return_msgm = 'Produto incluído.', return_id = LAST_INSERT_ID();
     ELSEIF funcao = 'U' THEN
         UPDATE produto_servico s
            SET s.cd_categoria_produto_servico = COALESCE(cd_categoria_produto_servico, s.cd_categoria_produto_servico),
@@ -866,7 +866,7 @@ BEGIN
                s.cd_user_manu = cd_user_manu, s.ts_user_manu = ts_manu_appl
          WHERE s.cd_produto_servico = cd_produto_servico;
         SET v_alterados = ROW_COUNT();
-        SET return_code = IF(v_alterados > 0, 0, 404),
+        SET return_code = IF(v_alterados > 0, 200, 404),
             return_msgm = IF(v_alterados > 0, 'Produto alterado.', 'Registro não encontrado.'),
             return_id = COALESCE(cd_produto_servico, 0);
     ELSE

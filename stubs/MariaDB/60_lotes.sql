@@ -230,7 +230,7 @@ CREATE OR REPLACE PROCEDURE s140m1(
     IN cd_user_manu INT, IN ts_user_manu VARCHAR(30),
     OUT return_code INT, OUT return_msgm VARCHAR(255), OUT return_id INT)
 BEGIN
-    SET return_code = 0, return_id = COALESCE(cd_evento_cronograma, 0);
+    SET return_code = 200, return_id = COALESCE(cd_evento_cronograma, 0);
     IF COALESCE(funcao, '') NOT IN ('I', 'U') THEN
         SET return_code = 400, return_msgm = 'Função inválida.';
     ELSEIF cd_funcionario IS NOT NULL THEN
@@ -266,8 +266,8 @@ BEGIN
                e.fl_pcmso = COALESCE(fl_pcmso, e.fl_pcmso), e.fl_pgr = COALESCE(fl_pgr, e.fl_pgr),
                e.cd_user_manu = cd_user_manu, e.ts_user_manu = ts_user_manu
          WHERE e.cd_evento_cronograma = cd_evento_cronograma;
-        SET return_code = IF(ROW_COUNT() > 0, 0, 404);
-        SET return_msgm = IF(return_code = 0, 'Evento alterado.', 'Registro não encontrado.');
+        SET return_code = IF(ROW_COUNT() > 0, 200, 404);
+        SET return_msgm = IF(return_code = 200, 'Evento alterado.', 'Registro não encontrado.');
     END IF;
 END //
 
@@ -322,7 +322,7 @@ CREATE OR REPLACE PROCEDURE s340m1(
     IN fl_status VARCHAR(1), IN cd_user_manu INT, IN ts_user_manu VARCHAR(30),
     OUT return_code INT, OUT return_msgm VARCHAR(255), OUT return_id INT)
 BEGIN
-    SET return_code = 0, return_id = COALESCE(cd_exame_toxicologico, 0);
+    SET return_code = 200, return_id = COALESCE(cd_exame_toxicologico, 0);
     IF funcao = 'I' THEN
         INSERT INTO exame_toxicologico (cd_funcionario, dt_realizacao, fl_status, cd_user_cadm, ts_user_cadm, cd_user_manu, ts_user_manu)
         VALUES (cd_funcionario, dt_realizacao, COALESCE(fl_status, 'A'), cd_user_manu, ts_user_manu, cd_user_manu, ts_user_manu);
@@ -332,8 +332,8 @@ BEGIN
            SET x.cd_funcionario = COALESCE(cd_funcionario, x.cd_funcionario), x.dt_realizacao = COALESCE(dt_realizacao, x.dt_realizacao),
                x.fl_status = COALESCE(fl_status, x.fl_status), x.cd_user_manu = cd_user_manu, x.ts_user_manu = ts_user_manu
          WHERE x.cd_exame_toxicologico = cd_exame_toxicologico;
-        SET return_code = IF(ROW_COUNT() > 0, 0, 404);
-        SET return_msgm = IF(return_code = 0, 'Exame alterado.', 'Registro não encontrado.');
+        SET return_code = IF(ROW_COUNT() > 0, 200, 404);
+        SET return_msgm = IF(return_code = 200, 'Exame alterado.', 'Registro não encontrado.');
     ELSE
         SET return_code = 400, return_msgm = 'Função inválida.';
     END IF;
@@ -383,7 +383,7 @@ CREATE OR REPLACE PROCEDURE s344m1(
     IN cd_user_manu INT, IN ts_user_manu VARCHAR(30),
     OUT return_code INT, OUT return_msgm VARCHAR(255), OUT return_id INT)
 BEGIN
-    SET return_code = 0, return_id = COALESCE(cd_sorteio_exame_toxicologico, 0);
+    SET return_code = 200, return_id = COALESCE(cd_sorteio_exame_toxicologico, 0);
     IF COALESCE(funcao, '') NOT IN ('I', 'U') THEN
         SET return_code = 400, return_msgm = 'Função inválida.';
     ELSEIF cd_funcionario IS NOT NULL THEN
@@ -407,8 +407,8 @@ BEGIN
                s.ds_descricao = COALESCE(ds_descricao, s.ds_descricao), s.fl_status = COALESCE(fl_status, s.fl_status),
                s.cd_user_manu = cd_user_manu, s.ts_user_manu = ts_user_manu
          WHERE s.cd_sorteio_exame_toxicologico = cd_sorteio_exame_toxicologico;
-        SET return_code = IF(ROW_COUNT() > 0, 0, 404);
-        SET return_msgm = IF(return_code = 0, 'Sorteio alterado.', 'Registro não encontrado.');
+        SET return_code = IF(ROW_COUNT() > 0, 200, 404);
+        SET return_msgm = IF(return_code = 200, 'Sorteio alterado.', 'Registro não encontrado.');
     END IF;
 END //
 
@@ -453,7 +453,7 @@ CREATE OR REPLACE PROCEDURE s520m1(
     OUT return_code INT, OUT return_msgm VARCHAR(255), OUT return_id INT, OUT request_id CHAR(36))
 BEGIN
     DECLARE v_id INT DEFAULT cd_sorteio_toxicologico;
-    SET return_code = 0, return_id = COALESCE(v_id, 0);
+    SET return_code = 200, return_id = COALESCE(v_id, 0);
     IF funcao = 'I' THEN
         INSERT INTO sorteio_toxicologico (guid_sorteio_toxicologico, cd_assinatura, cd_tipo_sorteio, nm_referencia, cd_grupo,
             cd_empresa, cd_unidade, cd_setor, cd_funcao, arquivo, ds_mimetype, dt_sorteio, fl_status,
@@ -481,7 +481,7 @@ BEGIN
         SET return_code = 400, return_msgm = 'Função inválida.';
     END IF;
 
-    IF return_code = 0 THEN
+    IF return_code = 200 THEN
         CREATE OR REPLACE TEMPORARY TABLE tmp_funcionario AS
         SELECT * FROM JSON_TABLE(COALESCE(tabela_sorteio_toxicologico_funcionario, '[]'), '$[*]' COLUMNS (
             cd_sorteio_toxicologico_funcionario INT PATH '$.cd_sorteio_toxicologico_funcionario',
@@ -572,7 +572,7 @@ CREATE OR REPLACE PROCEDURE s450m1(
     OUT return_code INT, OUT return_msgm VARCHAR(255), OUT return_id INT)
 BEGIN
     DECLARE v_id INT DEFAULT cd_lote;
-    SET return_code = 0, return_id = COALESCE(v_id, 0);
+    SET return_code = 200, return_id = COALESCE(v_id, 0);
     IF funcao = 'I' THEN
         INSERT INTO lote (cd_assinatura, cd_empresa, empTpInsc, empNrInsc, transTpInsc, transNrInsc, cdResposta, descResposta,
             nr_eventos, dhRecepcao, versaoAplicativoRecp, versaoAplicativoPro, protocoloEnvio, dt_proxima_consulta, fl_status,
@@ -605,7 +605,7 @@ BEGIN
         SET return_code = 400, return_msgm = 'Função inválida.';
     END IF;
 
-    IF return_code = 0 THEN
+    IF return_code = 200 THEN
         CREATE OR REPLACE TEMPORARY TABLE tmp_evento AS
         SELECT * FROM JSON_TABLE(COALESCE(tabela_lote_eventos, '[]'), '$[*]' COLUMNS (
             cd_evento INT PATH '$.cd_evento', id_evento VARCHAR(50) PATH '$.id_evento', cd_origem INT PATH '$.cd_origem',
@@ -709,7 +709,7 @@ CREATE OR REPLACE PROCEDURE s455m1(
     IN cd_assinatura INT, IN fl_status VARCHAR(1), IN cd_user_manu INT, IN ts_user_manu VARCHAR(30),
     OUT return_code INT, OUT return_msgm VARCHAR(255), OUT return_id INT)
 BEGIN
-    SET return_code = 0, return_id = COALESCE(cd_evento, 0);
+    SET return_code = 200, return_id = COALESCE(cd_evento, 0);
     IF funcao = 'I' THEN
         INSERT INTO lote_evento (cd_origem, cd_evento_origem, cd_lote, fl_status, cd_user_cadm, ts_user_cadm, cd_user_manu, ts_user_manu)
         VALUES (cd_origem, cd_evento_origem, cd_lote, COALESCE(fl_status, 'G'), cd_user_manu, ts_user_manu, cd_user_manu, ts_user_manu);
@@ -720,16 +720,16 @@ BEGIN
                e.cd_lote = COALESCE(cd_lote, e.cd_lote), e.fl_status = COALESCE(fl_status, e.fl_status),
                e.cd_user_manu = cd_user_manu, e.ts_user_manu = ts_user_manu
          WHERE e.cd_evento = cd_evento;
-        SET return_code = IF(ROW_COUNT() > 0, 0, 404);
-        SET return_msgm = IF(return_code = 0, 'Evento alterado.', 'Registro não encontrado.');
+        SET return_code = IF(ROW_COUNT() > 0, 200, 404);
+        SET return_msgm = IF(return_code = 200, 'Evento alterado.', 'Registro não encontrado.');
     ELSEIF funcao = 'DL' THEN
         DELETE e FROM lote_evento e LEFT JOIN lote l ON l.cd_lote = e.cd_lote
          WHERE COALESCE(cd_evento, cd_lote, cd_assinatura) IS NOT NULL
            AND (cd_evento IS NULL OR e.cd_evento = cd_evento)
            AND (cd_lote IS NULL OR e.cd_lote = cd_lote)
            AND (cd_assinatura IS NULL OR l.cd_assinatura = cd_assinatura);
-        SET return_code = IF(ROW_COUNT() > 0, 0, 404);
-        SET return_msgm = IF(return_code = 0, 'Evento excluído.', 'Registro não encontrado.');
+        SET return_code = IF(ROW_COUNT() > 0, 200, 404);
+        SET return_msgm = IF(return_code = 200, 'Evento excluído.', 'Registro não encontrado.');
     ELSE
         SET return_code = 400, return_msgm = 'Função inválida.';
     END IF;
@@ -769,7 +769,7 @@ CREATE OR REPLACE PROCEDURE s465m1(
 BEGIN
     DECLARE v_id INT DEFAULT cd_lote_consulta;
     DECLARE v_lote INT;
-    SET return_code = 0, return_id = COALESCE(v_id, 0);
+    SET return_code = 200, return_id = COALESCE(v_id, 0);
     IF funcao = 'I' THEN
         INSERT INTO lote_consulta (cd_lote, cd_assinatura, cd_empresa, cdResposta, descResposta, dhRecepcao, versaoAplicativoRecp,
             versaoAplicativoPro, protocoloEnvio, fl_status, fl_ambiente, xml_resposta, cd_user_cadm, ts_user_cadm, cd_user_manu, ts_user_manu)
@@ -796,7 +796,7 @@ BEGIN
         SET return_code = 400, return_msgm = 'Função inválida.';
     END IF;
 
-    IF return_code = 0 THEN
+    IF return_code = 200 THEN
         SET v_lote = (SELECT c.cd_lote FROM lote_consulta c WHERE c.cd_lote_consulta = v_id);
         INSERT INTO lote_consulta_ocorrencia (cd_lote_consulta, codigo, descricao, tipo, localizacao)
         SELECT v_id, j.codigo, j.descricao, j.tipo, j.localizacao
@@ -858,7 +858,7 @@ CREATE OR REPLACE PROCEDURE s480m1(
     OUT return_code INT, OUT return_msgm VARCHAR(255), OUT return_id INT)
 BEGIN
     DECLARE v_id INT DEFAULT cd_certificado;
-    SET return_code = 0, return_id = COALESCE(v_id, 0);
+    SET return_code = 200, return_id = COALESCE(v_id, 0);
     IF funcao = 'I' THEN
         INSERT INTO certificado (cd_assinatura, cd_usuario, cd_senha, nm_referencia, nr_documento, cd_tipo_documento, arquivo,
             assinatura_certificado, dt_validade, fl_status, fl_exclusivo_usuario, fl_transmissao_eSocial, fl_assinar_documento,
@@ -886,14 +886,14 @@ BEGIN
         END IF;
     ELSEIF funcao = 'D' THEN
         DELETE FROM certificado WHERE certificado.cd_certificado = v_id;
-        SET return_code = IF(ROW_COUNT() > 0, 0, 404);
-        SET return_msgm = IF(return_code = 0, 'Certificado excluído.', 'Registro não encontrado.');
+        SET return_code = IF(ROW_COUNT() > 0, 200, 404);
+        SET return_msgm = IF(return_code = 200, 'Certificado excluído.', 'Registro não encontrado.');
         DELETE FROM certificado_empresa WHERE certificado_empresa.cd_certificado = v_id;
     ELSE
         SET return_code = 400, return_msgm = 'Função inválida.';
     END IF;
 
-    IF return_code = 0 AND funcao <> 'D' THEN
+    IF return_code = 200 AND funcao <> 'D' THEN
         CREATE OR REPLACE TEMPORARY TABLE tmp_empresa AS
         SELECT * FROM JSON_TABLE(COALESCE(tabela_certificado_empresa, '[]'), '$[*]' COLUMNS (
             cd_empresa INT PATH '$.cd_empresa', cd_assinatura INT PATH '$.cd_assinatura', fl_acao VARCHAR(1) PATH '$.fl_acao')) j;
@@ -963,7 +963,7 @@ CREATE OR REPLACE PROCEDURE s_aut_850m1(
     IN cd_user_manu INT, IN ts_user_manu VARCHAR(30),
     OUT return_code INT, OUT return_msgm VARCHAR(255), OUT return_id INT)
 BEGIN
-    SET return_code = 0, return_id = COALESCE(cd_certificado_nota_fiscal, 0);
+    SET return_code = 200, return_id = COALESCE(cd_certificado_nota_fiscal, 0);
     IF funcao = 'I' THEN
         INSERT INTO certificado_nota_fiscal (cd_senha, nm_referencia, nr_cnpj, arquivo, dt_validade, fl_status,
             cd_user_cadm, ts_user_cadm, cd_user_manu, ts_user_manu)
@@ -977,12 +977,12 @@ BEGIN
                c.dt_validade = COALESCE(dt_validade, c.dt_validade), c.fl_status = COALESCE(fl_status, c.fl_status),
                c.cd_user_manu = cd_user_manu, c.ts_user_manu = ts_user_manu
          WHERE c.cd_certificado_nota_fiscal = cd_certificado_nota_fiscal;
-        SET return_code = IF(ROW_COUNT() > 0, 0, 404);
-        SET return_msgm = IF(return_code = 0, 'Certificado alterado.', 'Registro não encontrado.');
+        SET return_code = IF(ROW_COUNT() > 0, 200, 404);
+        SET return_msgm = IF(return_code = 200, 'Certificado alterado.', 'Registro não encontrado.');
     ELSEIF funcao = 'D' THEN
         DELETE c FROM certificado_nota_fiscal c WHERE c.cd_certificado_nota_fiscal = cd_certificado_nota_fiscal;
-        SET return_code = IF(ROW_COUNT() > 0, 0, 404);
-        SET return_msgm = IF(return_code = 0, 'Certificado excluído.', 'Registro não encontrado.');
+        SET return_code = IF(ROW_COUNT() > 0, 200, 404);
+        SET return_msgm = IF(return_code = 200, 'Certificado excluído.', 'Registro não encontrado.');
     ELSE
         SET return_code = 400, return_msgm = 'Função inválida.';
     END IF;

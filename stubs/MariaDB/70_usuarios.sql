@@ -232,7 +232,7 @@ BEGIN
         IF cd_sistema IS NOT NULL THEN
             INSERT IGNORE INTO usuario_sistema (cd_usuario, cd_sistema) VALUES (v_id, cd_sistema);
         END IF;
-        SET return_code = 0, return_msgm = 'Usuário cadastrado.', return_id = v_id;
+        SET return_code = 200, return_msgm = 'Usuário cadastrado.', return_id = v_id;
     ELSEIF funcao = 'U' THEN
         SELECT u.cd_usuario INTO v_id FROM usuario u WHERE u.cd_usuario = cd_usuario;
         IF v_id IS NULL THEN
@@ -270,13 +270,13 @@ BEGIN
             IF cd_sistema IS NOT NULL THEN
                 INSERT IGNORE INTO usuario_sistema (cd_usuario, cd_sistema) VALUES (v_id, cd_sistema);
             END IF;
-            SET return_code = 0, return_msgm = 'Usuário alterado.', return_id = v_id;
+            SET return_code = 200, return_msgm = 'Usuário alterado.', return_id = v_id;
         END IF;
     ELSEIF funcao = 'E' THEN
         SELECT u.cd_usuario INTO v_id FROM usuario u
          WHERE u.cd_guid = cd_guid OR u.ds_email = ds_email OR u.nm_login = ds_email LIMIT 1;
         UPDATE usuario u SET u.fl_troca_pass = 'S' WHERE u.cd_usuario = v_id;
-        SET return_code = IF(v_id IS NULL, 404, 0),
+        SET return_code = IF(v_id IS NULL, 404, 200),
             return_msgm = IF(v_id IS NULL, 'Registro não encontrado.', 'Recuperação de senha solicitada.'),
             return_id = COALESCE(v_id, 0);
     ELSE
@@ -291,8 +291,8 @@ CREATE OR REPLACE PROCEDURE s_aut_002m2(
 BEGIN
     IF funcao = 'IA' THEN
         UPDATE usuario u SET u.imagem_perfil = imagem WHERE u.cd_usuario = cd_usuario;
-        SET return_code = IF(ROW_COUNT() > 0, 0, 404),
-            return_msgm = IF(return_code = 0, 'Imagem gravada.', 'Registro não encontrado.'),
+        SET return_code = IF(ROW_COUNT() > 0, 200, 404),
+            return_msgm = IF(return_code = 200, 'Imagem gravada.', 'Registro não encontrado.'),
             return_id = cd_usuario;
     ELSE
         SET return_code = 400, return_msgm = 'Função inválida.', return_id = 0;
@@ -408,7 +408,7 @@ BEGIN
                                 cd_idioma, cd_motivo_cancelamento, cd_motivo_suspensao, cd_user_cadm, cd_user_manu, ts_user_manu)
         VALUES (cd_usuario, UUID(), cd_tabela_preco, COALESCE(fl_status, 'A'), fl_producao_esocial, cd_idio,
                 cd_motivo_cancelamento, cd_motivo_suspensao, cd_user_manu, cd_user_manu, ts_manu_appl);
-        SET return_code = 0, return_msgm = 'Assinatura cadastrada.', return_id = LAST_INSERT_ID();
+        SET return_code = 200, return_msgm = 'Assinatura cadastrada.', return_id = LAST_INSERT_ID();
         UPDATE usuario u SET u.nm_usuario = nm_usuario WHERE u.cd_usuario = cd_usuario AND nm_usuario IS NOT NULL;
     ELSEIF funcao = 'U' THEN
         UPDATE assinatura a
@@ -421,8 +421,8 @@ BEGIN
                a.cd_motivo_suspensao = COALESCE(cd_motivo_suspensao, a.cd_motivo_suspensao),
                a.cd_user_manu = cd_user_manu, a.ts_user_manu = ts_manu_appl
          WHERE a.cd_assinatura = cd_assinatura;
-        SET return_code = IF(ROW_COUNT() > 0, 0, 404),
-            return_msgm = IF(return_code = 0, 'Assinatura alterada.', 'Registro não encontrado.'),
+        SET return_code = IF(ROW_COUNT() > 0, 200, 404),
+            return_msgm = IF(return_code = 200, 'Assinatura alterada.', 'Registro não encontrado.'),
             return_id = COALESCE(cd_assinatura, 0);
         UPDATE usuario u JOIN assinatura a ON a.cd_usuario_titular = u.cd_usuario
            SET u.nm_usuario = nm_usuario
@@ -463,7 +463,7 @@ BEGIN
                                              fl_logo_cliente_doc, cd_user_cadm, ts_user_cadm, cd_user_manu, ts_user_manu)
         VALUES (cd_assinatura, nm_consultoria, ds_contato, logo, fl_logo_doc, fl_logo_cliente_doc,
                 cd_user_manu, ts_manu_appl, cd_user_manu, ts_manu_appl);
-        SET return_code = 0, return_msgm = 'Customização cadastrada.', return_id = LAST_INSERT_ID();
+        SET return_code = 200, return_msgm = 'Customização cadastrada.', return_id = LAST_INSERT_ID();
     ELSEIF funcao = 'U' THEN
         SELECT c.cd_assinatura_customizacao INTO v_id FROM assinatura_customizacao c
          WHERE COALESCE(c.cd_assinatura_customizacao = cd_assinatura_customizacao, c.cd_assinatura = cd_assinatura)
@@ -475,7 +475,7 @@ BEGIN
                c.fl_logo_cliente_doc = COALESCE(fl_logo_cliente_doc, c.fl_logo_cliente_doc),
                c.cd_user_manu = COALESCE(cd_user_manu, c.cd_user_manu), c.ts_user_manu = COALESCE(ts_manu_appl, c.ts_user_manu)
          WHERE c.cd_assinatura_customizacao = v_id;
-        SET return_code = IF(v_id IS NULL, 404, 0),
+        SET return_code = IF(v_id IS NULL, 404, 200),
             return_msgm = IF(v_id IS NULL, 'Registro não encontrado.', 'Customização alterada.'),
             return_id = COALESCE(v_id, 0);
     ELSE
@@ -508,7 +508,7 @@ BEGIN
                                   fl_status, cd_user_manu, ts_user_manu)
         VALUES (cd_user_manu, cd_assinatura, cd_cartao, cd_cliente, nr_documento, COALESCE(fl_recorrencia, 0),
                 COALESCE(fl_status, 'A'), cd_user_manu, ts_manu_appl);
-        SET return_code = 0, return_msgm = 'Cartão cadastrado.', return_id = LAST_INSERT_ID();
+        SET return_code = 200, return_msgm = 'Cartão cadastrado.', return_id = LAST_INSERT_ID();
     ELSEIF funcao = 'U' THEN
         UPDATE dados_cartao d
            SET d.cd_assinatura = COALESCE(cd_assinatura, d.cd_assinatura), d.cd_cartao = COALESCE(cd_cartao, d.cd_cartao),
@@ -516,8 +516,8 @@ BEGIN
                d.fl_recorrencia = COALESCE(fl_recorrencia, d.fl_recorrencia), d.fl_status = COALESCE(fl_status, d.fl_status),
                d.cd_user_manu = COALESCE(cd_user_manu, d.cd_user_manu), d.ts_user_manu = COALESCE(ts_manu_appl, d.ts_user_manu)
          WHERE d.cd_dados_cartao = cd_dados_cartao;
-        SET return_code = IF(ROW_COUNT() > 0, 0, 404),
-            return_msgm = IF(return_code = 0, 'Cartão alterado.', 'Registro não encontrado.'),
+        SET return_code = IF(ROW_COUNT() > 0, 200, 404),
+            return_msgm = IF(return_code = 200, 'Cartão alterado.', 'Registro não encontrado.'),
             return_id = COALESCE(cd_dados_cartao, 0);
     ELSE
         SET return_code = 400, return_msgm = 'Função inválida.', return_id = 0;
@@ -542,8 +542,8 @@ BEGIN
         UPDATE dados_acesso_serpro d
            SET d.bearerToken = valor_variavel, d.cd_user_manu = cd_user_manu, d.ts_user_manu = ts_user_manu
          WHERE d.cd_variavel = cd_variavel;
-        SET return_code = IF(ROW_COUNT() > 0, 0, 404),
-            return_msgm = IF(return_code = 0, 'Variável alterada.', 'Registro não encontrado.'),
+        SET return_code = IF(ROW_COUNT() > 0, 200, 404),
+            return_msgm = IF(return_code = 200, 'Variável alterada.', 'Registro não encontrado.'),
             return_id = COALESCE(cd_variavel, 0);
     ELSE
         SET return_code = 400, return_msgm = 'Função inválida.', return_id = 0;
@@ -612,7 +612,7 @@ BEGIN
                 ds_complemento, ds_bairro, sgl_estado, nm_cidade, ds_email, ddd_telefone, ds_telefone, capital_social,
                 dt_abertura, ds_tipo_estabelecimento, codigo_situacao_cadastral, data_situacao_cadastral,
                 motivo_situacao_cadastral, cd_user_cadm);
-        SET return_code = 0, return_msgm = 'Consulta gravada.', return_id = LAST_INSERT_ID();
+        SET return_code = 200, return_msgm = 'Consulta gravada.', return_id = LAST_INSERT_ID();
     ELSE
         SET return_code = 400, return_msgm = 'Função inválida.', return_id = 0;
     END IF;
@@ -643,7 +643,7 @@ BEGIN
                    cd_unidade INT PATH '$.cd_unidade', cd_prestador INT PATH '$.cd_prestador',
                    cd_documento INT PATH '$.cd_documento', email_destinatario VARCHAR(150) PATH '$.email_destinatario',
                    data_envio DATETIME PATH '$.data_envio')) j;
-        SET return_code = 0, return_msgm = 'Envios registrados.';
+        SET return_code = 200, return_msgm = 'Envios registrados.';
     ELSE
         SET return_code = 400, return_msgm = 'Função inválida.';
     END IF;
@@ -704,7 +704,7 @@ BEGIN
                                           cd_motivo_supressao)
         VALUES (cd_assinatura, cd_fluxo_mensageria, email_removido, ip_remocao, COALESCE(data_remocao, NOW()),
                 cd_motivo_supressao);
-        SET return_code = 0, return_msgm = 'Supressão cadastrada.', return_id = LAST_INSERT_ID();
+        SET return_code = 200, return_msgm = 'Supressão cadastrada.', return_id = LAST_INSERT_ID();
     ELSEIF funcao = 'U' THEN
         UPDATE mensageria_supressao s
            SET s.cd_assinatura = COALESCE(cd_assinatura, s.cd_assinatura),
@@ -713,8 +713,8 @@ BEGIN
                s.ip_remocao = COALESCE(ip_remocao, s.ip_remocao), s.data_remocao = COALESCE(data_remocao, s.data_remocao),
                s.cd_motivo_supressao = COALESCE(cd_motivo_supressao, s.cd_motivo_supressao)
          WHERE s.cd_mensageria_envio_supressao = cd_mensageria_envio_supressao;
-        SET return_code = IF(ROW_COUNT() > 0, 0, 404),
-            return_msgm = IF(return_code = 0, 'Supressão alterada.', 'Registro não encontrado.'),
+        SET return_code = IF(ROW_COUNT() > 0, 200, 404),
+            return_msgm = IF(return_code = 200, 'Supressão alterada.', 'Registro não encontrado.'),
             return_id = COALESCE(cd_mensageria_envio_supressao, 0);
     ELSE
         SET return_code = 400, return_msgm = 'Função inválida.', return_id = 0;

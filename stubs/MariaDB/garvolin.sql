@@ -174,7 +174,7 @@ BEGIN
         VALUES (cd_epi_almoxarifado, cd_funcionario, COALESCE(dt_retirada, NOW()), dt_entrega, qtd_retirada,
                 ca_item, COALESCE(fl_status, 'E'), cd_registro_biometrico, cd_user_manu, ts_user_manu,
                 cd_user_manu, ts_user_manu);
-        SET return_code = 0, return_msgm = 'Retirada registrada.', return_id = LAST_INSERT_ID();
+        SET return_code = 200, return_msgm = 'Retirada registrada.', return_id = LAST_INSERT_ID();
     ELSEIF funcao = 'U' THEN
         UPDATE epi_controle c
            SET c.cd_epi_almoxarifado = COALESCE(cd_epi_almoxarifado, c.cd_epi_almoxarifado),
@@ -189,7 +189,7 @@ BEGIN
                c.ts_user_manu = ts_user_manu
          WHERE c.cd_epi_controle = cd_epi_controle;
         SET v_alterados = ROW_COUNT();
-        SET return_code = IF(v_alterados > 0, 0, 404),
+        SET return_code = IF(v_alterados > 0, 200, 404),
             return_msgm = IF(v_alterados > 0, 'Entrega registrada.', 'Registro não encontrado.'),
             return_id = cd_epi_controle;
     ELSE

@@ -19,7 +19,7 @@ namespace GarvoLin.Tests
 
         private static void Ok(SqlExecutionRetn r)
         {
-            Assert.True(r.return_code == 0, r.return_msgm);
+            Assert.True(r.return_code == 200, r.return_msgm);
             Assert.True(r.return_id > 0);
             Assert.NotEqual(Guid.Empty, r.request_id);
         }
@@ -38,7 +38,7 @@ namespace GarvoLin.Tests
             Assert.Equal(2, new Grupo { nm_grupo = marca, cd_usuario = 9001 }.Select().Count);
             Assert.Empty(new Grupo { nm_grupo = marca, cd_usuario = 1 }.Select());
 
-            Assert.Equal(0, new Grupo { funcao = "U", cd_grupo = b.return_id, fl_status = "I", nr_cnpj = "99888777000166" }.Save().return_code);
+            Assert.Equal(200, new Grupo { funcao = "U", cd_grupo = b.return_id, fl_status = "I", nr_cnpj = "99888777000166" }.Save().return_code);
             var lido = new Grupo { cd_grupo = b.return_id }.SelectKey();
             Assert.Equal(new object[] { marca + " B", "Grupo B Ltda", "99888777000166", "I", "Inativo" }, new object[] { lido.nm_grupo, lido.nm_razao_social, lido.nr_cnpj, lido.fl_status, lido.ds_status });
             Assert.Equal(new byte[] { 1, 2, 3 }, lido.logo);
@@ -67,7 +67,7 @@ namespace GarvoLin.Tests
             Assert.Equal(2, new Empresa { cd_grupo = grupo, fl_status = "A" }.SelectCombo().Count);
             Assert.Empty(new Empresa { cd_grupo = grupo, cd_usuario = 1 }.Select());
 
-            Assert.Equal(0, new Empresa { funcao = "U", cd_empresa = b.return_id, nr_cnpj = "99888777000166", fl_status = "I" }.Save().return_code);
+            Assert.Equal(200, new Empresa { funcao = "U", cd_empresa = b.return_id, nr_cnpj = "99888777000166", fl_status = "I" }.Save().return_code);
             var lido = new Empresa { cd_empresa = b.return_id }.SelectKey();
             Assert.Equal(new object[] { marca + " B", "99888777000166", "I", grupo }, new object[] { lido.nm_fantasia, lido.nr_cnpj, lido.fl_status, lido.cd_grupo });
             Apoio.Executar("REPLACE INTO certificado_empresa (cd_certificado_empresa, cd_certificado, cd_empresa) VALUES (9001, 9001, @empresa)", new { empresa = a.return_id });
@@ -99,8 +99,8 @@ namespace GarvoLin.Tests
             Assert.Equal(new object[] { marca, marca, "SP", (short)12, "Dr. " + marca, "RJ" }, new object[] { lista[0].nm_fantasia_empresa, lista[0].nm_grupo, lista[0].sgl_estado, lista[0].nr_vidas, lista[0].nm_medico_coordenador, lista[0].uf_crm });
             Assert.Equal(2, new Unidade { cd_empresa = empresa }.SelectCombo().Count);
 
-            Assert.Equal(0, new Unidade { funcao = "U", cd_unidade = b.return_id, cd_empresa = empresa, nm_gestor = "Gestora " + marca, fl_status = "I" }.Save().return_code);
-            Assert.Equal(0, new Unidade { cd_unidade = b.return_id, nr_andares = 3, nr_metro_quadrado = 250.5m }.SaveDadosEdificacao().return_code);
+            Assert.Equal(200, new Unidade { funcao = "U", cd_unidade = b.return_id, cd_empresa = empresa, nm_gestor = "Gestora " + marca, fl_status = "I" }.Save().return_code);
+            Assert.Equal(200, new Unidade { cd_unidade = b.return_id, nr_andares = 3, nr_metro_quadrado = 250.5m }.SaveDadosEdificacao().return_code);
             var lido = new Unidade { cd_unidade = b.return_id }.SelectKey();
             Assert.Equal(new object[] { marca + " Sul", marca + " Sul Ltda", "Gestora " + marca, "I", 3, 250.5m }, new object[] { lido.nm_fantasia, lido.nm_razao_social, lido.nm_gestor, lido.fl_status, lido.nr_andares, lido.nr_metro_quadrado });
             Assert.Equal(a.return_id, new Unidade { cd_interno_unidade = "N1", cd_empresa = empresa }.SelectKey().cd_unidade);
@@ -124,7 +124,7 @@ namespace GarvoLin.Tests
             Assert.Equal(new object[] { marca + " Ltda", marca, "Operador do Almoxarifado" }, new object[] { lista[0].nm_empresa, lista[0].nm_grupo, lista[0].nm_user_cadm });
             Assert.Equal(2, new Setor { cd_empresa = empresa, fl_status = "A" }.SelectCombo().Count);
 
-            Assert.Equal(0, new Setor { funcao = "U", cd_setor = b.return_id, fl_status = "I", nr_altura_pe_direito = 3.5m }.Save().return_code);
+            Assert.Equal(200, new Setor { funcao = "U", cd_setor = b.return_id, fl_status = "I", nr_altura_pe_direito = 3.5m }.Save().return_code);
             var lido = new Setor { funcao = "K", cd_setor = b.return_id, cd_assinatura = 2 }.SelectKey();
             Assert.Equal(new object[] { marca + " Produção", "Linha de montagem", "I", 3.5m }, new object[] { lido.nm_setor, lido.ds_setor, lido.fl_status, lido.nr_altura_pe_direito });
 
@@ -150,7 +150,7 @@ namespace GarvoLin.Tests
             Assert.Equal(1, new Funcao().SelectNumFuncionarios(a.return_id, unidade));
             Assert.Equal(2, new Funcao { cd_empresa = empresa, fl_status = "A" }.SelectCombo().Count);
 
-            Assert.Equal(0, new Funcao { funcao = "U", cd_funcao = b.return_id, fl_status = "I" }.Save().return_code);
+            Assert.Equal(200, new Funcao { funcao = "U", cd_funcao = b.return_id, fl_status = "I" }.Save().return_code);
             var lido = new Funcao { cd_funcao = b.return_id }.SelectKey();
             Assert.Equal(new object[] { marca + " Soldador", "Solda peças", "I" }, new object[] { lido.nm_funcao, lido.ds_funcao, lido.fl_status });
             Assert.Equal(a.return_id, new Funcao { cd_interno_funcao = "F1", cd_empresa = empresa }.SelectKey().cd_funcao);
@@ -187,7 +187,7 @@ namespace GarvoLin.Tests
             Assert.Equal(2, new Lotacao { cd_lotacao = a.return_id }.Select().Count);
             Assert.Equal(new object[] { marca + " Ltda", marca + " Unidade", marca + " Setor", marca + " Função", "Operador do Almoxarifado", 2 }, new object[] { lista[0].nm_empresa, lista[0].nm_unidade, lista[0].nm_setor, lista[0].nm_funcao, lista[0].nm_user_cadm, lista[0].cd_assinatura });
 
-            Assert.Equal(0, new Lotacao { funcao = "U", cd_lotacao_historico = a.return_id, dt_fim = new DateTime(2025, 12, 31) }.Save().return_code);
+            Assert.Equal(200, new Lotacao { funcao = "U", cd_lotacao_historico = a.return_id, dt_fim = new DateTime(2025, 12, 31) }.Save().return_code);
             var lido = new Lotacao { cd_lotacao_historico = a.return_id }.SelectKey();
             Assert.Equal(new object[] { new DateTime(2025, 1, 1), new DateTime(2025, 12, 31), "01", a.return_id }, new object[] { lido.dt_inicio, lido.dt_fim, lido.cd_gfip, lido.cd_lotacao });
             Assert.Equal(b.return_id, new Lotacao { cd_lotacao = a.return_id }.SelectKey().cd_lotacao_historico);
@@ -210,13 +210,13 @@ namespace GarvoLin.Tests
             Assert.Equal(new[] { "SP", "RJ" }, lista.Select(m => m.uf_crm));
             Assert.Equal(b.return_id, new MedicoCoordenador { nm_medico_coordenador = marca, uf_crm = "RJ" }.Select().Single().cd_medico_coordenador);
 
-            Assert.Equal(0, new MedicoCoordenador { funcao = "U", cd_medico_coordenador = b.return_id, ds_telefone = "2122223333", fl_status = "I" }.Save().return_code);
+            Assert.Equal(200, new MedicoCoordenador { funcao = "U", cd_medico_coordenador = b.return_id, ds_telefone = "2122223333", fl_status = "I" }.Save().return_code);
             var lido = new MedicoCoordenador { cd_medico_coordenador = b.return_id }.SelectKey();
             Assert.Equal(new object[] { marca + " Bia", "1002", "2122223333", "I", e.empresa }, new object[] { lido.nm_medico_coordenador, lido.nr_crm, lido.ds_telefone, lido.fl_status, lido.cd_empresa });
             Assert.Equal(b.return_id, new MedicoCoordenador { cd_empresa = e.empresa }.SelectKey().cd_medico_coordenador);
 
             // The company names physician a (Empresa.Save with its id), so a is the physician of the company's employees.
-            Assert.Equal(0, new Empresa { funcao = "U", cd_empresa = e.empresa, MedicoCoordenador = new MedicoCoordenador { cd_medico_coordenador = a.return_id, nr_crm = "1001" } }.Save().return_code);
+            Assert.Equal(200, new Empresa { funcao = "U", cd_empresa = e.empresa, MedicoCoordenador = new MedicoCoordenador { cd_medico_coordenador = a.return_id, nr_crm = "1001" } }.Save().return_code);
             Assert.Equal(a.return_id, new MedicoCoordenador { cd_funcionario = 9004 }.Select().Single().cd_medico_coordenador);
 
             Apoio.Executar("DELETE FROM medico_coordenador WHERE cd_medico_coordenador = 9999");
@@ -230,15 +230,15 @@ namespace GarvoLin.Tests
             var e = Estrutura(9005, 9006);
             var a = new Ghe { funcao = "I", cd_empresa = e.empresa, cd_unidade = e.unidade, nm_referencia = marca + " A", ds_atividade = "Armazenagem", cd_user_manu = 1, ts_user_manu = Agora }.Save();
             var b = new Ghe { funcao = "I", cd_empresa = e.empresa, cd_unidade = e.unidade, nm_referencia = marca + " B", cd_interno_ghe = "G2" }.Save();
-            Assert.Equal(0, a.return_code); Assert.Equal(0, b.return_code);
+            Assert.Equal(200, a.return_code); Assert.Equal(200, b.return_code);
             foreach (var f in new[] { 9005, 9006 })
-                Assert.Equal(0, new Ghe { funcao = "F", cd_ghe = a.return_id, cd_funcionario = f, dt_inicio_exposicao = new DateTime(2026, 1, 5) }.SaveFuncionarioGhe().return_code);
+                Assert.Equal(200, new Ghe { funcao = "F", cd_ghe = a.return_id, cd_funcionario = f, dt_inicio_exposicao = new DateTime(2026, 1, 5) }.SaveFuncionarioGhe().return_code);
 
             var lista = new Ghe { cd_unidade = e.unidade, nm_referencia = marca, cd_assinatura = 2 }.Select();
             Assert.Equal(new[] { a.return_id, b.return_id }, lista.Select(g => g.cd_ghe));
             Assert.Equal(new object[] { 2, marca + " Unidade", "Operador do Almoxarifado" }, new object[] { lista[0].nr_funcionario, lista[0].nm_unidade, lista[0].nm_user_cadm });
 
-            Assert.Equal(0, new Ghe { funcao = "U", cd_ghe = b.return_id, ds_atividade = "Solda", fl_status = "I" }.Save().return_code);
+            Assert.Equal(200, new Ghe { funcao = "U", cd_ghe = b.return_id, ds_atividade = "Solda", fl_status = "I" }.Save().return_code);
             var lido = new Ghe { cd_ghe = b.return_id }.SelectKey();
             Assert.Equal(new object[] { marca + " B", "G2", "Solda", "I" }, new object[] { lido.nm_referencia, lido.cd_interno_ghe, lido.ds_atividade, lido.fl_status });
 

@@ -39,7 +39,7 @@ REPLACE INTO funcionario (cd_funcionario, cd_unidade, nm_funcionario, nr_matricu
         {
             var retorno = new Funcionario { funcaoProc = "I", cd_unidade = cd_unidade, nm_funcionario = nome + " " + Marca, nr_matricula = matricula,
                 fl_sexo = "F", dt_admissao = DateTime.Today, cd_user_manu = 2, ts_user_manu = Agora }.Save();
-            Assert.Equal(0, retorno.return_code);
+            Assert.Equal(200, retorno.return_code);
             Assert.NotEqual(Guid.Empty, retorno.request_id);
             return retorno.return_id;
         }
@@ -55,7 +55,7 @@ REPLACE INTO funcionario (cd_funcionario, cd_unidade, nm_funcionario, nr_matricu
             Assert.All(lista, f => { Assert.Equal(2, f.Unidade.cd_unidade); Assert.Equal("Ativo", f.Status.ds_status_funcionario); });
 
             var alterado = new Funcionario { funcaoProc = "U", cd_funcionario = ana, nr_matricula = "i10-9", dt_proximo_exame = DateTime.Today.AddDays(10), cd_user_manu = 2, ts_user_manu = Agora }.Save();
-            Assert.Equal(0, alterado.return_code);
+            Assert.Equal(200, alterado.return_code);
 
             var lido = new Funcionario { cd_funcionario = ana }.SelectKey();
             Assert.Equal("Ana (i10)", lido.nm_funcionario);
@@ -88,18 +88,18 @@ REPLACE INTO funcionario (cd_funcionario, cd_unidade, nm_funcionario, nr_matricu
             var lista = new Biometria { cd_funcionario = 10000, fl_status = "A" }.Select();
             Assert.Equal(new[] { "polegar direito", "indicador esquerdo" }, lista.Select(b => b.ds_variacao_registro_biometrico));
 
-            Assert.Equal(0, new Biometria { funcao = "U", cd_registro_biometrico = indicador, Quality = 90, cd_user_manu = 2 }.Save().return_code);
+            Assert.Equal(200, new Biometria { funcao = "U", cd_registro_biometrico = indicador, Quality = 90, cd_user_manu = 2 }.Save().return_code);
             var lido = new Biometria { cd_registro_biometrico = indicador }.SelectKey();
             Assert.Equal(90, lido.Quality);
             Assert.Equal("indicador-i10", System.Text.Encoding.ASCII.GetString(lido.firData));
 
-            Assert.Equal(0, new Biometria { funcao = "D", cd_registro_biometrico = polegar }.Save().return_code);
+            Assert.Equal(200, new Biometria { funcao = "D", cd_registro_biometrico = polegar }.Save().return_code);
             Assert.Equal(new[] { indicador }, new Biometria { cd_funcionario = 10000 }.Select().Select(b => b.cd_registro_biometrico));
             Assert.Equal(new[] { 7 }, new Funcionario { cd_funcionario = 10000 }.SelectDigitais().Biometrias.Select(b => b.cd_variacao_registro_biometrico));
 
             Assert.Null(new Biometria { cd_registro_biometrico = polegar }.SelectKey());
             Assert.Equal(404, new Biometria { funcao = "D", cd_registro_biometrico = polegar }.Save().return_code);
-            Assert.Equal(0, new Biometria { funcao = "I", cd_funcionario = 10000, imagem = new byte[] { 1 }, cd_user_manu = 2 }.Save().return_code);
+            Assert.Equal(200, new Biometria { funcao = "I", cd_funcionario = 10000, imagem = new byte[] { 1 }, cd_user_manu = 2 }.Save().return_code);
         }
 
         [Fact]
@@ -144,7 +144,7 @@ REPLACE INTO funcionario (cd_funcionario, cd_unidade, nm_funcionario, nr_matricu
             Assert.Equal(new[] { "Eng (i10)", "Tec (i10)" }, lista.Select(p => p.nm_profissional));
             Assert.Equal(new[] { eng }, new ProfissionalSeguranca { cd_funcionario = 201, nm_profissional = Marca }.Select().Select(p => p.cd_profissional_seguranca));
 
-            Assert.Equal(0, new ProfissionalSeguranca { funcao = "U", cd_profissional_seguranca = eng, ds_email = "eng@i10.example", cd_user_manu = 2, ts_user_manu = Agora }.Save().return_code);
+            Assert.Equal(200, new ProfissionalSeguranca { funcao = "U", cd_profissional_seguranca = eng, ds_email = "eng@i10.example", cd_user_manu = 2, ts_user_manu = Agora }.Save().return_code);
             var lido = new ProfissionalSeguranca { cd_profissional_seguranca = eng }.SelectKey();
             Assert.Equal("eng@i10.example", lido.ds_email);
             Assert.Equal("11122233344", lido.nr_cpf);
@@ -166,7 +166,7 @@ REPLACE INTO funcionario (cd_funcionario, cd_unidade, nm_funcionario, nr_matricu
 
             Assert.Equal(new[] { "Médica (i10)" }, new ProfissionalSaude { cd_assinatura = 2, cd_tipo_profissional = 1, nm_profissional = Marca }.Select().Select(p => p.nm_profissional));
 
-            Assert.Equal(0, new ProfissionalSaude { funcao = "U", cd_profissional_saude = medica, fl_status = "I", cd_user_manu = 2, ts_user_manu = Agora }.Save().return_code);
+            Assert.Equal(200, new ProfissionalSaude { funcao = "U", cd_profissional_saude = medica, fl_status = "I", cd_user_manu = 2, ts_user_manu = Agora }.Save().return_code);
             var lida = new ProfissionalSaude { cd_profissional_saude = medica }.SelectKey();
             Assert.Equal("Inativo", lida.ds_status);
             Assert.Equal(1, lida.cd_tipo_profissional);
@@ -188,7 +188,7 @@ REPLACE INTO funcionario (cd_funcionario, cd_unidade, nm_funcionario, nr_matricu
             Assert.Equal(2, pagina.contagemBusca);
             Assert.Equal("Controle de EPI", pagina.ds_conhecimento_categoria);
 
-            Assert.Equal(0, new Conhecimento { funcao = "U", cd_conhecimento = primeiro, resumo = "Passo a passo", cd_user_manu = 2, ts_user_manu = Agora }.Save().return_code);
+            Assert.Equal(200, new Conhecimento { funcao = "U", cd_conhecimento = primeiro, resumo = "Passo a passo", cd_user_manu = 2, ts_user_manu = Agora }.Save().return_code);
             var lido = new Conhecimento { cd_conhecimento = primeiro }.SelectKey();
             Assert.Equal("Passo a passo", lido.resumo);
             Assert.Equal("Retirada de EPI (i10)", lido.ds_titulo);
@@ -212,7 +212,7 @@ REPLACE INTO funcionario (cd_funcionario, cd_unidade, nm_funcionario, nr_matricu
 
             Assert.Equal(new[] { "Luva i10", "Máscara i10" }, new EpiAlmoxarifado { cd_unidade = 10000, fl_status = "A" }.Select().Select(e => e.ds_epi));
 
-            Assert.Equal(0, new EpiAlmoxarifado { funcao = "U", cd_epi_almoxarifado = mascara, ca_epi = "777", cd_user_manu = 2, ts_user_manu = Agora }.Save().return_code);
+            Assert.Equal(200, new EpiAlmoxarifado { funcao = "U", cd_epi_almoxarifado = mascara, ca_epi = "777", cd_user_manu = 2, ts_user_manu = Agora }.Save().return_code);
             var lida = new EpiAlmoxarifado { cd_epi_almoxarifado = mascara }.SelectKey();
             Assert.Equal("777", lida.ca_epi);
             Assert.Equal("Máscara i10", lida.ds_epi);
@@ -240,7 +240,7 @@ REPLACE INTO funcionario (cd_funcionario, cd_unidade, nm_funcionario, nr_matricu
             Assert.Equal(new[] { "Lote curto", "Lote longo" }, new EpiAlmoxarifadoItem { cd_epi_almoxarifado = luva, dt_validade = null }.Select().Select(i => i.ds_item));
             Assert.Equal(new[] { curto }, new EpiAlmoxarifadoItem { cd_epi_almoxarifado = luva, dt_validade = DateTime.Today.AddDays(30) }.Select().Select(i => i.cd_epi_almoxarifado_item));
 
-            Assert.Equal(0, new EpiAlmoxarifadoItem { funcao = "U", cd_epi_almoxarifado = luva, cd_epi_almoxarifado_item = curto, qtd_item = 2, cd_user_manu = 2 }.Save().return_code);
+            Assert.Equal(200, new EpiAlmoxarifadoItem { funcao = "U", cd_epi_almoxarifado = luva, cd_epi_almoxarifado_item = curto, qtd_item = 2, cd_user_manu = 2 }.Save().return_code);
             var lido = new EpiAlmoxarifadoItem { cd_epi_almoxarifado = luva, cd_epi_almoxarifado_item = curto }.SelectKey();
             Assert.Equal(2, lido.qtd_item);
             Assert.Equal("A", lido.fl_status);
@@ -264,7 +264,7 @@ REPLACE INTO funcionario (cd_funcionario, cd_unidade, nm_funcionario, nr_matricu
             Assert.Equal("Unidade i10", periodo[0].nm_unidade);
             Assert.Equal("Usuário Teste", periodo[0].nm_user_cadm);
 
-            Assert.Equal(0, new EpiControle { funcao = "U", cd_epi_controle = antiga, fl_status = "D", dt_entrega = DateTime.Now, cd_user_manu = 2 }.Save().return_code);
+            Assert.Equal(200, new EpiControle { funcao = "U", cd_epi_controle = antiga, fl_status = "D", dt_entrega = DateTime.Now, cd_user_manu = 2 }.Save().return_code);
             Assert.Equal("Devolvido", new EpiControle { cd_epi_controle = antiga }.SelectKey().ds_status);
 
             Assert.Null(new EpiControle { cd_epi_controle = int.MaxValue }.SelectKey());

@@ -47,7 +47,7 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
 
         private static int Salvo(SqlExecutionRetn r)
         {
-            Assert.True(r.return_code == 0, r.return_msgm);
+            Assert.True(r.return_code == 200, r.return_msgm);
             Assert.True(r.return_id > 0);
             return r.return_id;
         }
@@ -75,7 +75,7 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
             Assert.Equal("S", lista[0].Funcionarios.Single().fl_participou);
             Assert.Empty(lista[1].Funcionarios);
 
-            Assert.Equal(0, new EventoCronograma { funcao = "U", cd_evento_cronograma = b, dt_evento = new DateTime(2026, 3, 13, 14, 0, 0), ds_local = "Auditório" }.Save().return_code);
+            Assert.Equal(200, new EventoCronograma { funcao = "U", cd_evento_cronograma = b, dt_evento = new DateTime(2026, 3, 13, 14, 0, 0), ds_local = "Auditório" }.Save().return_code);
             var lido = new EventoCronograma { cd_evento_cronograma = b }.SelectKey();
             Assert.Equal((new DateTime(2026, 3, 13, 14, 0, 0), "Auditório", (int?)2), (lido.dt_evento, lido.ds_local, lido.nr_carga_horaria));
             Assert.Empty(lido.Funcionarios);
@@ -107,7 +107,7 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
             Assert.Equal(new[] { a, b }, lista.Select(x => x.cd_exame_toxicologico));
             Assert.All(lista, x => Assert.Null(x.Sorteio));
 
-            Assert.Equal(0, new ExameToxicologico { funcao = "U", cd_exame_toxicologico = b, dt_realizacao = new DateTime(2026, 6, 1), fl_status = "R" }.Save().return_code);
+            Assert.Equal(200, new ExameToxicologico { funcao = "U", cd_exame_toxicologico = b, dt_realizacao = new DateTime(2026, 6, 1), fl_status = "R" }.Save().return_code);
             var lido = new ExameToxicologico { cd_exame_toxicologico = b }.SelectKey();
             Assert.Equal(((DateTime?)new DateTime(2026, 6, 1), "R"), (lido.dt_realizacao, lido.fl_status));
 
@@ -133,7 +133,7 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
             Assert.Equal(2, exames.Count);
             Assert.All(exames, x => Assert.Equal(("Sorteio de julho", "Lotes Ltda"), (x.Sorteio.ds_descricao, x.Sorteio.nm_empresa)));
 
-            Assert.Equal(0, new ExameToxicologicoSorteio { funcao = "U", cd_sorteio_exame_toxicologico = b, dt_sorteio = new DateTime(2026, 8, 3), fl_status = "C" }.Save().return_code);
+            Assert.Equal(200, new ExameToxicologicoSorteio { funcao = "U", cd_sorteio_exame_toxicologico = b, dt_sorteio = new DateTime(2026, 8, 3), fl_status = "C" }.Save().return_code);
             var lido = new ExameToxicologicoSorteio { cd_sorteio_exame_toxicologico = b }.SelectKey();
             Assert.Equal((new DateTime(2026, 8, 3), "C", "Lotes Ltda"), (lido.dt_sorteio, lido.fl_status, lido.nm_empresa));
 
@@ -163,7 +163,7 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
 
             var bia = lista[0].FuncionariosSorteio[1];
             bia.fl_acao = "D";
-            Assert.Equal(0, new SorteioToxicologico { funcao = "U", cd_sorteio_toxicologico = a, nm_referencia = "Sorteio do trimestre", FuncionariosSorteio = new List<SorteioToxicologicoFuncionario> { bia } }.Save().return_code);
+            Assert.Equal(200, new SorteioToxicologico { funcao = "U", cd_sorteio_toxicologico = a, nm_referencia = "Sorteio do trimestre", FuncionariosSorteio = new List<SorteioToxicologicoFuncionario> { bia } }.Save().return_code);
             var lido = new SorteioToxicologico { guid_sorteio_toxicologico = r.request_id }.SelectKey();
             Assert.Equal(a, lido.cd_sorteio_toxicologico);
             Assert.Equal("Sorteio do trimestre", lido.nm_referencia);
@@ -198,7 +198,7 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
             Assert.Equal(new[] { a, b }, lista.Select(l => l.cd_lote));
             Assert.Equal(new[] { 2, 0 }, lista.Select(l => l.Eventos.Count));
 
-            Assert.Equal(0, new Lote { funcao = "U", cd_lote = a, fl_status = "E", protocoloEnvio = "1.2.13000" }.Save().return_code);
+            Assert.Equal(200, new Lote { funcao = "U", cd_lote = a, fl_status = "E", protocoloEnvio = "1.2.13000" }.Save().return_code);
             lido = new Lote { cd_lote = a }.SelectKey();
             Assert.Equal(("E", "Enviado", "1.2.13000", "Lotes Ltda"), (lido.fl_status, lido.ds_status, lido.protocoloEnvio, lido.nm_empresa));
             Assert.Contains(new Lote().SelectComboStatus(), s => s.fl_status == "E" && s.ds_status == "Enviado");
@@ -219,11 +219,11 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
             Assert.Equal(new[] { a, b }, lista.Select(e => e.cd_evento));
             Assert.Equal(new int?[] { null, a }, lista.Select(e => e.cd_evento_origem));
 
-            Assert.Equal(0, new LoteEvento { funcao = "U", cd_evento = b, fl_status = "E" }.Save().return_code);
+            Assert.Equal(200, new LoteEvento { funcao = "U", cd_evento = b, fl_status = "E" }.Save().return_code);
             var lido = new LoteEvento { cd_evento = b, cd_assinatura = 13000 }.SelectKey();
             Assert.Equal(("Responsável Lotes", "E", 13002, 13000, "Lotes Filial Ltda", "Grupo Lotes"), (lido.nm_user_cadm, lido.fl_status, lido.cd_origem, lido.cd_assinatura, lido.nm_empresa, lido.nm_grupo));
 
-            Assert.Equal(0, new LoteEvento { cd_evento = a }.DeleteEvento().return_code);
+            Assert.Equal(200, new LoteEvento { cd_evento = a }.DeleteEvento().return_code);
             Assert.Equal(b, new LoteEvento { cd_lote = 13000 }.Select().Single().cd_evento);
             Assert.Equal(404, new LoteEvento { cd_evento = a }.DeleteEvento().return_code);
             Assert.Null(new LoteEvento { cd_evento = a }.SelectKey());
@@ -251,7 +251,7 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
             Assert.Equal(1, lista[0].nr_ocorrencias_eventos);
             Assert.Empty(lista[1].Ocorrencias);
 
-            Assert.Equal(0, new LoteConsulta { funcao = "U", cd_lote_consulta = b, cdResposta = 201, fl_status = "P" }.Save().return_code);
+            Assert.Equal(200, new LoteConsulta { funcao = "U", cd_lote_consulta = b, cdResposta = 201, fl_status = "P" }.Save().return_code);
             var lido = new LoteConsulta { cd_lote_consulta = b }.SelectKey();
             Assert.Equal((201, "P"), (lido.cdResposta, lido.fl_status));
 
@@ -283,12 +283,12 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
             Assert.Equal("lotes@empresa.example", vencendo.Assinatura.UsuariosResponsaveis.Single().nm_login);
 
             var sai = new CertificadoEmpresa { cd_empresa = 13002, fl_acao = "D" };
-            Assert.Equal(0, new Certificado { funcao = "U", cd_certificado = a, nm_referencia = "Certificado A1 renovado", Empresas = new List<CertificadoEmpresa> { sai } }.Save().return_code);
+            Assert.Equal(200, new Certificado { funcao = "U", cd_certificado = a, nm_referencia = "Certificado A1 renovado", Empresas = new List<CertificadoEmpresa> { sai } }.Save().return_code);
             var lido = new Certificado { cd_certificado = a }.SelectKey();
             Assert.Equal("Certificado A1 renovado", lido.nm_referencia);
             Assert.Equal(13001, lido.Empresas.Single().cd_empresa);
 
-            Assert.Equal(0, new Certificado { cd_certificado = b }.Delete().return_code);
+            Assert.Equal(200, new Certificado { cd_certificado = b }.Delete().return_code);
             Assert.Null(new Certificado { cd_certificado = b }.SelectKey());
             Assert.Equal(404, new Certificado { cd_certificado = b }.Delete().return_code);
         }
@@ -303,12 +303,12 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
             Assert.Equal(new[] { b, a }, lista.Select(c => c.cd_certificado_nota_fiscal));
             Assert.Equal(new byte[] { 7 }, lista[1].arquivo);
 
-            Assert.Equal(0, new CertificadoNotaFiscal { funcao = "U", cd_certificado_nota_fiscal = b, fl_status = "I", dt_validade = new DateTime(2027, 6, 30) }.Save().return_code);
+            Assert.Equal(200, new CertificadoNotaFiscal { funcao = "U", cd_certificado_nota_fiscal = b, fl_status = "I", dt_validade = new DateTime(2027, 6, 30) }.Save().return_code);
             var lido = new CertificadoNotaFiscal { cd_certificado_nota_fiscal = b }.SelectKey();
             Assert.Equal("I", lido.fl_status);
             Assert.Equal(new DateTime(2027, 6, 30), lido.dt_validade);
 
-            Assert.Equal(0, new CertificadoNotaFiscal { cd_certificado_nota_fiscal = a }.Delete().return_code);
+            Assert.Equal(200, new CertificadoNotaFiscal { cd_certificado_nota_fiscal = a }.Delete().return_code);
             Assert.Null(new CertificadoNotaFiscal { cd_certificado_nota_fiscal = a }.SelectKey());
             Assert.Equal(404, new CertificadoNotaFiscal { cd_certificado_nota_fiscal = a }.Delete().return_code);
         }

@@ -47,14 +47,14 @@ DELETE FROM ordem_servico WHERE cd_unidade_prestador = @m;", new { m = Marca });
                 funcao = "I", cd_assinatura = Marca, fl_pedido_interno = "S", valor_total = 150, cd_exame = cd_exame, cd_user_manu = 1,
                 ts_user_manu = Agora, TabelaPedidoGuia = funcionarios.Select(f => Linha(f, cd_exame)).ToList()
             }.Save();
-            Assert.Equal(0, r.return_code);
+            Assert.Equal(200, r.return_code);
             return r.return_id;
         }
 
         private static int NovaOs(decimal valor, string ds_comentario)
         {
             var r = new OrdemServico { funcao = "I", cd_unidade_prestador = Marca, valor = valor, ds_comentario = ds_comentario, cd_user_manu = 1, ts_user_manu = Agora }.Save();
-            Assert.Equal(0, r.return_code);
+            Assert.Equal(200, r.return_code);
             return r.return_id;
         }
 
@@ -65,7 +65,7 @@ DELETE FROM ordem_servico WHERE cd_unidade_prestador = @m;", new { m = Marca });
                 funcao = "I", cd_os = cd_os, cd_produto_servico = Marca, cd_unidade = 2, valor = valor, dt_previsao = new DateTime(2027, 1, 5),
                 ds_observacao = ds_observacao, cd_user_manu = 1, ts_user_manu = Agora
             }.Save();
-            Assert.Equal(0, r.return_code);
+            Assert.Equal(200, r.return_code);
             return r.return_id;
         }
 
@@ -80,7 +80,7 @@ DELETE FROM ordem_servico WHERE cd_unidade_prestador = @m;", new { m = Marca });
 
             var agendamento = new DateTime(2027, 1, 10, 8, 0, 0);
             var r = new PedidoGuia { funcao = "U", cd_guia = guias[1].cd_guia, fl_status = "G", dt_agendamento = agendamento, cd_user_manu = 1, ts_user_manu = Agora }.SaveGuia();
-            Assert.Equal(0, r.return_code);
+            Assert.Equal(200, r.return_code);
             var guia = new PedidoGuia { guid_guia = guias[1].guid_guia }.SelectKey();
             Assert.Equal(new object[] { guias[1].cd_guia, "Bruno Teste", "G", agendamento }, new object[] { guia.cd_guia, guia.nm_funcionario, guia.fl_status, guia.dt_agendamento });
 
@@ -89,13 +89,13 @@ DELETE FROM ordem_servico WHERE cd_unidade_prestador = @m;", new { m = Marca });
                 cd_assinatura = Marca, dtAso = new DateTime(2026, 11, 30), resAso = 1, fl_apto_altura = "S", cd_user_manu = 1, ts_user_manu = Agora,
                 TabelaPedidoGuia = new List<TabelaPedidoGuia> { Linha(201, 11002, "N", 1), Linha(201, 11003, "A", 2), Linha(202, 11002, "N", 1) }
             }.SaveHistorico();
-            Assert.Equal(0, r.return_code);
+            Assert.Equal(200, r.return_code);
             guias = new PedidoGuia { cd_pedido = r.return_id }.Select();
             Assert.Equal(new[] { "11002,11003", "11002" }, guias.Select(g => g.cd_exames_guia));
             Assert.All(guias, g => Assert.Equal(new DateTime(2026, 11, 30), g.dtAso));
 
             r = new PedidoGuia { cd_assinatura = Marca, cd_funcionario = 201, cnpjLab = "12345678000199", codSeqExame = "TX-11001", dtExame = new DateTime(2026, 12, 1), cd_user_manu = 1, ts_user_manu = Agora }.SaveToxicologico();
-            Assert.Equal(0, r.return_code);
+            Assert.Equal(200, r.return_code);
             guia = new PedidoGuia { cd_pedido = r.return_id }.Select().Single();
             Assert.Equal(new object[] { 201, "TX-11001", "12345678000199" }, new object[] { guia.cd_funcionario, guia.codSeqExame, guia.cnpjLab });
 
@@ -116,7 +116,7 @@ DELETE FROM ordem_servico WHERE cd_unidade_prestador = @m;", new { m = Marca });
             Assert.Empty(pedido.OSs);
 
             var r = new Pedido { funcao = "U", guid_pedido = pedido.guid_pedido, ds_observacao = "Pedido 11001", fl_status_transacao = "P", valor_total = 180, cd_user_manu = 1 }.Update();
-            Assert.Equal(0, r.return_code);
+            Assert.Equal(200, r.return_code);
             pedido = new Pedido { guid_pedido = pedido.guid_pedido }.SelectKey();
             Assert.Equal(new object[] { cd_pedido, "Pedido 11001", "P", 180m }, new object[] { pedido.cd_pedido, pedido.ds_observacao, pedido.fl_status_transacao, pedido.valor_total });
 
@@ -126,7 +126,7 @@ DELETE FROM ordem_servico WHERE cd_unidade_prestador = @m;", new { m = Marca });
 
             var quando = new DateTime(2026, 12, 15, 9, 30, 0);
             r = new Pedido { cd_pedido_guia_exame = exame.cd_pedido_guia_exame, cd_registro_biometrico = 201, ts_registro_biometrico = quando, cd_user_manu = 1 }.UpdateExame();
-            Assert.Equal(0, r.return_code);
+            Assert.Equal(200, r.return_code);
             var lido = new Pedido { cd_pedido_guia_exame = exame.cd_pedido_guia_exame }.SelectKeyExame();
             Assert.Equal(new object[] { cd_pedido, 201, quando }, new object[] { lido.cd_pedido, lido.cd_registro_biometrico, lido.ts_registro_biometrico });
 
@@ -172,12 +172,12 @@ DELETE FROM ordem_servico WHERE cd_unidade_prestador = @m;", new { m = Marca });
             };
             var a = transacao("gw-11001", 150).Save();
             var b = transacao("gw-11002", 50).Save();
-            Assert.Equal(new[] { 0, 0 }, new[] { a.return_code, b.return_code });
+            Assert.Equal(new[] { 200, 200 }, new[] { a.return_code, b.return_code });
             var lista = new PedidoTransacao { cd_conta_corrente = Marca }.Select();
             Assert.Equal(new[] { "gw-11001", "gw-11002" }, lista.Select(t => t.id_pedido_gateway));
 
             var estorno = new PedidoTransacao { funcao = "U", guid_transacao = lista[1].guid_transacao, fl_status = "C", fl_estorno = "S", valor_estorno = 50, valor = 50, cd_user_manu = 1, ts_user_manu = Agora }.Save();
-            Assert.Equal(new[] { 0, b.return_id }, new[] { estorno.return_code, estorno.return_id });
+            Assert.Equal(new[] { 200, b.return_id }, new[] { estorno.return_code, estorno.return_id });
             var lida = new PedidoTransacao { cd_assinatura = Marca }.Select().Single(t => t.cd_transacao == b.return_id);
             Assert.Equal(new object[] { "C", "S", 50m, 50m, "gw-11002", Marca }, new object[] { lida.fl_status, lida.fl_estorno, lida.valor_estorno, lida.valor, lida.id_pedido_gateway, lida.cd_assinatura });
 
@@ -196,7 +196,7 @@ DELETE FROM ordem_servico WHERE cd_unidade_prestador = @m;", new { m = Marca });
             Assert.Equal(new object[] { b, "OS 11001 B", 0 }, new object[] { pagina.cd_os, pagina.ds_comentario, pagina.Servicos.Count });
 
             var r = new OrdemServico { funcao = "U", cd_os = a, fl_status = "F", nr_nota_atendimento = 5, cd_user_manu = 1, ts_user_manu = Agora }.Save();
-            Assert.Equal(0, r.return_code);
+            Assert.Equal(200, r.return_code);
             var os = new OrdemServico { cd_os = a }.SelectKey();
             Assert.Equal(new object[] { "F", 5, 300m, "OS 11001 A" }, new object[] { os.fl_status, os.nr_nota_atendimento, os.valor, os.ds_comentario });
             Assert.Equal(new[] { 100m, 200m }, os.Servicos.Select(s => s.valor));
@@ -218,20 +218,20 @@ DELETE FROM ordem_servico WHERE cd_unidade_prestador = @m;", new { m = Marca });
 
             var feito = new DateTime(2027, 1, 6, 14, 0, 0);
             var r = new OrdemServicoItem { funcao = "U", cd_pedido_os_servico = i1, fl_status = "R", dt_realizacao = feito, nm_profissional = "Dra. Teste", cd_user_manu = 1, ts_user_manu = Agora }.Save();
-            Assert.Equal(0, r.return_code);
+            Assert.Equal(200, r.return_code);
             var item = new OrdemServicoItem { cd_pedido_os_servico = i1 }.SelectKey();
             Assert.Equal(new object[] { "R", feito, "Dra. Teste", "primeiro", 100m, "Unidade Teste", Marca }, new object[] { item.fl_status, item.dt_realizacao, item.nm_profissional, item.ds_observacao, item.valor, item.nm_unidade, item.cd_prestador_unidade });
 
-            Assert.Equal(0, new OrdemServicoItem { cd_pedido_os_servico = i2, cd_motivo_cancelamento = 3, cd_user_manu = 1, ts_user_manu = Agora }.CancelarServico().return_code);
+            Assert.Equal(200, new OrdemServicoItem { cd_pedido_os_servico = i2, cd_motivo_cancelamento = 3, cd_user_manu = 1, ts_user_manu = Agora }.CancelarServico().return_code);
             Assert.Equal(i2, new OrdemServicoItem { cd_os = cd_os, fl_status = "C" }.Select().Single().cd_pedido_os_servico);
 
             var bytes = new byte[] { 1, 2, 3, 4 };
             r = new OrdemServicoItem { cd_pedido_os_servico = i1, nm_arquivo = "laudo.pdf", ds_mimetype = "application/pdf", nr_tamanho = 4, arquivo = bytes, cd_user_manu = 1 }.SaveArquivo();
-            Assert.Equal(0, r.return_code);
+            Assert.Equal(200, r.return_code);
             var arquivo = new OrdemServicoItem { cd_pedido_os_servico = i1 }.SelectKeyArquivo();
             Assert.Equal(new object[] { r.return_id, "laudo.pdf", 4 }, new object[] { arquivo.cd_arquivo, arquivo.nm_arquivo, arquivo.nr_tamanho });
             Assert.Equal(bytes, new OrdemServicoItem { cd_arquivo = r.return_id }.SelectKeyArquivo().arquivo);
-            Assert.Equal(0, new OrdemServicoItem { cd_pedido_os_servico = i1 }.DeleteArquivo().return_code);
+            Assert.Equal(200, new OrdemServicoItem { cd_pedido_os_servico = i1 }.DeleteArquivo().return_code);
             Assert.Null(new OrdemServicoItem { cd_pedido_os_servico = i1 }.SelectKeyArquivo());
 
             Assert.Equal(404, new OrdemServicoItem { cd_pedido_os_servico = int.MaxValue, cd_motivo_cancelamento = 3 }.CancelarServico().return_code);
@@ -244,7 +244,7 @@ DELETE FROM ordem_servico WHERE cd_unidade_prestador = @m;", new { m = Marca });
             int item = NovoItem(NovaOs(300, "OS 11001"), 100);
             var a = new OrdemServicoItemHistorico { cd_pedido_os_servico = item, fl_status = "A", cd_user_manu = 1, ts_user_manu = Agora }.Save();
             var b = new OrdemServicoItemHistorico { cd_pedido_os_servico = item, fl_status = "R", ds_observacao = "Realizado", cd_user_manu = 1, ts_user_manu = Agora }.Save();
-            Assert.Equal(new[] { 0, 0 }, new[] { a.return_code, b.return_code });
+            Assert.Equal(new[] { 200, 200 }, new[] { a.return_code, b.return_code });
 
             Assert.Equal(new[] { "A", "R" }, new OrdemServicoItemHistorico { cd_pedido_os_servico = item }.Select().Select(h => h.fl_status));
             Assert.Equal(b.return_id, new OrdemServicoItemHistorico { cd_pedido_os_servico = item, fl_status = "R" }.Select().Single().cd_pedido_os_servico_log);

@@ -55,7 +55,7 @@ namespace GarvoLin.Tests
         {
             var r = new ProdutoServico { funcao = "I", nm_produto_servico = nome, ds_produto_servico = "Teste", fl_marketplace = marketplace,
                 cd_user_manu = 2, ts_user_manu = "2026-01-02 03:04:05" }.Save();
-            Assert.Equal(0, r.return_code);
+            Assert.Equal(200, r.return_code);
             return r.return_id;
         }
 
@@ -79,7 +79,7 @@ namespace GarvoLin.Tests
             Assert.DoesNotContain(marketplace, p => p.cd_produto_servico == b);
 
             var r = new ProdutoServico { funcao = "U", cd_produto_servico = b, nm_produto_servico = "Produto B2 " + marca }.Save();
-            Assert.Equal(0, r.return_code);
+            Assert.Equal(200, r.return_code);
             var salvo = new ProdutoServico().Select().Single(p => p.cd_produto_servico == b);
             Assert.Equal("Produto B2 " + marca, salvo.nm_produto_servico);
             Assert.Equal("Teste", salvo.ds_produto_servico);
@@ -96,7 +96,7 @@ namespace GarvoLin.Tests
             int produto = NovoProduto("Oferta " + marca, "N");
             var r1 = NovaOferta(produto, 1, new[] { 1, 2 }, new[] { SaoPaulo, Campinas });
             var r2 = NovaOferta(produto, 2, new[] { 3 }, new[] { SaoPaulo });
-            Assert.Equal(0, r1.return_code);
+            Assert.Equal(200, r1.return_code);
             Assert.NotEqual(Guid.Empty, r1.request_id);
 
             var grau2 = new PrestadorProdutoServico { cd_produto = produto, nr_grau_risco = 2 }.Select();
@@ -109,7 +109,7 @@ namespace GarvoLin.Tests
             Assert.Equal(r1.return_id, new PrestadorProdutoServico { cd_produto = produto, cd_cidade = Campinas }.Select().Single().cd_produto_unidade);
             Assert.Equal(2, new PrestadorProdutoServico { cd_produto = produto, cd_estado = 35, nr_vidas = 10 }.Select().Count);
 
-            Assert.Equal(0, NovaOferta(produto, 2, new[] { 4 }, null, "U", r2.return_id).return_code);
+            Assert.Equal(200, NovaOferta(produto, 2, new[] { 4 }, null, "U", r2.return_id).return_code);
             var alterada = new PrestadorProdutoServico { cd_produto_unidade = r2.return_id }.SelectKey();
             Assert.Equal(new[] { 4 }, alterada.TabelaPrestadorUnidadeProdutoGrauRisco.Select(g => g.nr_grau_risco));
             Assert.Empty(alterada.TabelaPrestadorUnidadeProdutoCidade);
@@ -118,7 +118,7 @@ namespace GarvoLin.Tests
             Assert.Null(new PrestadorProdutoServico { cd_produto_unidade = int.MaxValue }.SelectKey());
             Assert.Equal(404, NovaOferta(produto, 2, null, null, "U", int.MaxValue).return_code);
             var faltante = new PrestadorProdutoServico { funcao = "I", cd_produto = produto, cd_cidade = Campinas, cd_user_manu = 2 }.SaveProdutosFaltantes();
-            Assert.Equal(0, faltante.return_code);
+            Assert.Equal(200, faltante.return_code);
             Assert.Equal(produto, Apoio.Consultar<int>("SELECT cd_produto FROM prestador_produto_servico_faltante WHERE cd_produto_faltante = @id", new { id = faltante.return_id }).Single());
         }
 
@@ -151,7 +151,7 @@ namespace GarvoLin.Tests
             Assert.Null(new PrestadorExame { cd_exame = 12999 }.SelectKey());
 
             var r = new PrestadorExame { funcao = "I", cd_exame = 2, cd_cidade = Campinas, cd_user_manu = 2, ts_user_manu = "2026-01-02 03:04:05" }.SaveExamesFaltantes();
-            Assert.Equal(0, r.return_code);
+            Assert.Equal(200, r.return_code);
             Assert.True(r.return_id > 0);
             Assert.Equal(400, new PrestadorExame { funcao = "X" }.SaveExamesFaltantes().return_code);
         }
@@ -169,7 +169,7 @@ namespace GarvoLin.Tests
                 TabelaServicos = new List<TabelaServicos> { new TabelaServicos { cd_servico = 7 } }
             };
             var r1 = lote.Save();
-            Assert.Equal(0, r1.return_code);
+            Assert.Equal(200, r1.return_code);
             Assert.Equal(new[] { 1, 2 }, Apoio.Consultar<int>("SELECT cd_exame FROM prestador_lote_exame WHERE cd_lote_pagamento = @id ORDER BY cd_exame", new { id = r1.return_id }));
             lote.funcao = "U";
             lote.cd_lote_pagamento = r1.return_id;
@@ -187,7 +187,7 @@ namespace GarvoLin.Tests
 
             var pago = new DateTime(2026, 3, 10);
             var u = new PrestadorLotePagamento { funcao = "U", guid_lote_pagamento = salvo.guid_lote_pagamento, fl_status = "P", dt_pagamento = pago, nr_nota_fiscal = 123 }.Update();
-            Assert.Equal(0, u.return_code);
+            Assert.Equal(200, u.return_code);
             var atualizado = new PrestadorLotePagamento { cd_prestador = 12001 }.BuscaPrestadorLotePagamentoPendenteDadosBancarios().Single(l => l.cd_lote_pagamento == r1.return_id);
             Assert.Equal(("P", pago, 123, 150.5m), (atualizado.fl_status, atualizado.dt_pagamento, atualizado.nr_nota_fiscal, atualizado.valor_total));
 
@@ -196,9 +196,9 @@ namespace GarvoLin.Tests
 
         private static int NovoAmbulatorio(string nome)
         {
-            var r = new Ambulatorio { funcao = "I", cd_assinatura = 2, nm_referencia = nome, nm_contato = "Contato", cd_cidade = SaoPaulo, cd_estado = 35,
+            var r = new Ambulatorio { funcao = "I", cd_assinatura = 1, nm_referencia = nome, nm_contato = "Contato", cd_cidade = SaoPaulo, cd_estado = 35,
                 ds_logradouro = "Rua A", ds_numero = "1", nr_tel = "1111", cd_user_manu = 2, ts_user_manu = DateTime.Now }.Save();
-            Assert.Equal(0, r.return_code);
+            Assert.Equal(200, r.return_code);
             return r.return_id;
         }
 
@@ -220,7 +220,7 @@ namespace GarvoLin.Tests
             NovoExame(a, 1, 50m);
             NovoExame(a, 2, 40m);
             NovoExame(b, 1, 55m);
-            Assert.Equal(0, new AmbulatorioHorario { funcao = "I", cd_ambulatorio = a, tabela_dias_atendimento = Dias(2, 4), cd_user_manu = 2 }.SaveDiasAtendimento().return_code);
+            Assert.Equal(200, new AmbulatorioHorario { funcao = "I", cd_ambulatorio = a, tabela_dias_atendimento = Dias(2, 4), cd_user_manu = 2 }.SaveDiasAtendimento().return_code);
 
             var busca = new Ambulatorio { nm_referencia = marca };
             busca.TabelaExames = busca.ToDataTable(new[] { new TabelaCdExame { cd_exame = 1 }, new TabelaCdExame { cd_exame = 2 } });
@@ -230,9 +230,9 @@ namespace GarvoLin.Tests
             Assert.Equal("1|2", clinica.cd_exames_realiza);
             Assert.Equal("Segunda-feira, Quarta-feira", clinica.ds_dias_atendimento);
             Assert.Equal(new[] { 2, 4 }, clinica.AmbulatorioHorarios.Select(h => h.cd_dia_atendimento));
-            Assert.Equal(2, new Ambulatorio { nm_referencia = marca, cd_usuario = 2 }.Select().Count);
+            Assert.Equal(2, new Ambulatorio { nm_referencia = marca, cd_usuario = 1 }.Select().Count);
 
-            Assert.Equal(0, new Ambulatorio { funcao = "U", cd_ambulatorio = b, nr_tel = "2222", fl_status = "I" }.Save().return_code);
+            Assert.Equal(200, new Ambulatorio { funcao = "U", cd_ambulatorio = b, nr_tel = "2222", fl_status = "I" }.Save().return_code);
             var lido = new Ambulatorio { cd_ambulatorio = b }.SelectKey();
             Assert.Equal(("2222", "I", "Ambulatório B " + marca, "Rua A, 1, São Paulo, SP"), (lido.nr_tel, lido.fl_status, lido.nm_referencia, lido.endereco_completo));
             Assert.Empty(lido.AmbulatorioHorarios);
@@ -247,7 +247,7 @@ namespace GarvoLin.Tests
         {
             int a = NovoAmbulatorio("Horário " + marca);
             var horario = new AmbulatorioHorario { funcao = "I", cd_ambulatorio = a, tabela_dias_atendimento = Dias(2, 3, 6), cd_user_manu = 2, ts_user_manu = "2026-01-02 03:04:05" };
-            Assert.Equal(0, horario.SaveDiasAtendimento().return_code);
+            Assert.Equal(200, horario.SaveDiasAtendimento().return_code);
             horario.funcao = "U";
             horario.tabela_dias_atendimento = Dias(2, 7);
             Assert.Equal(a, horario.SaveDiasAtendimento().return_id);
@@ -270,7 +270,7 @@ namespace GarvoLin.Tests
             Assert.Equal("Hemograma completo", Assert.Single(lista).ds_exame);
             Assert.Equal(2, new AmbulatorioExame { cd_ambulatorio = a, fl_status = "A" }.Select().Count);
 
-            Assert.Equal(0, new AmbulatorioExame { funcao = "U", cd_exame_oferecido = e2.return_id, valor = 35m, ds_preparativos = "Jejum", nr_dias_resultado = 3 }.Save().return_code);
+            Assert.Equal(200, new AmbulatorioExame { funcao = "U", cd_exame_oferecido = e2.return_id, valor = 35m, ds_preparativos = "Jejum", nr_dias_resultado = 3 }.Save().return_code);
             var lido = new AmbulatorioExame { cd_exame_oferecido = e2.return_id }.SelectKey();
             Assert.Equal((35m, "Jejum", 3, 4, "Exames " + marca), (lido.valor, lido.ds_preparativos, lido.nr_dias_resultado, lido.cd_exame, lido.nm_referencia));
             Assert.Equal(e1.return_id, new AmbulatorioExame { cd_ambulatorio = a, cd_exame = 1 }.SelectKey().cd_exame_oferecido);

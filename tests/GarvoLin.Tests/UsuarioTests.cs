@@ -21,7 +21,7 @@ namespace GarvoLin.Tests
         {
             var ret = new Usuario { funcao = "I", nm_usuario = nome, nm_login = login, ds_email = login, cd_senha = senha, cd_sistema = 2,
                                     cd_tipo_assinatura = 2, dt_validade_assinatura = DateTime.Today.AddYears(1), cd_unidade_prestador_principal = 1 }.Save();
-            Assert.Equal(0, ret.return_code);
+            Assert.Equal(200, ret.return_code);
             return ret.return_id;
         }
 
@@ -40,8 +40,8 @@ namespace GarvoLin.Tests
 
             // A new password needs the current one; the other fields stay as they were.
             Assert.Equal(114, new Usuario { funcao = "U", cd_usuario = ana, cd_senha_atual = nova, cd_senha = nova }.Save().return_code);
-            Assert.Equal(0, new Usuario { funcao = "U", cd_usuario = ana, cd_senha_atual = senha, cd_senha = nova, ds_telefone = "11 4004-1414", ds_ip = "10.0.0.14" }.Save().return_code);
-            Assert.Equal(0, new Usuario { cd_usuario = ana, imagem_perfil = new byte[] { 1, 4 } }.SaveImagem().return_code);
+            Assert.Equal(200, new Usuario { funcao = "U", cd_usuario = ana, cd_senha_atual = senha, cd_senha = nova, ds_telefone = "11 4004-1414", ds_ip = "10.0.0.14" }.Save().return_code);
+            Assert.Equal(200, new Usuario { cd_usuario = ana, imagem_perfil = new byte[] { 1, 4 } }.SaveImagem().return_code);
             var lido = new Usuario { cd_usuario = ana }.SelectKey();
             Assert.Equal(marca + " Ana", lido.nm_usuario);
             Assert.Equal(new[] { "11 4004-1414", "10.0.0.14" }, new[] { lido.ds_telefone, lido.ds_ip });
@@ -50,7 +50,7 @@ namespace GarvoLin.Tests
             Assert.Equal(0, new Usuario { nm_login = lido.nm_login, cd_senha = nova, cd_sistema = 2 }.Login().return_code);
 
             var pedido = new Usuario { ds_email = lido.ds_email }.SolicitaRecuperarSenha();
-            Assert.Equal(new[] { 0, ana }, new[] { pedido.return_code, pedido.return_id });
+            Assert.Equal(new[] { 200, ana }, new[] { pedido.return_code, pedido.return_id });
 
             // A user that doesn't exist.
             Assert.Equal(404, new Usuario { funcao = "U", cd_usuario = int.MaxValue, nm_usuario = "x" }.Save().return_code);
@@ -74,7 +74,7 @@ namespace GarvoLin.Tests
             Assert.Equal(marca + "@empresa.example", lista[1].ds_email);
 
             // Suspended, and the holder renamed.
-            Assert.Equal(0, new Assinatura { funcao = "U", cd_assinatura = a2, fl_status = "S", cd_motivo_suspensao = 2, nm_usuario = marca + " Titular 2", cd_user_manu = 1 }.Save().return_code);
+            Assert.Equal(200, new Assinatura { funcao = "U", cd_assinatura = a2, fl_status = "S", cd_motivo_suspensao = 2, nm_usuario = marca + " Titular 2", cd_user_manu = 1 }.Save().return_code);
             var suspensa = new Assinatura { cd_assinatura = a2 }.SelectKey();
             Assert.Equal(new[] { "S", "Suspensa", marca + " Titular 2", "Operador do Almoxarifado" }, new[] { suspensa.fl_status, suspensa.ds_status, suspensa.nm_usuario, suspensa.nm_user_manu });
             Assert.Equal(2, suspensa.cd_tabela_preco);
@@ -88,7 +88,7 @@ namespace GarvoLin.Tests
 
             var c1 = new AssinaturaCustomizacao { funcao = "I", cd_assinatura = a1, nm_consultoria = marca + " Consultoria", logo = new byte[] { 7, 7 }, fl_logo_doc = "S", fl_logo_cliente_doc = "N", cd_user_manu = 1 }.Save();
             var c2 = new AssinaturaCustomizacao { funcao = "I", cd_assinatura = a2, nm_consultoria = marca + " Outra", fl_logo_cliente_doc = "S" }.Save();
-            Assert.Equal(new[] { 0, 0 }, new[] { c1.return_code, c2.return_code });
+            Assert.Equal(new[] { 200, 200 }, new[] { c1.return_code, c2.return_code });
             Assert.Equal(new[] { c2.return_id }, new AssinaturaCustomizacao { cd_assinatura = a2, fl_logo_cliente_doc = "S" }.Select().Select(c => c.cd_assinatura_customizacao));
             // Changed by its subscription alone (no id sent): the other fields stay.
             Assert.Equal(c1.return_id, new AssinaturaCustomizacao { funcao = "U", cd_assinatura = a1, ds_contato = "contato@consultoria.example" }.Save().return_id);
@@ -106,14 +106,14 @@ namespace GarvoLin.Tests
             int assinatura = new Assinatura { funcao = "I", cd_usuario = 1, cd_user_manu = 1 }.Save().return_id;
             var cartao1 = new DadosCartao { funcao = "I", cd_assinatura = assinatura, cd_cartao = "card_14a", cd_cliente = "cus_14", nr_documento = "12345678909", fl_recorrencia = true, cd_user_manu = 1 }.Save();
             var cartao2 = new DadosCartao { funcao = "I", cd_assinatura = assinatura, cd_cartao = "card_14b", cd_cliente = "cus_14", cd_user_manu = 2 }.Save();
-            Assert.Equal(new[] { 0, 0 }, new[] { cartao1.return_code, cartao2.return_code });
+            Assert.Equal(new[] { 200, 200 }, new[] { cartao1.return_code, cartao2.return_code });
 
             var lido = new DadosCartao { cd_assinatura = assinatura, cd_usuario = 1 }.SelectKey();
             Assert.Equal(new[] { "card_14a", "12345678909", "A" }, new[] { lido.cd_cartao, lido.nr_documento, lido.fl_status });
             Assert.True(lido.fl_recorrencia);
             Assert.Equal("card_14b", new DadosCartao { cd_assinatura = assinatura }.SelectKey().cd_cartao);
 
-            Assert.Equal(0, new DadosCartao { funcao = "U", cd_dados_cartao = cartao1.return_id, fl_status = "I" }.Save().return_code);
+            Assert.Equal(200, new DadosCartao { funcao = "U", cd_dados_cartao = cartao1.return_id, fl_status = "I" }.Save().return_code);
             lido = new DadosCartao { cd_assinatura = assinatura, cd_usuario = 1 }.SelectKey();
             Assert.Equal(new[] { "card_14a", "I" }, new[] { lido.cd_cartao, lido.fl_status });
             Assert.False(lido.fl_recorrencia);
@@ -175,7 +175,7 @@ namespace GarvoLin.Tests
             Assert.Equal(antes, Directory.GetFiles(caixa).Length);
 
             // The log of the two sends, by flow and by key, with the flow's name.
-            Assert.Equal(0, new Mensageria().Save(para.Select(e => new MensageriaEnvio { cd_fluxo_mensageria = 1, cd_usuario = 1, email_destinatario = e }).ToList()));
+            Assert.Equal(200, new Mensageria().Save(para.Select(e => new MensageriaEnvio { cd_fluxo_mensageria = 1, cd_usuario = 1, email_destinatario = e }).ToList()));
             var envios = new MensageriaEnvio { cd_fluxo_mensageria = 1 }.Select().Where(e => e.email_destinatario.StartsWith(marca)).ToList();
             Assert.Equal(para, envios.Select(e => e.email_destinatario));
             Assert.Equal("Boas-vindas", envios[0].nm_mensageria);
@@ -192,10 +192,10 @@ namespace GarvoLin.Tests
             string email = Marca() + "@empresa.example";
             var s1 = new MensageriaSupressao { funcao = "I", cd_fluxo_mensageria = 1, cd_assinatura = 1, email_removido = email, ip_remocao = "127.0.0.1", cd_motivo_supressao = 1 }.Save();
             var s2 = new MensageriaSupressao { funcao = "I", cd_fluxo_mensageria = 2, cd_assinatura = 1, email_removido = email }.Save();
-            Assert.Equal(new[] { 0, 0 }, new[] { s1.return_code, s2.return_code });
+            Assert.Equal(new[] { 200, 200 }, new[] { s1.return_code, s2.return_code });
 
             Assert.Equal(new int?[] { s1.return_id, s2.return_id }, new MensageriaSupressao { email_removido = email }.Select().Select(s => s.cd_mensageria_envio_supressao));
-            Assert.Equal(0, new MensageriaSupressao { funcao = "U", cd_mensageria_envio_supressao = s2.return_id, cd_motivo_supressao = 3 }.Save().return_code);
+            Assert.Equal(200, new MensageriaSupressao { funcao = "U", cd_mensageria_envio_supressao = s2.return_id, cd_motivo_supressao = 3 }.Save().return_code);
             var lida = new MensageriaSupressao { email_removido = email, cd_fluxo_mensageria = 2 }.Select().Single();
             Assert.Equal(new int?[] { s2.return_id, 3, 1 }, new[] { lida.cd_mensageria_envio_supressao, lida.cd_motivo_supressao, lida.cd_assinatura });
             Assert.NotNull(lida.data_remocao);
