@@ -137,7 +137,8 @@ namespace GarvoLin.DAL
 
         /// <summary>
         /// Turns a list into a table for a table-valued parameter: one column per public property
-        /// of T, in declaration order, less the names in columns. The output columns
+        /// of T, in declaration order, less those that EntidadeBase and DBHelper declare and the
+        /// names in columns. The output columns
         /// (return_code, return_msgm, return_id) are left out unless keepOutputParameter is set.
         /// A null list gives an empty table with the same columns.
         /// </summary>
@@ -145,6 +146,7 @@ namespace GarvoLin.DAL
         {
             var saida = new[] { "return_code", "return_msgm", "return_id" };
             var propriedades = TypeDescriptor.GetProperties(typeof(T)).Cast<PropertyDescriptor>()
+                .Where(p => p.ComponentType != typeof(EntidadeBase) && p.ComponentType != typeof(DBHelper))
                 .Where(p => (columns == null || !columns.Contains(p.Name)) && (keepOutputParameter || !saida.Contains(p.Name)))
                 .ToList();
 

@@ -910,7 +910,8 @@ BEGIN
                 nr_metro_quadrado, cd_tipo_edificacao, cd_tipo_fechamento, cd_tipo_piso, cd_tipo_iluminacao,
                 cd_tipo_ventilacao, cd_tipo_cobertura, cd_user_manu, ts_user_manu, cd_user_manu, ts_user_manu);
         SET return_id = LAST_INSERT_ID(), return_code = 200, return_msgm = 'GHE incluído.';
-    ELSEIF funcao IN ('U', 'F') AND NOT EXISTS (SELECT 1 FROM ghe g WHERE g.cd_ghe = cd_ghe) THEN
+    ELSEIF funcao IN ('U', 'F') AND NOT EXISTS (SELECT 1 FROM ghe g WHERE g.cd_ghe = cd_ghe)
+        OR funcao = 'F' AND NOT EXISTS (SELECT 1 FROM funcionario f WHERE f.cd_funcionario = cd_funcionario) THEN
         SET return_code = 404, return_msgm = 'Registro não encontrado.';
     ELSEIF funcao = 'U' THEN
         UPDATE ghe g

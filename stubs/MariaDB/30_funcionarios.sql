@@ -226,8 +226,9 @@ CREATE OR REPLACE PROCEDURE s010w1(
     IN nm_funcionario VARCHAR(100), IN nr_cpf VARCHAR(14), IN fl_status VARCHAR(1), IN cd_idio VARCHAR(10))
 BEGIN
     IF funcao = 'CS' THEN
-        SELECT 1 AS cd_status_funcionario, 'A' AS fl_status, 'Ativo' AS ds_status_funcionario
-        UNION ALL SELECT 2, 'I', 'Inativo';
+        SELECT * FROM (SELECT 1 AS cd_status_funcionario, 'A' AS fl_status, 'Ativo' AS ds_status_funcionario
+                       UNION ALL SELECT 2, 'I', 'Inativo') s
+         WHERE fl_status IS NULL OR s.fl_status = fl_status;
     ELSE
         CREATE OR REPLACE TEMPORARY TABLE tmp_funcionario AS
         SELECT f.* FROM funcionario_dados f
@@ -323,19 +324,21 @@ BEGIN
     END IF;
 END //
 
--- EpiAlmoxarifado: "S" lists the stock items by filter, "K" gives one, each with what is lent
--- out and what has expired; "SV" the items with lots expiring in the next 7 days, then those
+-- EpiAlmoxarifado: "S" lists the stock items by filter, "K" gives one, each with its quantity
+-- (the sum of its active lots), what is lent out and what has expired; "SV" the items with lots expiring in the next 7 days, then those
 -- lots, the items' units, subscriptions and the subscriptions' users.
 CREATE OR REPLACE PROCEDURE s440w1(
     IN funcao VARCHAR(10), IN cd_epi_almoxarifado INT, IN cd_unidade INT, IN cd_assinatura INT,
     IN ds_epi VARCHAR(100), IN fl_status VARCHAR(1))
 BEGIN
     CREATE OR REPLACE TEMPORARY TABLE tmp_epi AS
-    SELECT a.cd_epi_almoxarifado, a.cd_unidade, u.nm_unidade, a.ds_epi, a.ca_epi, a.qtd_epi, a.fl_status,
+    SELECT a.cd_epi_almoxarifado, a.cd_unidade, u.nm_unidade, a.ds_epi, a.ca_epi, a.fl_status,
            IF(a.fl_status = 'A', 'Ativo', 'Inativo') AS ds_status, u.cd_empresa,
            COALESCE(u.cd_assinatura, e.cd_assinatura) AS cd_assinatura,
            (SELECT COALESCE(SUM(c.qtd_retirada), 0) FROM epi_controle c
              WHERE c.cd_epi_almoxarifado = a.cd_epi_almoxarifado AND c.fl_status = 'E') AS qtd_emprestado,
+           (SELECT COALESCE(SUM(i.qtd_item), 0) FROM epi_almoxarifado_item i
+             WHERE i.cd_epi_almoxarifado = a.cd_epi_almoxarifado AND i.fl_status = 'A') AS qtd_epi,
            (SELECT COALESCE(SUM(i.qtd_item), 0) FROM epi_almoxarifado_item i
              WHERE i.cd_epi_almoxarifado = a.cd_epi_almoxarifado AND i.fl_status = 'A' AND i.dt_validade < CURDATE()) AS qtd_vencido,
            a.cd_user_cadm, a.ts_user_cadm, uc.nm_usuario AS nm_user_cadm, a.cd_user_manu, a.ts_user_manu, um.nm_usuario AS nm_user_manu

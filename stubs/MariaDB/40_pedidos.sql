@@ -533,10 +533,18 @@ BEGIN
                (SELECT GROUP_CONCAT(e.cd_exame ORDER BY e.cd_pedido_guia_exame) FROM pedido_guia_exame e
                  WHERE e.cd_guia = t.cd_guia) AS cd_exames_guia,
                (SELECT GROUP_CONCAT(x.ds_exame ORDER BY e.cd_pedido_guia_exame) FROM pedido_guia_exame e
-                  JOIN prestador_exame x ON x.cd_exame = e.cd_exame WHERE e.cd_guia = t.cd_guia) AS ds_exames_guia
+                  JOIN prestador_exame x ON x.cd_exame = e.cd_exame WHERE e.cd_guia = t.cd_guia) AS ds_exames_guia,
+               CONCAT_WS(', ', pu.ds_logradouro, pu.ds_numero, pu.ds_complemento, pu.nm_bairro, c.nm_cidade, es.sgl_estado) AS endereco_unidade,
+               pu.nr_tel AS nr_tel_unidade, pu.nm_listagem, pu.fl_kit_impresso, u.cd_medico_coordenador,
+               m.nm_medico_coordenador AS med_coordenador, m.ds_telefone AS tel_med_coordenador
           FROM tmp_guia t
           JOIN pedido_guia g ON g.cd_guia = t.cd_guia
           JOIN pedido p ON p.cd_pedido = t.cd_pedido
+          LEFT JOIN prestador_unidade pu ON pu.cd_unidade = t.cd_prestador_unidade
+          LEFT JOIN cidade c ON c.cd_cidade = pu.cd_cidade
+          LEFT JOIN estado es ON es.cd_estado = c.cd_estado
+          LEFT JOIN unidade u ON u.cd_unidade = t.cd_unidade
+          LEFT JOIN medico_coordenador m ON m.cd_medico_coordenador = u.cd_medico_coordenador
           LEFT JOIN usuario um ON um.cd_usuario = g.cd_user_manu
           LEFT JOIN usuario uc ON uc.cd_usuario = g.cd_user_cadm
          WHERE IF(funcao = 'K',
@@ -703,6 +711,36 @@ BEGIN
     END IF;
 END //
 
+-- The service items in tmp_item, as s037w1 and s038w1 give them: each with its service order's
+-- order and provider unit, its client unit (with the figures unidade holds, its company and
+-- group), its users' names and its latest file.
+CREATE OR REPLACE PROCEDURE s038_tmp_item()
+BEGIN
+    CREATE OR REPLACE TEMPORARY TABLE tmp_item AS
+    SELECT i.*, o.cd_pedido, o.guid_os, o.cd_unidade_prestador AS cd_prestador_unidade, pu.cd_prestador,
+           pu.nm_referencia AS nm_prestador_unidade, ps.nm_produto_servico, p.cd_assinatura, un.nm_unidade,
+           un.nr_cpf_responsavel, un.cd_empresa, em.nm_razao_social AS nm_empresa, em.cd_grupo, gr.nm_grupo,
+           un.nr_vidas, un.nr_grau_risco, un.cd_cnae, un.cd_cidade, c.nm_cidade,
+           CONCAT_WS(', ', un.ds_logradouro, un.ds_numero, un.ds_complemento, un.ds_bairro, c.nm_cidade, es.sgl_estado) AS endereco_unidade,
+           un.nr_telefone_gestor AS tel_unidade, un.ds_email_gestor AS email_unidade,
+           uc.nm_usuario AS nm_user_cadm, um.nm_usuario AS nm_user_manu, a.cd_arquivo, a.nm_arquivo, a.ds_mimetype,
+           a.nr_tamanho
+      FROM ordem_servico_item i
+      LEFT JOIN ordem_servico o ON o.cd_os = i.cd_os
+      LEFT JOIN pedido p ON p.cd_pedido = o.cd_pedido
+      LEFT JOIN prestador_unidade pu ON pu.cd_unidade = o.cd_unidade_prestador
+      LEFT JOIN produto_servico ps ON ps.cd_produto_servico = i.cd_produto_servico
+      LEFT JOIN unidade un ON un.cd_unidade = i.cd_unidade
+      LEFT JOIN empresa em ON em.cd_empresa = un.cd_empresa
+      LEFT JOIN grupo gr ON gr.cd_grupo = em.cd_grupo
+      LEFT JOIN cidade c ON c.cd_cidade = un.cd_cidade
+      LEFT JOIN estado es ON es.cd_estado = c.cd_estado
+      LEFT JOIN usuario uc ON uc.cd_usuario = i.cd_user_cadm
+      LEFT JOIN usuario um ON um.cd_usuario = i.cd_user_manu
+      LEFT JOIN ordem_servico_item_arquivo a ON a.cd_arquivo =
+           (SELECT MAX(x.cd_arquivo) FROM ordem_servico_item_arquivo x WHERE x.cd_pedido_os_servico = i.cd_pedido_os_servico);
+END //
+
 -- OrdemServico.Select ("S", by filter, paged) and SelectKey ("K"): the service orders, then their
 -- items and their provider units.
 CREATE OR REPLACE PROCEDURE s037w1(
@@ -724,10 +762,9 @@ BEGIN
      ORDER BY o.cd_os
      LIMIT v_limite OFFSET v_inicio;
     SELECT t.* FROM tmp_os t ORDER BY t.cd_os;
-    SELECT i.*, t.cd_pedido, t.guid_os, t.cd_unidade_prestador AS cd_prestador_unidade, t.cd_prestador,
-           t.nm_prestador_unidade, ps.nm_produto_servico
-      FROM ordem_servico_item i JOIN tmp_os t ON t.cd_os = i.cd_os
-      LEFT JOIN produto_servico ps ON ps.cd_produto_servico = i.cd_produto_servico ORDER BY i.cd_pedido_os_servico;
+    CALL s038_tmp_item();
+    SELECT x.* FROM tmp_item x JOIN tmp_os t ON t.cd_os = x.cd_os ORDER BY x.cd_pedido_os_servico;
+    DROP TEMPORARY TABLE tmp_item;
     SELECT pu.* FROM prestador_unidade pu WHERE pu.cd_unidade IN (SELECT t.cd_unidade_prestador FROM tmp_os t);
     DROP TEMPORARY TABLE tmp_os;
 END //
@@ -783,9 +820,8 @@ BEGIN
 END //
 
 -- OrdemServicoItem.Select ("S", by filter, paged; dt_inicio/dt_final on the planned date) and
--- SelectKey ("K"): the items with their service order's order and provider unit, their client
--- unit (whose responsible's CPF nr_cpf_responsavel filters) with its company and group, their
--- users' names and their latest file.
+-- SelectKey ("K"): the items of s038_tmp_item (the responsible's CPF of their client unit,
+-- nr_cpf_responsavel, filters).
 CREATE OR REPLACE PROCEDURE s038w1(
     IN funcao VARCHAR(10), IN cd_assinatura INT, IN cd_pedido INT, IN cd_os INT, IN cd_pedido_os_servico INT,
     IN cd_prestador_unidade INT, IN cd_produto_servico INT, IN fl_status VARCHAR(2), IN nr_cpf_responsavel VARCHAR(14),
@@ -793,36 +829,22 @@ CREATE OR REPLACE PROCEDURE s038w1(
 BEGIN
     DECLARE v_limite INT DEFAULT COALESCE(PageSize, 2147483647);
     DECLARE v_inicio INT DEFAULT (COALESCE(PageNumber, 1) - 1) * COALESCE(PageSize, 0);
-    SELECT i.*, o.cd_pedido, o.guid_os, o.cd_unidade_prestador AS cd_prestador_unidade, pu.cd_prestador,
-           pu.nm_referencia AS nm_prestador_unidade, ps.nm_produto_servico, p.cd_assinatura, un.nm_unidade,
-           un.nr_cpf_responsavel, un.cd_empresa, em.nm_razao_social AS nm_empresa, em.cd_grupo, gr.nm_grupo,
-           uc.nm_usuario AS nm_user_cadm, um.nm_usuario AS nm_user_manu, a.cd_arquivo, a.nm_arquivo, a.ds_mimetype,
-           a.nr_tamanho
-      FROM ordem_servico_item i
-      LEFT JOIN ordem_servico o ON o.cd_os = i.cd_os
-      LEFT JOIN pedido p ON p.cd_pedido = o.cd_pedido
-      LEFT JOIN prestador_unidade pu ON pu.cd_unidade = o.cd_unidade_prestador
-      LEFT JOIN produto_servico ps ON ps.cd_produto_servico = i.cd_produto_servico
-      LEFT JOIN unidade un ON un.cd_unidade = i.cd_unidade
-      LEFT JOIN empresa em ON em.cd_empresa = un.cd_empresa
-      LEFT JOIN grupo gr ON gr.cd_grupo = em.cd_grupo
-      LEFT JOIN usuario uc ON uc.cd_usuario = i.cd_user_cadm
-      LEFT JOIN usuario um ON um.cd_usuario = i.cd_user_manu
-      LEFT JOIN ordem_servico_item_arquivo a ON a.cd_arquivo =
-           (SELECT MAX(x.cd_arquivo) FROM ordem_servico_item_arquivo x WHERE x.cd_pedido_os_servico = i.cd_pedido_os_servico)
+    CALL s038_tmp_item();
+    SELECT i.* FROM tmp_item i
      WHERE IF(funcao = 'K', i.cd_pedido_os_servico = cd_pedido_os_servico,
-              (cd_assinatura IS NULL OR p.cd_assinatura = cd_assinatura)
-              AND (cd_pedido IS NULL OR o.cd_pedido = cd_pedido)
+              (cd_assinatura IS NULL OR i.cd_assinatura = cd_assinatura)
+              AND (cd_pedido IS NULL OR i.cd_pedido = cd_pedido)
               AND (cd_os IS NULL OR i.cd_os = cd_os)
               AND (cd_pedido_os_servico IS NULL OR i.cd_pedido_os_servico = cd_pedido_os_servico)
-              AND (cd_prestador_unidade IS NULL OR o.cd_unidade_prestador = cd_prestador_unidade)
+              AND (cd_prestador_unidade IS NULL OR i.cd_prestador_unidade = cd_prestador_unidade)
               AND (cd_produto_servico IS NULL OR i.cd_produto_servico = cd_produto_servico)
               AND (fl_status IS NULL OR i.fl_status = fl_status)
-              AND (nr_cpf_responsavel IS NULL OR un.nr_cpf_responsavel = nr_cpf_responsavel)
+              AND (nr_cpf_responsavel IS NULL OR i.nr_cpf_responsavel = nr_cpf_responsavel)
               AND (dt_inicio IS NULL OR i.dt_previsao >= dt_inicio)
               AND (dt_final IS NULL OR i.dt_previsao <= dt_final))
      ORDER BY i.cd_pedido_os_servico
      LIMIT v_limite OFFSET v_inicio;
+    DROP TEMPORARY TABLE tmp_item;
 END //
 
 -- OrdemServicoItem.SaveArquivo: "ID" stores a file for the item (replacing cd_arquivo when sent);

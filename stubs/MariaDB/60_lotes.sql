@@ -941,7 +941,7 @@ BEGIN
     IF funcao = 'S15' THEN
         SELECT a.cd_assinatura, a.fl_status FROM assinatura a
          WHERE a.cd_assinatura IN (SELECT t.cd_assinatura FROM tmp_certificado t);
-        SELECT u.cd_usuario, u.nm_usuario, u.nm_login, u.cd_assinatura, u.fl_status FROM usuario u
+        SELECT u.cd_usuario, u.nm_usuario, u.nm_login, u.ds_email, u.ds_telefone, u.fcm_id, u.cd_assinatura, u.fl_status FROM usuario u
          WHERE u.fl_status = 'A' AND u.cd_assinatura IN (SELECT t.cd_assinatura FROM tmp_certificado t);
     ELSE
         SELECT ce.cd_certificado_empresa, ce.cd_certificado, ce.cd_empresa, em.nm_fantasia, em.cd_grupo, g.nm_grupo,

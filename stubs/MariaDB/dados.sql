@@ -17,7 +17,12 @@ REPLACE INTO funcionario (cd_funcionario, cd_unidade, nm_funcionario, nr_matricu
 REPLACE INTO biometria (cd_registro_biometrico, cd_funcionario, ds_variacao_registro_biometrico, firData, Format, Purpose, DataLength, DataType, Length, Quality, Reserved, Version, fl_status)
 VALUES (10, 1, 'indicador direito', 'dedo-indicador-direito-joana', 0, 1, 28, 0, 48, 80, 0, 1, 'A');
 
-REPLACE INTO epi_almoxarifado (cd_epi_almoxarifado, cd_unidade, ds_epi, ca_epi, qtd_epi, fl_status) VALUES
-    (1, 1, 'Luva de vaqueta', '12345', 50, 'A'),
-    (2, 1, 'Óculos de proteção', '23456', 30, 'A'),
-    (3, 1, 'Protetor auricular', '34567', 100, 'A');
+REPLACE INTO epi_almoxarifado (cd_epi_almoxarifado, cd_unidade, ds_epi, ca_epi, fl_status) VALUES
+    (1, 1, 'Luva de vaqueta', '12345', 'A'),
+    (2, 1, 'Óculos de proteção', '23456', 'A'),
+    (3, 1, 'Protetor auricular', '34567', 'A');
+-- Each stock item's quantity is the sum of its active lots.
+REPLACE INTO epi_almoxarifado_item (cd_epi_almoxarifado_item, cd_epi_almoxarifado, ds_item, qtd_item, dt_validade, fl_status) VALUES
+    (1, 1, 'Lote 1', 50, '2030-12-31', 'A'),
+    (2, 2, 'Lote 1', 30, '2030-12-31', 'A'),
+    (3, 3, 'Lote 1', 100, '2030-12-31', 'A');

@@ -29,7 +29,7 @@ REPLACE INTO unidade (cd_unidade, nm_unidade) VALUES (2, 'Unidade Teste');
 REPLACE INTO assinatura (cd_assinatura, fl_status) VALUES (2, 'A'), (3, 'S');
 REPLACE INTO funcionario (cd_funcionario, cd_unidade, nm_funcionario, nr_matricula, fl_status) VALUES (201, 2, 'Ana Teste', '2001', 'A'), (202, 2, 'Bruno Teste', '2002', 'A'), (203, 2, 'Inativo Teste', '2003', 'I');
 REPLACE INTO biometria (cd_registro_biometrico, cd_funcionario, ds_variacao_registro_biometrico, firData, fl_status) VALUES (201, 201, 'polegar direito', @dedo, 'A');
-REPLACE INTO epi_almoxarifado (cd_epi_almoxarifado, cd_unidade, ds_epi, ca_epi, qtd_epi, fl_status) VALUES (201, 2, 'Capacete', '111', 10, 'A'), (202, 2, 'Bota', '222', 10, 'A'), (203, 2, 'Avental', '333', 10, 'I');", new { dedo = DedoTeste });
+REPLACE INTO epi_almoxarifado (cd_epi_almoxarifado, cd_unidade, ds_epi, ca_epi, fl_status) VALUES (201, 2, 'Capacete', '111', 'A'), (202, 2, 'Bota', '222', 'A'), (203, 2, 'Avental', '333', 'I');", new { dedo = DedoTeste });
             CriarUsuario(2, "teste@empresa.example");
         }
 

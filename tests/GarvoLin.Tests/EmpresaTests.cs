@@ -233,6 +233,7 @@ namespace GarvoLin.Tests
             Assert.Equal(200, a.return_code); Assert.Equal(200, b.return_code);
             foreach (var f in new[] { 9005, 9006 })
                 Assert.Equal(200, new Ghe { funcao = "F", cd_ghe = a.return_id, cd_funcionario = f, dt_inicio_exposicao = new DateTime(2026, 1, 5) }.SaveFuncionarioGhe().return_code);
+            Assert.Equal(404, new Ghe { funcao = "F", cd_ghe = a.return_id }.SaveFuncionarioGhe().return_code);
 
             var lista = new Ghe { cd_unidade = e.unidade, nm_referencia = marca, cd_assinatura = 2 }.Select();
             Assert.Equal(new[] { a.return_id, b.return_id }, lista.Select(g => g.cd_ghe));

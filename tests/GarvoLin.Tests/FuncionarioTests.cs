@@ -53,6 +53,8 @@ REPLACE INTO funcionario (cd_funcionario, cd_unidade, nm_funcionario, nr_matricu
             var lista = new Funcionario { cd_unidade = 2, nm_funcionario = Marca, fl_status = "A" }.Select();
             Assert.Equal(new[] { "Ana (i10)", "Beto (i10)" }, lista.Select(f => f.nm_funcionario));
             Assert.All(lista, f => { Assert.Equal(2, f.Unidade.cd_unidade); Assert.Equal("Ativo", f.Status.ds_status_funcionario); });
+            Assert.Equal(new[] { "I" }, new Funcionario { fl_status = "I" }.SelectComboStatus().Select(s => s.fl_status));
+            Assert.Equal(2, new Funcionario().SelectComboStatus().Count);
 
             var alterado = new Funcionario { funcaoProc = "U", cd_funcionario = ana, nr_matricula = "i10-9", dt_proximo_exame = DateTime.Today.AddDays(10), cd_user_manu = 2, ts_user_manu = Agora }.Save();
             Assert.Equal(200, alterado.return_code);
@@ -245,6 +247,9 @@ REPLACE INTO funcionario (cd_funcionario, cd_unidade, nm_funcionario, nr_matricu
             Assert.Equal(2, lido.qtd_item);
             Assert.Equal("A", lido.fl_status);
             Assert.Equal(DateTime.Today.AddDays(10), lido.dt_validade);
+            new EpiControle { funcao = "I", cd_funcionario = 10000, cd_epi_almoxarifado = luva, qtd_retirada = 3, dt_retirada = DateTime.Now, cd_user_manu = 2 }.Save();
+            var estoque = new EpiAlmoxarifado { cd_epi_almoxarifado = luva }.SelectKey();
+            Assert.Equal((7, 3, 4), (estoque.qtd_epi, estoque.qtd_emprestado, estoque.qtd_disponivel));
 
             Assert.Null(new EpiAlmoxarifadoItem { cd_epi_almoxarifado = luva, cd_epi_almoxarifado_item = int.MaxValue }.SelectKey());
             Assert.Equal(404, new EpiAlmoxarifadoItem { funcao = "U", cd_epi_almoxarifado = luva, cd_epi_almoxarifado_item = int.MaxValue }.Save().return_code);

@@ -25,8 +25,8 @@ REPLACE INTO unidade (cd_unidade, nm_unidade, cd_empresa, cd_assinatura) VALUES 
 REPLACE INTO setor (cd_setor, cd_empresa, nm_setor) VALUES (13000, 13001, 'Pátio');
 REPLACE INTO funcao (cd_funcao, cd_empresa, nm_funcao) VALUES (13000, 13001, 'Motorista');
 REPLACE INTO assinatura (cd_assinatura, fl_status) VALUES (13000, 'A');
-REPLACE INTO usuario (cd_usuario, nm_usuario, nm_login, cd_senha, cd_assinatura, cd_unidade_prestador_principal, fl_status, fl_email_valido, qt_senha_errada)
-    VALUES (13000, 'Responsável Lotes', 'lotes@empresa.example', 'x', 13000, 13000, 'A', 1, 0);
+REPLACE INTO usuario (cd_usuario, nm_usuario, nm_login, cd_senha, cd_assinatura, cd_unidade_prestador_principal, fl_status, fl_email_valido, qt_senha_errada, ds_email, ds_telefone, fcm_id)
+    VALUES (13000, 'Responsável Lotes', 'lotes@empresa.example', 'x', 13000, 13000, 'A', 1, 0, 'lotes@empresa.example', '1140041300', 'fcm-lotes');
 REPLACE INTO funcionario (cd_funcionario, cd_unidade, cd_funcao, nm_funcionario, nr_matricula, fl_status) VALUES (13001, 13000, 13000, 'Ana Lotes', '13001', 'A'), (13002, 13000, 13000, 'Bia Lotes', '13002', 'A');
 DELETE x FROM evento_cronograma_funcionario x JOIN evento_cronograma e ON e.cd_evento_cronograma = x.cd_evento_cronograma WHERE e.cd_unidade = 13000;
 DELETE FROM evento_cronograma WHERE cd_unidade = 13000;
@@ -185,6 +185,7 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
                 Ocorrencias = new List<LoteOcorrencia> { new LoteOcorrencia { codigo = 301, descricao = "Schema inválido", tipo = 1, localizacao = "/eSocial" } }
             };
             int a = Salvo(lote.Save());
+            Assert.Empty(lote.ToDataTable(lote.Eventos).Columns.Cast<System.Data.DataColumn>().Select(c => c.ColumnName).Intersect(typeof(EntidadeBase).GetProperties().Select(p => p.Name)));
             int b = Salvo(new Lote { cd_assinatura = 13000, cd_empresa = 13001, fl_ambiente = "1" }.Save());
 
             var lido = new Lote { cd_lote = a }.SelectKey();
@@ -280,7 +281,8 @@ DELETE FROM certificado_nota_fiscal WHERE nr_cnpj = '13000000000113';");
 
             var vencendo = new Certificado().SelectServicoVencimento().Single(c => c.cd_assinatura == 13000);
             Assert.Equal(a, vencendo.cd_certificado);
-            Assert.Equal("lotes@empresa.example", vencendo.Assinatura.UsuariosResponsaveis.Single().nm_login);
+            var responsavel = vencendo.Assinatura.UsuariosResponsaveis.Single();
+            Assert.Equal(("lotes@empresa.example", "lotes@empresa.example", "1140041300", "fcm-lotes"), (responsavel.nm_login, responsavel.ds_email, responsavel.ds_telefone, responsavel.fcm_id));
 
             var sai = new CertificadoEmpresa { cd_empresa = 13002, fl_acao = "D" };
             Assert.Equal(200, new Certificado { funcao = "U", cd_certificado = a, nm_referencia = "Certificado A1 renovado", Empresas = new List<CertificadoEmpresa> { sai } }.Save().return_code);

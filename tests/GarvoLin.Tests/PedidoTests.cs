@@ -10,8 +10,8 @@ namespace GarvoLin.Tests
     /// Orders, their guides and exams, transactions and service orders through their classes'
     /// methods on the database stand-in. The orders of these tests belong to subscription 11001,
     /// their transactions to account 11001 and their service orders to provider unit 11001; each
-    /// test clears those first. Employees 201 and 202 are Apoio's; exam 11001, provider unit 11001
-    /// and clinic 11001 are put in here.
+    /// test clears those first. Employees 201 and 202 are Apoio's; exam 11001, provider unit 11001,
+    /// clinic 11001, client unit 11001 with its coordinating physician and employee are put in here.
     /// </summary>
     public class PedidoTests
     {
@@ -22,7 +22,12 @@ namespace GarvoLin.Tests
         {
             Apoio.Executar(@"
 REPLACE INTO prestador_exame (cd_exame, ds_exame) VALUES (@m, 'Exame 11001');
-REPLACE INTO prestador_unidade (cd_unidade, cd_prestador, nm_referencia) VALUES (@m, @m, 'Clínica 11001');
+REPLACE INTO prestador_unidade (cd_unidade, cd_prestador, nm_referencia, nm_listagem, ds_logradouro, ds_numero, cd_cidade, nr_tel, fl_kit_impresso)
+    VALUES (@m, @m, 'Clínica 11001', 'Listagem 11001', 'Rua 11001', '1', 1, '1130001100', 'S');
+REPLACE INTO medico_coordenador (cd_medico_coordenador, nm_medico_coordenador, ds_telefone) VALUES (@m, 'Dra. Coordenadora 11001', '1130001101');
+REPLACE INTO unidade (cd_unidade, nm_unidade, nr_vidas, nr_grau_risco, cd_cnae, cd_cidade, ds_logradouro, ds_numero, nr_telefone_gestor, ds_email_gestor, cd_medico_coordenador)
+    VALUES (@m, 'Unidade 11001', 12, 3, '41204', 2, 'Rua C', '3', '1930001102', 'unidade@11001.example', @m);
+REPLACE INTO funcionario (cd_funcionario, cd_unidade, nm_funcionario, fl_status) VALUES (@m, @m, 'Caio 11001', 'A');
 REPLACE INTO ambulatorio (cd_ambulatorio, nm_referencia) VALUES (@m, 'Ambulatório 11001');
 DELETE e FROM pedido_guia_exame e JOIN pedido_guia g ON g.cd_guia = e.cd_guia JOIN pedido p ON p.cd_pedido = g.cd_pedido WHERE p.cd_assinatura = @m;
 DELETE g FROM pedido_guia g JOIN pedido p ON p.cd_pedido = g.cd_pedido WHERE p.cd_assinatura = @m;
@@ -62,7 +67,7 @@ DELETE FROM ordem_servico WHERE cd_unidade_prestador = @m;", new { m = Marca });
         {
             var r = new OrdemServicoItem
             {
-                funcao = "I", cd_os = cd_os, cd_produto_servico = Marca, cd_unidade = 2, valor = valor, dt_previsao = new DateTime(2027, 1, 5),
+                funcao = "I", cd_os = cd_os, cd_produto_servico = Marca, cd_unidade = Marca, valor = valor, dt_previsao = new DateTime(2027, 1, 5),
                 ds_observacao = ds_observacao, cd_user_manu = 1, ts_user_manu = Agora
             }.Save();
             Assert.Equal(200, r.return_code);
@@ -83,6 +88,11 @@ DELETE FROM ordem_servico WHERE cd_unidade_prestador = @m;", new { m = Marca });
             Assert.Equal(200, r.return_code);
             var guia = new PedidoGuia { guid_guia = guias[1].guid_guia }.SelectKey();
             Assert.Equal(new object[] { guias[1].cd_guia, "Bruno Teste", "G", agendamento }, new object[] { guia.cd_guia, guia.nm_funcionario, guia.fl_status, guia.dt_agendamento });
+            int naClinica = NovoPedido(11001, Marca);
+            Apoio.Executar("UPDATE pedido_guia SET cd_prestador_unidade = @m WHERE cd_pedido = @naClinica", new { m = Marca, naClinica });
+            guia = new PedidoGuia { cd_pedido = naClinica }.Select().Single();
+            Assert.Equal(new object[] { "Rua 11001, 1, São Paulo, SP", "1130001100", "Listagem 11001", "S", Marca, "Dra. Coordenadora 11001", "1130001101" },
+                new object[] { guia.endereco_unidade, guia.nr_tel_unidade, guia.nm_listagem, guia.fl_kit_impresso, guia.cd_medico_coordenador, guia.med_coordenador, guia.tel_med_coordenador });
 
             r = new PedidoGuia
             {
@@ -200,7 +210,7 @@ DELETE FROM ordem_servico WHERE cd_unidade_prestador = @m;", new { m = Marca });
             var os = new OrdemServico { cd_os = a }.SelectKey();
             Assert.Equal(new object[] { "F", 5, 300m, "OS 11001 A" }, new object[] { os.fl_status, os.nr_nota_atendimento, os.valor, os.ds_comentario });
             Assert.Equal(new[] { 100m, 200m }, os.Servicos.Select(s => s.valor));
-            Assert.All(os.Servicos, s => Assert.Equal("Clínica 11001", s.nm_prestador_unidade));
+            Assert.All(os.Servicos, s => Assert.Equal(new object[] { "Clínica 11001", "Unidade 11001", 12, "Operador do Almoxarifado" }, new object[] { s.nm_prestador_unidade, s.nm_unidade, s.nr_vidas, s.nm_user_manu }));
             Assert.Equal(new object[] { Marca, "Clínica 11001" }, new object[] { os.cd_prestador, os.UnidadePrestador.nm_referencia });
             Assert.Equal(a, new OrdemServico { guid_os = os.guid_os, cd_prestador = Marca }.SelectKey().cd_os);
 
@@ -220,7 +230,9 @@ DELETE FROM ordem_servico WHERE cd_unidade_prestador = @m;", new { m = Marca });
             var r = new OrdemServicoItem { funcao = "U", cd_pedido_os_servico = i1, fl_status = "R", dt_realizacao = feito, nm_profissional = "Dra. Teste", cd_user_manu = 1, ts_user_manu = Agora }.Save();
             Assert.Equal(200, r.return_code);
             var item = new OrdemServicoItem { cd_pedido_os_servico = i1 }.SelectKey();
-            Assert.Equal(new object[] { "R", feito, "Dra. Teste", "primeiro", 100m, "Unidade Teste", Marca }, new object[] { item.fl_status, item.dt_realizacao, item.nm_profissional, item.ds_observacao, item.valor, item.nm_unidade, item.cd_prestador_unidade });
+            Assert.Equal(new object[] { "R", feito, "Dra. Teste", "primeiro", 100m, "Unidade 11001", Marca }, new object[] { item.fl_status, item.dt_realizacao, item.nm_profissional, item.ds_observacao, item.valor, item.nm_unidade, item.cd_prestador_unidade });
+            Assert.Equal(new object[] { 12, 3, "41204", 2, "Rua C, 3, Campinas, SP", "1930001102", "unidade@11001.example" },
+                new object[] { item.nr_vidas, item.nr_grau_risco, item.cd_cnae, item.cd_cidade, item.endereco_unidade, item.tel_unidade, item.email_unidade });
 
             Assert.Equal(200, new OrdemServicoItem { cd_pedido_os_servico = i2, cd_motivo_cancelamento = 3, cd_user_manu = 1, ts_user_manu = Agora }.CancelarServico().return_code);
             Assert.Equal(i2, new OrdemServicoItem { cd_os = cd_os, fl_status = "C" }.Select().Single().cd_pedido_os_servico);
