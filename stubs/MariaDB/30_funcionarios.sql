@@ -325,8 +325,9 @@ BEGIN
 END //
 
 -- EpiAlmoxarifado: "S" lists the stock items by filter, "K" gives one, each with its quantity
--- (the sum of its active lots), what is lent out and what has expired; "SV" the items with lots expiring in the next 7 days, then those
--- lots, the items' units, subscriptions and the subscriptions' users.
+-- (the sum of its active lots), what is lent out and what has expired; "SV" the items with lots
+-- expiring in the next 7 days, then those lots, the items' units, subscriptions and the
+-- subscriptions' users.
 CREATE OR REPLACE PROCEDURE s440w1(
     IN funcao VARCHAR(10), IN cd_epi_almoxarifado INT, IN cd_unidade INT, IN cd_assinatura INT,
     IN ds_epi VARCHAR(100), IN fl_status VARCHAR(1))
