@@ -44,8 +44,8 @@ namespace GarvoLin.DAL
 
         /// <summary>
         /// Resolves ni from the local cache first, then from the registry, saving a new result.
-        /// Returns null for an empty ni, and also for any exception anywhere in the chain, so
-        /// callers cannot tell a failure from a missing company.
+        /// Returns null for an empty ni or a company the registry doesn't have; a failure anywhere
+        /// in the chain reaches the caller as its exception.
         /// </summary>
         public ConsultaSerpro ConsultaApi()
         {
@@ -109,9 +109,8 @@ namespace GarvoLin.DAL
                 if (!string.IsNullOrEmpty(cd.nomeEmpresarial)) Cnpj.nm_razao_social = cd.nomeEmpresarial;
                 if (!string.IsNullOrEmpty(cd.nomeFantasia)) Cnpj.nm_fantasia = cd.nomeFantasia;
                 if (!string.IsNullOrEmpty(cd.endereco?.cep)) Cnpj.ds_cep = cd.endereco.cep;
-                // Substring(0, 5) throws when the code is shorter than five characters, and the
-                // catch below then turns the whole lookup into null even though the API answered.
-                if (!string.IsNullOrEmpty(cd.cnaePrincipal?.codigo)) Cnpj.cd_cnae = cd.cnaePrincipal.codigo.Substring(0, 5);
+                // The CNAE's first five digits, or the whole code when it is shorter.
+                if (!string.IsNullOrEmpty(cd.cnaePrincipal?.codigo)) Cnpj.cd_cnae = cd.cnaePrincipal.codigo.Substring(0, Math.Min(5, cd.cnaePrincipal.codigo.Length));
                 if (!string.IsNullOrEmpty(cd.endereco?.logradouro)) Cnpj.ds_logradouro = cd.endereco.logradouro;
                 if (!string.IsNullOrEmpty(cd.endereco?.numero)) Cnpj.ds_numero = cd.endereco.numero;
                 if (!string.IsNullOrEmpty(cd.endereco?.complemento)) Cnpj.ds_complemento = cd.endereco.complemento;
@@ -136,7 +135,7 @@ namespace GarvoLin.DAL
             }
             catch (Exception)
             {
-                return null;
+                throw;
             }
             
         }

@@ -45,8 +45,8 @@ namespace GarvoLin.DAL
         public string ds_mensageria { get; set; }
 
         /// <summary>
-        /// Blocks until SendGrid answers; TaskEnviarModeloEmail is the awaitable twin and must be
-        /// kept in step with this method.
+        /// Blocks until SendGrid answers, and throws when it refuses the message;
+        /// TaskEnviarModeloEmail is the awaitable twin and must be kept in step with this method.
         /// </summary>
         public void Enviar(Mensageria mensageria)
         {
@@ -104,7 +104,7 @@ namespace GarvoLin.DAL
                     // The address goes into the link only for a single recipient, because one body
                     // is shared by every recipient.
                     if (listaPara.Count == 1)
-                        key += $"&m={listaPara.FirstOrDefault()?.Email}";
+                        key += $"&m={System.Net.WebUtility.UrlEncode(listaPara.FirstOrDefault()?.Email)}";
                     var linkDescadastrar = "Se não deseja receber mais estes e-mails, <a href='https://www.garvolin.com.br/app/opt-out?k=" + key + "'>clique aqui</a>. ";
                     modeloHtmlFinal = modeloHtmlFinal.Replace("[LINK_OPTOUT]", linkDescadastrar);
                 }
@@ -166,7 +166,9 @@ namespace GarvoLin.DAL
             if (!string.IsNullOrEmpty(mensageria.responderPara))
                 msg.ReplyTo = new EmailAddress(mensageria.responderPara);
 
-            client.SendEmailAsync(msg).Wait();
+            var resposta = client.SendEmailAsync(msg).Result;
+            if (!resposta.IsSuccessStatusCode)
+                throw new InvalidOperationException("SendGrid recusou a mensagem: " + (int)resposta.StatusCode + " " + resposta.Body.ReadAsStringAsync().Result);
         }
 
         /// <summary>
@@ -214,7 +216,7 @@ namespace GarvoLin.DAL
                 {
 					var key = $"{mensageria.cd_fluxo_mensageria}&g={Guid.NewGuid()}";
 					if (listaPara.Count == 1)
-						key += $"&m={listaPara.FirstOrDefault()?.Email}";
+						key += $"&m={System.Net.WebUtility.UrlEncode(listaPara.FirstOrDefault()?.Email)}";
 					var linkDescadastrar = "Se não deseja receber mais estes e-mails, <a href='https://www.garvolin.com.br/app/opt-out?k=" + key + "'>clique aqui</a>. ";
                     modeloHtmlFinal = modeloHtmlFinal.Replace("[LINK_OPTOUT]", linkDescadastrar);
 				}
@@ -269,7 +271,9 @@ namespace GarvoLin.DAL
             if (!string.IsNullOrEmpty(mensageria.responderPara))
                 msg.ReplyTo = new EmailAddress(mensageria.responderPara);
 
-            await client.SendEmailAsync(msg);
+            var resposta = await client.SendEmailAsync(msg);
+            if (!resposta.IsSuccessStatusCode)
+                throw new InvalidOperationException("SendGrid recusou a mensagem: " + (int)resposta.StatusCode + " " + await resposta.Body.ReadAsStringAsync());
         }
 
         /// <summary>

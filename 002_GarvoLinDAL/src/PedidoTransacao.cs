@@ -78,6 +78,7 @@ namespace GarvoLin.DAL
             pars.Add("funcao", funcao, DbType.String);
             if (cd_transacao > 0) pars.Add("cd_transacao", cd_transacao, DbType.Int32);
             if (cd_pedido > 0) pars.Add("cd_pedido", cd_pedido, DbType.Int32);
+            if (cd_assinatura > 0) pars.Add("cd_assinatura", cd_assinatura, DbType.Int32);
             // An empty Guid is treated as unset and not sent.
             if (guid_transacao != Guid.Empty) pars.Add("guid_transacao", guid_transacao, DbType.Guid);
             if (cd_conta_corrente > 0) pars.Add("cd_conta_corrente", cd_conta_corrente, DbType.Int32);

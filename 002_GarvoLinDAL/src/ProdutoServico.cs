@@ -91,12 +91,12 @@ namespace GarvoLin.DAL
                 // The product key is sent only when positive, so a new record (key 0) reaches the
                 // procedure without one.
                 if (cd_produto_servico > 0) parametros.Add("cd_produto_servico", cd_produto_servico, DbType.Int32, ParameterDirection.Input);
-                parametros.Add("cd_categoria_produto_servico", 1, DbType.Int32, ParameterDirection.Input);
+                if (cd_categoria_produto_servico > 0) parametros.Add("cd_categoria_produto_servico", cd_categoria_produto_servico, DbType.Int32, ParameterDirection.Input);
                 if (!string.IsNullOrEmpty(nm_produto_servico)) parametros.Add("nm_produto_servico", nm_produto_servico, DbType.String, ParameterDirection.Input);
                 if (!string.IsNullOrEmpty(ds_produto_servico)) parametros.Add("ds_produto_servico", ds_produto_servico, DbType.String, ParameterDirection.Input);
                 if (!string.IsNullOrEmpty(fl_status)) parametros.Add("fl_status", fl_status, DbType.String, ParameterDirection.Input);
                 if (!string.IsNullOrEmpty(fl_marketplace)) parametros.Add("fl_marketplace", fl_marketplace, DbType.String, ParameterDirection.Input);
-                parametros.Add("fl_metragem_obrigatoria", false, DbType.Boolean, ParameterDirection.Input);
+                if (!string.IsNullOrEmpty(fl_metragem_obrigatoria)) parametros.Add("fl_metragem_obrigatoria", fl_metragem_obrigatoria == "S", DbType.Boolean, ParameterDirection.Input);
                 parametros.Add("cd_user_manu", cd_user_manu, DbType.Int32, ParameterDirection.Input);
                 parametros.Add("ts_manu_appl", ts_user_manu, DbType.String, ParameterDirection.Input);
                 // Outcome comes back as code, message (up to 255 characters) and generated id,

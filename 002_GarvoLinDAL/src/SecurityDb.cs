@@ -11,16 +11,19 @@ namespace GarvoLin.DAL
         {
             string sMD5 = null;
 
+            // The key is 24 bytes of UTF-8: padded with spaces, or cut, by bytes and not by
+            // characters, so an accented password gives a key of the right size.
             if (Encoding.UTF8.GetByteCount(password) < 24)
             {
-                sMD5 = password.PadRight(24, ' ');
+                sMD5 = password + new string(' ', 24 - Encoding.UTF8.GetByteCount(password));
             }
             else
             {
-                sMD5 = password.Substring(0, 24);
+                sMD5 = password;
             }
 
             var data = Encoding.UTF8.GetBytes(sMD5);
+            Array.Resize(ref data, 24);
 
             return data;
         }

@@ -77,6 +77,7 @@ CREATE TABLE IF NOT EXISTS pedido_transacao (
     cd_transacao INT AUTO_INCREMENT PRIMARY KEY,
     guid_transacao CHAR(36) NOT NULL DEFAULT (UUID()),
     cd_pedido INT NULL,
+    cd_assinatura INT NULL,
     cd_forma_pagamento_pedido INT NULL,
     cd_conta_corrente INT NULL,
     id_pedido_gateway VARCHAR(100) NULL,
@@ -618,9 +619,10 @@ BEGIN
     DROP TEMPORARY TABLE tmp_guia;
 END //
 
--- PedidoTransacao.Save: "I" adds a transaction, "U" changes the fields it is sent.
+-- PedidoTransacao.Save: "I" adds a transaction (of an order, or of a subscription's payment), "U"
+-- changes the fields it is sent.
 CREATE OR REPLACE PROCEDURE s035m1(
-    IN funcao VARCHAR(10), IN cd_transacao INT, IN cd_pedido INT, IN guid_transacao CHAR(36), IN cd_conta_corrente INT,
+    IN funcao VARCHAR(10), IN cd_transacao INT, IN cd_pedido INT, IN cd_assinatura INT, IN guid_transacao CHAR(36), IN cd_conta_corrente INT,
     IN id_pedido_gateway VARCHAR(100), IN id_transacao_cartao VARCHAR(100), IN cd_autorizacao_cartao VARCHAR(50),
     IN nsu_transacao_cartao VARCHAR(50), IN ultimos_digitos VARCHAR(4), IN bandeira_cartao VARCHAR(30),
     IN cd_motivo_cancelamento INT, IN fl_status VARCHAR(2), IN cd_forma_pagamento_pedido INT, IN valor DECIMAL(12,2),
@@ -630,11 +632,11 @@ CREATE OR REPLACE PROCEDURE s035m1(
 BEGIN
     DECLARE v_alterados INT;
     IF funcao = 'I' THEN
-        INSERT INTO pedido_transacao (guid_transacao, cd_pedido, cd_forma_pagamento_pedido, cd_conta_corrente, id_pedido_gateway,
+        INSERT INTO pedido_transacao (guid_transacao, cd_pedido, cd_assinatura, cd_forma_pagamento_pedido, cd_conta_corrente, id_pedido_gateway,
                                       id_transacao_cartao, nsu_transacao_cartao, cd_autorizacao_cartao, bandeira_cartao,
                                       ultimos_digitos, cd_motivo_cancelamento, valor, fl_status, fl_estorno, cd_tipo_estorno,
                                       valor_estorno, cd_user_manu, ts_user_manu)
-        VALUES (COALESCE(guid_transacao, UUID()), cd_pedido, cd_forma_pagamento_pedido, cd_conta_corrente, id_pedido_gateway,
+        VALUES (COALESCE(guid_transacao, UUID()), cd_pedido, cd_assinatura, cd_forma_pagamento_pedido, cd_conta_corrente, id_pedido_gateway,
                 id_transacao_cartao, nsu_transacao_cartao, cd_autorizacao_cartao, bandeira_cartao, ultimos_digitos,
                 cd_motivo_cancelamento, valor, fl_status, fl_estorno, cd_tipo_estorno, valor_estorno, cd_user_manu,
                 COALESCE(ts_manu_appl, NOW()));
@@ -642,6 +644,7 @@ BEGIN
     ELSEIF funcao = 'U' THEN
         UPDATE pedido_transacao t
            SET t.cd_pedido = COALESCE(cd_pedido, t.cd_pedido),
+               t.cd_assinatura = COALESCE(cd_assinatura, t.cd_assinatura),
                t.cd_forma_pagamento_pedido = COALESCE(cd_forma_pagamento_pedido, t.cd_forma_pagamento_pedido),
                t.cd_conta_corrente = COALESCE(cd_conta_corrente, t.cd_conta_corrente),
                t.id_pedido_gateway = COALESCE(id_pedido_gateway, t.id_pedido_gateway),
@@ -668,14 +671,19 @@ BEGIN
     END IF;
 END //
 
--- PedidoTransacao.Select: the transactions by account and by their order's subscription.
+-- PedidoTransacao.Select: the transactions by account and by their subscription (their own, or
+-- their order's).
 CREATE OR REPLACE PROCEDURE s035w1(IN funcao VARCHAR(10), IN cd_conta_corrente INT, IN cd_assinatura INT)
 BEGIN
-    SELECT t.*, p.cd_assinatura
+    SELECT t.cd_transacao, t.guid_transacao, t.cd_pedido, COALESCE(t.cd_assinatura, p.cd_assinatura) AS cd_assinatura,
+           t.cd_forma_pagamento_pedido, t.cd_conta_corrente, t.id_pedido_gateway, t.id_transacao_cartao,
+           t.nsu_transacao_cartao, t.cd_autorizacao_cartao, t.bandeira_cartao, t.ultimos_digitos,
+           t.cd_motivo_cancelamento, t.valor, t.fl_status, t.fl_estorno, t.cd_tipo_estorno, t.valor_estorno,
+           t.cd_user_manu, t.ts_user_manu
       FROM pedido_transacao t
       LEFT JOIN pedido p ON p.cd_pedido = t.cd_pedido
      WHERE (cd_conta_corrente IS NULL OR t.cd_conta_corrente = cd_conta_corrente)
-       AND (cd_assinatura IS NULL OR p.cd_assinatura = cd_assinatura)
+       AND (cd_assinatura IS NULL OR COALESCE(t.cd_assinatura, p.cd_assinatura) = cd_assinatura)
      ORDER BY t.cd_transacao;
 END //
 

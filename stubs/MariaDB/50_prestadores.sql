@@ -860,7 +860,7 @@ BEGIN
            SET s.cd_categoria_produto_servico = COALESCE(cd_categoria_produto_servico, s.cd_categoria_produto_servico),
                s.nm_produto_servico = COALESCE(nm_produto_servico, s.nm_produto_servico),
                s.ds_produto_servico = COALESCE(ds_produto_servico, s.ds_produto_servico),
-               s.fl_metragem_obrigatoria = COALESCE(IF(fl_metragem_obrigatoria, 'S', 'N'), s.fl_metragem_obrigatoria),
+               s.fl_metragem_obrigatoria = IF(fl_metragem_obrigatoria IS NULL, s.fl_metragem_obrigatoria, IF(fl_metragem_obrigatoria, 'S', 'N')),
                s.fl_marketplace = COALESCE(fl_marketplace, s.fl_marketplace),
                s.fl_status = COALESCE(fl_status, s.fl_status),
                s.cd_user_manu = cd_user_manu, s.ts_user_manu = ts_manu_appl

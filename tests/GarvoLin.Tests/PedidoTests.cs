@@ -192,6 +192,10 @@ DELETE FROM ordem_servico WHERE cd_unidade_prestador = @m;", new { m = Marca });
             Assert.Equal(new object[] { "C", "S", 50m, 50m, "gw-11002", Marca }, new object[] { lida.fl_status, lida.fl_estorno, lida.valor_estorno, lida.valor, lida.id_pedido_gateway, lida.cd_assinatura });
 
             Assert.Equal(404, new PedidoTransacao { funcao = "U", cd_transacao = int.MaxValue, fl_status = "C" }.Save().return_code);
+
+            // A subscription's payment, with no order, keeps its subscription.
+            var pagamento = new PedidoTransacao { funcao = "I", cd_assinatura = Marca, cd_conta_corrente = Marca, id_pedido_gateway = "gw-11003", fl_status = "P", valor = 90, cd_user_manu = 1 }.Save();
+            Assert.Equal(Marca, new PedidoTransacao { cd_assinatura = Marca }.Select().Single(t => t.cd_transacao == pagamento.return_id).cd_assinatura);
         }
 
         [Fact]

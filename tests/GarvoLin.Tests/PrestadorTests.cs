@@ -85,6 +85,12 @@ namespace GarvoLin.Tests
             Assert.Equal("Teste", salvo.ds_produto_servico);
             Assert.Equal("N", salvo.fl_metragem_obrigatoria);
 
+            // The category and the measurement flag are saved as sent, and kept by a change that doesn't send them.
+            int c = new ProdutoServico { funcao = "I", nm_produto_servico = "Produto C " + marca, cd_categoria_produto_servico = 2, fl_metragem_obrigatoria = "S", cd_user_manu = 2 }.Save().return_id;
+            new ProdutoServico { funcao = "U", cd_produto_servico = c, ds_produto_servico = "Alterado" }.Save();
+            var lido = new ProdutoServico().Select().Single(p => p.cd_produto_servico == c);
+            Assert.Equal(new object[] { 2, "S", "Alterado" }, new object[] { lido.cd_categoria_produto_servico, lido.fl_metragem_obrigatoria, lido.ds_produto_servico });
+
             Assert.Equal(1, new ProdutoServico { cd_categoria_produto_servico = 1 }.SelectKey().cd_categoria_produto_servico);
             Assert.Null(new ProdutoServico { cd_categoria_produto_servico = 12999 }.SelectKey());
             Assert.Equal(404, new ProdutoServico { funcao = "U", cd_produto_servico = int.MaxValue }.Save().return_code);

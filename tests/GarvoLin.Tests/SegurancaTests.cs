@@ -46,6 +46,10 @@ namespace GarvoLin.Tests
             Assert.Equal("Server=127.0.0.1;Database=x", db.Decrypt(cifrado, "uma chave"));
             Assert.Throws<ArgumentException>(() => db.Decrypt(cifrado, "outra chave"));
             Assert.Throws<ArgumentException>(() => db.Decrypt("isto não é base64", "uma chave"));
+            // Keys of accented passwords are cut or padded by bytes: one under 24 characters that
+            // reaches 24 bytes, and a short one.
+            Assert.Equal("x", db.Decrypt(db.Encrypt("x", "Proteção de conexões 26"), "Proteção de conexões 26"));
+            Assert.Equal("x", db.Decrypt(db.Encrypt("x", "Conexão segura"), "Conexão segura"));
         }
 
         [Fact]

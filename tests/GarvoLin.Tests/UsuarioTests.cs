@@ -1,5 +1,6 @@
 using GarvoLin.DAL;
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -150,6 +151,11 @@ namespace GarvoLin.Tests
             Assert.Null(new ConsultaSerpro { ni = CnpjDesconhecido }.ConsultaApi());
             Assert.Empty(new ConsultaCnpj { nr_cnpj = CnpjDesconhecido }.Select());
             Assert.Null(new ConsultaSerpro { ni = "" }.ConsultaApi());
+
+            // A lookup that fails (the registry refuses the stored key) says so, unlike an unknown company.
+            Apoio.Executar("UPDATE dados_acesso_serpro SET consumerKey = 'chave-recusada', bearerToken = NULL WHERE cd_variavel = 3");
+            try { Assert.Throws<KeyNotFoundException>(() => new ConsultaSerpro { ni = CnpjDesconhecido }.ConsultaApi()); }
+            finally { Apoio.Executar("UPDATE dados_acesso_serpro SET consumerKey = 'chave-local-garvolin' WHERE cd_variavel = 3"); }
         }
 
         [Fact]
@@ -169,9 +175,9 @@ namespace GarvoLin.Tests
             foreach (var marcador in new[] { "[NOME]", "[EMPRESA]", "[LINK_OPTOUT]" })
                 Assert.DoesNotContain(marcador, enviada);
 
-            // With no recipient the mail API refuses the message: nothing reaches the outbox.
+            // With no recipient the mail API refuses the message: the send fails and nothing reaches the outbox.
             int antes = Directory.GetFiles(caixa).Length;
-            new Mensageria().Enviar(new Mensageria { cd_modelo_email = 14001, valorChave = "[NOME];Ninguém" });
+            Assert.Throws<InvalidOperationException>(() => new Mensageria().Enviar(new Mensageria { cd_modelo_email = 14001, valorChave = "[NOME];Ninguém" }));
             Assert.Equal(antes, Directory.GetFiles(caixa).Length);
 
             // The log of the two sends, by flow and by key, with the flow's name.
