@@ -281,6 +281,7 @@ namespace GarvoLin.Windows
             this.Controls.Add(this.picDigital);
             this.Controls.Add(this.radLabel3);
             this.Controls.Add(this.lblNomeFuncionario);
+            this.Controls.Add(this.label1);
             this.Controls.Add(this.btnConfirmarSembiometria);
             this.Controls.Add(this.panelBiometria);
             this.Controls.Add(this.btnConfirmarRetiradaEPI);

@@ -138,10 +138,19 @@ namespace GarvoLin.Windows
             int qtd = ListaEntregaMultipla.Where(x => x.fl_selecionado).Count();
 
             int qtdRegistrado = 0;
-            foreach (var f in ListaEntregaMultipla.Where(x => x.fl_selecionado))
+            // An exception from a save stops the loop and is shown; the count tells how many
+            // were registered.
+            try
             {
-                RegistrarEntrega(f.cd_epi_controle, cdRegistroBiometrico);
-                qtdRegistrado++;
+                foreach (var f in ListaEntregaMultipla.Where(x => x.fl_selecionado))
+                {
+                    RegistrarEntrega(f.cd_epi_controle, cdRegistroBiometrico);
+                    qtdRegistrado++;
+                }
+            }
+            catch (Exception ex)
+            {
+                CriarAlerta("alerta", "Por favor", ex.Message);
             }
 
             ListaEntregaMultipla?.Clear();
@@ -191,8 +200,8 @@ namespace GarvoLin.Windows
             radDesktopAlert.Show();
         }       
         /// <summary>
-        /// Opens the reader on each call and closes it at the end. If opening fails, the method
-        /// returns before any verify or close.
+        /// Opens the reader on each call and closes it at the end, also when the verification or
+        /// the save throws. If opening fails, the method returns before any verify or close.
         /// </summary>
         private void Verificar()
         {
@@ -204,68 +213,73 @@ namespace GarvoLin.Windows
                 return;
             }
 
-            m_WinOptionVerify.WindowStyle = NITGEN.SDK.NBioBSP.NBioAPI.Type.WINDOW_STYLE.POPUP;
-            string strForeColor = "000000";
-            string strBackColor = "FFFFFF";
-
-            // Each hex pair becomes one R, G or B byte, for example "FFFFFF" gives 255, 255, 255.
-            m_WinOptionVerify.Option2.FPForeColor[0] = Convert.ToByte(strForeColor.Substring(0, 2), 16);
-            m_WinOptionVerify.Option2.FPForeColor[1] = Convert.ToByte(strForeColor.Substring(2, 2), 16);
-            m_WinOptionVerify.Option2.FPForeColor[2] = Convert.ToByte(strForeColor.Substring(4, 2), 16);
-            m_WinOptionVerify.Option2.FPBackColor[0] = Convert.ToByte(strBackColor.Substring(0, 2), 16);
-            m_WinOptionVerify.Option2.FPBackColor[1] = Convert.ToByte(strBackColor.Substring(2, 2), 16);
-            m_WinOptionVerify.Option2.FPBackColor[2] = Convert.ToByte(strBackColor.Substring(4, 2), 16);
-
-            // Only the first stored fingerprint is compared.
-            var digital = funcionario.Biometrias.FirstOrDefault();
-
-            lblretorno.Text = $"Por favor, coloque o {digital?.ds_variacao_registro_biometrico} no leitor digital";
-
-            // Rebuilds the stored template from its saved fields. Convert.ToUInt16 turns a null
-            // into 0 and throws on values above 65535.
-            NITGEN.SDK.NBioBSP.NBioAPI.Type.FIR_HEADER header = new NITGEN.SDK.NBioBSP.NBioAPI.Type.FIR_HEADER()
+            try
             {
-                Purpose = Convert.ToUInt16(digital?.Purpose),
-                DataLength = Convert.ToUInt16(digital?.DataLength),
-                DataType = Convert.ToUInt16(digital?.DataType),
-                Length = Convert.ToUInt16(digital?.Length),
-                Quality = Convert.ToUInt16(digital?.Quality),
-                Reserved = Convert.ToUInt16(digital?.Reserved),
-                Version = Convert.ToUInt16(digital?.Version)
-            };
+                m_WinOptionVerify.WindowStyle = NITGEN.SDK.NBioBSP.NBioAPI.Type.WINDOW_STYLE.POPUP;
+                string strForeColor = "000000";
+                string strBackColor = "FFFFFF";
 
-            NITGEN.SDK.NBioBSP.NBioAPI.Type.FIR fir = new NITGEN.SDK.NBioBSP.NBioAPI.Type.FIR()
-            {
-                Data = digital?.firData,
-                Format = Convert.ToUInt16(digital?.Format),
-                Header = header
-            };
+                // Each hex pair becomes one R, G or B byte, for example "FFFFFF" gives 255, 255, 255.
+                m_WinOptionVerify.Option2.FPForeColor[0] = Convert.ToByte(strForeColor.Substring(0, 2), 16);
+                m_WinOptionVerify.Option2.FPForeColor[1] = Convert.ToByte(strForeColor.Substring(2, 2), 16);
+                m_WinOptionVerify.Option2.FPForeColor[2] = Convert.ToByte(strForeColor.Substring(4, 2), 16);
+                m_WinOptionVerify.Option2.FPBackColor[0] = Convert.ToByte(strBackColor.Substring(0, 2), 16);
+                m_WinOptionVerify.Option2.FPBackColor[1] = Convert.ToByte(strBackColor.Substring(2, 2), 16);
+                m_WinOptionVerify.Option2.FPBackColor[2] = Convert.ToByte(strBackColor.Substring(4, 2), 16);
 
-            uint ret2;
-            bool verified;
-            // Any return other than NONE, such as a timeout or the user cancelling, counts as a
-            // failure and offers the fallback button. Only a verified match saves, and it saves
-            // with that fingerprint's id.
-            ret2 = m_NBioAPI.Verify(fir, out verified, null, NITGEN.SDK.NBioBSP.NBioAPI.Type.TIMEOUT.DEFAULT, null, m_WinOptionVerify);
-            if (ret2 != NITGEN.SDK.NBioBSP.NBioAPI.Error.NONE)
-            {
-                lblretorno.Text = "Digital não confere. Tente novamente";
-                btnConfirmarSembiometria.Visible = true;
-                btnConfirmarSembiometria.Focus();
+                // Only the first stored fingerprint is compared.
+                var digital = funcionario.Biometrias.FirstOrDefault();
+
+                lblretorno.Text = $"Por favor, coloque o {digital?.ds_variacao_registro_biometrico} no leitor digital";
+
+                // Rebuilds the stored template from its saved fields. Convert.ToUInt16 turns a null
+                // into 0 and throws on values above 65535.
+                NITGEN.SDK.NBioBSP.NBioAPI.Type.FIR_HEADER header = new NITGEN.SDK.NBioBSP.NBioAPI.Type.FIR_HEADER()
+                {
+                    Purpose = Convert.ToUInt16(digital?.Purpose),
+                    DataLength = Convert.ToUInt16(digital?.DataLength),
+                    DataType = Convert.ToUInt16(digital?.DataType),
+                    Length = Convert.ToUInt16(digital?.Length),
+                    Quality = Convert.ToUInt16(digital?.Quality),
+                    Reserved = Convert.ToUInt16(digital?.Reserved),
+                    Version = Convert.ToUInt16(digital?.Version)
+                };
+
+                NITGEN.SDK.NBioBSP.NBioAPI.Type.FIR fir = new NITGEN.SDK.NBioBSP.NBioAPI.Type.FIR()
+                {
+                    Data = digital?.firData,
+                    Format = Convert.ToUInt16(digital?.Format),
+                    Header = header
+                };
+
+                uint ret2;
+                bool verified;
+                // Any return other than NONE, such as a timeout or the user cancelling, counts as a
+                // failure and offers the fallback button. Only a verified match saves, and it saves
+                // with that fingerprint's id.
+                ret2 = m_NBioAPI.Verify(fir, out verified, null, NITGEN.SDK.NBioBSP.NBioAPI.Type.TIMEOUT.DEFAULT, null, m_WinOptionVerify);
+                if (ret2 != NITGEN.SDK.NBioBSP.NBioAPI.Error.NONE)
+                {
+                    lblretorno.Text = "Digital não confere. Tente novamente";
+                    btnConfirmarSembiometria.Visible = true;
+                    btnConfirmarSembiometria.Focus();
+                }
+                else if (verified)
+                {
+                    SalvarEntrega(digital?.cd_registro_biometrico);
+                }
+                else
+                {
+                    System.Windows.Forms.MessageBox.Show("A digital não é válida.", "Atenção - Garvolin");
+                    lblretorno.Text = "Clique em CONFIRMAR Entrega e tente novamente " + Environment.NewLine + "com o dedo " + digital?.ds_variacao_registro_biometrico + ". Ou clique ao " + Environment.NewLine + "lado para registrar a Entrega sem biometria.";
+                    btnConfirmarSembiometria.Visible = true;
+                    btnConfirmarSembiometria.Focus();
+                }
             }
-            else if (verified)
+            finally
             {
-                SalvarEntrega(digital?.cd_registro_biometrico);
+                m_NBioAPI.CloseDevice(NITGEN.SDK.NBioBSP.NBioAPI.Type.DEVICE_ID.AUTO);
             }
-            else
-            {
-                System.Windows.Forms.MessageBox.Show("A digital não é válida.", "Atenção - Garvolin");
-                lblretorno.Text = "Clique em CONFIRMAR Entrega e tente novamente " + Environment.NewLine + "com o dedo " + digital?.ds_variacao_registro_biometrico + ". Ou clique ao " + Environment.NewLine + "lado para registrar a Entrega sem biometria.";
-                btnConfirmarSembiometria.Visible = true;
-                btnConfirmarSembiometria.Focus();
-            }
-
-            m_NBioAPI.CloseDevice(NITGEN.SDK.NBioBSP.NBioAPI.Type.DEVICE_ID.AUTO);
         }
 
         private void resEPIEntregaValueChanged(object sender, EventArgs e)

@@ -58,9 +58,10 @@ namespace GarvoLin.Windows
 
             if (!backgroundWorker.IsBusy)
             {
-                string autenticado = string.Empty;
+                // The fields are read here, on the form's thread, and handed to the worker.
+                string[] credenciais = { tbxEmail.Text, tbxSenha.Text };
 
-                backgroundWorker.RunWorkerAsync(autenticado);
+                backgroundWorker.RunWorkerAsync(credenciais);
                 btnEntrar.Enabled = false;
             }
         }
@@ -70,7 +71,8 @@ namespace GarvoLin.Windows
 
             // The result uses one rule: an empty string means success, and any other text is the
             // message shown to the user.
-            string autenticado = AuthenticateUser(tbxEmail.Text, tbxSenha.Text);
+            var credenciais = (string[])e.Argument;
+            string autenticado = AuthenticateUser(credenciais[0], credenciais[1]);
 
             e.Result = autenticado;
         }
@@ -83,19 +85,10 @@ namespace GarvoLin.Windows
             }
             else if (e.Error != null)
             {
-
-                if (String.IsNullOrEmpty(e.Result.ToString()))
-                {
-                    UsuarioAutenticado = true;
-                    lblRetorno.Text = string.Empty;
-                    lblRetorno.Visible = false;
-                    Close();
-                }
-                else
-                {
-                    lblRetorno.Text = e.Result.ToString();
-                    lblRetorno.Visible = true;
-                }
+                // A failed worker has no result: its error is shown and the button works again.
+                lblRetorno.Text = e.Error.Message;
+                lblRetorno.Visible = true;
+                btnEntrar.Enabled = true;
 
                 toolStripStatusLabel.Text = e.Error.Message;
             }

@@ -88,12 +88,12 @@ namespace GarvoLin.Windows
                 MessageBox.Show("Selecione um EPI.", "Atenção - Garvolin");
                 return;
             }
-            else if (cbo_funcionarios.SelectedItem == null || string.IsNullOrEmpty(cbo_funcionarios.SelectedItem.Value.ToString()) || cbo_funcionarios.SelectedItem.Value.ToString() == "0")
+            else if (cbo_funcionarios.SelectedItem == null || string.IsNullOrEmpty(cbo_funcionarios.SelectedItem.Value?.ToString()) || cbo_funcionarios.SelectedItem.Value.ToString() == "0")
             {
                 MessageBox.Show("Selecione um Funcionário.", "Atenção - Garvolin");
                 return;
             }
-            else if (int.TryParse(tbxQtdEpi.Text, out int outVal) == false)
+            else if (int.TryParse(tbxQtdEpi.Text, out int outVal) == false || outVal <= 0)
             {
                 MessageBox.Show("Informe um valor numérico para a quantidade de EPIs.", "Atenção - Garvolin");
                 return;
@@ -228,12 +228,19 @@ namespace GarvoLin.Windows
             int countTotalLinhas = this.ListaRetiradaMultipla.Count;
             int countLinhasInseridas = 0;
 
-            // Rows are saved one at a time. An exception from Save stops the loop before Clear, so
-            // the list keeps every row, including those already saved.
-            foreach (EpiControle item in this.ListaRetiradaMultipla)
+            // Rows are saved one at a time. An exception from Save stops the loop and is shown;
+            // the list is cleared all the same, so no saved row is saved again.
+            try
             {
-                this.RegistrarRetirada(item.cd_epi_almoxarifado, item.cd_funcionario, item.dt_retirada, item.qtd_retirada, item.ca_item, cdRegistroBiometrico);
-                countLinhasInseridas++;
+                foreach (EpiControle item in this.ListaRetiradaMultipla)
+                {
+                    this.RegistrarRetirada(item.cd_epi_almoxarifado, item.cd_funcionario, item.dt_retirada, item.qtd_retirada, item.ca_item, cdRegistroBiometrico);
+                    countLinhasInseridas++;
+                }
+            }
+            catch (Exception ex)
+            {
+                this.CriarAlerta("alerta", "Por favor", ex.Message);
             }
 
             this.ListaRetiradaMultipla?.Clear();
@@ -362,7 +369,8 @@ namespace GarvoLin.Windows
         private void Verificar()
         {
             // The reader is opened for each verification and closed at the end of the same branch,
-            // so a failed open never reaches CloseDevice.
+            // even when the verification or the save throws, so a failed open never reaches
+            // CloseDevice.
             uint nRet = m_NBioAPI.OpenDevice(NBioAPI.Type.DEVICE_ID.AUTO);
             if (nRet != NBioAPI.Error.NONE)
             {
@@ -370,6 +378,8 @@ namespace GarvoLin.Windows
             }
             else
             {
+                try
+                {
                     m_WinOptionVerify.WindowStyle = NBioAPI.Type.WINDOW_STYLE.POPUP;
 
                     // Each two-character pair is parsed as a base-16 byte into the three color
@@ -438,8 +448,11 @@ namespace GarvoLin.Windows
                             this.btnConfirmarSembiometria.Focus();
                         }
                     }
-
-                m_NBioAPI.CloseDevice(NBioAPI.Type.DEVICE_ID.AUTO);
+                }
+                finally
+                {
+                    m_NBioAPI.CloseDevice(NBioAPI.Type.DEVICE_ID.AUTO);
+                }
             }
         }
         #endregion

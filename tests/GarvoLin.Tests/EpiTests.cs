@@ -133,6 +133,33 @@ namespace GarvoLin.Tests
         }
 
         [Fact]
+        public void Unidade_sem_funcionarios_pede_um_funcionario()
+        {
+            Apoio.Executar("REPLACE INTO epi_almoxarifado (cd_epi_almoxarifado, cd_unidade, ds_epi, ca_epi, fl_status) VALUES (23001, 23001, 'Luva', '444', 'A')");
+            using (var frm = new FormRetiradaEPI { usuario = new Usuario { cd_usuario = 2, cd_unidade_prestador_principal = 23001 } })
+            {
+                frm.Show();
+                Apoio.Campo<RadDropDownList>(frm, "cbo_funcionarios").SelectedIndex = 0;
+                Assert.Equal(new[] { "Selecione um Funcionário." }, Apoio.Mensagens(() => Incluir(frm, 23001, "1", "444")));
+            }
+        }
+
+        [Fact]
+        public void Retirada_que_falha_no_meio_fica_com_o_que_salvou_e_avisa_quantos()
+        {
+            var usuario = Apoio.Entrar();
+            using (var frm = AbrirRetirada(usuario, 202))
+            {
+                Incluir(frm, 201, "1", "111");
+                Incluir(frm, 202, "1", new string('9', 25));
+                var mensagens = Apoio.Mensagens(() => Apoio.Chamar(frm, "btnConfirmarSembiometria_Click"));
+                Assert.Equal(new[] { "Atenção, apenas 1 dos EPIs da lista tiveram a retirada registrada. Verifique posteriormente na lista de emprestados." }, mensagens);
+                Assert.Equal(0, Apoio.Campo<RadGridView>(frm, "rgsEPIRetirada").Rows.Count);
+            }
+            Assert.Equal(new[] { "111" }, Salvos().Select(s => s.ca_item));
+        }
+
+        [Fact]
         public void Dedo_errado_ou_leitor_ausente_nao_grava_e_oferece_registrar_sem_biometria()
         {
             var usuario = Apoio.Entrar();

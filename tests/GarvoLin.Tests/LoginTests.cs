@@ -1,5 +1,9 @@
 using GarvoLin.DAL;
 using GarvoLin.Windows;
+using System;
+using System.ComponentModel;
+using System.Windows.Forms;
+using Telerik.WinControls.UI;
 using Xunit;
 
 namespace GarvoLin.Tests
@@ -32,6 +36,20 @@ namespace GarvoLin.Tests
             {
                 Assert.Equal("Usuário ou senha inválido(s).", Autenticar(frm, "errada@empresa.example", "outra"));
                 Assert.Equal("Usuário não encontrado, por favor verifique", Autenticar(frm, "ninguem@empresa.example", Apoio.SenhaTeste));
+            }
+        }
+
+        [Fact]
+        public void Falha_do_trabalho_de_fundo_mostra_o_erro_e_libera_o_botao()
+        {
+            using (var frm = new FormLogin())
+            {
+                var entrar = Apoio.Campo<RadButton>(frm, "btnEntrar");
+                entrar.Enabled = false;
+                Apoio.Chamar(frm, "backgroundWorker_RunWorkerCompleted", null, new RunWorkerCompletedEventArgs(null, new InvalidOperationException("Sem conexão"), false));
+                Assert.Equal("Sem conexão", Apoio.Campo<Label>(frm, "lblRetorno").Text);
+                Assert.True(entrar.Enabled);
+                Assert.False(frm.UsuarioAutenticado);
             }
         }
 
