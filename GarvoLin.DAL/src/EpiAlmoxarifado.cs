@@ -154,14 +154,14 @@ namespace GarvoLin.DAL
 
                 // The result sets are joined in memory by key, giving a cost of sites times rows
                 // for each lookup.
-                List<EpiAlmoxarifado> _Setores = _data.Item1.AsList();
+                List<EpiAlmoxarifado> _almoxarifados = _data.Item1.AsList();
                 List<EpiAlmoxarifadoItem> _epiItens = _data.Item2.AsList();
                 List<Unidade> _unidades = _data.Item3.AsList();
                 List<Assinatura> _assinaturas = _data.Item4.AsList();
                 List<Usuario> _usuarios = _data.Item5.AsList();
 
 
-                _Setores.ForEach(s =>
+                _almoxarifados.ForEach(s =>
                 {
                     s.EpiAlmoxarifadoItens = _epiItens.Where(w => w.cd_epi_almoxarifado == s.cd_epi_almoxarifado).ToList();
                     // SingleOrDefault throws if the procedure returns the same cd_unidade twice,
@@ -174,7 +174,7 @@ namespace GarvoLin.DAL
                         s.Assinatura.UsuariosResponsaveis = _usuarios.Where(w => w.cd_assinatura == s.cd_assinatura).ToList();
                 });
 
-                return _Setores;
+                return _almoxarifados;
 
             }
 

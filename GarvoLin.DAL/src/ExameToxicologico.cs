@@ -167,15 +167,15 @@ namespace GarvoLin.DAL
 
                 // SingleOrDefault throws if more than one exam row comes back, and gives null when
                 // there is none.
-                var lista = retorno.Item1.SingleOrDefault();
+                var exame = retorno.Item1.SingleOrDefault();
 
                 // This also throws if more than one draw row comes back for the exam.
                 ExameToxicologicoSorteio sorteio = retorno.Item2.SingleOrDefault();
 
-                if (lista != null)
-                    lista.Sorteio = sorteio;
+                if (exame != null)
+                    exame.Sorteio = sorteio;
 
-                return lista;
+                return exame;
 
 
             }

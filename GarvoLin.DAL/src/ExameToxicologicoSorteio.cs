@@ -210,16 +210,16 @@ namespace GarvoLin.DAL
 
                 // SingleOrDefault throws if the first set has more than one row, and gives null
                 // when it has none.
-                var lista = retorno.Item1.SingleOrDefault();
+                var sorteio = retorno.Item1.SingleOrDefault();
 
                 List<Funcionario> _funcionarios = retorno.Item2.AsList<Funcionario>();
 
                 // Every employee in the second set is attached without filtering by key. If no
                 // draw is found, the employees are dropped.
-                if (lista != null)
-                    lista.Funcionarios = _funcionarios;
+                if (sorteio != null)
+                    sorteio.Funcionarios = _funcionarios;
 
-                return lista;
+                return sorteio;
 
 
             }

@@ -110,16 +110,16 @@ namespace GarvoLin.DAL
 
             try
             {
-                var _p = GetMultiple<OrdemServico, OrdemServicoItem, PrestadorUnidade>(storedProcedure: "s037w1",
+                var _resultado = GetMultiple<OrdemServico, OrdemServicoItem, PrestadorUnidade>(storedProcedure: "s037w1",
                     commandType: CommandType.StoredProcedure,
                     parameters: _parm,
                     grOne: gr => gr.Read<OrdemServico>(true),
                     grTwo: gr => gr.Read<OrdemServicoItem>(true),
                     grThree: gr => gr.Read<PrestadorUnidade>(true));
 
-                var _ret = _p.Item1.AsList();
-                List<OrdemServicoItem> _items = _p.Item2.AsList();
-                List<PrestadorUnidade> _prestadores = _p.Item3.AsList();
+                var _ret = _resultado.Item1.AsList();
+                List<OrdemServicoItem> _items = _resultado.Item2.AsList();
+                List<PrestadorUnidade> _prestadores = _resultado.Item3.AsList();
 
                 _ret.ForEach(s =>
                 {
@@ -160,7 +160,7 @@ namespace GarvoLin.DAL
 
             try
             {
-                var _p = GetMultiple<OrdemServico, OrdemServicoItem, PrestadorUnidade>(storedProcedure: "s037w1",
+                var _resultado = GetMultiple<OrdemServico, OrdemServicoItem, PrestadorUnidade>(storedProcedure: "s037w1",
                     commandType: CommandType.StoredProcedure,
                     parameters: _parm,
                     grOne: gr => gr.Read<OrdemServico>(true),
@@ -169,15 +169,15 @@ namespace GarvoLin.DAL
 
                 // Key lookup expects at most one order row; SingleOrDefault throws if the
                 // procedure returns two, and null comes back when none matches.
-                var _ret = _p.Item1.SingleOrDefault();
+                var _ret = _resultado.Item1.SingleOrDefault();
 
                 if (_ret == null)
                     return null;
 
                 // The items and unit sets are assigned whole, with no filtering by cd_os, so they
                 // are taken to belong to the single order returned.
-                _ret.Servicos = _p.Item2.AsList();
-                _ret.UnidadePrestador = _p.Item3.SingleOrDefault();
+                _ret.Servicos = _resultado.Item2.AsList();
+                _ret.UnidadePrestador = _resultado.Item3.SingleOrDefault();
                 return _ret;
             }
             catch (Exception)

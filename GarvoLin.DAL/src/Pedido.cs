@@ -416,16 +416,16 @@ namespace GarvoLin.DAL
                 // this order: orders, guides, service orders, guide exams, service order items,
                 // provider units, clinics. Reordering the readers or the procedure's selects maps
                 // rows onto the wrong types.
-                var x = GetMultiple <Pedido,Guia, OrdemServico, GuiaExame, OrdemServicoItem, PrestadorUnidade, Ambulatorio>("s030w2", 
+                var resultado = GetMultiple <Pedido,Guia, OrdemServico, GuiaExame, OrdemServicoItem, PrestadorUnidade, Ambulatorio>("s030w2", 
                     CommandType.StoredProcedure, _parametros, gr => gr.Read<Pedido>(), gr => gr.Read<Guia>(), gr => gr.Read<OrdemServico>(), gr => gr.Read<GuiaExame>(), gr => gr.Read<OrdemServicoItem>(), gr => gr.Read<PrestadorUnidade>(), gr => gr.Read<Ambulatorio>());
 
-                var _pedidos = x.Item1.AsList();
-                var _guias = x.Item2.AsList();
-                var _oss = x.Item3.AsList();
-                var _exames = x.Item4.AsList();
-                var _servicos = x.Item5.AsList();
-                var _prestadores = x.Item6.AsList();
-                var _ambulatorios = x.Item7.AsList();
+                var _pedidos = resultado.Item1.AsList();
+                var _guias = resultado.Item2.AsList();
+                var _oss = resultado.Item3.AsList();
+                var _exames = resultado.Item4.AsList();
+                var _servicos = resultado.Item5.AsList();
+                var _prestadores = resultado.Item6.AsList();
+                var _ambulatorios = resultado.Item7.AsList();
 
                 _oss.ForEach(s =>
                 {

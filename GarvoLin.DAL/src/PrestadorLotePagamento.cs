@@ -136,10 +136,10 @@ namespace GarvoLin.DAL
             // TabelaExames, TabelaServicos and TabelaProdutos are all converted, so each list must
             // be set before calling Save.
             DataTable _ExamesLote =  ToDataTable(this.TabelaExames, keepOutputParameter:true);
-            DataTable _ServivosLote =   ToDataTable(this.TabelaServicos, keepOutputParameter: true);
+            DataTable _ServicosLote =   ToDataTable(this.TabelaServicos, keepOutputParameter: true);
             DataTable _ProdutosLote =   ToDataTable(this.TabelaProdutos, keepOutputParameter: true);
             _Parametros.Add("tabela_exame_lote", _ExamesLote.AsTableValuedParameter());
-            _Parametros.Add("tabela_servico_lote", _ServivosLote.AsTableValuedParameter());
+            _Parametros.Add("tabela_servico_lote", _ServicosLote.AsTableValuedParameter());
             _Parametros.Add("tabela_produto_lote", _ProdutosLote.AsTableValuedParameter());
             // Counts and amounts are always sent, zero included, unlike Update, which omits them
             // when zero.

@@ -9,20 +9,20 @@ namespace GarvoLin.DAL
         #region Class Properties and Methods
         private static byte[] GetKey(string password)
         {
-            string sMD5 = null;
+            string paddedPassword = null;
 
             // The key is 24 bytes of UTF-8: padded with spaces, or cut, by bytes and not by
             // characters, so an accented password gives a key of the right size.
             if (Encoding.UTF8.GetByteCount(password) < 24)
             {
-                sMD5 = password + new string(' ', 24 - Encoding.UTF8.GetByteCount(password));
+                paddedPassword = password + new string(' ', 24 - Encoding.UTF8.GetByteCount(password));
             }
             else
             {
-                sMD5 = password;
+                paddedPassword = password;
             }
 
-            var data = Encoding.UTF8.GetBytes(sMD5);
+            var data = Encoding.UTF8.GetBytes(paddedPassword);
             Array.Resize(ref data, 24);
 
             return data;
