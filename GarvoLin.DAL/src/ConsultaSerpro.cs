@@ -55,17 +55,17 @@ namespace GarvoLin.DAL
 
                 // A cache hit returns at once, with no token or HTTP call, and the result is not
                 // saved again.
-                ConsultaSerpro cd = new ConsultaSerpro { ni = ni }.SelectKey();
-                if (cd != null) return cd;
+                ConsultaSerpro consulta = new ConsultaSerpro { ni = ni }.SelectKey();
+                if (consulta != null) return consulta;
 
-                var u = new DadosAcessoSerpro().SelectKey();
+                var dadosAcesso = new DadosAcessoSerpro().SelectKey();
 
-                string bearerToken = u.bearerToken;
+                string bearerToken = dadosAcesso.bearerToken;
                 // The stored token is reused across calls. A new one is requested only when none
                 // is stored, and it is saved so later lookups reuse it.
                 if (string.IsNullOrEmpty(bearerToken))
                 {
-                    bearerToken = GetToken(u.consumerKey, u.consumerSecret);
+                    bearerToken = GetToken(dadosAcesso.consumerKey, dadosAcesso.consumerSecret);
                     new DadosAcessoSerpro { bearerToken = bearerToken, cd_user_manu = 1, ts_user_manu = DateTime.Now }.SaveBearerToken();
                 }
 
@@ -73,15 +73,15 @@ namespace GarvoLin.DAL
                 var request = new RestRequest("basica/" + ni, Method.Get);
                 request.AddHeader("Authorization", "Bearer " + bearerToken);
                 var response = client.Execute<ConsultaSerpro>(request);
-                // Any status other than 200 or 401 leaves cd null, and the method returns null
-                // without saving.
+                // Any status other than 200 or 401 leaves consulta null, and the method returns
+                // null without saving.
                 if (response.StatusCode == System.Net.HttpStatusCode.OK && !string.IsNullOrEmpty(response.Content))
                 {
-                    cd = JsonConvert.DeserializeObject<ConsultaSerpro>(response.Content);
+                    consulta = JsonConvert.DeserializeObject<ConsultaSerpro>(response.Content);
                 }
                 else if (response.StatusCode == System.Net.HttpStatusCode.Unauthorized)
                 {
-                    bearerToken = GetToken(u.consumerKey, u.consumerSecret);
+                    bearerToken = GetToken(dadosAcesso.consumerKey, dadosAcesso.consumerSecret);
                     new DadosAcessoSerpro { bearerToken = bearerToken, cd_user_manu = 1, ts_user_manu = DateTime.Now }.SaveBearerToken();
 
                     var request1 = new RestRequest("basica/" + ni, Method.Get);
@@ -89,14 +89,14 @@ namespace GarvoLin.DAL
                     var response1 = client.Execute<ConsultaSerpro>(request1);
                     if (response1.StatusCode == System.Net.HttpStatusCode.OK && !string.IsNullOrEmpty(response1.Content))
                     {
-                        cd = JsonConvert.DeserializeObject<ConsultaSerpro>(response1.Content);
+                        consulta = JsonConvert.DeserializeObject<ConsultaSerpro>(response1.Content);
                     }
 
                 }
 
                 // Only a result with a company name is cached, which keeps empty or failed
                 // responses out of the table.
-                if (string.IsNullOrEmpty(cd?.nomeEmpresarial)) return cd;
+                if (string.IsNullOrEmpty(consulta?.nomeEmpresarial)) return consulta;
 
                 var Cnpj = new ConsultaCnpj
                 {
@@ -106,32 +106,32 @@ namespace GarvoLin.DAL
                     nr_cnpj = ni
                 };
 
-                if (!string.IsNullOrEmpty(cd.nomeEmpresarial)) Cnpj.nm_razao_social = cd.nomeEmpresarial;
-                if (!string.IsNullOrEmpty(cd.nomeFantasia)) Cnpj.nm_fantasia = cd.nomeFantasia;
-                if (!string.IsNullOrEmpty(cd.endereco?.cep)) Cnpj.ds_cep = cd.endereco.cep;
+                if (!string.IsNullOrEmpty(consulta.nomeEmpresarial)) Cnpj.nm_razao_social = consulta.nomeEmpresarial;
+                if (!string.IsNullOrEmpty(consulta.nomeFantasia)) Cnpj.nm_fantasia = consulta.nomeFantasia;
+                if (!string.IsNullOrEmpty(consulta.endereco?.cep)) Cnpj.ds_cep = consulta.endereco.cep;
                 // The CNAE's first five digits, or the whole code when it is shorter.
-                if (!string.IsNullOrEmpty(cd.cnaePrincipal?.codigo)) Cnpj.cd_cnae = cd.cnaePrincipal.codigo.Substring(0, Math.Min(5, cd.cnaePrincipal.codigo.Length));
-                if (!string.IsNullOrEmpty(cd.endereco?.logradouro)) Cnpj.ds_logradouro = cd.endereco.logradouro;
-                if (!string.IsNullOrEmpty(cd.endereco?.numero)) Cnpj.ds_numero = cd.endereco.numero;
-                if (!string.IsNullOrEmpty(cd.endereco?.complemento)) Cnpj.ds_complemento = cd.endereco.complemento;
-                if (!string.IsNullOrEmpty(cd.endereco?.bairro)) Cnpj.ds_bairro = cd.endereco.bairro;
-                if (!string.IsNullOrEmpty(cd.endereco?.uf)) Cnpj.sgl_estado = cd.endereco.uf;
-                if (!string.IsNullOrEmpty(cd.endereco?.municipio?.descricao)) Cnpj.nm_cidade = cd.endereco.municipio.descricao;
-                if (!string.IsNullOrEmpty(cd.correioEletronico)) Cnpj.ds_email = cd.correioEletronico;
+                if (!string.IsNullOrEmpty(consulta.cnaePrincipal?.codigo)) Cnpj.cd_cnae = consulta.cnaePrincipal.codigo.Substring(0, Math.Min(5, consulta.cnaePrincipal.codigo.Length));
+                if (!string.IsNullOrEmpty(consulta.endereco?.logradouro)) Cnpj.ds_logradouro = consulta.endereco.logradouro;
+                if (!string.IsNullOrEmpty(consulta.endereco?.numero)) Cnpj.ds_numero = consulta.endereco.numero;
+                if (!string.IsNullOrEmpty(consulta.endereco?.complemento)) Cnpj.ds_complemento = consulta.endereco.complemento;
+                if (!string.IsNullOrEmpty(consulta.endereco?.bairro)) Cnpj.ds_bairro = consulta.endereco.bairro;
+                if (!string.IsNullOrEmpty(consulta.endereco?.uf)) Cnpj.sgl_estado = consulta.endereco.uf;
+                if (!string.IsNullOrEmpty(consulta.endereco?.municipio?.descricao)) Cnpj.nm_cidade = consulta.endereco.municipio.descricao;
+                if (!string.IsNullOrEmpty(consulta.correioEletronico)) Cnpj.ds_email = consulta.correioEletronico;
                 // Only the first phone returned is stored; the others are dropped.
-                if (!string.IsNullOrEmpty(cd.telefones?.FirstOrDefault()?.ddd)) Cnpj.ddd_telefone = cd.telefones.FirstOrDefault().ddd;
-                if (!string.IsNullOrEmpty(cd.telefones?.FirstOrDefault()?.numero)) Cnpj.ds_telefone = cd.telefones.FirstOrDefault().numero;
-                if (!string.IsNullOrEmpty(cd.capitalSocial)) Cnpj.capital_social = cd.capitalSocial;
-                if (cd.dataAbertura > DateTime.MinValue) Cnpj.dt_abertura = cd.dataAbertura;
-                if (!string.IsNullOrEmpty(cd.tipoEstabelecimento)) Cnpj.ds_tipo_estabelecimento = cd.tipoEstabelecimento;
-                if (!string.IsNullOrEmpty(cd.situacaoCadastral?.codigo)) Cnpj.codigo_situacao_cadastral = cd.situacaoCadastral.codigo;
-                if (!string.IsNullOrEmpty(cd.situacaoCadastral?.data)) Cnpj.data_situacao_cadastral = cd.situacaoCadastral.data;
-                if (!string.IsNullOrEmpty(cd.situacaoCadastral?.motivo)) Cnpj.motivo_situacao_cadastral = cd.situacaoCadastral.motivo;
+                if (!string.IsNullOrEmpty(consulta.telefones?.FirstOrDefault()?.ddd)) Cnpj.ddd_telefone = consulta.telefones.FirstOrDefault().ddd;
+                if (!string.IsNullOrEmpty(consulta.telefones?.FirstOrDefault()?.numero)) Cnpj.ds_telefone = consulta.telefones.FirstOrDefault().numero;
+                if (!string.IsNullOrEmpty(consulta.capitalSocial)) Cnpj.capital_social = consulta.capitalSocial;
+                if (consulta.dataAbertura > DateTime.MinValue) Cnpj.dt_abertura = consulta.dataAbertura;
+                if (!string.IsNullOrEmpty(consulta.tipoEstabelecimento)) Cnpj.ds_tipo_estabelecimento = consulta.tipoEstabelecimento;
+                if (!string.IsNullOrEmpty(consulta.situacaoCadastral?.codigo)) Cnpj.codigo_situacao_cadastral = consulta.situacaoCadastral.codigo;
+                if (!string.IsNullOrEmpty(consulta.situacaoCadastral?.data)) Cnpj.data_situacao_cadastral = consulta.situacaoCadastral.data;
+                if (!string.IsNullOrEmpty(consulta.situacaoCadastral?.motivo)) Cnpj.motivo_situacao_cadastral = consulta.situacaoCadastral.motivo;
                 // The return code of Save is not checked, so a rejected insert still returns the
                 // API result.
                 Cnpj.Save();
 
-                return cd;
+                return consulta;
             }
             catch (Exception)
             {
@@ -191,28 +191,27 @@ namespace GarvoLin.DAL
                     (gr => gr.Read<EnderecoMunicipio>(true)),
                     (gr => gr.Read<Telefone>(true)) );
 
-                var cd = multi.Item1.FirstOrDefault();
-                var cf1 = multi.Item2.FirstOrDefault();
-                var cf2 = multi.Item3.FirstOrDefault();
-                var cf3 = multi.Item4.FirstOrDefault();
-                var cf4 = multi.Item5.FirstOrDefault();
-                var fl = multi.Item6.AsList();
-                if (cd != null)
+                var consulta = multi.Item1.FirstOrDefault();
+                var _situacao = multi.Item2.FirstOrDefault();
+                var _cnae = multi.Item3.FirstOrDefault();
+                var _endereco = multi.Item4.FirstOrDefault();
+                var _municipio = multi.Item5.FirstOrDefault();
+                var _telefones = multi.Item6.AsList();
+                if (consulta != null)
                 {
-                    cd.situacaoCadastral = cf1;
-                    cd.cnaePrincipal = cf2;
-                    cd.endereco = cf3;
+                    consulta.situacaoCadastral = _situacao;
+                    consulta.cnaePrincipal = _cnae;
+                    consulta.endereco = _endereco;
                     // The city is attached only when there is an address to hold it; otherwise it
                     // is discarded.
-                    if (cd.endereco != null) cd.endereco.municipio = cf4;
-                    cd.telefones = fl;
+                    if (consulta.endereco != null) consulta.endereco.municipio = _municipio;
+                    consulta.telefones = _telefones;
                 }
-                return cd;
+                return consulta;
 
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                string m = ex.Message;
                 Dispose();
                 throw;
             }

@@ -133,7 +133,7 @@ namespace GarvoLin.DAL
                 // connection is released.
                 return GetMultiple("s003w1", CommandType.StoredProcedure, dynamicParameters, gr => gr.Read<Unidade>()).Item1.ToList();
             }
-            catch (Exception SqlException)
+            catch (Exception)
             {
                 // The finally block also calls Dispose, so on failure it runs twice before the
                 // exception propagates.
@@ -169,7 +169,7 @@ namespace GarvoLin.DAL
                 // FirstOrDefault reads the row before Dispose runs in finally.
                 return GetMultiple("s003w1", CommandType.StoredProcedure, dynamicParameters, gr => gr.Read<Unidade>()).Item1.FirstOrDefault();
             }
-            catch (Exception SqlException)
+            catch (Exception)
             {
                 Dispose();
                 throw;
@@ -201,7 +201,7 @@ namespace GarvoLin.DAL
             {
                 return GetMultiple("s003w1", CommandType.StoredProcedure, dynamicParameters, gr => gr.Read<Unidade>()).Item1.ToList();
             }
-            catch (Exception SqlException)
+            catch (Exception)
             {
                 Dispose();
                 throw;
@@ -317,7 +317,7 @@ namespace GarvoLin.DAL
                 };
                 return retorno;
             }
-            catch (Exception SqlException)
+            catch (Exception)
             {
                 Dispose();
                 throw;
@@ -370,7 +370,7 @@ namespace GarvoLin.DAL
                 };
                 return retorno;
             }
-            catch (Exception SqlException)
+            catch (Exception)
             {
                 Dispose();
                 throw;
