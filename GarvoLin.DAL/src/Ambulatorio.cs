@@ -110,9 +110,8 @@ namespace GarvoLin.DAL
                     return_id = param.Get<int>("return_id")
                 };
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                var msg = e.Message;
                 // Dispose runs here and again in finally, so a second call to Dispose on the base
                 // must have no effect.
                 Dispose();

@@ -77,7 +77,7 @@ namespace GarvoLin.DAL
 
             try
             {
-                var retorno = this.Execute("s425m1", commandType: CommandType.StoredProcedure, parameters: parameters);
+                this.Execute("s425m1", commandType: CommandType.StoredProcedure, parameters: parameters);
                 return new SqlExecutionRetn()
                 {
                     return_code = parameters.Get<int>("return_code")

@@ -259,9 +259,9 @@ namespace GarvoLin.DAL
 
             try
             {
-                int result = Execute("s_aut_990m1", commandType: CommandType.StoredProcedure, param: param);
-                // Outcome comes from the output parameters, not from the affected-row count in
-                // result; Get<int> on an output the procedure left null can throw.
+                Execute("s_aut_990m1", commandType: CommandType.StoredProcedure, param: param);
+                // Outcome comes from the output parameters, not from the affected-row count that
+                // Execute returns; Get<int> on an output the procedure left null can throw.
                 return new SqlExecutionRetn { return_code = param.Get<int>("return_code"), return_msgm = param.Get<string>("return_msgm"), return_id = param.Get<int>("return_id") };
             }
             catch (Exception)

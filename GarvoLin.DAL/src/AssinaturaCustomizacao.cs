@@ -118,7 +118,7 @@ namespace GarvoLin.DAL
 
             try
             {
-                var retorno = this.Execute("s_aut_950m1", commandType: CommandType.StoredProcedure, parameters: parameters);
+                this.Execute("s_aut_950m1", commandType: CommandType.StoredProcedure, parameters: parameters);
                 return new SqlExecutionRetn()
                 {
                     return_code = parameters.Get<int>("return_code")

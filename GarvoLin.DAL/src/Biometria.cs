@@ -305,7 +305,7 @@ namespace GarvoLin.DAL
             {
                 // The row count returned by Execute is not used; the outcome is read from the
                 // output parameters after the call.
-                var retorno = Execute("s530m1", CommandType.StoredProcedure, parameters);
+                Execute("s530m1", CommandType.StoredProcedure, parameters);
 
                 return new SqlExecutionRetn
                 {

@@ -115,7 +115,7 @@ namespace GarvoLin.DAL
 
             try
             {
-                var ret = Execute("s480m1", CommandType.StoredProcedure, _parameter);
+                Execute("s480m1", CommandType.StoredProcedure, _parameter);
                 // return_id carries the key the procedure reports, which for an insert is the only
                 // way to learn the new cd_certificado.
                 return new SqlExecutionRetn { return_code = _parameter.Get<int>("return_code"), return_msgm = _parameter.Get<string>("return_msgm"), return_id = _parameter.Get<int>("return_id") };

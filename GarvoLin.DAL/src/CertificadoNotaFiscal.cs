@@ -56,7 +56,7 @@ namespace GarvoLin.DAL
 
             try
             {
-                var result = Execute("s_aut_850m1", CommandType.StoredProcedure, dyParam);
+                Execute("s_aut_850m1", CommandType.StoredProcedure, dyParam);
                 return new SqlExecutionRetn
                 {
                     return_code = dyParam.Get<int>("return_code"),

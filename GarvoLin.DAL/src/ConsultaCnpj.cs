@@ -156,9 +156,8 @@ namespace GarvoLin.DAL
                 };
 
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                string m = ex.Message;
                 Dispose();
                 throw;
             }

@@ -43,7 +43,7 @@ namespace GarvoLin.DAL
 
             try
             {
-                var retorno = Execute("s_aut_010m1", CommandType.StoredProcedure, parameters);
+                Execute("s_aut_010m1", CommandType.StoredProcedure, parameters);
 
                 return new SqlExecutionRetn
                 {

@@ -46,7 +46,7 @@ namespace GarvoLin.DAL
             try
             {
                 // The outcome comes back in the output parameters below, not in the row count.
-                var result = Execute("s445m1", CommandType.StoredProcedure, dyParam);
+                Execute("s445m1", CommandType.StoredProcedure, dyParam);
                 return new SqlExecutionRetn
                 {
                     return_code = dyParam.Get<int>("return_code"),

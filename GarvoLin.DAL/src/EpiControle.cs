@@ -94,7 +94,7 @@ namespace GarvoLin.DAL
 
             try
             {
-                var execution = Execute("s442m1", CommandType.StoredProcedure, parametros);
+                Execute("s442m1", CommandType.StoredProcedure, parametros);
 
                 return new SqlExecutionRetn
                 {

@@ -588,9 +588,8 @@ namespace GarvoLin.DAL
                 model.request_id = parametros.Get<System.Guid>("request_id");
                 return model;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                var teste = ex.Message;
                 this.Dispose();
                 throw;
             }

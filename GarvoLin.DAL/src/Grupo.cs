@@ -189,11 +189,8 @@ namespace GarvoLin.DAL
                 // to tell success from failure.
                 return new SqlExecutionRetn { return_code = pars.Get<int>("return_code"), return_msgm = pars.Get<string>("return_msgm"), return_id = pars.Get<int>("return_id"), request_id = pars.Get<Guid>("request_id") };
             }
-            catch (Exception err)
+            catch (Exception)
             {
-                // The message is kept in a local only; the original exception is rethrown
-                // unchanged.
-                string erro = err.Message;
                 Dispose();
                 throw;
             }

@@ -155,8 +155,7 @@ namespace GarvoLin.DAL
                     item.UsuariosResponsaveis = UsuariosResponsaveis.Where(w => w.cd_assinatura == item.cd_assinatura).ToList();
                 }
 
-               var lista = Funcionarios;
-                return lista;
+                return Funcionarios;
 
             }
             catch (Exception e)

@@ -117,7 +117,7 @@ namespace GarvoLin.DAL
             p.Add("return_id", null, dbType: DbType.Int32, direction: ParameterDirection.Output);
             try
             {
-                var res = Execute("s450m1", System.Data.CommandType.StoredProcedure, p);
+                Execute("s450m1", System.Data.CommandType.StoredProcedure, p);
                 return new SqlExecutionRetn
                 {
                     return_code = p.Get<int>("return_code"),

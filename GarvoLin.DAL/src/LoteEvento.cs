@@ -79,7 +79,7 @@ namespace GarvoLin.DAL
 
             try
             {
-                var result = Execute("s455m1", CommandType.StoredProcedure, parameters);
+                Execute("s455m1", CommandType.StoredProcedure, parameters);
                 // Output parameters are read only after Execute returns; reading them earlier
                 // yields nothing. Get<int> throws if the procedure leaves return_code or return_id
                 // null.
@@ -188,7 +188,7 @@ namespace GarvoLin.DAL
             parameters.Add("return_id", direction: ParameterDirection.Output, dbType: DbType.Int32);
             try
             {
-                var result = Execute("s455m1", CommandType.StoredProcedure, parameters);
+                Execute("s455m1", CommandType.StoredProcedure, parameters);
                 return new SqlExecutionRetn { return_code = parameters.Get<int>("return_code"), return_msgm = parameters.Get<String>("return_msgm"), return_id = parameters.Get<int>("return_id") };
             }
             catch (Exception)

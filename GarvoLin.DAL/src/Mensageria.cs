@@ -306,8 +306,8 @@ namespace GarvoLin.DAL
         /// </summary>
         public int Save(List<MensageriaEnvio> mensageriaEnvios)
         {
-            // Name and description columns are passed to ToDataTable separately from the other
-            // properties.
+            // The name and description columns are left out of the table: ToDataTable drops the
+            // columns it is given.
             DataTable tabela_mensageria_envios = ToDataTable(mensageriaEnvios, new String[] { "nm_mensageria", "ds_mensageria"}, false);
             var parametros = new DynamicParameters();
             parametros.Add("funcao", "I", DbType.String);

@@ -119,7 +119,7 @@ namespace GarvoLin.DAL
             
             try
             {
-                var execution = Execute("s_aut_113m1", CommandType.StoredProcedure, parametros);
+                Execute("s_aut_113m1", CommandType.StoredProcedure, parametros);
 
                 return new SqlExecutionRetn
                 {

@@ -128,7 +128,7 @@ namespace GarvoLin.DAL {
             p.Add("return_msgm", null, DbType.String, ParameterDirection.Output, 255);
             p.Add("return_id", null, DbType.Int32, ParameterDirection.Output);
             try {
-                var i = Execute("s038m1", CommandType.StoredProcedure, p);
+                Execute("s038m1", CommandType.StoredProcedure, p);
                 // The outputs are read inside the try, so the finally block's Dispose runs only
                 // after they are copied into the result.
                 return new SqlExecutionRetn() { return_code = p.Get<int>("return_code"), return_msgm = p.Get<string>("return_msgm"), return_id = p.Get<int>("return_id") };
@@ -157,7 +157,7 @@ namespace GarvoLin.DAL {
             p.Add("return_msgm", null, DbType.String, ParameterDirection.Output, 255);
             p.Add("return_id", null, DbType.Int32, ParameterDirection.Output);
             try {
-                var i = Execute("s038m1", CommandType.StoredProcedure, p);
+                Execute("s038m1", CommandType.StoredProcedure, p);
                 return new SqlExecutionRetn() { return_code = p.Get<int>("return_code"), return_msgm = p.Get<string>("return_msgm"), return_id = p.Get<int>("return_id") };
             }
             catch (Exception) {
@@ -301,7 +301,7 @@ namespace GarvoLin.DAL {
             p.Add("return_msgm", null, DbType.String, ParameterDirection.Output, 255);
             p.Add("return_id", null, DbType.Int32, ParameterDirection.Output);
             try {
-                var i = Execute("s038m2", CommandType.StoredProcedure, p);
+                Execute("s038m2", CommandType.StoredProcedure, p);
                 return new SqlExecutionRetn() { return_code = p.Get<int>("return_code"), return_msgm = p.Get<string>("return_msgm"), return_id = p.Get<int>("return_id") };
             }
             catch (Exception) {
@@ -325,7 +325,7 @@ namespace GarvoLin.DAL {
             p.Add("return_msgm", null, DbType.String, ParameterDirection.Output, 255);
             p.Add("return_id", null, DbType.Int32, ParameterDirection.Output);
             try {
-                var i = Execute("s038m2", CommandType.StoredProcedure, p);
+                Execute("s038m2", CommandType.StoredProcedure, p);
                 return new SqlExecutionRetn() { return_code = p.Get<int>("return_code"), return_msgm = p.Get<string>("return_msgm"), return_id = p.Get<int>("return_id") };
             }
             catch (Exception) {

@@ -306,7 +306,7 @@ public class PedidoGuia : EntidadeBase
 
         try
         {
-            int retorno = Execute("s030m1", CommandType.StoredProcedure, param);
+            Execute("s030m1", CommandType.StoredProcedure, param);
             // The output values are only filled in after Execute returns, so they are read here
             // and not before. The return code and message from the procedure tell the caller
             // whether the save succeeded. Errors raised in SQL still arrive as exceptions.
@@ -317,9 +317,8 @@ public class PedidoGuia : EntidadeBase
                 return_id = param.Get<int>("return_id")
             };
         }
-        catch (Exception ex)
+        catch (Exception)
         {
-            var ErrorMSG = ex.Message;
             Dispose();
             throw;
         }
@@ -361,7 +360,7 @@ public class PedidoGuia : EntidadeBase
 
         try
         {
-            int retorno = Execute("s030m2", CommandType.StoredProcedure, param);
+            Execute("s030m2", CommandType.StoredProcedure, param);
             return new SqlExecutionRetn
             {
                 return_code = param.Get<int>("return_code"),
@@ -369,9 +368,8 @@ public class PedidoGuia : EntidadeBase
                 return_id = param.Get<int>("return_id")
             };
         }
-        catch (Exception ex)
+        catch (Exception)
         {
-            var ErrorMSG = ex.Message;
             Dispose();
             throw;
         }
@@ -421,7 +419,7 @@ public class PedidoGuia : EntidadeBase
 
         try
         {
-            int retorno = Execute("s030m4", CommandType.StoredProcedure, param);
+            Execute("s030m4", CommandType.StoredProcedure, param);
             return new SqlExecutionRetn
             {
                 return_code = param.Get<int>("return_code"),
@@ -429,9 +427,8 @@ public class PedidoGuia : EntidadeBase
                 return_id = param.Get<int>("return_id")
             };
         }
-        catch (Exception ex)
+        catch (Exception)
         {
-            var ErrorMSG = ex.Message;
             Dispose();
             throw;
         }
@@ -479,7 +476,7 @@ public class PedidoGuia : EntidadeBase
 
         try
         {
-            int retorno = Execute("s030m5", CommandType.StoredProcedure, param);
+            Execute("s030m5", CommandType.StoredProcedure, param);
             return new SqlExecutionRetn
             {
                 return_code = param.Get<int>("return_code"),
@@ -487,9 +484,8 @@ public class PedidoGuia : EntidadeBase
                 return_id = param.Get<int>("return_id")
             };
         }
-        catch (Exception ex)
+        catch (Exception)
         {
-            var ErrorMSG = ex.Message;
             Dispose();
             throw;
         }

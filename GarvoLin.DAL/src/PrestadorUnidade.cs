@@ -122,8 +122,8 @@ namespace GarvoLin.DAL
             // Default funcao is "K", the key lookup.
             pars.Add("funcao", !string.IsNullOrEmpty(funcao) ? funcao : "K", DbType.String);
 
-            // pa_tp_filtro is not a parameter of this method, so it must come from a member
-            // outside the code shown.
+            // pa_tp_filtro is not a parameter of this method: EntidadeBase's property is sent, 1
+            // unless set.
             pars.Add("tp_filtro", pa_tp_filtro, DbType.Int32);
             if (cd_unidade > 0) pars.Add("cd_unidade", cd_unidade, DbType.Int32);
             try

@@ -126,7 +126,7 @@ namespace GarvoLin.DAL
 
             try
             {
-                int res = Execute("s520m1", CommandType.StoredProcedure, _params);
+                Execute("s520m1", CommandType.StoredProcedure, _params);
 
                 // Get<int> and Get<Guid> on these outputs expect the procedure to assign them;
                 // leaving one null makes the read throw.

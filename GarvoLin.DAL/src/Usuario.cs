@@ -155,7 +155,7 @@ namespace GarvoLin.DAL
             {
                 // The affected-row count is not used. The result is reported only through the
                 // output parameters.
-                int conta = Execute("s_aut_002m1", CommandType.StoredProcedure, parameters);
+                Execute("s_aut_002m1", CommandType.StoredProcedure, parameters);
                 var ret = new SqlExecutionRetn
                 {
                     return_code = parameters.Get<int>("return_code"),
@@ -192,7 +192,7 @@ namespace GarvoLin.DAL
             {
                 // Profile images go through their own procedure, s_aut_002m2, not the one used by
                 // Save.
-                int conta = Execute("s_aut_002m2", CommandType.StoredProcedure, parameters);
+                Execute("s_aut_002m2", CommandType.StoredProcedure, parameters);
                 var ret = new SqlExecutionRetn
                 {
                     return_code = parameters.Get<int>("return_code"),
@@ -228,7 +228,7 @@ namespace GarvoLin.DAL
             parameters.Add("return_id", null, DbType.Int32, ParameterDirection.Output, null);
             try
             {
-                int conta = Execute("s_aut_002m1", CommandType.StoredProcedure, parameters);
+                Execute("s_aut_002m1", CommandType.StoredProcedure, parameters);
                 var ret = new SqlExecutionRetn
                 {
                     return_code = parameters.Get<int>("return_code"),
@@ -273,14 +273,13 @@ namespace GarvoLin.DAL
             {
                 // s_aut_002w1 must return its result sets in this order: users, then
                 // subscriptions, then subscription types. The readers consume them in sequence.
-                var user5 = GetMultiple<Usuario, Assinatura, TipoAssinatura>("s_aut_002w1", CommandType.StoredProcedure, parameters,
+                var resultSet = GetMultiple<Usuario, Assinatura, TipoAssinatura>("s_aut_002w1", CommandType.StoredProcedure, parameters,
                     gr => gr.Read<Usuario>(),
                     gr => gr.Read<Assinatura>(),
                     gr => gr.Read<TipoAssinatura>());
 
-                var _users = user5.Item1.AsList();
-                var assinaturas = user5.Item2.AsList();
-                var _tpAssinaturas = user5.Item3.AsList();
+                var _users = resultSet.Item1.AsList();
+                var assinaturas = resultSet.Item2.AsList();
 
 
                 // SingleOrDefault leaves Assinatura null when a user has no subscription row. It
