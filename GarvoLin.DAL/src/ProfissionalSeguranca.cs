@@ -143,10 +143,10 @@ namespace GarvoLin.DAL
 
             // A null date compares false here, so both null and DateTime.MinValue are left out;
             // the properties map to the procedure's dt_inicio and dt_fim.
-            if (dt_inicio_responsabilidade > new DateTime())
+            if (dt_inicio_responsabilidade > DateTime.MinValue)
                 par.Add("dt_inicio", dt_inicio_responsabilidade, dbType: DbType.DateTime);
 
-            if (dt_fim_responsabilidade > new DateTime())
+            if (dt_fim_responsabilidade > DateTime.MinValue)
                 par.Add("dt_fim", dt_fim_responsabilidade, dbType: DbType.DateTime);
 
             //// ATRIBUTOS DE CONTROLE E HISTÓRICO

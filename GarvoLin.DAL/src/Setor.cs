@@ -189,8 +189,8 @@ namespace GarvoLin.DAL
             if (this.cd_tipo_cobertura > 0) dbArgs.Add("cd_tipo_cobertura", this.cd_tipo_cobertura);
 
             if (this.cd_user_manu > 0) dbArgs.Add("cd_user_manu", this.cd_user_manu);
-            // The manual timestamp travels under the procedure parameter name ts_manu_appl, not
-            // the property name.
+            // The maintenance timestamp travels under the procedure parameter name ts_manu_appl,
+            // not the property name.
             if (!String.IsNullOrEmpty(this.ts_user_manu)) dbArgs.Add("ts_manu_appl", this.ts_user_manu);
 
             // These outputs must be declared before Execute so their values can be read back

@@ -176,17 +176,17 @@ namespace GarvoLin.DAL
                 // The procedure must return draws first and employees second; the order of the two
                 // reads follows the order of the result sets.
                 var resultSet = GetMultiple<SorteioToxicologico, SorteioToxicologicoFuncionario>("s520w1", CommandType.StoredProcedure, _params, gr => gr.Read<SorteioToxicologico>(true), gr => gr.Read<SorteioToxicologicoFuncionario>(true));
-                var _resultSet = resultSet.Item1.AsList();
+                var _sorteios = resultSet.Item1.AsList();
                 var _funcionarios = resultSet.Item2.AsList();
 
-                _resultSet.ForEach(s =>
+                _sorteios.ForEach(s =>
                 {
                     // Employees are matched to each draw by cd_sorteio_toxicologico; this scans
                     // the whole employee list once per draw.
                     s.FuncionariosSorteio = _funcionarios.Where(w => w.cd_sorteio_toxicologico == s.cd_sorteio_toxicologico).ToList();
                 });
 
-                return _resultSet;
+                return _sorteios;
             }
             catch (Exception)
             {
@@ -217,11 +217,11 @@ namespace GarvoLin.DAL
                 var resultSet = GetMultiple<SorteioToxicologico, SorteioToxicologicoFuncionario>("s520w1", CommandType.StoredProcedure, _params, gr => gr.Read<SorteioToxicologico>(true), gr => gr.Read<SorteioToxicologicoFuncionario>(true));
                 // SingleOrDefault throws if the procedure returns more than one draw for the given
                 // keys, and gives null when none match.
-                var _resultSet = resultSet.Item1.SingleOrDefault();
-                if (_resultSet != null)
-                    _resultSet.FuncionariosSorteio = resultSet.Item2.AsList();
+                var _sorteio = resultSet.Item1.SingleOrDefault();
+                if (_sorteio != null)
+                    _sorteio.FuncionariosSorteio = resultSet.Item2.AsList();
 
-                return _resultSet;
+                return _sorteio;
             }
             catch (Exception)
             {
