@@ -45,7 +45,7 @@ namespace GarvoLin.Windows
             cbo_funcionarios.Focus();
         }
 
-        private void cbo_epi_SLI(object sender, Telerik.WinControls.UI.Data.PositionChangedEventArgs e)
+        private void cbo_epi_SelectedIndexChanged(object sender, Telerik.WinControls.UI.Data.PositionChangedEventArgs e)
         {
 
             this.panelDadosRetirada.Visible = false;
@@ -62,7 +62,7 @@ namespace GarvoLin.Windows
 
         }
 
-        private void cbo_funcionarios_SLI(object sender, Telerik.WinControls.UI.Data.PositionChangedEventArgs e)
+        private void cbo_funcionarios_SelectedIndexChanged(object sender, Telerik.WinControls.UI.Data.PositionChangedEventArgs e)
         {
             picDigital.Visible = false;
             // A "0" value is ignored the same way as no selection.
@@ -384,15 +384,15 @@ namespace GarvoLin.Windows
 
                     // Each two-character pair is parsed as a base-16 byte into the three color
                     // slots of the capture window's fingerprint foreground.
-                    String strLogoFileName = "000000";
-                    m_WinOptionVerify.Option2.FPForeColor[0] = Convert.ToByte(strLogoFileName.Substring(0, 2), 16);
-                    m_WinOptionVerify.Option2.FPForeColor[1] = Convert.ToByte(strLogoFileName.Substring(2, 2), 16);
-                    m_WinOptionVerify.Option2.FPForeColor[2] = Convert.ToByte(strLogoFileName.Substring(4, 2), 16);
+                    String strForeColor = "000000";
+                    m_WinOptionVerify.Option2.FPForeColor[0] = Convert.ToByte(strForeColor.Substring(0, 2), 16);
+                    m_WinOptionVerify.Option2.FPForeColor[1] = Convert.ToByte(strForeColor.Substring(2, 2), 16);
+                    m_WinOptionVerify.Option2.FPForeColor[2] = Convert.ToByte(strForeColor.Substring(4, 2), 16);
 
-                    String strLogoFileName2 = "FFFFFF";
-                    m_WinOptionVerify.Option2.FPBackColor[0] = Convert.ToByte(strLogoFileName2.Substring(0, 2), 16);
-                    m_WinOptionVerify.Option2.FPBackColor[1] = Convert.ToByte(strLogoFileName2.Substring(2, 2), 16);
-                    m_WinOptionVerify.Option2.FPBackColor[2] = Convert.ToByte(strLogoFileName2.Substring(4, 2), 16);
+                    String strBackColor = "FFFFFF";
+                    m_WinOptionVerify.Option2.FPBackColor[0] = Convert.ToByte(strBackColor.Substring(0, 2), 16);
+                    m_WinOptionVerify.Option2.FPBackColor[1] = Convert.ToByte(strBackColor.Substring(2, 2), 16);
+                    m_WinOptionVerify.Option2.FPBackColor[2] = Convert.ToByte(strBackColor.Substring(4, 2), 16);
 
                     // Only the first fingerprint on file is checked. When the employee has
                     // several, the others are never tried.
