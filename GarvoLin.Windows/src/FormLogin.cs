@@ -67,14 +67,10 @@ namespace GarvoLin.Windows
         }
         private void backgroundWorker_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
         {
-            var worker = sender as System.ComponentModel.BackgroundWorker;
-
             // The result uses one rule: an empty string means success, and any other text is the
             // message shown to the user.
             var credenciais = (string[])e.Argument;
-            string autenticado = AuthenticateUser(credenciais[0], credenciais[1]);
-
-            e.Result = autenticado;
+            e.Result = AuthenticateUser(credenciais[0], credenciais[1]);
         }
         private void backgroundWorker_RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
         {
